@@ -1,0 +1,15 @@
+namespace JalneTro.Ribbon.Interface
+{
+    public interface IEditCustomizableFieldsGroupBoxAction : IRibbonGroupBox
+    {
+        /// <summary>
+        /// Gets or sets the save button
+        /// </summary>
+        IRibbonButton SaveButton { get; set; }
+
+        /// <summary>
+        /// Gets or sets the cancel button.
+        /// </summary>
+        IRibbonButton CancelButton { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace JalneTro.Ribbon.Interface
+{
+    public interface IPropertiesGroupBox : IRibbonGroupBox
+    {
+
+        /// <summary>
+        /// Gets or sets the save document button.
+        /// </summary>
+        IRibbonButton SaveDocumentButton { get; set; }
+
+        /// <summary>
+        /// Gets or sets the cancel document button.
+        /// </summary>
+        IRibbonButton CancelDocumentButton { get; set; }
+    }
+}

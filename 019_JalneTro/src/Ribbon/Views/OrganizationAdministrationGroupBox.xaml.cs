@@ -1,0 +1,18 @@
+using Fluent;
+
+namespace JalneTro.Ribbon.Views
+{
+    /// <summary>
+    /// Interaction logic for OrganizationAdministrationGroupBox.xaml
+    /// </summary>
+    public partial class OrganizationAdministrationGroupBox : RibbonGroupBox
+    {
+        /// <summary>
+        /// Code-behind for the user administration buttons; it holds no logic.
+        /// </summary>
+        public OrganizationAdministrationGroupBox()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace JalneTro.DocumentParameter.Designer.Icons
+{
+    public partial class ImagePickerIcon : IconBase
+    {
+        /// <summary>
+        /// Base defaults run first, so values set in XAML override them.
+        /// </summary>
+        public ImagePickerIcon()
+        {
+            InitializeComponent();
+        }
+    }
+}

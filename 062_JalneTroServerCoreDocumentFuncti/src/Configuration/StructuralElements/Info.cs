@@ -1,0 +1,9 @@
+using System;
+
+namespace JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.StructuralElements
+{
+    [Serializable]
+    public class Info : Note
+    {
+    }
+}

@@ -1,0 +1,18 @@
+namespace JalneTro.Shared.Document
+{
+    /// <summary>
+    /// Contains the possible sender types.
+    /// </summary>
+    
+    public enum SenderType
+    {
+        /// <summary>
+        /// Member name is spelled Unkown; it is the default value 0.
+        /// </summary>
+        Unkown = 0,
+        Word = 1,
+        Outlook = 2,
+        Excel = 3,
+        PowerPoint = 4
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using Microsoft.Practices.Prism.Events;
+
+namespace JalneTro.Shared.Events
+{
+    public class TemplateUpdateEvent : CompositePresentationEvent<TemplateUpdateEventArgs>
+    {
+    }
+
+    /// <summary>
+    /// Carries two separate Guids. Blob and preview changes have their own event kinds apart from
+    /// InsertedOrUpdated.
+    /// </summary>
+    public class TemplateUpdateEventArgs
+    {
+        public enum EventType
+        {
+            InsertedOrUpdated,
+            Deleted,
+            UpdatedBlob,
+            UpdatedPreview,
+        }
+        public EventType Event { get; }
+
+        public Guid Id { get; }
+        public Guid TemplateId{ get; }
+
+        public TemplateUpdateEventArgs(Guid id, Guid templateId, EventType eventType)
+        {
+            Id = id;
+            TemplateId = templateId;
+            Event = eventType;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+using JalneTro.DocumentEngine.Pipeline;
+
+namespace JalneTro.UI.Components.TemplateEditor.ViewModel.MetaTemplateConfiguration
+{
+    public interface IMetaTemplateConfigurationViewModel : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Builds the pipeline's meta-template configuration from this view model's current state.
+        /// </summary>
+        TemplatePipeline.IMetaTemplateConfiguration GetResult();
+    }
+}
