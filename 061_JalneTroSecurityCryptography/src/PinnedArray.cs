@@ -12,7 +12,7 @@ namespace JalneTro.Security.Cryptography
         public PinnedArray(byte[] array)
         {
             Array = array;
-            pinnedObj = GCHandle.Alloc(array);
+            pinnedObj = GCHandle.Alloc(array, GCHandleType.Pinned);
         }
 
         public void Dispose()
