@@ -187,7 +187,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.View
         {
             // The changed field's id is passed to the script's oo_onchange action as its only
             // argument.
-            JavascriptEnvironment.CallAction("oo_onchange", this._api, this._validation, argumentsToSubstitute: null,
+            JavascriptEnvironment.CallAction("oo_onchange", this._api, this._validation, additionalObjects: null,
                 fieldId);
         }
 

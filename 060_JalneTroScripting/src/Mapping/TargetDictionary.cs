@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using JalneTro.Scripting;
 
-namespace JalneTro.Scripting.Mapping
+namespace JalneTro.Scripting.Mapping.Targets
 {
     /// <summary>
     /// Values mapped so far in one run, exposed to scripts as target. target("X") gives undefined
