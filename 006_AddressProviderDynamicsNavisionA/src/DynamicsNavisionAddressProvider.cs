@@ -330,8 +330,8 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                 switch (c.Type)
                 {
                     case "Company":
-                        contact.AddressType = AddressTypEnum.CompanyAddress;
-                        contact.ContactViewOptions.AddressType = AddressTypeEnum.ZipFirstAddress;
+                        contact.AddressType = AddressTypEnum.CompanyData;
+                        contact.ContactViewOptions.AddressType = AddressTypeEnum.Business;
                         contact.ContactViewOptions.SalutationView = false;
                         contact.ContactViewOptions.SalutationSeparatetLine = false;
 
@@ -364,7 +364,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Company.Communication.Add(new CompanyCommunication()
                             {
-                                Type = CompanyCommunicationTypeEnum.Phone,
+                                Type = CompanyCommunicationTypeEnum.Phone_central,
                                 Value = c.Phone_No,
                             });
                         }
@@ -382,7 +382,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Company.Communication.Add(new CompanyCommunication()
                             {
-                                Type = CompanyCommunicationTypeEnum.Email,
+                                Type = CompanyCommunicationTypeEnum.Email_central,
                                 Value = c.E_Mail,
                             });
                         }
@@ -391,7 +391,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Company.Communication.Add(new CompanyCommunication()
                             {
-                                Type = CompanyCommunicationTypeEnum.Fax,
+                                Type = CompanyCommunicationTypeEnum.Fax_central,
                                 Value = c.Fax_No,
                             });
                         }
@@ -400,7 +400,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Company.Communication.Add(new CompanyCommunication()
                             {
-                                Type = CompanyCommunicationTypeEnum.Internet,
+                                Type = CompanyCommunicationTypeEnum.Homepage,
                                 Value = c.Home_Page,
                             });
                         }
@@ -408,8 +408,8 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         break;
 
                     case "Person":
-                        contact.AddressType = AddressTypEnum.PersonAddress;
-                        contact.ContactViewOptions.AddressType = AddressTypeEnum.SalutationAddress;
+                        contact.AddressType = AddressTypEnum.PersonData;
+                        contact.ContactViewOptions.AddressType = AddressTypeEnum.Private;
 
                         // For persons, the feed's Name is used as the last name and Name_2 as the
                         // second name.
@@ -438,7 +438,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Person.Communication.Add(new PersonCommunication()
                             {
-                                Type = PersonCommunicationTypeEnum.Phone,
+                                Type = PersonCommunicationTypeEnum.Phone_direct,
                                 Value = c.Phone_No,
                             });
                         }
@@ -456,7 +456,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Person.Communication.Add(new PersonCommunication()
                             {
-                                Type = PersonCommunicationTypeEnum.Email,
+                                Type = PersonCommunicationTypeEnum.Email_direct,
                                 Value = c.E_Mail,
                             });
                         }
@@ -465,7 +465,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Person.Communication.Add(new PersonCommunication()
                             {
-                                Type = PersonCommunicationTypeEnum.Fax,
+                                Type = PersonCommunicationTypeEnum.Fax_direct,
                                 Value = c.Fax_No,
                             });
                         }
@@ -474,7 +474,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                         {
                             contact.Person.Communication.Add(new PersonCommunication()
                             {
-                                Type = PersonCommunicationTypeEnum.Internet,
+                                Type = PersonCommunicationTypeEnum.Homepage,
                                 Value = c.Home_Page,
                             });
                         }

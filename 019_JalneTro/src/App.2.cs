@@ -555,11 +555,11 @@ namespace JalneTro
       // messages, others a generic text.
       if (!cmds.SilentConnectorError && connectResult.Result == JalneTroConnectResult.ResultType.Error)
       {
-        Trace.TraceError("Connect Failed {0}", connectResult.Messages.RenderMessages(true, LogMessageType.Error, ";"));
+        Trace.TraceError("Connect Failed {0}", ExecutionResult.RenderMessages(connectResult.Messages, true, LogMessageType.Error, ";"));
 
         if (repository.TemplateAdminMode)
         {
-          MessageBox.Show(connectResult.Messages.RenderMessages(false, LogMessageType.Error, ";"), "JalneTro", MessageBoxButton.OK, MessageBoxImage.Error);
+          MessageBox.Show(ExecutionResult.RenderMessages(connectResult.Messages, false, LogMessageType.Error, ";"), "JalneTro", MessageBoxButton.OK, MessageBoxImage.Error);
         }
         else
         {

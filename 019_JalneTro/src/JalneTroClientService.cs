@@ -195,7 +195,7 @@ namespace JalneTro
 
                 var ooDocPart = args.GetCxml<JalneTroDocumentPart>();
                 var creationMode = ooDocPart?.TemplateTree?.CreationMode ?? JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations;
-                var pipelineVersion = ooDocPart?.TemplateTree?.PipelineVersion ?? PipelineVersion.Legacy;
+                var pipelineVersion = ooDocPart?.TemplateTree?.PipelineVersion ?? PipelineVersion.V1;
 
                 var repoPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                 if (!repoPipeline.TryCreateTreeFromTemplate(args.TemplateId, creationMode, pipelineVersion, out var templateTree))
@@ -317,7 +317,7 @@ namespace JalneTro
 
                     var callResult = GenericDMSModule.ParseConfiguration(config);
 
-                    if (callResult.GetResultType(false) == JalneTro.Shared.NetStandard.Infrastructure.ExecutionResultType.Successful)
+                    if (callResult.GetResultType(false) == JalneTro.Shared.NetStandard.Infrastructure.ExecutionResultType.OK)
                     {
                         configs.AddRange(callResult.Value.SaveLocations.Select(d => new SaveConfiguration()
                         {
@@ -816,7 +816,7 @@ namespace JalneTro
                 {
                     var repPipe = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var csData = repPipe.ExecuteDocumentFunctions(args);
-                    success = csData.GetResultType() == JalneTro.Shared.NetStandard.Infrastructure.ExecutionResultType.Successful;
+                    success = csData.GetResultType() == JalneTro.Shared.NetStandard.Infrastructure.ExecutionResultType.OK;
                 }
                 catch (Exception e)
                 {

@@ -93,9 +93,9 @@ namespace JalneTro.LabelData
 
             var dfConfiguration = executionResult.MergeAndReturnValue(CreateConfiguration(GetCurrentConfiguration(configuration)));
             
-            // Anything other than None, for example a warning from loading the configuration,
+            // Anything other than OK, for example a warning from loading the configuration,
             // skips all commands, but the store is still written back below.
-            if (executionResult.GetResultType() == ExecutionResultType.None) // suppress further execution in case arguments can't be loaded
+            if (executionResult.GetResultType(true) == ExecutionResultType.OK) // suppress further execution in case arguments can't be loaded
             {
                 switch (command)
                 {

@@ -255,7 +255,7 @@ namespace JalneTro.OutputManagement.Mail
             // These addresses are used only to pick a recipient group. The recipients actually put
             // on the mail are gathered again in SendMail.
             var mailTo = contacts
-                .Where(x => x.ContactViewOptions.AddressingType == AddressingTypeEnum.To)
+                .Where(x => x.ContactViewOptions.AddressingType == AddressingTypeEnum.An)
                 .Select(x => x.GetPreferredEmail()).ToList();
 
             // No To-Recipients -> c.c.
@@ -520,7 +520,7 @@ namespace JalneTro.OutputManagement.Mail
             var contactsXmlPart = arguments.GetCxml<JalneTroContactsPart>();
             var contacts = contactsXmlPart.Contacts;
 
-            var mailTo = contacts.Where(x => x.ContactViewOptions.AddressingType == AddressingTypeEnum.To).Aggregate(string.Empty, (current, contactItem) => current + (contactItem.GetPreferredEmail() + ";"));
+            var mailTo = contacts.Where(x => x.ContactViewOptions.AddressingType == AddressingTypeEnum.An).Aggregate(string.Empty, (current, contactItem) => current + (contactItem.GetPreferredEmail() + ";"));
             var mailCc = contacts.Where(x => x.ContactViewOptions.AddressingType == AddressingTypeEnum.Cc).Aggregate(string.Empty, (current, contactItem) => current + (contactItem.GetPreferredEmail() + ";"));
             var mailBcc = contacts.Where(x => x.ContactViewOptions.AddressingType == AddressingTypeEnum.Bcc).Aggregate(string.Empty, (current, contactItem) => current + (contactItem.GetPreferredEmail() + ";"));
 
@@ -1008,7 +1008,7 @@ namespace JalneTro.OutputManagement.Mail
             if (!pipeline.TryCreateTreeFromTemplate(
                 TemplateIds.Published(Guid.Parse(id)),
                 JalneTro.Shared.Document.Pipeline.CreationMode.Suite,
-                PipelineVersion.Current,
+                PipelineVersion.V2,
                 out var tree))
             {
                 Trace.TraceWarning("Couldn't find MailTemplate...");
@@ -1086,7 +1086,7 @@ namespace JalneTro.OutputManagement.Mail
                         // The mail template is rendered silently with the document's language as
                         // content language and the UI language as the second language. The
                         // "SilentInitialData" flag suppresses interactive steps.
-                        var chain = pipeline.CreateChain(tree, currentLogin, documentPart.LCID, lcid, null, false, PipelineVersion.Current, false, true, true, new[] { "SilentInitialData" });
+                        var chain = pipeline.CreateChain(tree, currentLogin, documentPart.LCID, lcid, null, false, PipelineVersion.V2, false, true, true, new[] { "SilentInitialData" });
                         var addOODocPart = chain.Steps.OfType<AddOODocPart>().FirstOrDefault();
                         if (addOODocPart != null)
                         {

@@ -172,9 +172,8 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
         private ExecutionResult InitData(CreationContext context, ContentContainer content, string configuration)
         {
             var deserializationResult = DeserializeConfigurationValidate(configuration);
-            // Only a critical error stops here; lesser deserialization or model errors are carried
-            // on and later block the document update through the result type.
-            if (deserializationResult.GetResultType() == ExecutionResultType.CriticalError)
+            // Any deserialization or model error stops here, before connect values and scripts run.
+            if (deserializationResult.GetResultType() == ExecutionResultType.Error)
             {
                 return deserializationResult;
             }
@@ -211,7 +210,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
             }
 
             //Only update document when there were no errrors
-            if (deserializationResult.GetResultType() == ExecutionResultType.Ok)
+            if (deserializationResult.GetResultType() == ExecutionResultType.OK)
             {
                 //Handle Fields -> Liquid / Content
                 UpdateDocumentPart(content, formsConfiguration);
@@ -417,7 +416,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
         protected ExecutionResult OnDesignDataCommand(CreationContext context, ContentContainer content, string configuration)
         {
             var deserializationResult = DeserializeConfigurationValidate(configuration);
-            if (deserializationResult.GetResultType() == ExecutionResultType.CriticalError)
+            if (deserializationResult.GetResultType() == ExecutionResultType.Error)
             {
                 return deserializationResult;
             }

@@ -654,14 +654,14 @@ namespace JalneTro.Server.RecipientAddresses
                 return;
             }
 
-            // Company contacts get the LadiesAndGentlemen qualification, with default entries
+            // Company contacts get the Company qualification, with default entries
             // ordered first. Only empty fields are filled, and the salutation view is turned off.
-            if (contactItem.AddressType == AddressTypEnum.Company)
+            if (contactItem.AddressType == AddressTypEnum.CompanyData)
             {
                 if (string.IsNullOrEmpty(contactItem.Person.SalutationShort))
                 {
                     // choose the custom salutation with id 5 (Ladies and Gentlemen), default entries first
-                    Salutation salutation = salutations.OrderBy(x => x.Qualification.IsDefault ? 0 : 1).FirstOrDefault(e => (QualifId)e.Qualification.Id == QualifId.LadiesAndGentlemen);
+                    Salutation salutation = salutations.OrderBy(x => x.Qualification.IsDefault ? 0 : 1).FirstOrDefault(e => (QualifId)e.Qualification.Id == QualifId.Company);
                     if (salutation != null)
                     {
                         contactItem.Person.SalutationShort = salutation.DisplayName;
@@ -680,13 +680,13 @@ namespace JalneTro.Server.RecipientAddresses
                 if (string.IsNullOrEmpty(contactItem.Person.Salutation))
                 {
                     // choose the letter salutation with id 5 (Sehr geehrte Damen und Herren), default entries first
-                    Salutation salutation = letterSalutations.OrderBy(x => x.Qualification.IsDefault ? 0 : 1).FirstOrDefault(e => (QualifId)e.Qualification.Id == QualifId.LadiesAndGentlemen);
+                    Salutation salutation = letterSalutations.OrderBy(x => x.Qualification.IsDefault ? 0 : 1).FirstOrDefault(e => (QualifId)e.Qualification.Id == QualifId.Company);
                     if (salutation == null)
                     {
                         // This fallback searches letterSalutations without the default-first
-                        // ordering. It takes the first plural, unknown-gender MrAndMrs_F entry.
+                        // ordering. It takes the first plural, unknown-gender MrAndMrs entry.
                         salutation =
-                            letterSalutations.FirstOrDefault(e => e.Qualification.ObsoleteGender == Gender.Unknown && e.Qualification.Id == QualifId.MrAndMrs_F && e.Qualification.ObsoleteIsPlural);
+                            letterSalutations.FirstOrDefault(e => e.Qualification.ObsoleteGender == Gender.Undefined && e.Qualification.Id == QualifId.MrAndMrs && e.Qualification.ObsoleteIsPlural);
                     }
 
                     if (salutation != null)
@@ -740,11 +740,11 @@ namespace JalneTro.Server.RecipientAddresses
 
             switch (contactItem?.AddressType)
             {
-                case AddressTypEnum.Person:
-                case AddressTypEnum.Unknown:
+                case AddressTypEnum.PersonData:
+                case AddressTypEnum.CompanyAndPersonData:
                     countryCode = contactItem.Person.Address.Country?.ShortCode;
                     break;
-                case AddressTypEnum.Company:
+                case AddressTypEnum.CompanyData:
                     countryCode = contactItem.Company.Address.Country?.ShortCode;
                     break;
             }
@@ -908,19 +908,19 @@ namespace JalneTro.Server.RecipientAddresses
                     case QualifId.Mr:
                         genderFromShortSalutation = GenderUtil.GenderCombination.Male;
                         break;
-                    case QualifId.Mrs_F:
+                    case QualifId.Mrs:
                         genderFromShortSalutation = GenderUtil.GenderCombination.FemaleFancy;
                         break;
                     case QualifId.Ms:
                         genderFromShortSalutation = GenderUtil.GenderCombination.FemaleNeutral;
                         break;
-                    case QualifId.MrAndMrs_F:
+                    case QualifId.MrAndMrs:
                         genderFromShortSalutation = GenderUtil.GenderCombination.MaleFemaleFancy;
                         break;
                     case QualifId.MrsAndMr:
                         genderFromShortSalutation = GenderUtil.GenderCombination.FemaleMaleNeutral;
                         break;
-                    case QualifId.Family_US:
+                    case QualifId.Family:
                         genderFromShortSalutation = GenderUtil.GenderCombination.Family;
                         break;
                     default:
@@ -944,12 +944,12 @@ namespace JalneTro.Server.RecipientAddresses
 
             if (!companyAddressAvailable && personAddressAvailable)
             {
-                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.Person;
+                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.Private;
             }
 
             if (!personAddressAvailable && companyAddressAvailable)
             {
-                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.Company;
+                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.Business;
             }
         }
 

@@ -146,10 +146,10 @@ namespace AddressProvider.OutlookAddressProvider
 
                     switch (conflictItem.Resolution)
                     {
-                        case ConflictResolutionEnum.KeepOutlookVersion:
+                        case ConflictResolutionEnum.CreateNew:
                             contactItem = outlookApplication.CreateItem(OlItemType.olContactItem) as _ContactItem;
                             break;
-                        case ConflictResolutionEnum.KeepJalneTroVersion:
+                        case ConflictResolutionEnum.UpdateExisting:
                             // This throws if the selected item has no "outlook" provider entry,
                             // because FirstOrDefault then returns null.
                             contactItem = session.GetItemFromID(conflictItem.SelectedItem.AddressProviderData.Where(t => t.Name == "outlook").FirstOrDefault().Id) as _ContactItem;
@@ -203,14 +203,14 @@ namespace AddressProvider.OutlookAddressProvider
                     var name = string.Empty;
                     switch (conflictItem.Contact.AddressType)
                     {
-                        case AddressTypEnum.Company:
+                        case AddressTypEnum.CompanyAndPersonData:
                             name = conflictItem.Contact.Company.CompanyName.Lines.Aggregate(name, (current, line) => current + line + " ")
                                    + conflictItem.Contact.Person.FirstName + " " + conflictItem.Contact.Person.LastName;
                             break;
-                        case AddressTypEnum.CompanyOnly:
+                        case AddressTypEnum.CompanyData:
                             name = conflictItem.Contact.Company.CompanyName.Lines.Aggregate(name, (current, line) => current + line + " ").TrimEnd();
                             break;
-                        case AddressTypEnum.PersonOnly:
+                        case AddressTypEnum.PersonData:
                             name = conflictItem.Contact.Person.FirstName + " " + conflictItem.Contact.Person.LastName;
                             break;
                     }

@@ -166,7 +166,7 @@ namespace AddressProvider.OutlookAddressProvider
         {
             var item = new ContactItem
                            {
-                               AddressType = AddressTypEnum.COMPANY_ADDRESS,
+                               AddressType = AddressTypEnum.CompanyAndPersonData,
                                Company =
                                    new Company
                                        {
@@ -185,7 +185,7 @@ namespace AddressProvider.OutlookAddressProvider
                                                            {
                                                                // The primary address is always added as the first,
                                                                // preferred e-mail entry, even when it is empty.
-                                                               Type = CompanyCommunicationTypeEnum.EMAIL,
+                                                               Type = CompanyCommunicationTypeEnum.Email_direct,
                                                                Prefered = true,
                                                                Value = primarySmtpAddress
                                                            }
@@ -199,7 +199,7 @@ namespace AddressProvider.OutlookAddressProvider
             {
                 item.Company.Communication.Add(new CompanyCommunication
                 {
-                    Type = CompanyCommunicationTypeEnum.MOBILE,
+                    Type = CompanyCommunicationTypeEnum.Mobile,
                     Value = mobileTelephoneNumber,
                     Prefered = true
                 });
@@ -208,7 +208,7 @@ namespace AddressProvider.OutlookAddressProvider
             {
                 item.Company.Communication.Add(new CompanyCommunication
                 {
-                    Type = CompanyCommunicationTypeEnum.BUSINESS,
+                    Type = CompanyCommunicationTypeEnum.Phone_direct,
                     Value = businessTelephoneNumber,
                     Prefered = true
                 });
@@ -223,7 +223,7 @@ namespace AddressProvider.OutlookAddressProvider
         {
             return new ContactItem
             {
-                AddressType = AddressTypEnum.COMPANY_ADDRESS,
+                AddressType = AddressTypEnum.CompanyAndPersonData,
                 Company =
                     new Company
                     {
@@ -232,7 +232,7 @@ namespace AddressProvider.OutlookAddressProvider
                             {
                                 new CompanyCommunication
                                 {
-                                    Type = CompanyCommunicationTypeEnum.EMAIL,
+                                    Type = CompanyCommunicationTypeEnum.Email_direct,
                                     Prefered = true,
                                     Value = email
                                 }
@@ -291,15 +291,15 @@ namespace AddressProvider.OutlookAddressProvider
                         {
                             if (conflict.SelectedItem == null)
                             {
-                                conflict.Proposal = ConflictResolutionEnum.USE_EXISTING;
+                                conflict.Proposal = ConflictResolutionEnum.UpdateExisting;
                                 conflict.Resolution = conflict.Proposal;
                                 conflict.Items.Add(Convert(localContact));
                                 conflict.SelectedItem = conflict.Items[0];
                             }
                             else
                             {
-                                conflict.Proposal = ConflictResolutionEnum.SELECT_FROM_LIST;
-                                conflict.Resolution = ConflictResolutionEnum.UNDEFINED;
+                                conflict.Proposal = ConflictResolutionEnum.NeedsDecision;
+                                conflict.Resolution = ConflictResolutionEnum.None;
                                 conflict.Items.Add(Convert(localContact));
                             }
                         }
@@ -307,7 +307,7 @@ namespace AddressProvider.OutlookAddressProvider
 
                     // Second stage: search the contact folder by provider name and id stored as
                     // user properties on mail-client contacts.
-                    if (conflict.Proposal == ConflictResolutionEnum.UNDEFINED)
+                    if (conflict.Proposal == ConflictResolutionEnum.None)
                     {
                         foreach (var ctn in conflict.Contact.AddressProviderData)
                         {
@@ -338,7 +338,7 @@ namespace AddressProvider.OutlookAddressProvider
 
                 // Third stage: name-based filters, tried from strictest to loosest. Each result is
                 // passed to SetConflictData and can overwrite the proposal from an earlier filter.
-                if (conflict.Proposal == ConflictResolutionEnum.UNDEFINED)
+                if (conflict.Proposal == ConflictResolutionEnum.None)
                 {
                     var filterList = new List<string>();
 
@@ -379,9 +379,9 @@ namespace AddressProvider.OutlookAddressProvider
 
                 // With no match at any stage, the proposal is to create a new contact, already
                 // accepted as the resolution.
-                if (conflict.Proposal == ConflictResolutionEnum.UNDEFINED)
+                if (conflict.Proposal == ConflictResolutionEnum.None)
                 {
-                    conflict.Proposal = ConflictResolutionEnum.CREATE;
+                    conflict.Proposal = ConflictResolutionEnum.CreateNew;
                     conflict.Resolution = conflict.Proposal;
                 }
 
@@ -421,7 +421,7 @@ namespace AddressProvider.OutlookAddressProvider
                 // Only contact items are counted; other item types in the folder are ignored.
                 if (outlookContacts.Count(x => x is _ContactItem) > 1)
                 {
-                    conflict.Proposal = ConflictResolutionEnum.SELECT_FROM_LIST;
+                    conflict.Proposal = ConflictResolutionEnum.NeedsDecision;
 
                     try
                     {
@@ -466,7 +466,7 @@ namespace AddressProvider.OutlookAddressProvider
                     // single name match still only becomes a proposal to choose.
                     if (!conflict.Contact.AddressProviderData.Any(t => !String.IsNullOrWhiteSpace(t.Id) && !String.IsNullOrWhiteSpace(t.Name)))
                     {
-                        conflict.Proposal = ConflictResolutionEnum.SELECT_FROM_LIST;
+                        conflict.Proposal = ConflictResolutionEnum.NeedsDecision;
                     }
                     else if (localContact != null)
                     {
@@ -501,17 +501,17 @@ namespace AddressProvider.OutlookAddressProvider
                             || (providerNames == null && conflict.Contact.AddressProviderData.All(t => t.Name == null))
                             || (providerNames != null && conflict.Contact.AddressProviderData.Any(t => System.Convert.ToString(providerNames.Value).Split(';').Contains(t.Name))))
                         {
-                            conflict.Proposal = ConflictResolutionEnum.USE_EXISTING;
+                            conflict.Proposal = ConflictResolutionEnum.UpdateExisting;
                             conflict.Resolution = conflict.Proposal;
                         }
                         else
                         {
-                            conflict.Proposal = ConflictResolutionEnum.SELECT_FROM_LIST;
+                            conflict.Proposal = ConflictResolutionEnum.NeedsDecision;
                         }
                     }
                     else
                     {
-                        conflict.Proposal = ConflictResolutionEnum.USE_EXISTING;
+                        conflict.Proposal = ConflictResolutionEnum.UpdateExisting;
                         conflict.Resolution = conflict.Proposal;
                     }
 
@@ -541,7 +541,7 @@ namespace AddressProvider.OutlookAddressProvider
         {
             // Only conflicts still open take over the resolution of a matching entry in the
             // earlier list; if zero or several entries match, the conflict stays open.
-            foreach (var localConflict in conflicts.Where(t => t.Resolution == ConflictResolutionEnum.UNDEFINED || t.Resolution == ConflictResolutionEnum.SELECT_FROM_LIST))
+            foreach (var localConflict in conflicts.Where(t => t.Resolution == ConflictResolutionEnum.None || t.Resolution == ConflictResolutionEnum.NeedsDecision))
             {
                 var matchingConflicts = conflictList.Where(t => t.Contact.Equals(localConflict.Contact));
                 if (matchingConflicts.Count() == 1)
@@ -552,7 +552,7 @@ namespace AddressProvider.OutlookAddressProvider
             }
 
             // True while any conflict still needs a choice by the user.
-            return conflicts.Any(t => t.Resolution == ConflictResolutionEnum.UNDEFINED || t.Resolution == ConflictResolutionEnum.SELECT_FROM_LIST);
+            return conflicts.Any(t => t.Resolution == ConflictResolutionEnum.None || t.Resolution == ConflictResolutionEnum.NeedsDecision);
         }
 
         #endregion

@@ -265,10 +265,10 @@ namespace AddressProvider.OutlookAddressProvider
                     {
                         // Keeping the Outlook version creates a new contact here, while keeping
                         // the suite version overwrites the linked Outlook item.
-                        case ConflictResolutionEnum.KeepOutlookVersion:
+                        case ConflictResolutionEnum.CreateNew:
                             contactItem = outlookApplication.CreateItem(OlItemType.olContactItem) as _ContactItem;
                             break;
-                        case ConflictResolutionEnum.KeepJalneTroVersion:
+                        case ConflictResolutionEnum.UpdateExisting:
                             // This assumes the selected item has an "outlook" provider entry. If
                             // it does not, FirstOrDefault returns null and the
                             // NullReferenceException escapes this loop.
@@ -352,14 +352,14 @@ namespace AddressProvider.OutlookAddressProvider
                     var name = string.Empty;
                     switch (conflictItem.Contact.AddressType)
                     {
-                        case AddressTypEnum.Company:
+                        case AddressTypEnum.CompanyAndPersonData:
                             name = conflictItem.Contact.Company.CompanyName.Lines.Aggregate(name, (current, line) => current + line + " ")
                                    + conflictItem.Contact.Person.FirstName + " " + conflictItem.Contact.Person.LastName;
                             break;
-                        case AddressTypEnum.CompanyOnly:
+                        case AddressTypEnum.CompanyData:
                             name = conflictItem.Contact.Company.CompanyName.Lines.Aggregate(name, (current, line) => current + line + " ").TrimEnd();
                             break;
-                        case AddressTypEnum.PersonOnly:
+                        case AddressTypEnum.PersonData:
                             name = conflictItem.Contact.Person.FirstName + " " + conflictItem.Contact.Person.LastName;
                             break;
                     }

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.CodeDom.Compiler;
 
 
-[GeneratedCodeAttribute("System.Xml.Xsl.XslCompiledTransform", "4.0.0.0")]
 public static partial class ScriptToCustomDataPart {
     
     private static void g(XmlQueryRuntime runtime, XPathNavigator list, XPathNavigator element, double position, double last) {

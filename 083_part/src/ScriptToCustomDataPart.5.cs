@@ -218,19 +218,6 @@ using Functions = System.Xml.Xsl.Runtime.XsltFunctions;
         }
 
         /// <summary>
-        /// True when at least one node has a non-empty string value; an empty list yields false.
-        /// </summary>
-        private static bool HasNonEmptyValue(IList<XPathNavigator> nodes) {
-            for (int i = 0; i < nodes.Count; i++) {
-                if (!String.Equals(nodes[i].Value, "")) {
-                    return true;
-                }
-            }
-
-            return false;
-        }
-
-        /// <summary>
         /// Looks only at child elements with the atomized names from indexes 40 and 1; an element
         /// whose text is empty does not count.
         /// </summary>

@@ -23,8 +23,8 @@
             // company.
             if (address.SubjectType == (int) AddressType.Person)
             {
-                contactItem.AddressType = AddressTypEnum.PERSON;
-                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.PERSON_ON_COMPANY;
+                contactItem.AddressType = AddressTypEnum.PersonData;
+                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.Private;
                 contactItem.ContactViewOptions.SalutationSeparatetLine = true;
                 contactItem.ContactViewOptions.SalutationView = true;
 
@@ -37,14 +37,14 @@
 
                 // Entries are added even when the value is null or empty. A person gets only
                 // Phone1.
-                contactItem.Person.Communication.Add(new PersonCommunication { Type = PersonCommunicationTypeEnum.COMMUNICATION_EMAIL, Value = address.Email });
-                contactItem.Person.Communication.Add(new PersonCommunication { Type = PersonCommunicationTypeEnum.COMMUNICATION_PHONE, Value = address.Phone1 });
-                contactItem.Person.Communication.Add(new PersonCommunication { Type = PersonCommunicationTypeEnum.COMMUNICATION_MOBILE, Value = address.Mobile });
+                contactItem.Person.Communication.Add(new PersonCommunication { Type = PersonCommunicationTypeEnum.Email_direct, Value = address.Email });
+                contactItem.Person.Communication.Add(new PersonCommunication { Type = PersonCommunicationTypeEnum.Phone_direct, Value = address.Phone1 });
+                contactItem.Person.Communication.Add(new PersonCommunication { Type = PersonCommunicationTypeEnum.Mobile, Value = address.Mobile });
             }
             else
             {
-                contactItem.AddressType = AddressTypEnum.COMPANY;
-                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.COMPANY;
+                contactItem.AddressType = AddressTypEnum.CompanyData;
+                contactItem.ContactViewOptions.AddressType = AddressTypeEnum.Business;
                 contactItem.ContactViewOptions.SalutationSeparatetLine = false;
                 contactItem.ContactViewOptions.SalutationView = false;
 
@@ -54,11 +54,11 @@
                 contactItem.Company.Address.City.ZipCode = address.ZIP;
                 contactItem.Company.Address.City.Name = address.City;
 
-                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.COMMUNICATION_EMAIL, Value = address.Email });
+                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.Email_central, Value = address.Email });
                 // Both Phone1 and Phone2 become PHONE entries, in that order.
-                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.COMMUNICATION_PHONE, Value = address.Phone1 });
-                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.COMMUNICATION_PHONE, Value = address.Phone2 });
-                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.COMMUNICATION_MOBILE, Value = address.Mobile });
+                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.Phone_central, Value = address.Phone1 });
+                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.Phone_central, Value = address.Phone2 });
+                contactItem.Company.Communication.Add(new CompanyCommunication { Type = CompanyCommunicationTypeEnum.Mobile, Value = address.Mobile });
             }
 
             return contactItem;

@@ -308,12 +308,12 @@ namespace JalneTro.TemplatePicker
 
                 if (!this.SilentConnectorError && connectResult.Result == JalneTroConnectResult.ResultType.Error)
                 {
-                    Trace.TraceError("Connect Failed {0}", connectResult.Messages.RenderMessages(true));
+                    Trace.TraceError("Connect Failed {0}", ExecutionResult.RenderMessages(connectResult.Messages, true));
 
                     // Only admin mode shows the detailed messages; other users see a generic text.
                     if (_repository.TemplateAdminMode)
                     {
-                        System.Windows.MessageBox.Show(connectResult.Messages.RenderMessages(false), "JalneTro", MessageBoxButton.OK, MessageBoxImage.Error);
+                        System.Windows.MessageBox.Show(ExecutionResult.RenderMessages(connectResult.Messages, false), "JalneTro", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     else
                     {

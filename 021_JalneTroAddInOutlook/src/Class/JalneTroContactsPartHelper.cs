@@ -37,7 +37,7 @@ namespace JalneTro.AddIn.Outlook.Class
         {
             var contact = new ContactItem
             {
-                ContactViewOptions = new ContactViewOptions {AddressType = AddressTypeEnum.Person},
+                ContactViewOptions = new ContactViewOptions {AddressType = AddressTypeEnum.Private},
                 Person = new Person
                 {
                     LastName = name,
@@ -46,7 +46,7 @@ namespace JalneTro.AddIn.Outlook.Class
             };
             var communication = new PersonCommunication
             {
-                Type = PersonCommunicationTypeEnum.Email,
+                Type = PersonCommunicationTypeEnum.Email_direct,
                 Value = email
             };
 
@@ -55,7 +55,7 @@ namespace JalneTro.AddIn.Outlook.Class
             switch (type)
             {
                 case OlMailRecipientType.olTo:
-                    contact.ContactViewOptions.AddressingType = AddressingTypeEnum.To;
+                    contact.ContactViewOptions.AddressingType = AddressingTypeEnum.An;
                     break;
                 case OlMailRecipientType.olCC:
                     contact.ContactViewOptions.AddressingType = AddressingTypeEnum.Cc;
@@ -110,9 +110,9 @@ namespace JalneTro.AddIn.Outlook.Class
             foreach (var contact in contactPart.Contacts)
             {
                 string recipient = string.Empty;
-                if (contact.ContactViewOptions.AddressType == AddressTypeEnum.Person)
+                if (contact.ContactViewOptions.AddressType == AddressTypeEnum.Private)
                 {
-                    var comm = contact.Person.Communication.FirstOrDefault(t => t.Type == PersonCommunicationTypeEnum.Email);
+                    var comm = contact.Person.Communication.FirstOrDefault(t => t.Type == PersonCommunicationTypeEnum.Email_direct);
                     if (comm != null && !string.IsNullOrWhiteSpace(comm.Value))
                     {
                         // When the name equals the address, the bare address is used instead of
@@ -129,16 +129,16 @@ namespace JalneTro.AddIn.Outlook.Class
                 }
                 else
                 {
-                    var comm = contact.Company.Communication.FirstOrDefault(t => t.Type == CompanyCommunicationTypeEnum.Email);
+                    var comm = contact.Company.Communication.FirstOrDefault(t => t.Type == CompanyCommunicationTypeEnum.Email_direct);
                     if (comm != null && !string.IsNullOrWhiteSpace(comm.Value))
                     {
                         recipient = string.Join(" ", contact.Company.CompanyName.Lines).Trim() + " <" + comm.Value + ">";
                     }
                     else
                     {
-                        // A company without an e-mail entry falls back to its Desk communication
+                        // A company without an e-mail entry falls back to its Email_central communication
                         // value.
-                        comm = contact.Company.Communication.FirstOrDefault(t => t.Type == CompanyCommunicationTypeEnum.Desk);
+                        comm = contact.Company.Communication.FirstOrDefault(t => t.Type == CompanyCommunicationTypeEnum.Email_central);
                         if (comm != null && !string.IsNullOrWhiteSpace(comm.Value))
                         {
                             recipient = string.Join(" ", contact.Company.CompanyName.Lines).Trim() + " <" + comm.Value + ">";
@@ -150,7 +150,7 @@ namespace JalneTro.AddIn.Outlook.Class
                 // which can leave ";;" inside the list; only the trailing separators are trimmed.
                 switch (contact.ContactViewOptions.AddressingType)
                 {
-                    case AddressingTypeEnum.To:
+                    case AddressingTypeEnum.An:
                         to += recipient + ";";
                         break;
                     case AddressingTypeEnum.Cc:

@@ -31,7 +31,7 @@ namespace JalneTro.DocumentEngine.Connect
                 current = overallResult.MergeAndReturnValue(bind.BindToBindingMarkup(current));
                 // Strict check: with warnings as well as errors, the template data is not replaced
                 // and BindingIsDone stays false.
-                if (overallResult.GetResultType(true) == ExecutionResultType.Success)
+                if (overallResult.GetResultType(true) == ExecutionResultType.OK)
                 {
                     context.Data.SetCurrentTemplateData(current);
                     context.BindingIsDone = true;

@@ -66,7 +66,7 @@ namespace JalneTro.DocumentEngine.Connect {
         if (commandImplementation != null) {
           if (commandImplementation is FilterConnectCommand) {
             executionResult += commandImplementation.Execute(context);
-          } else if (context.DocumentCreationResult.GetResultType(false) == ExecutionResultType.Success) {
+          } else if (context.DocumentCreationResult.GetResultType(false) == ExecutionResultType.OK) {
             executionResult += commandImplementation.Execute(context);
           }
         } else {
@@ -164,7 +164,7 @@ namespace JalneTro.DocumentEngine.Connect {
       switch (filter) {
         case OnSuccessCommandFilter _:
           result = new FilterConnectCommand("OnSuccessCommandFilter",
-            predicate: (d) => d.DocumentCreationResult.GetResultType(d.TreatWarningsAsErrors) == ExecutionResultType.Success);
+            predicate: (d) => d.DocumentCreationResult.GetResultType(d.TreatWarningsAsErrors) == ExecutionResultType.OK);
           break;
         case OnErrorCommandFilter _:
           result = new FilterConnectCommand("FilterConnectCommand",
@@ -172,7 +172,7 @@ namespace JalneTro.DocumentEngine.Connect {
           break;
         case OnCancelCommandFilter _:
           result = new FilterConnectCommand("OnCancelCommandFilter",
-            predicate: (d) => d.DocumentCreationResult.GetResultType(d.TreatWarningsAsErrors) == ExecutionResultType.Warning);
+            predicate: (d) => d.DocumentCreationResult.GetResultType(d.TreatWarningsAsErrors) == ExecutionResultType.Cancelled);
           break;
         case OnExitCommandFilter _:
           result = new FilterConnectCommand("OnExitCommandFilter",

@@ -264,7 +264,7 @@ namespace JalneTro.DocumentEngine.Connect
         {
             // A failed or warning template selection is passed on without running the pipeline;
             // the value stays null and the merged messages explain why.
-            if (templateId.GetResultType(false) != ExecutionResultType.Success)
+            if (templateId.GetResultType(false) != ExecutionResultType.OK)
             {
                 return ExecutionResult<Pipeline.TemplatePipeline.CreationContext>.OK(null).Merge(templateId);
             }

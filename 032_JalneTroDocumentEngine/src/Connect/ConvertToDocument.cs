@@ -29,7 +29,7 @@ namespace JalneTro.DocumentEngine.Connect
             // reported warnings. Only a clean result clears IsTemplate.
             var current = overallResult.MergeAndReturnValue(CreateDocumentFromTemplate(context.Data.GetCurrentTemplateData<byte[]>(), context.Sender));
             context.Data.SetCurrentTemplateData(current);
-            if (overallResult.GetResultType(true) == ExecutionResultType.Success)
+            if (overallResult.GetResultType(true) == ExecutionResultType.OK)
             {
                 context.IsTemplate = false;
             }

@@ -34,7 +34,7 @@ namespace JalneTro.DocumentEngine.Helpers
                                                                   null,
                                                                   Guid.Empty.ToString(),
                                                                   id => null),
-                                                 PipelineVersion.JalneTro_Pipeline_FirstVersion);
+                                                 PipelineVersion.V1);
 
             result.Context.AddService<IDocumentFunctionArgs>(new DocumentFunctionArgs
                                                              {

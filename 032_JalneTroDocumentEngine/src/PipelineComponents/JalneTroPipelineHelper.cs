@@ -267,7 +267,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
 
         private void AttachSubDocuments(Template result, ITemplate template, TemplateData templateData, CreationMode mode, PipelineVersion pipelineVersion)
         {
-            if (pipelineVersion == PipelineVersion.SubTemplateViaInlineROCw)
+            if (pipelineVersion == PipelineVersion.V1)
             {
                 // attach subdocuments.
                 JalneTroDocumentSubDocumentPart subDocumentPart = null;
@@ -288,7 +288,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                     }
                 }
             }
-            else if (pipelineVersion == PipelineVersion.ViaPlaceholders)
+            else if (pipelineVersion == PipelineVersion.V2)
             {
                 // attach new sub templates
                 foreach (var subTemplate in template.TemplateRelations.Where(t => t.IsActive).OrderBy(t => t.Sort))
@@ -403,7 +403,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             int uiLcid, 
             ContentContainer initialData, 
             bool attachSubdocuments = true, 
-            PipelineVersion pipelineVersion = PipelineVersion.ViaPlaceholders, 
+            PipelineVersion pipelineVersion = PipelineVersion.V2, 
             bool onlyData = false, 
             bool removeUnavailableModuleConfig = true,
             bool validateSupportedLanguages = true,
@@ -628,7 +628,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                 var mode = currentContent.GetCurrentTemplateData<ICustomXmlStore>(false)
                             ?.GetCustomXmlPart<JalneTroDocumentPart>()?.TemplateTree?.CreationMode ?? CreationMode.Published;
                 var templatePipelineVersion = currentContent.GetCurrentTemplateData<ICustomXmlStore>(false)
-                            ?.GetCustomXmlPart<JalneTroDocumentPart>()?.TemplateTree?.PipelineVersion ?? PipelineVersion.ViaPlaceholders;
+                            ?.GetCustomXmlPart<JalneTroDocumentPart>()?.TemplateTree?.PipelineVersion ?? PipelineVersion.V2;
 
                 var tpl = LoadTemplateWithModeFallback(args.TemplateId, mode);
                 CreationChain chainToExecute = null;
@@ -676,7 +676,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         {
             var part = temporaryArgs.GetCxml<JalneTroDocumentPart>();
             var mode = part?.TemplateTree?.CreationMode ?? CreationMode.Published;
-            var templatePipelineVersion = part?.TemplateTree?.PipelineVersion ?? PipelineVersion.ViaPlaceholders;
+            var templatePipelineVersion = part?.TemplateTree?.PipelineVersion ?? PipelineVersion.V2;
 
             // Falls back to the template's own meta template when the args' meta template is
             // unknown. A disabled meta template still throws.
@@ -688,7 +688,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
 
             // The document data is written back only on success. A failed run leaves the input
             // unchanged.
-            if (context.Result.GetResultType() == ExecutionResultType.Success)
+            if (context.Result.GetResultType() == ExecutionResultType.OK)
             {
                 temporaryArgs.DocumentData = context.ResultData.Data.GetCurrentTemplateData<byte[]>(true);
             }
@@ -741,7 +741,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
 
                 // This mirrors AttachSubDocuments. Under ViaPlaceholders, though, inactive
                 // relations are included too, so cycles are detected across every relation.
-                if (pipelineVersion == PipelineVersion.SubTemplateViaInlineROCw)
+                if (pipelineVersion == PipelineVersion.V1)
                 {
                     // attach subdocuments.
                     JalneTroDocumentSubDocumentPart subDocumentPart = null;
@@ -764,7 +764,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                         }
                     }
                 }
-                else if (pipelineVersion == PipelineVersion.ViaPlaceholders)
+                else if (pipelineVersion == PipelineVersion.V2)
                 {
                     // attach new sub templates
                     foreach (var subTemplate in template.TemplateRelations.OrderBy(t => t.Sort))

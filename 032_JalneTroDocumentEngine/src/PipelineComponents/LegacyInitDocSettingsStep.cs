@@ -3,7 +3,6 @@ using DocumentFormat.OpenXml.Wordprocessing;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
-using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.Markup;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Exceptions;
 using JalneTro.Shared.NetStandard.Infrastructure;

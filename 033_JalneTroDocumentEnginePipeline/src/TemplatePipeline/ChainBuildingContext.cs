@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JalneTro.DocumentEngine.Pipeline.Contracts;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 
 namespace JalneTro.DocumentEngine.Pipeline.TemplatePipeline

@@ -94,7 +94,7 @@ namespace JalneTro.DocumentEngine.Pipeline.TemplatePipeline
                             // chain continues with the next step.
                             result.AddError("CreationChain.Execute.UnexpectedError",
                                             Resource.UnexpectedError + "\r\n" + ex.Message + " (" + ex.GetType().Name + ")",
-                                            step: step.ShortReadableIdentifier,
+                                            context: step.ShortReadableIdentifier,
                                             exception: ex);
                         }
                     }

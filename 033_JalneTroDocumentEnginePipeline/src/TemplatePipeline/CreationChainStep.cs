@@ -1,6 +1,5 @@
 using JalneTro.Shared.NetStandard.Infrastructure;
 
-using JalneTro.DocumentEngine.Pipeline.Contracts;
 
 namespace JalneTro.DocumentEngine.Pipeline.TemplatePipeline
 {

@@ -30,7 +30,7 @@ namespace JalneTro.LabelData.ViewModel
 			{
 				new ContactItem()
 				{
-                    AddressType = AddressTypEnum.Privat,
+                    AddressType = AddressTypEnum.PersonData,
                     Person = new Person()
                     {
                         FirstName = "Anna",
@@ -48,7 +48,7 @@ namespace JalneTro.LabelData.ViewModel
                 },
 				new ContactItem()
 				{
-                    AddressType = AddressTypEnum.Privat,
+                    AddressType = AddressTypEnum.PersonData,
                     Person = new Person()
                     {
                         FirstName = "Lena",

@@ -110,7 +110,7 @@ namespace JalneTro.RecipientAddresses.View
         return;
       }
 
-      this.AddSelectedItems(AddressingTypeEnum.To);
+      this.AddSelectedItems(AddressingTypeEnum.An);
     }
 
     /// <summary>
@@ -158,17 +158,17 @@ namespace JalneTro.RecipientAddresses.View
 
     private void RecipientCc_Click(object sender, RoutedEventArgs e)
     {
-      this.AddSelectedItems(AddressingTypeEnum.CC);
+      this.AddSelectedItems(AddressingTypeEnum.Cc);
     }
 
     private void RecipientTo_Click(object sender, RoutedEventArgs e)
     {
-      this.AddSelectedItems(AddressingTypeEnum.To);
+      this.AddSelectedItems(AddressingTypeEnum.An);
     }
 
     private void RecipientBcc_Click(object sender, RoutedEventArgs e)
     {
-      this.AddSelectedItems(AddressingTypeEnum.BCC);
+      this.AddSelectedItems(AddressingTypeEnum.Bcc);
     }
 
     /// <summary>

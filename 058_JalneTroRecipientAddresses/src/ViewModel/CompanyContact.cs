@@ -513,51 +513,51 @@ namespace JalneTro.RecipientAddresses.ViewModel
           // On a person, TelDirect and TelMain both map to Phone, so they share one entry and the
           // later edit wins. The same holds for the two fax and the two e-mail fields.
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Phone, TelDirect);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Phone_direct, TelDirect);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Phone, TelDirect);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Phone_direct, TelDirect);
           break;
         case "TelMain":
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Phone, TelMain);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Phone_direct, TelMain);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.PhoneSwitchboard, TelMain);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Phone_central, TelMain);
           break;
         case "Mobile":
           if (isPerson)
             AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Mobile, Mobile);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.CompanyCellPhone, Mobile);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Mobile, Mobile);
           break;
         case "FaxDirect":
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Fax, FaxDirect);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Fax_direct, FaxDirect);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.CompanyFax, FaxDirect);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Fax_direct, FaxDirect);
           break;
         case "FaxMain":
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Fax, FaxMain);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Fax_direct, FaxMain);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.FaxSwitchboard, FaxMain);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Fax_central, FaxMain);
           break;
         case "EmailDirect":
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Email, EmailDirect);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Email_direct, EmailDirect);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Email, EmailDirect);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Email_direct, EmailDirect);
           break;
         case "EmailMain":
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Email, EmailMain);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Email_direct, EmailMain);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.EmailSwitchboard, EmailMain);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Email_central, EmailMain);
           break;
         case "Homepage":
           if (isPerson)
-            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.InternetHomepage, Homepage);
+            AddPersonCommunication(details.ContactItem.Person.Communication, PersonCommunicationTypeEnum.Homepage, Homepage);
           else
-            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.HomepageWww, Homepage);
+            AddCompanyCommunication(details.ContactItem.Company.Communication, CompanyCommunicationTypeEnum.Homepage, Homepage);
           break;
       }
 

@@ -25,12 +25,12 @@ namespace JalneTro.RecipientAddresses.ViewModel
     }
 
     /// <summary>
-    /// True only if no conflict is NotResolved or Skipped. An empty list counts as resolved. Throws
+    /// True only if no conflict is None or NeedsDecision. An empty list counts as resolved. Throws
     /// if ContactConflicts is null.
     /// </summary>
     public bool ConflictsResolved { get {
-      return !ContactConflicts.Any(t => t.Resolution == ConflictResolutionEnum.NotResolved
-                                        || t.Resolution == ConflictResolutionEnum.Skipped);
+      return !ContactConflicts.Any(t => t.Resolution == ConflictResolutionEnum.None
+                                        || t.Resolution == ConflictResolutionEnum.NeedsDecision);
     } }
 
     public ContactConflictResolveViewModel(IEnumerable<ContactConflict> contactConflicts)

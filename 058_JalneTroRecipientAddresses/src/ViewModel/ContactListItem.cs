@@ -248,8 +248,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
                     // Company phone numbers with text come first; ordered by Prefered ascending,
                     // so false sorts before true.
                     var com = c.Communication.Where(x =>
-                        (x.Type == CompanyCommunicationTypeEnum.Telephone ||
-                         x.Type == CompanyCommunicationTypeEnum.TelephoneOffice) &&
+                        (x.Type == CompanyCommunicationTypeEnum.Phone_direct ||
+                         x.Type == CompanyCommunicationTypeEnum.Phone_central) &&
                         !string.IsNullOrWhiteSpace(x.Value)).OrderBy(x => x.Prefered).FirstOrDefault();
                     if (com != null)
                     {
@@ -260,7 +260,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
                         // Falls back to the person's phone when the company has none; unlike the
                         // company lookup, blank values are not filtered out here.
                         var per = p.Communication
-                                      .Where(x => x.Type == PersonCommunicationTypeEnum.Telephone)
+                                      .Where(x => x.Type == PersonCommunicationTypeEnum.Phone_direct)
                                       .OrderBy(x => x.Prefered)
                                       .FirstOrDefault();
                         
@@ -273,8 +273,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
                     City c2 = !string.IsNullOrWhiteSpace(c.Address.City.Name) ? c.Address.City : c.Address.PostOfficeBoxCity;
                     City = $"{c2.ZipCode} {c2.Name}";
                     var comCo = c.Communication.Where(x =>
-                        (x.Type == CompanyCommunicationTypeEnum.Telephone ||
-                         x.Type == CompanyCommunicationTypeEnum.TelephoneOffice) &&
+                        (x.Type == CompanyCommunicationTypeEnum.Phone_direct ||
+                         x.Type == CompanyCommunicationTypeEnum.Phone_central) &&
                         !string.IsNullOrWhiteSpace(x.Value)).OrderBy(x => x.Prefered).FirstOrDefault();
                     Detail = comCo != null ? comCo.Value : string.Empty;
                     break;
@@ -283,7 +283,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
                     Street = p.Address.Street;
                     City city = !string.IsNullOrWhiteSpace(p.Address.City.Name) ? p.Address.City : p.Address.PostOfficeBoxCity;
                     City = $"{city.ZipCode} {city.Name}";
-                    var comper = p.Communication.Where(x => x.Type == PersonCommunicationTypeEnum.Telephone).OrderBy(x => x.Prefered).FirstOrDefault();
+                    var comper = p.Communication.Where(x => x.Type == PersonCommunicationTypeEnum.Phone_direct).OrderBy(x => x.Prefered).FirstOrDefault();
                     Detail = comper != null ? comper.Value : string.Empty;
                     break;
                 default:

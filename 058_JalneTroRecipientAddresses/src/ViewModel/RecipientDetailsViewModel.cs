@@ -200,14 +200,14 @@ namespace JalneTro.RecipientAddresses.ViewModel
 
                 // For each communication type, a preferred entry is looked for. FirstOrNew
                 // supplies a new entry, whose Value is then used, when no entry matches.
-                this.CompanyContactBusiness.TelDirect = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.PhoneDirect, a => a.Prefered).Value;
-                this.CompanyContactBusiness.TelMain = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.PhoneMain, a => a.Prefered).Value;
+                this.CompanyContactBusiness.TelDirect = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Phone_direct, a => a.Prefered).Value;
+                this.CompanyContactBusiness.TelMain = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Phone_central, a => a.Prefered).Value;
                 this.CompanyContactBusiness.Mobile = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Mobile, a => a.Prefered).Value;
-                this.CompanyContactBusiness.FaxDirect = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.FaxDirect, a => a.Prefered).Value;
-                this.CompanyContactBusiness.FaxMain = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.FaxMain, a => a.Prefered).Value;
-                this.CompanyContactBusiness.EmailDirect = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.EmailDirect, a => a.Prefered).Value;
-                this.CompanyContactBusiness.EmailMain = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.EmailMain, a => a.Prefered).Value;
-                this.CompanyContactBusiness.Homepage = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Website, a => a.Prefered).Value;
+                this.CompanyContactBusiness.FaxDirect = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Fax_direct, a => a.Prefered).Value;
+                this.CompanyContactBusiness.FaxMain = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Fax_central, a => a.Prefered).Value;
+                this.CompanyContactBusiness.EmailDirect = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Email_direct, a => a.Prefered).Value;
+                this.CompanyContactBusiness.EmailMain = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Email_central, a => a.Prefered).Value;
+                this.CompanyContactBusiness.Homepage = contactItem.Company.Communication.FirstOrNew(a => a.Type == CompanyCommunicationTypeEnum.Homepage, a => a.Prefered).Value;
 
                 if (contactItem.Company.Address != null)
                 {
@@ -286,11 +286,11 @@ namespace JalneTro.RecipientAddresses.ViewModel
                     }
                 }
 
-                this.CompanyContactPrivate.TelDirect = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.PhoneDirect, a => a.Prefered).Value;
+                this.CompanyContactPrivate.TelDirect = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.Phone_direct, a => a.Prefered).Value;
                 this.CompanyContactPrivate.Mobile = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.Mobile, a => a.Prefered).Value;
-                this.CompanyContactPrivate.FaxDirect = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.FaxDirect, a => a.Prefered).Value;
-                this.CompanyContactPrivate.EmailDirect = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.EmailDirect, a => a.Prefered).Value;
-                this.CompanyContactPrivate.Homepage = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.Website, a => a.Prefered).Value;
+                this.CompanyContactPrivate.FaxDirect = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.Fax_direct, a => a.Prefered).Value;
+                this.CompanyContactPrivate.EmailDirect = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.Email_direct, a => a.Prefered).Value;
+                this.CompanyContactPrivate.Homepage = contactItem.Person.Communication.FirstOrNew(a => a.Type == PersonCommunicationTypeEnum.Homepage, a => a.Prefered).Value;
 
                 if (contactItem.Person.Salutation != null)
                 {
@@ -388,9 +388,9 @@ namespace JalneTro.RecipientAddresses.ViewModel
             this.UpdateLetterSalutationsOnChangeEnabled = true;
             this.PersonMain.PersonContact.UpdateLetterSalutations();
 
-            // Tab 1 shows the private address and is chosen for CompanyPrivate contacts. Every
+            // Tab 1 shows the private address and is chosen for PersonData contacts. Every
             // other address type opens on tab 0.
-            this.AddressTabSelectedIndex = contactItem.AddressType == AddressTypEnum.CompanyPrivate ? 1 : 0;
+            this.AddressTabSelectedIndex = contactItem.AddressType == AddressTypEnum.PersonData ? 1 : 0;
         }
 
         internal SalutationsProvider SalutationsProvider { get; }
@@ -877,8 +877,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
         }
 
         /// <summary>
-        /// Takes the private address country for PersonBusiness and CompanyPrivate, and the company
-        /// country for FirmBusiness. If no code is found, the region of the current UI culture is
+        /// Takes the private address country for CompanyAndPersonData and PersonData, and the company
+        /// country for CompanyData. If no code is found, the region of the current UI culture is
         /// used, for example "CH" for de-CH.
         /// </summary>
         public string GetCountryCode()
@@ -886,11 +886,11 @@ namespace JalneTro.RecipientAddresses.ViewModel
             var countryCode = string.Empty;
             switch (this.ContactItem.AddressType)
             {
-                case AddressTypEnum.PersonBusiness:
-                case AddressTypEnum.CompanyPrivate:
+                case AddressTypEnum.CompanyAndPersonData:
+                case AddressTypEnum.PersonData:
                     countryCode = this.ContactItem.Person.Address.Country.ShortCode;
                     break;
-                case AddressTypEnum.FirmBusiness:
+                case AddressTypEnum.CompanyData:
                     countryCode = this.ContactItem.Company.Address.Country.ShortCode;
                     break;
             }
@@ -1058,8 +1058,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
         }
 
         /// <summary>
-        /// Both a person name and company data give PersonBusiness, a name alone gives
-        /// CompanyPrivate, and company data alone gives FirmBusiness. With neither, the current
+        /// Both a person name and company data give CompanyAndPersonData, a name alone gives
+        /// PersonData, and company data alone gives CompanyData. With neither, the current
         /// type stays. Company data means a non-empty name line or a department.
         /// </summary>
         internal void SetAddressType()
@@ -1072,15 +1072,15 @@ namespace JalneTro.RecipientAddresses.ViewModel
 
             if (isPersonNameFilled && isCompanyDataFilled)
             {
-                this.ContactItem.AddressType = AddressTypEnum.PersonBusiness;
+                this.ContactItem.AddressType = AddressTypEnum.CompanyAndPersonData;
             }
             else if (isPersonNameFilled)
             {
-                this.ContactItem.AddressType = AddressTypEnum.CompanyPrivate;
+                this.ContactItem.AddressType = AddressTypEnum.PersonData;
             }
             else if (isCompanyDataFilled)
             {
-                this.ContactItem.AddressType = AddressTypEnum.FirmBusiness;
+                this.ContactItem.AddressType = AddressTypEnum.CompanyData;
             }
         }
 

@@ -1052,11 +1052,11 @@ namespace JalneTro.RecipientAddresses.ViewModel
             var recipients = RecipientList.Select(x => x.Item).ToList();
             var conflicts = SelectedDistributionList.ResolveContacts(recipients).ToList();
 
-            // Only Takeover or Update proposals need the user's decision. Any other outcome is
+            // Only NeedsDecision or None proposals need the user's decision. Any other outcome is
             // saved right away.
             if (conflicts.Any(t =>
-                t.Proposal == ConflictResolutionEnum.Takeover ||
-                t.Proposal == ConflictResolutionEnum.Update))
+                t.Proposal == ConflictResolutionEnum.NeedsDecision ||
+                t.Proposal == ConflictResolutionEnum.None))
             {
                 ContactConflictsViewModel = new ContactConflictResolveViewModel(conflicts);
                 ShowContactConflictsDialog = true;
@@ -1080,10 +1080,10 @@ namespace JalneTro.RecipientAddresses.ViewModel
         {
             ShowContactConflictsDialog = false;
             // The save continues only when the dialog was confirmed and no conflict was left as
-            // Takeover or Update. Otherwise nothing is saved and no message is shown.
+            // NeedsDecision or None. Otherwise nothing is saved and no message is shown.
             if (result.HasValue && result.Value && !ContactConflictsViewModel.ContactConflicts.Any(
-                    t => t.Resolution == ConflictResolutionEnum.Takeover ||
-                         t.Resolution == ConflictResolutionEnum.Update))
+                    t => t.Resolution == ConflictResolutionEnum.NeedsDecision ||
+                         t.Resolution == ConflictResolutionEnum.None))
             {
                 var recipients = RecipientList.Select(x => x.Item);
                 try
@@ -1114,8 +1114,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
             var conflicts = _defaultAddressBook.ResolveContacts(recipients).ToList();
 
             if (conflicts.Any(t =>
-                    t.Proposal == ConflictResolutionEnum.Takeover ||
-                    t.Proposal == ConflictResolutionEnum.Update))
+                    t.Proposal == ConflictResolutionEnum.NeedsDecision ||
+                    t.Proposal == ConflictResolutionEnum.None))
             {
                 ContactConflictsViewModel = new ContactConflictResolveViewModel(conflicts);
                 ShowContactConflictsAddressbookDialog = true;
@@ -1133,8 +1133,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
         {
             ShowContactConflictsAddressbookDialog = false;
             if (result.HasValue && result.Value && !ContactConflictsViewModel.ContactConflicts.Any(
-                    t => t.Resolution == ConflictResolutionEnum.Takeover ||
-                         t.Resolution == ConflictResolutionEnum.Update))
+                    t => t.Resolution == ConflictResolutionEnum.NeedsDecision ||
+                         t.Resolution == ConflictResolutionEnum.None))
             {
                 var recipients = RecipientList.Select(x => x.Item);
                 _defaultAddressBook.Save(recipients, ContactConflictsViewModel.ContactConflicts);
@@ -1601,7 +1601,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
 
                 // FirstOrNew returns a new empty entry when no match is found, so Value is null
                 // instead of an exception being thrown.
-                var commEmailNew = (Preview.AddressType == AddressTypEnum.Person) ? Preview.Person.Communication.FirstOrNew(x => x.Type == PersonCommunicationTypeEnum.EmailNew).Value : Preview.Company.Communication.FirstOrNew(x => x.Type == CompanyCommunicationTypeEnum.EmailNew).Value;
+                var commEmailNew = (Preview.AddressType == AddressTypEnum.PersonData) ? Preview.Person.Communication.FirstOrNew(x => x.Type == PersonCommunicationTypeEnum.EmailNew).Value : Preview.Company.Communication.FirstOrNew(x => x.Type == CompanyCommunicationTypeEnum.EmailNew).Value;
 
                 // A contact with no shipping method, salutations, greeting or new email address
                 // counts as untouched and gets the provider defaults. Any one of these being

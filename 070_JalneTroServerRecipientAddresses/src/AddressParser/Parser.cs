@@ -172,15 +172,15 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser
             var contactItem = new ContactItem
             {
                 AddressType = (string.IsNullOrEmpty(address.Company)
-                    ? AddressTypEnum.Person
-                    : (string.IsNullOrEmpty(address.FirstPerson?.LastName) ? AddressTypEnum.Company : AddressTypEnum.CompanyAndPerson))
+                    ? AddressTypEnum.PersonData
+                    : (string.IsNullOrEmpty(address.FirstPerson?.LastName) ? AddressTypEnum.CompanyData : AddressTypEnum.CompanyAndPersonData))
             };
 
             // The pasted text is kept as is next to the parsed fields.
             contactItem.SetFixedFullAddress(text);
             contactItem.ContactViewOptions = new ContactViewOptions {ShowProviderLayout = true};
 
-            if (contactItem.AddressType == AddressTypEnum.Person || contactItem.AddressType == AddressTypEnum.CompanyAndPerson)
+            if (contactItem.AddressType == AddressTypEnum.PersonData || contactItem.AddressType == AddressTypEnum.CompanyAndPersonData)
             {
                 if (address.FirstPerson != null)
                 {
@@ -200,7 +200,7 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser
                 }
             }
 
-            if (contactItem.AddressType == AddressTypEnum.CompanyAndPerson || contactItem.AddressType == AddressTypEnum.Company)
+            if (contactItem.AddressType == AddressTypEnum.CompanyAndPersonData || contactItem.AddressType == AddressTypEnum.CompanyData)
             {
                 contactItem.Company = new Company
                 {

@@ -12,9 +12,9 @@ namespace JalneTro.Shared.Connect
         {
             switch (executionResultType)
             {
-                case ExecutionResultType.Success:
+                case ExecutionResultType.OK:
                     return JalneTroConnectResult.ResultType.Success;
-                case ExecutionResultType.Cancel:
+                case ExecutionResultType.Cancelled:
                     return JalneTroConnectResult.ResultType.Cancel;
                 case ExecutionResultType.Error:
                     return JalneTroConnectResult.ResultType.Error;
@@ -38,11 +38,11 @@ namespace JalneTro.Shared.Connect
 
             if ((executionResultType == ExecutionResultType.Unknown) || (toCombine == ExecutionResultType.Unknown))
                 return ExecutionResultType.Unknown;
-            if ((executionResultType == ExecutionResultType.Cancel) || (toCombine == ExecutionResultType.Cancel))
-                return ExecutionResultType.Cancel;
+            if ((executionResultType == ExecutionResultType.Cancelled) || (toCombine == ExecutionResultType.Cancelled))
+                return ExecutionResultType.Cancelled;
             if ((executionResultType == ExecutionResultType.Error) || (toCombine == ExecutionResultType.Error))
                 return ExecutionResultType.Error;
-            return ExecutionResultType.Success;
+            return ExecutionResultType.OK;
         }
     }
 }

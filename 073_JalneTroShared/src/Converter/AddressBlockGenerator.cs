@@ -10,7 +10,7 @@ using System.Xml.Xsl;
 using JalneTro.Shared.Contact;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Helper;
-using JalneTro.Shared.NetStandard.Helpers;
+using JalneTro.Shared.NetStandard.Helper;
 using JalneTro.Shared.Stylesheet;
 
 namespace JalneTro.Shared.Converter
@@ -35,7 +35,7 @@ namespace JalneTro.Shared.Converter
 
 			s_globalViewOptions = new GlobalViewOptions
 			{
-				OutputFilter = OutputTypeEnum.MyLetterPaper,
+				OutputFilter = OutputTypeEnum.first,
 				MergeAddressList = false,
 			};
 

@@ -54,6 +54,17 @@ namespace JalneTro.Shared.Document
         public new const string Namespace = "http://schema.jalnetro.com/JalneTroDocumentPart/1";
 
         /// <summary>
+        /// Namespace of the DataModel root of a finalized document.
+        /// </summary>
+        private const string FinalizedNamespace = SharedNamespaces.DocumentPartNamespaceInnerDataModelFinalized;
+
+        /// <summary>
+        /// Namespace of the DataModel root of a document in work: none, so the sections are
+        /// unqualified elements.
+        /// </summary>
+        private const string QualifiedNamespace = "";
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="JalneTroDocumentPart"/> class.
         /// </summary>
         public JalneTroDocumentPart()

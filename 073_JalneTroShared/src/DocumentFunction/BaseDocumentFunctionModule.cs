@@ -16,7 +16,7 @@ using JalneTro.Shared.Connect.Wizard;
 
 namespace JalneTro.Shared.DocumentFunction
 {
-	public abstract class BaseDocumentFunctionModule : BaseFunctionModule, IDocumentFunctionModule
+	public abstract class BaseDocumentFunctionModule : BaseFunctionModule, IDocumentFunctionModule, IDocumentFunction
 	{
 		/// <summary>
 		/// Large inputs are split round-robin into this many partitions, each converted on its own
@@ -142,12 +142,12 @@ namespace JalneTro.Shared.DocumentFunction
 				XElement executionResultFromScriptRun;
 				if (scriptDepth < 0)
 				{
-					executionResult.AddInfo("Executing converter sequentially.");
+					executionResult.AddInfo("Executing converter sequentially.", "Executing converter sequentially.");
 					executionResultFromScriptRun = executionResult.MergeAndReturnValue(converter.Convert(scriptRunData, parameters, out currentOutputHash), "");
 				}
 				else
 				{
-					executionResult.AddInfo($"Executing converter IN PARALLEL ({AmountOfTasks} tasks).");
+					executionResult.AddInfo($"Executing converter IN PARALLEL ({AmountOfTasks} tasks).", $"Executing converter IN PARALLEL ({AmountOfTasks} tasks).");
 					executionResultFromScriptRun = executionResult.MergeAndReturnValue(Convert(converter, scriptRunData, parameters, out currentOutputHash), "");
 				}
 
@@ -159,7 +159,7 @@ namespace JalneTro.Shared.DocumentFunction
 				{
 					stopwatch.Stop();
 					var skipInfo = $"Script run number {i} (last run, because output is the same as in previous run): {stopwatch.ElapsedMilliseconds} milliseconds";
-					executionResult.AddInfo(skipInfo);
+					executionResult.AddInfo(skipInfo, skipInfo);
 					// The repeated output is not written again because it equals what the previous
 					// run already stored.
 					continue;
@@ -178,7 +178,7 @@ namespace JalneTro.Shared.DocumentFunction
 				contentScripting.Add(executionResultFromScriptRun.Elements());
 				stopwatch.Stop();
 				var info = $"Script run number {i}: {stopwatch.ElapsedMilliseconds} milliseconds";
-				executionResult.AddInfo(info);
+				executionResult.AddInfo(info, info);
 			}
 
             // Sections are rebuilt once after all runs, from the updated content.

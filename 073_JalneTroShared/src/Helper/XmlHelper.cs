@@ -26,7 +26,7 @@ namespace JalneTro.Shared.Helper
         /// Lenient variant: character checking is off, and the result is null instead of an
         /// exception when the root does not match T or the XML is malformed.
         /// </summary>
-        public static T DeserializeNotStrict<T>(string xml) where T : class
+        public static T DeserializeNotStrict<T>(this string xml) where T : class
         {
             return DeserializeNotStrict<T>(
                 () => XmlReader.Create(new StringReader(xml), new XmlReaderSettings { CheckCharacters = false })

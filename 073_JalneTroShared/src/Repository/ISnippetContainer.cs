@@ -44,7 +44,7 @@ namespace JalneTro.Shared.Repository
         /// subgroups alike.
         /// </summary>
         IEnumerable<TConvertedGroup> ConvertHierarchy<TConvertedSnippet, TConvertedGroup, TConvertedBase>(
-            Func<TSnippet, (bool, TConvertedSnippet)> snippetConverter,
+            Func<TSnippet, (bool Successful, TConvertedSnippet Converted)> snippetConverter,
             Func<TSnippetGroup, TConvertedGroup> snippetGroupConverter,
             Action<TConvertedGroup, TConvertedBase> addToGroup)
             where TConvertedSnippet : TConvertedBase

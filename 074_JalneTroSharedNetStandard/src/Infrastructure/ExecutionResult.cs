@@ -69,7 +69,7 @@ namespace JalneTro.Shared.NetStandard.Infrastructure
             return OK().AddError(internalMessage, message, helpLink, exception, context);
         }
         
-        public ExecutionResultType GetResultType(bool treatWarningsAsError)
+        public ExecutionResultType GetResultType(bool treatWarningsAsError = false)
         {
             // The stored flag can only widen the check, never turn it off.
             treatWarningsAsError = treatWarningsAsError || TreatWarningsAsErrors;
@@ -88,7 +88,7 @@ namespace JalneTro.Shared.NetStandard.Infrastructure
             return ExecutionResultType.OK;
         }
 
-        public ExecutionResult ThrowOnError(bool treatWarningsAsErrors)
+        public ExecutionResult ThrowOnError(bool treatWarningsAsErrors = false)
         {
             // Cancelled and Unknown results also throw, not only ones with errors.
             if (GetResultType(treatWarningsAsErrors || TreatWarningsAsErrors) != ExecutionResultType.OK)

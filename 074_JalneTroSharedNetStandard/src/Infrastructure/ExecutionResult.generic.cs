@@ -65,7 +65,7 @@ namespace JalneTro.Shared.NetStandard.Infrastructure
             return this;
         }
 
-        public new ExecutionResult<T> ThrowOnError(bool treatWarningsAsErrors)
+        public new ExecutionResult<T> ThrowOnError(bool treatWarningsAsErrors = false)
         {
             base.ThrowOnError(treatWarningsAsErrors);
             return this;

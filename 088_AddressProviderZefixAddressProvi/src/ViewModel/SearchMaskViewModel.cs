@@ -163,7 +163,7 @@ namespace AddressProvider.ZefixAddressProvider.ViewModel
             var item = new ContactItem
             {
                 Company = new Company(),
-                AddressType = AddressTypEnum.OBusiness,
+                AddressType = AddressTypEnum.CompanyData,
                 ContactViewOptions = {
                     SalutationView = false
                 }
@@ -227,7 +227,7 @@ namespace AddressProvider.ZefixAddressProvider.ViewModel
                 addressProviderData.Links.Add(new Link
                 {
                     Href = companyInfo.webLink,
-                    Type = LinkTypeEnum.Info
+                    Type = LinkTypeEnum.WebPage
                 });
 
             item.AddressProviderData.Add(addressProviderData);

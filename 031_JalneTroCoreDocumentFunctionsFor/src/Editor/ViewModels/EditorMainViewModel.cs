@@ -163,7 +163,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 
         public bool TryGetContent(string xml, out object content) {
             var res = XmlHelper.Deserialize<JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.FormsConfiguration>(xml);
-            if (res.GetResultType() == ExecutionResultType.Ok) {
+            if (res.GetResultType() == ExecutionResultType.OK) {
                 this.CreateViewModelElements(res.Value);
                 content = this;
                 return true;

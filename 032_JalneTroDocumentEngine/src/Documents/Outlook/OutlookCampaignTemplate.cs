@@ -2,7 +2,6 @@ using System;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
-using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.RawPlus;
 using JalneTro.DocumentEngine.Documents.OpenXml;
 using System.ComponentModel.Composition;
 using System.Drawing;
@@ -64,7 +63,7 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
         /// </summary>
         public override byte[] GetEmptyTemplate()
         {
-            return JalneTro.DocumentEngine.Documents.Resource.WordTemplate;
+            return JalneTro.DocumentEngine.Resource.WordTemplate;
         }
 
         public override Bitmap GetIcon(int dimension)

@@ -1,5 +1,4 @@
 using JalneTro.DocumentEngine.Helpers;
-using JalneTro.DocumentEngine.Pipeline.Resources;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using System;
@@ -30,7 +29,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 
         public override byte[] GetEmptyTemplate()
         {
-            return Shared.NetStandard.Resource.WordTemplate;
+            return Resource.WordTemplate;
         }
 
         public override bool IsCampaign => true;

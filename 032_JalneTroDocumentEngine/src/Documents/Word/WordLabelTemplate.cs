@@ -1,4 +1,3 @@
-using JalneTro.DocumentEngine.Pipeline.Resources;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -22,7 +21,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 
         public override byte[] GetEmptyTemplate()
         {
-            return Shared.NetStandard.Resource.WordTemplate;
+            return Resource.WordTemplate;
         }
 
         public override string ContentType => "Word Template";

@@ -1,6 +1,5 @@
 using DocumentFormat.OpenXml.Packaging;
 using JalneTro.DocumentEngine.Helpers;
-using JalneTro.DocumentEngine.Pipeline.Resources;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using System;
@@ -32,7 +31,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 
         public override byte[] GetEmptyTemplate()
         {
-            return Shared.NetStandard.Resource.WordTemplate;
+            return Resource.WordTemplate;
         }
 
         /// <summary>
@@ -98,7 +97,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
         {
             if (mergeSource.IsNull())
             {
-                mergeSource.SetCurrentTemplateData(Shared.NetStandard.Resource.WordTemplate);
+                mergeSource.SetCurrentTemplateData(Resource.WordTemplate);
             }
 
             if (target.IsNull())

@@ -52,5 +52,10 @@ namespace JalneTro.Shared.Contact
         /// Homepage (Homepage)
         /// </summary>
         Homepage,
+
+        /// <summary>
+        /// New email address (Email neu)
+        /// </summary>
+        EmailNew,
     }
 }

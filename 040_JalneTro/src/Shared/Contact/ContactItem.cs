@@ -101,7 +101,7 @@ namespace JalneTro.Shared.Contact
         {
             // The address type chosen in ContactViewOptions decides whether company or person
             // channels are searched; for a person only direct email counts.
-            var sorted = (contactItem.ContactViewOptions.AddressType == AddressTypeEnum.Company
+            var sorted = (contactItem.ContactViewOptions.AddressType == AddressTypeEnum.Business
                               ? contactItem.Company.Communication
                                   .Where(x => !string.IsNullOrEmpty(x.Value) &&
                                               (x.Type == CompanyCommunicationTypeEnum.Email_central ||

@@ -37,7 +37,12 @@ namespace JalneTro.Shared.Contact
         /// <summary>
         /// Homepage (Homepage)
         /// </summary>
-        Homepage
+        Homepage,
+
+        /// <summary>
+        /// New email address (Email neu)
+        /// </summary>
+        EmailNew
     }
     #endregion
 }

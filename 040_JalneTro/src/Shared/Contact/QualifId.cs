@@ -64,6 +64,11 @@ namespace JalneTro.Shared.Contact
         /// Greeting formula (custom)
         /// </summary>
         [XmlEnum("GreetingFormula")]
-        ObsoleteGreetingFormula
+        ObsoleteGreetingFormula,
+
+        /// <summary>
+        /// Ms (female, neutral form)
+        /// </summary>
+        Ms
     }
 }

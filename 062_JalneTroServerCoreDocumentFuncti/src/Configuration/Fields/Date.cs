@@ -295,42 +295,42 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.Fields
             if (string.IsNullOrEmpty(Format))
             {
                 var message = $"{type} with {nameof(Id)} '{Id}' has no {nameof(Format)} which is required.";
-                executionResult.AddError(message);
+                executionResult.AddError(message, message);
             }
 
             // Optional
             if (ShouldSerializeRequired() && Required &&  string.IsNullOrWhiteSpace(ValidationMessage))
             {
                 var message = $"{type} with {nameof(Id)} '{Id}' has {nameof(Required)} set to {true} and has no {nameof(ValidationMessage)}.";
-                executionResult.AddWarning(message);
+                executionResult.AddWarning(message, message);
             }
 
             // Optional
             if (ShouldSerializeRequired() && !Required && !string.IsNullOrWhiteSpace(ValidationMessage))
             {
                 var message = $"{type} with {nameof(Id)} '{Id}' has a {nameof(ValidationMessage)} while {nameof(Required)} is not set to {true}.";
-                executionResult.AddWarning(message);
+                executionResult.AddWarning(message, message);
             }
 
             // invalid combination
             if (RelativeDate != null && Value != null)
             {
                 var message = $"{type} with {nameof(Id)} '{Id}' has {nameof(RelativeDate)} set (to {RelativeDate}) and also has set a {nameof(Value)} ('{XmlConvert.ToString(Value.Value, DateTimeFormat)}') which is not allowed.";
-                executionResult.AddError(message);
+                executionResult.AddError(message, message);
             }
 
             // invalid combination
             if (_offsetDays != 0 && RelativeDate == null)
             {
                 var message = $"{type} with {nameof(Id)} '{Id}' has an {nameof(OffsetDays)} of {_offsetDays} while {nameof(RelativeDate)} is not set which is not allowed.";
-                executionResult.AddError(message);
+                executionResult.AddError(message, message);
             }
 
             // invalid combination
             if (_offsetMonths != 0 && RelativeDate == null)
             {
                 var message = $"{type} with {nameof(Id)} '{Id}' has an {nameof(OffsetMonths)} of {_offsetMonths} while {nameof(RelativeDate)} is not set which is not allowed.";
-                executionResult.AddError(message);
+                executionResult.AddError(message, message);
             }
         }
         internal override CustomDataNode ToCustomDataNode()

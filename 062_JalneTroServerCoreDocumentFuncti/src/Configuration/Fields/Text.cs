@@ -63,14 +63,14 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.Fields
             if (ShouldSerializeRequired() && Required && string.IsNullOrWhiteSpace(ValidationMessage))
             {
                 var message = $"{nameof(Text)} with {nameof(Id)} '{Id}' has {nameof(Required)} set to {true} and has no {nameof(ValidationMessage)}.";
-                executionResult.AddWarning(message);
+                executionResult.AddWarning(message, message);
             }
 
             // Optional
             if (ShouldSerializeRequired() && !Required && !string.IsNullOrWhiteSpace(ValidationMessage))
             {
                 var message = $"{nameof(Text)} with {nameof(Id)} '{Id}' has a {nameof(ValidationMessage)} while {nameof(Required)} is not set to {true}.";
-                executionResult.AddWarning(message);
+                executionResult.AddWarning(message, message);
             }
         }
 

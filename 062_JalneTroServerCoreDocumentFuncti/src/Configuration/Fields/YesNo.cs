@@ -69,14 +69,14 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.Fields
             if (ShouldSerializeSerializableRequiredValue() && RequiredValue != null && string.IsNullOrWhiteSpace(ValidationMessage))
             {
                 var message = $"{nameof(YesNo)} with {nameof(Id)} '{Id}' has {nameof(RequiredValue)} set to {RequiredValue} and has no {nameof(ValidationMessage)}.";
-                executionResult.AddWarning(message);
+                executionResult.AddWarning(message, message);
             }
 
             // Optional
             if (ShouldSerializeSerializableRequiredValue() && RequiredValue == null && !string.IsNullOrWhiteSpace(ValidationMessage))
             {
                 var message = $"{nameof(YesNo)} with {nameof(Id)} '{Id}' has a {nameof(ValidationMessage)} while {nameof(RequiredValue)} is not set.";
-                executionResult.AddWarning(message);
+                executionResult.AddWarning(message, message);
             }
         }
         internal override CustomDataNode ToCustomDataNode()

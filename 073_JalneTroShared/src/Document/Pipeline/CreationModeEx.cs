@@ -37,7 +37,7 @@ namespace JalneTro.Shared.Document.Pipeline
         {
             // Enum.TryParse also accepts numeric strings, so a number that is not a defined member
             // can succeed.
-            var success = Enum.TryParse(input, out mode);
+            var success = System.Enum.TryParse(input, out mode);
 
             // Unless allowInvalid is set, SpecificDraft and SpecificPublished count as failures
             // even though they parsed. The mode is still set to the parsed value.

@@ -19,11 +19,11 @@ namespace JalneTro.Shared.Document.Pipeline
 
 		/// <summary>
 		/// XmlSerializer omits the attribute when it equals this default, so a missing attribute
-		/// reads back as _18_5_12.
+		/// reads back as V1.
 		/// </summary>
 		[DataMember]
 		[XmlAttribute]
-		[DefaultValue(PipelineVersion._18_5_12)]
+		[DefaultValue(PipelineVersion.V1)]
 		public PipelineVersion PipelineVersion { get; set; }
 	}
 }

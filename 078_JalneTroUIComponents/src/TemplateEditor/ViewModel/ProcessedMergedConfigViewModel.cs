@@ -47,7 +47,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             // The message lists are copied once here, so later changes to the result are not
             // reflected.
             this.Warnings = result.GetMessages(LogMessageType.Warning).ToList();
-            this.InfoMessages = result.GetMessages(LogMessageType.Info).ToList();
+            this.InfoMessages = result.GetMessages(LogMessageType.Information).ToList();
             this.Errors = result.GetMessages(LogMessageType.Error).ToList();
 
             // HasErrors is true when the result type is Error, even if no error messages were

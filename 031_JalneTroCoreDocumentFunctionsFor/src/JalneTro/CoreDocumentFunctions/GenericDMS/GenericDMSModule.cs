@@ -52,7 +52,7 @@ namespace JalneTro.CoreDocumentFunctions.GenericDMS
             var deserializeResult = ParseConfiguration(configuration);
             // Location checks run only if parsing succeeded; otherwise the parse result and its
             // errors are returned as they are.
-            if (deserializeResult.GetResultType(true) == ExecutionResultType.Success)
+            if (deserializeResult.GetResultType(true) == ExecutionResultType.OK)
             {
                 foreach (var saveLocation in deserializeResult.Value.SaveLocations)
                 {
