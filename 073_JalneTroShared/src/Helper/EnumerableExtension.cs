@@ -121,5 +121,33 @@ namespace JalneTro.Shared.Helper
 
             return enumerable.Concat(other);
         }
+
+        /// <summary>
+        /// Like Enumerable.SingleOrDefault, but with defaultOnMultiple set, more than one element
+        /// gives defaultValue instead of throwing. No element gives defaultValue as well.
+        /// </summary>
+        public static T SingleOrDefault<T>(this IEnumerable<T> source, bool defaultOnMultiple, T defaultValue = default)
+        {
+            using (var enumerator = source.GetEnumerator())
+            {
+                if (!enumerator.MoveNext())
+                {
+                    return defaultValue;
+                }
+
+                var single = enumerator.Current;
+                if (!enumerator.MoveNext())
+                {
+                    return single;
+                }
+
+                if (defaultOnMultiple)
+                {
+                    return defaultValue;
+                }
+
+                throw new InvalidOperationException("Sequence contains more than one element");
+            }
+        }
     }
 }
