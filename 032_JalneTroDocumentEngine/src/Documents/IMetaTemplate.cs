@@ -1,6 +1,5 @@
 using JalneTro.Shared.Document;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
-using JalneTro.Shared.NetStandard.Serialization;
 
 using System;
 using System.Collections.Generic;

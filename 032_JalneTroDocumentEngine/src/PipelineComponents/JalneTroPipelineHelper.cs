@@ -739,7 +739,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                     this.AddEdgeToGraph(graph, subDocumentTreeCreationMode, pipelineVersion, node, TemplateIds.Published(baseTemplateId));
                 }
 
-                // This mirrors AttachSubDocuments. Under ViaPlaceholders, though, inactive
+                // This mirrors AttachSubDocuments. Under V2, though, inactive
                 // relations are included too, so cycles are detected across every relation.
                 if (pipelineVersion == PipelineVersion.V1)
                 {

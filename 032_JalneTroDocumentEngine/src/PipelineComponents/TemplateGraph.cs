@@ -1,6 +1,5 @@
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.NetStandard.Collections;
-using JalneTro.Shared.NetStandard.FuncExtension;
 using JalneTro.Shared.Repository;
 using System;
 using System.Diagnostics;

@@ -242,7 +242,7 @@ namespace JalneTro.LabelData.ViewModel
             var languageCode = CultureInfo.GetCultureInfo(Lcid).TwoLetterISOLanguageName;
 
             Salutations = new ObservableCollection<Salutation>(salutationsConfig == null
-                ? CreateResources.Get<Salutation>(CreateResources.FileName.Salutations, languageCode)
+                ? CreateResources.Get<Salutation>(CreateResources.FileName.Salutation, languageCode)
                 : CreateResources.Get<Salutation>(salutationsConfig)
             );
 
@@ -253,7 +253,7 @@ namespace JalneTro.LabelData.ViewModel
             ShippingMethodTexts = new ObservableCollection<string>();
 
             (shippingMethodsConfig == null ?
-                CreateResources.Get<ShippingMethod>(CreateResources.FileName.ShippingMethods, languageCode) :
+                CreateResources.Get<ShippingMethod>(CreateResources.FileName.ShippingMethod, languageCode) :
                 CreateResources.Get<ShippingMethod>(shippingMethodsConfig)).
             ToList().
             ForEach(x =>

@@ -29,7 +29,7 @@ namespace JalneTro.Server.RecipientAddresses.ResourceProviders {
 
             // Only a null result falls back to the file; an empty sequence from the configuration
             // is kept, leaving the list empty.
-            return greetingFormulas ?? CreateResources.Get<GreetingFormula>(CreateResources.FileName.GreetingFormulaList);
+            return greetingFormulas ?? CreateResources.Get<GreetingFormula>(CreateResources.FileName.GreetingFormula);
         }
 
         /// <summary>

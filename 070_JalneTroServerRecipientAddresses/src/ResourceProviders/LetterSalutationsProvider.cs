@@ -60,7 +60,7 @@ namespace JalneTro.Server.RecipientAddresses.ResourceProviders {
                 salutations = CreateResources.Get<Salutation>(configuration);
             }
 
-            return salutations ?? CreateResources.Get<Salutation>(CreateResources.FileName.Letter);
+            return salutations ?? CreateResources.Get<Salutation>(CreateResources.FileName.LetterSalutation);
         }
 
         /// <summary>

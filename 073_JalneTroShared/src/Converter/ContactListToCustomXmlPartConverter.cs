@@ -32,7 +32,7 @@ namespace JalneTro.Shared.Converter
         static ContactListToCustomXmlPartConverter()
         {
             transformer = new XslCompiledTransform();
-            transformer.Load(typeof(JalneTroContactListToCustomXmlPart));
+            transformer.Load(XmlReader.Create(ContentInStylesheetLoader.GetStreamFor("JalneTroContactListToCustomXmlPart.xsl")));
         }
 
         private readonly GlobalViewOptions globalViewOptions = new GlobalViewOptions()

@@ -35,7 +35,7 @@ namespace JalneTro.Shared.Converter
             // The compiled stylesheet is built once per process and shared by every call; an
             // XslCompiledTransform can serve concurrent Transform calls after loading.
             Transformer = new XslCompiledTransform();
-            Transformer.Load(typeof(JalneTroProfilesToCustomXmlPart));
+            Transformer.Load(XmlReader.Create(JalneTro.Shared.Stylesheet.ContentInStylesheetLoader.GetStreamFor("JalneTroProfilesToCustomXmlPart.xsl")));
         }
 
         #endregion Constructor and Destructor

@@ -20,7 +20,7 @@ namespace JalneTro.Shared.Converter
         static UserFieldMappingConverter()
         {
             Transformer = new XslCompiledTransform();
-            Transformer.Load(typeof(global::UserFieldMappingConverter));
+            Transformer.Load(System.Xml.XmlReader.Create(JalneTro.Shared.Stylesheet.ContentInStylesheetLoader.GetStreamFor("UserFieldMappingConverter.xsl")));
         }
         
         /// <summary>

@@ -6,8 +6,6 @@ using JalneTro.Core.Repository.RepositoryUpdate;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.Enum;
-using JalneTro.Shared.NetStandard.Data;
-using JalneTro.Shared.NetStandard.Utilities;
 using JalneTro.Shared.NetStandard.Collections.Extensions;
 using JalneTro.UI.Components.TemplateEditor.ViewModel;
 using System.Collections.Generic;

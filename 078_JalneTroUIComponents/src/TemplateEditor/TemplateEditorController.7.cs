@@ -43,7 +43,6 @@ using System.Windows.Threading;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.Core.Settings;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.NetStandard.IO;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared;
 using JalneTro.Shared.Filters;

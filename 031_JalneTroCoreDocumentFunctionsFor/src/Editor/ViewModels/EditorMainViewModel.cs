@@ -11,7 +11,6 @@ using JalneTro.CoreDocumentFunctions.Repository;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration;
 using JalneTro.Shared;
 using JalneTro.Shared.Helper;
-using JalneTro.Shared.NetStandard.Exception;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.UI.Components.Infrastructure;
 using BaseElement = JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.BaseElement;

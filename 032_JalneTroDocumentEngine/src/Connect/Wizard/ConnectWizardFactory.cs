@@ -10,7 +10,6 @@ using JalneTro.Shared.Connect.Wizard;
 using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.PortableData;
-using JalneTro.Shared.NetStandard.Serialization;
 
 using System;
 using System.Collections.Generic;

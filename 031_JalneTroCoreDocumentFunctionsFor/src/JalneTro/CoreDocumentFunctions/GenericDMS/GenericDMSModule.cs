@@ -5,7 +5,6 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Infrastructure;
-using JalneTro.Shared.NetStandard.Logger;
 using System;
 using System.ComponentModel.Composition;
 
