@@ -44,7 +44,7 @@ namespace JalneTro.RecipientAddresses {
     /// The module is exported both as a Prism module and as a plain MEF IFunctionModule, so it is
     /// found by both the module catalog and by imports of IFunctionModule.
     /// </summary>
-    [ModuleExport(typeof(IFunctionModule), "RecipientAddresses")]
+    [ModuleExport("RecipientAddresses", typeof(IFunctionModule))]
     [Export(typeof(IFunctionModule))]
     public class RecipientAddressesModule : Server.RecipientAddresses.RecipientAddressesModule, IWpfWizardModule {
         #region Imports

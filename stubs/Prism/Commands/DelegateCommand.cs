@@ -1,0 +1,63 @@
+// Stand-in for Prism 4 (Microsoft.Practices.Prism), which no registry serves: DelegateCommand and DelegateCommand<T>.
+using System;
+
+namespace Microsoft.Practices.Prism.Commands
+{
+    /// <summary>
+    /// A command without parameter; without a can-execute delegate it can always execute.
+    /// </summary>
+    public class DelegateCommand : DelegateCommandBase
+    {
+        public DelegateCommand(Action executeMethod)
+            : this(executeMethod, null)
+        {
+        }
+
+        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+            : base(
+                o => executeMethod(),
+                canExecuteMethod == null ? (Func<object, bool>)null : o => canExecuteMethod())
+        {
+            if (executeMethod == null) throw new ArgumentNullException(nameof(executeMethod));
+        }
+
+        public void Execute()
+        {
+            this.Execute(null);
+        }
+
+        public bool CanExecute()
+        {
+            return this.CanExecute(null);
+        }
+    }
+
+    /// <summary>
+    /// A command whose parameter is of type <typeparamref name="T"/>.
+    /// </summary>
+    public class DelegateCommand<T> : DelegateCommandBase
+    {
+        public DelegateCommand(Action<T> executeMethod)
+            : this(executeMethod, null)
+        {
+        }
+
+        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
+            : base(
+                o => executeMethod((T)o),
+                canExecuteMethod == null ? (Func<object, bool>)null : o => canExecuteMethod((T)o))
+        {
+            if (executeMethod == null) throw new ArgumentNullException(nameof(executeMethod));
+        }
+
+        public void Execute(T parameter)
+        {
+            base.Execute(parameter);
+        }
+
+        public bool CanExecute(T parameter)
+        {
+            return base.CanExecute(parameter);
+        }
+    }
+}
