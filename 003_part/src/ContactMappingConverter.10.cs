@@ -31,11 +31,11 @@ public static partial class ContactMappingConverter {
 			IList<XPathItem> textCopy = text;
 			// With a comma, the number before it is the first line. Without one, the whole value
 			// is. For example, "2,5" gives 2 and "4" gives 4.
-			XPathNavigator start = runtime.TextRtfConstruction(!(XsltFunctions.Contains(options.Value, ",") && XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringBefore(options.Value, ","))) != double.NaN) ? ((XsltFunctions.Contains(options.Value, ",") || XsltConvert.ToDouble(options.Value) == double.NaN) ? "1" : XsltConvert.ToString(XsltConvert.ToDouble(options.Value))) : XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringBefore(options.Value, ",")))), "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
+			XPathNavigator start = runtime.TextRtfConstruction(!(XsltFunctions.Contains(options.Value, ",") && !double.IsNaN(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringBefore(options.Value, ","))))) ? ((XsltFunctions.Contains(options.Value, ",") || double.IsNaN(XsltConvert.ToDouble(options.Value))) ? "1" : XsltConvert.ToString(XsltConvert.ToDouble(options.Value))) : XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringBefore(options.Value, ",")))), "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
 			runtime.StartRtfConstruction("file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl", out output);
 			// The number after the comma becomes the end. Without a comma, end stays empty, which
 			// query_lines_range reads as a single line.
-			if (XsltFunctions.Contains(options.Value, ",") && XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringAfter(options.Value, ","))) != double.NaN) {
+			if (XsltFunctions.Contains(options.Value, ",") && !double.IsNaN(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringAfter(options.Value, ","))))) {
 				output.WriteStringUnchecked(XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltFunctions.SubstringAfter(options.Value, ",")))));
 			}
 			else if (XsltFunctions.Contains(options.Value, ",") && XsltFunctions.Contains("?|*|~", XsltFunctions.NormalizeSpace(XsltFunctions.SubstringAfter(options.Value, ",")))) {
@@ -54,7 +54,7 @@ public static partial class ContactMappingConverter {
 			XmlQueryNodeSequence markerValue = marker;
 			XmlQueryNodeSequence newline = default(XmlQueryNodeSequence);
 			newline = XmlQueryNodeSequence.CreateOrReuse(newline, newline_intern(runtime));
-			query_concat(runtimeConcat, linesValue, markerValue, newline);
+			y(runtimeConcat, linesValue, markerValue, newline);
 			result = XmlQueryNodeSequence.CreateOrReuse(resultSeed, runtime.EndRtfConstruction(out output));
 			__root(runtimeRoot, result);
 		}
@@ -73,12 +73,12 @@ public static partial class ContactMappingConverter {
         {
             XmlQueryOutput output = runtime.Output;
 			// A missing or blank count reads as 0. Otherwise the count is taken as a number.
-			XPathNavigator lineNumber = runtime.TextRtfConstruction(!XsltConvert.ToBoolean(count) || string.Equals(XsltFunctions.NormalizeSpace(XsltConvert.ToString(count)), "") || XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltConvert.ToString(count))) == double.NaN ? "0" : XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltConvert.ToString(count)))), "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
+			XPathNavigator lineNumber = runtime.TextRtfConstruction(!XsltConvert.ToBoolean(count) || string.Equals(XsltFunctions.NormalizeSpace(XsltConvert.ToString(count)), "") || double.IsNaN(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltConvert.ToString(count)))) ? "0" : XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(XsltConvert.ToString(count)))), "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
 			// Recursion continues only while text is non-empty and differs from the empty string.
 			if (XsltConvert.ToBoolean(text) && (runtime.XsltFunctions.EqualityOperator(1d, text, (emptyText = XmlQueryItemSequence.CreateOrReuse(emptyText, XmlILStorageConverter.StringToAtomicValue("", 1, runtime)))))) {
 				// If end is blank or below start, the range is the single line start. For example,
 				// start 4 with empty end gives 4..4, and "5,2" gives 5..5.
-				XPathNavigator lastLine = runtime.TextRtfConstruction(string.Equals(XsltFunctions.NormalizeSpace(end.Value), "") || XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(end.Value)) == double.NaN || !(XsltConvert.ToDouble(end.Value) >= XsltConvert.ToDouble(start.Value)) ? XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(start.Value))) : XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(end.Value))), "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
+				XPathNavigator lastLine = runtime.TextRtfConstruction(string.Equals(XsltFunctions.NormalizeSpace(end.Value), "") || double.IsNaN(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(end.Value))) || !(XsltConvert.ToDouble(end.Value) >= XsltConvert.ToDouble(start.Value)) ? XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(start.Value))) : XsltConvert.ToString(XsltConvert.ToDouble(XsltFunctions.NormalizeSpace(end.Value))), "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
 				// The segment text is built in its own RTF. That RTF is closed at the next
 				// EndRtfConstruction, which restores output, so the selected line goes to the
 				// caller's output and not into content.
@@ -86,7 +86,7 @@ public static partial class ContactMappingConverter {
 				XmlQueryRuntime runtimeString = runtime;
 				IList<XPathItem> textCopy = text;
 				XPathNavigator falseText = runtime.TextRtfConstruction("false", "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
-				query_string(runtimeString, textCopy, falseText, (emptyFlag = XmlQueryItemSequence.CreateOrReuse(emptyFlag, XmlILStorageConverter.StringToAtomicValue("", 1, runtime))));
+				r(runtimeString, textCopy, falseText, (emptyFlag = XmlQueryItemSequence.CreateOrReuse(emptyFlag, XmlILStorageConverter.StringToAtomicValue("", 1, runtime))));
 				XPathNavigator content = runtime.EndRtfConstruction(out output);
 				// A newline means more segments follow. Everything before the first newline is
 				// this call's line.
@@ -105,7 +105,7 @@ public static partial class ContactMappingConverter {
 				// This is the last segment (no newline left). It is emitted only if its number
 				// falls in the range.
 				if (XsltConvert.ToDouble(lineNumber.Value) >= XsltConvert.ToDouble(start.Value) && XsltConvert.ToDouble(lineNumber.Value) <= XsltConvert.ToDouble(lastLine.Value)) {
-					query_string_text(runtime, content, runtime.TextRtfConstruction("false", "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl"));
+					s(runtime, content, runtime.TextRtfConstruction("false", "file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl"));
 				}
 			}
 		}
@@ -263,7 +263,7 @@ public static partial class ContactMappingConverter {
 			XmlQueryItemSequence constant = default(XmlQueryItemSequence);
 			if (!(string.Equals(xpathNorm.Value, "") || !XsltFunctions.StartsWith(xpathNorm.Value, "\""))) {
 				XmlQueryRuntime runtimecpy = runtime;
-				query_addconstant(runtimecpy, (constant = XmlQueryItemSequence.CreateOrReuse(constant, XmlILStorageConverter.StringToAtomicValue(XsltFunctions.Translate(xpathNorm.Value, "\"", ""), 1, runtime))), xpath, "");
+				ag(runtimecpy, (constant = XmlQueryItemSequence.CreateOrReuse(constant, XmlILStorageConverter.StringToAtomicValue(XsltFunctions.Translate(xpathNorm.Value, "\"", ""), 1, runtime))), xpath, "");
 			}
 		}
     }

@@ -72,7 +72,7 @@ public static partial class ContactMappingConverter {
         }
         // j is called even when no element matched, so each field name is passed on with a
         // possibly empty node set rather than left out.
-        j(languageRuntime, languageName, languageNodes, com);
+        WriteCommunication(languageRuntime, languageName, languageNodes, com);
         // The direct phone set follows the language set. The sets are written in a fixed order:
         // language, phone, e-mail, fax, mobile, homepage. Within each, direct comes before
         // central.
@@ -118,7 +118,7 @@ public static partial class ContactMappingConverter {
           phoneDirectTarget.AddClone(phoneDirectElement);
           phoneDirectTarget = phoneDirectNodes;
         }
-        j(phoneDirectRuntime, phoneDirectName, phoneDirectNodes, com);
+        WriteCommunication(phoneDirectRuntime, phoneDirectName, phoneDirectNodes, com);
         // Central phone, e-mail and fax are written only for non-private contacts. Private ones
         // without a company get only the language, direct, mobile and homepage sets.
         if (!(string.Equals(typ.Value, (string) "private")))
@@ -151,7 +151,7 @@ public static partial class ContactMappingConverter {
           }
           // Skipped for private contacts, so no Phone_central set is passed on at all. This is
           // different from an empty set.
-          j(phoneCentralRuntime, phoneCentralName, phoneCentralNodes, com);
+          WriteCommunication(phoneCentralRuntime, phoneCentralName, phoneCentralNodes, com);
         }
         XmlQueryRuntime emailDirectRuntime = runtime;
         XPathNavigator emailDirectName = runtime.TextRtfConstruction("Email_direct", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -191,7 +191,7 @@ public static partial class ContactMappingConverter {
           emailDirectTarget.AddClone(emailDirectElement);
           emailDirectTarget = emailDirectNodes;
         }
-        j(emailDirectRuntime, emailDirectName, emailDirectNodes, com);
+        WriteCommunication(emailDirectRuntime, emailDirectName, emailDirectNodes, com);
         if (!(string.Equals(typ.Value, (string) "private")))
         {
           XmlQueryRuntime emailCentralRuntime = runtime;
@@ -221,7 +221,7 @@ public static partial class ContactMappingConverter {
             }
           }
           // Same rule as Phone_central: written only for non-private contacts.
-          j(emailCentralRuntime, emailCentralName, emailCentralNodes, com);
+          WriteCommunication(emailCentralRuntime, emailCentralName, emailCentralNodes, com);
         }
         XmlQueryRuntime faxDirectRuntime = runtime;
         XPathNavigator faxDirectName = runtime.TextRtfConstruction("Fax_direct", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -260,7 +260,7 @@ public static partial class ContactMappingConverter {
           faxDirectTarget.AddClone(faxDirectElement);
           faxDirectTarget = faxDirectNodes;
         }
-        j(faxDirectRuntime, faxDirectName, faxDirectNodes, com);
+        WriteCommunication(faxDirectRuntime, faxDirectName, faxDirectNodes, com);
         if (!(string.Equals(typ.Value, (string) "private")))
         {
           XmlQueryRuntime faxCentralRuntime = runtime;
@@ -305,7 +305,7 @@ public static partial class ContactMappingConverter {
           }
           // Same rule: written only for non-private contacts. Any comPrefix-keyed entries are
           // merged into this one set.
-          j(faxCentralRuntime, faxCentralName, faxCentralNodes, com);
+          WriteCommunication(faxCentralRuntime, faxCentralName, faxCentralNodes, com);
         }
         XmlQueryRuntime mobileRuntime = runtime;
         XPathNavigator mobileName = runtime.TextRtfConstruction("Mobile", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -335,7 +335,7 @@ public static partial class ContactMappingConverter {
         }
         // Mobile takes only the exact key "Mobile". It has no plain fallback and no direct/central
         // split.
-        j(mobileRuntime, mobileName, mobileNodes, com);
+        WriteCommunication(mobileRuntime, mobileName, mobileNodes, com);
         XmlQueryRuntime homepageRuntime = runtime;
         XPathNavigator homepageName = runtime.TextRtfConstruction("Homepage", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
         XmlQueryNodeSequence homepageNodes = default(XmlQueryNodeSequence);
@@ -364,7 +364,7 @@ public static partial class ContactMappingConverter {
         }
         // Homepage also matches only its exact key. It is the last set written, so it follows
         // Mobile in the output.
-        j(homepageRuntime, homepageName, homepageNodes, com);
+        WriteCommunication(homepageRuntime, homepageName, homepageNodes, com);
         return;
       }
     }

@@ -159,7 +159,7 @@ public static partial class ContactMappingConverter {
         titleSeq4 = XmlQueryItemSequence.CreateOrReuse(titleSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         // This call comes after the Person element is opened and before func_fullConversion. The
         // person navigator is passed unchanged to every field.
-        func_mapValue(titleRuntime, titleField, titleMatched, titleArg1, titleArg2, titleArg3, titleSeq4, "", "", "", person);
+        k(titleRuntime, titleField, titleMatched, titleArg1, titleArg2, titleArg3, titleSeq4, "", "", "", person);
         XmlQueryRuntime lastNameRuntime = runtime;
         // LastName accepts four spellings, tried in this order: "Name", prefix_Name, "LastName",
         // prefix_LastName. An element matching any one of them is added once.
@@ -218,7 +218,7 @@ public static partial class ContactMappingConverter {
         XmlQueryItemSequence lastNameArg3 = lastNameSeq3;
         lastNameSeq4 = XmlQueryItemSequence.CreateOrReuse(lastNameSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         // Same empty arguments as Title.
-        func_mapValue(lastNameRuntime, lastNameField, lastNameMatched, lastNameArg1, lastNameArg2, lastNameArg3, lastNameSeq4, "", "", "", person);
+        k(lastNameRuntime, lastNameField, lastNameMatched, lastNameArg1, lastNameArg2, lastNameArg3, lastNameSeq4, "", "", "", person);
         XmlQueryRuntime firstNameRuntime = runtime;
         // FirstName matches "FirstName" or prefix_FirstName.
         XPathNavigator firstNameField = runtime.TextRtfConstruction("FirstName", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -260,7 +260,7 @@ public static partial class ContactMappingConverter {
         firstNameSeq3 = XmlQueryItemSequence.CreateOrReuse(firstNameSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence firstNameArg3 = firstNameSeq3;
         firstNameSeq4 = XmlQueryItemSequence.CreateOrReuse(firstNameSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(firstNameRuntime, firstNameField, firstNameMatched, firstNameArg1, firstNameArg2, firstNameArg3, firstNameSeq4, "", "", "", person);
+        k(firstNameRuntime, firstNameField, firstNameMatched, firstNameArg1, firstNameArg2, firstNameArg3, firstNameSeq4, "", "", "", person);
         XmlQueryRuntime secondNameRuntime = runtime;
         // SecondName matches "SecondName" or prefix_SecondName.
         XPathNavigator secondNameField = runtime.TextRtfConstruction("SecondName", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -300,7 +300,7 @@ public static partial class ContactMappingConverter {
         secondNameSeq3 = XmlQueryItemSequence.CreateOrReuse(secondNameSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence secondNameArg3 = secondNameSeq3;
         secondNameSeq4 = XmlQueryItemSequence.CreateOrReuse(secondNameSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(secondNameRuntime, secondNameField, secondNameMatched, secondNameArg1, secondNameArg2, secondNameArg3, secondNameSeq4, "", "", "", person);
+        k(secondNameRuntime, secondNameField, secondNameMatched, secondNameArg1, secondNameArg2, secondNameArg3, secondNameSeq4, "", "", "", person);
         XmlQueryRuntime nickNameRuntime = runtime;
         // NickName matches "NickName" or prefix_NickName.
         XPathNavigator nickNameField = runtime.TextRtfConstruction("NickName", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -340,7 +340,7 @@ public static partial class ContactMappingConverter {
         nickNameSeq3 = XmlQueryItemSequence.CreateOrReuse(nickNameSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence nickNameArg3 = nickNameSeq3;
         nickNameSeq4 = XmlQueryItemSequence.CreateOrReuse(nickNameSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(nickNameRuntime, nickNameField, nickNameMatched, nickNameArg1, nickNameArg2, nickNameArg3, nickNameSeq4, "", "", "", person);
+        k(nickNameRuntime, nickNameField, nickNameMatched, nickNameArg1, nickNameArg2, nickNameArg3, nickNameSeq4, "", "", "", person);
         XmlQueryRuntime initialsRuntime = runtime;
         // Initials matches "Initials" or prefix_Initials.
         XPathNavigator initialsField = runtime.TextRtfConstruction("Initials", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -380,11 +380,11 @@ public static partial class ContactMappingConverter {
         initialsSeq3 = XmlQueryItemSequence.CreateOrReuse(initialsSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence initialsArg3 = initialsSeq3;
         initialsSeq4 = XmlQueryItemSequence.CreateOrReuse(initialsSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(initialsRuntime, initialsField, initialsMatched, initialsArg1, initialsArg2, initialsArg3, initialsSeq4, "", "", "", person);
+        k(initialsRuntime, initialsField, initialsMatched, initialsArg1, initialsArg2, initialsArg3, initialsSeq4, "", "", "", person);
         XmlQueryRuntime birthDateRuntime = runtime;
         // BirthDate matches "BirthDate" or prefix_BirthDate. Its fetching and matching are the
         // same as the other fields. Only the first value passed to func_mapValue differs.
-        XPathNavigator birthDateField = runtime.TextRtfConstruction("BirthDate", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
+        XPathNavigator birthDateField = runtime.TextRtfConstruction("Birthday", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
         birthDateMappings = XmlQueryNodeSequence.CreateOrReuse(birthDateMappings);
         XmlQueryNodeSequence birthDateTarget = birthDateMappings;
         int birthDateIndex;
@@ -422,7 +422,7 @@ public static partial class ContactMappingConverter {
         birthDateSeq3 = XmlQueryItemSequence.CreateOrReuse(birthDateSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence birthDateArg3 = birthDateSeq3;
         birthDateSeq4 = XmlQueryItemSequence.CreateOrReuse(birthDateSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(birthDateRuntime, birthDateField, birthDateMatched, birthDateArg1, birthDateArg2, birthDateArg3, birthDateSeq4, "", "", "", person);
+        k(birthDateRuntime, birthDateField, birthDateMatched, birthDateArg1, birthDateArg2, birthDateArg3, birthDateSeq4, "", "", "", person);
         XmlQueryRuntime professionRuntime = runtime;
         // Profession matches "Profession" or prefix_Profession.
         XPathNavigator professionField = runtime.TextRtfConstruction("Profession", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -462,7 +462,7 @@ public static partial class ContactMappingConverter {
         professionSeq3 = XmlQueryItemSequence.CreateOrReuse(professionSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence professionArg3 = professionSeq3;
         professionSeq4 = XmlQueryItemSequence.CreateOrReuse(professionSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(professionRuntime, professionField, professionMatched, professionArg1, professionArg2, professionArg3, professionSeq4, "", "", "", person);
+        k(professionRuntime, professionField, professionMatched, professionArg1, professionArg2, professionArg3, professionSeq4, "", "", "", person);
         XmlQueryRuntime positionRuntime = runtime;
         // Position matches "Position" or prefix_Position.
         XPathNavigator positionField = runtime.TextRtfConstruction("Position", @"file:///c:/Users/BelvotorS/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -502,7 +502,7 @@ public static partial class ContactMappingConverter {
         positionSeq3 = XmlQueryItemSequence.CreateOrReuse(positionSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence positionArg3 = positionSeq3;
         positionSeq4 = XmlQueryItemSequence.CreateOrReuse(positionSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(positionRuntime, positionField, positionMatched, positionArg1, positionArg2, positionArg3, positionSeq4, "", "", "", person);
+        k(positionRuntime, positionField, positionMatched, positionArg1, positionArg2, positionArg3, positionSeq4, "", "", "", person);
         XmlQueryRuntime salutationRuntime = runtime;
         // The field is named "SalutationShort", and the mapping names compared below use that same
         // full spelling, bare or prefixed.
@@ -545,7 +545,7 @@ public static partial class ContactMappingConverter {
         salutationSeq3 = XmlQueryItemSequence.CreateOrReuse(salutationSeq3, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
         XmlQueryItemSequence salutationArg3 = salutationSeq3;
         salutationSeq4 = XmlQueryItemSequence.CreateOrReuse(salutationSeq4, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        func_mapValue(salutationRuntime, salutationField, salutationMatched, salutationArg1, salutationArg2, salutationArg3, salutationSeq4, "", "", "", person);
+        k(salutationRuntime, salutationField, salutationMatched, salutationArg1, salutationArg2, salutationArg3, salutationSeq4, "", "", "", person);
         // Runs once, after all ten fields have been handed to func_mapValue. It is still inside
         // the Person element, so what it writes belongs to the same record.
         func_fullConversion(runtime, person);

@@ -44,7 +44,7 @@ public static partial class ContactMappingConverter
             }
 
             XmlQueryItemSequence replacement = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-            replaceText(runtime, idNodes, provider, replacement);
+            l(runtime, idNodes, provider, replacement);
         }
         // Ending the construction also restores output to the record writer. The Id attributes
         // below rely on that.
@@ -102,7 +102,7 @@ public static partial class ContactMappingConverter
                 }
 
                 XmlQueryItemSequence replacement = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-                replaceText(runtime, nameNodes, provider, replacement);
+                l(runtime, nameNodes, provider, replacement);
             }
             XPathNavigator nameNavigator = runtime.EndRtfConstruction(out output);
             // An empty result falls back to Provider_Name, the same way Id falls back to
@@ -142,7 +142,7 @@ public static partial class ContactMappingConverter
             XmlQueryItemSequence secondValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
             XmlQueryItemSequence thirdValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
             XmlQueryItemSequence fourthValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-            text(runtime, updatedName, updatedNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
+            k(runtime, updatedName, updatedNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
         }
         {
             XPathNavigator publishedName = runtime.TextRtfConstruction("Published", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -171,7 +171,7 @@ public static partial class ContactMappingConverter
             XmlQueryItemSequence secondValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
             XmlQueryItemSequence thirdValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
             XmlQueryItemSequence fourthValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-            text(runtime, publishedName, publishedNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
+            k(runtime, publishedName, publishedNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
         }
         {
             XPathNavigator labelName = runtime.TextRtfConstruction("Label", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -221,7 +221,7 @@ public static partial class ContactMappingConverter
             XmlQueryNodeSequence secondValue = XmlQueryNodeSequence.CreateOrReuse(null, runtime.TextRtfConstruction("Type", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl"));
             XmlQueryItemSequence thirdValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
             XmlQueryNodeSequence fourthValue = XmlQueryNodeSequence.CreateOrReuse(null, runtime.TextRtfConstruction("text", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl"));
-            text(runtime, labelName, labelNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
+            k(runtime, labelName, labelNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
         }
         {
             XPathNavigator linkName = runtime.TextRtfConstruction("Link", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -252,7 +252,7 @@ public static partial class ContactMappingConverter
             XmlQueryNodeSequence secondValue = XmlQueryNodeSequence.CreateOrReuse(null, runtime.TextRtfConstruction("Type", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl"));
             XmlQueryItemSequence thirdValue = XmlQueryItemSequence.CreateOrReuse(null, (XPathItem)XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
             XmlQueryNodeSequence fourthValue = XmlQueryNodeSequence.CreateOrReuse(null, runtime.TextRtfConstruction("WebPage", "file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl"));
-            text(runtime, linkName, urlNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
+            k(runtime, linkName, urlNodes, format, secondValue, thirdValue, fourthValue, "", "", "", provider);
         }
 
         // This closes AddressProviderData on the restored record writer. Every temporary tree

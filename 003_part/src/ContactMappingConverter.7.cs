@@ -115,7 +115,7 @@ public static partial class ContactMappingConverter
 						position++;
 						if (!XsltFunctions.StartsWith(node.Value, "\""))
 						{
-							literalCheck = XmlQueryRuntime.SyncToNavigator(literalCheck, node);
+							literalCheck = SyncToNavigator(literalCheck, node);
 							bool isLiteral = literalCheck.MoveToAttribute(runtime.GetAtomizedName(5), runtime.GetAtomizedName(1)) && string.Equals(literalCheck.Value, "true");
 							if (!isLiteral)
 							{
@@ -142,13 +142,13 @@ public static partial class ContactMappingConverter
 										if (!string.Equals(XsltFunctions.NormalizeSpace(following.Value), ""))
 										{
 											string separator;
-											separatorCheck = XmlQueryRuntime.SyncToNavigator(separatorCheck, node);
+											separatorCheck = SyncToNavigator(separatorCheck, node);
 											// A separator attribute that is present but empty
 											// yields no separator; only a missing attribute falls
 											// back to a single space.
 											if (separatorCheck.MoveToAttribute(runtime.GetAtomizedName(6), runtime.GetAtomizedName(1)))
 											{
-												separatorValue = XmlQueryRuntime.SyncToNavigator(separatorValue, node);
+												separatorValue = SyncToNavigator(separatorValue, node);
 												separator = separatorValue.MoveToAttribute(runtime.GetAtomizedName(6), runtime.GetAtomizedName(1)) ? separatorValue.Value : "";
 											}
 											else
@@ -169,7 +169,7 @@ public static partial class ContactMappingConverter
 							bool writeLiteral = true;
 							if (!XsltFunctions.StartsWith(node.Value, "\""))
 							{
-								literalCheckAfter = XmlQueryRuntime.SyncToNavigator(literalCheckAfter, node);
+								literalCheckAfter = SyncToNavigator(literalCheckAfter, node);
 								writeLiteral = literalCheckAfter.MoveToAttribute(runtime.GetAtomizedName(5), runtime.GetAtomizedName(1)) && string.Equals(literalCheckAfter.Value, "true");
 							}
 							if (writeLiteral)
@@ -215,22 +215,22 @@ public static partial class ContactMappingConverter
 
 		runtime.StartRtfConstruction("file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl", out output);
 		XmlQueryNodeSequence firstNodes = XmlQueryNodeSequence.CreateOrReuse(null);
-		XPathNavigator firstAttribute = XmlQueryRuntime.SyncToNavigator(null, xpath);
+		XPathNavigator firstAttribute = SyncToNavigator(null, xpath);
 		if (firstAttribute.MoveToAttribute(runtime.GetAtomizedName(7), runtime.GetAtomizedName(1)))
 		{
 			firstNodes.AddClone(firstAttribute);
 		}
-		at(runtime, context, firstNodes, "", model(runtime), data, datatype);
+		query_evaluateconditions(runtime, context, firstNodes, "", model(runtime), data, datatype);
 		XPathNavigator firstCheck = runtime.EndRtfConstruction(out output);
 
 		runtime.StartRtfConstruction("file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl", out output);
 		XmlQueryNodeSequence secondNodes = XmlQueryNodeSequence.CreateOrReuse(null);
-		XPathNavigator secondAttribute = XmlQueryRuntime.SyncToNavigator(null, xpath);
+		XPathNavigator secondAttribute = SyncToNavigator(null, xpath);
 		if (secondAttribute.MoveToAttribute(runtime.GetAtomizedName(8), runtime.GetAtomizedName(1)))
 		{
 			secondNodes.AddClone(secondAttribute);
 		}
-		au(runtime, context, secondNodes, "", model(runtime), data, datatype);
+		query_evaluateconditions_strict(runtime, context, secondNodes, "", model(runtime), data, datatype);
 		XPathNavigator secondCheck = runtime.EndRtfConstruction(out output);
 
 		// bb runs only when the first check produces exactly "true" and the second produces

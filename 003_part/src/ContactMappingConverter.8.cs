@@ -190,7 +190,7 @@ public static partial class ContactMappingConverter {
         output.WriteStartElementLocalName("ContactItem");
         // Id is written before the copied content because an attribute cannot follow child content
         // on the element.
-        output.WriteStartAttributeUnchecked("Id");
+        output.WriteStartAttributeUnchecked("id");
         output.WriteStringUnchecked(id.Value);
         output.WriteEndAttributeUnchecked();
         output.XsltCopyOf(contactItem);
@@ -304,7 +304,7 @@ public static partial class ContactMappingConverter {
         output.WriteEndAttributeUnchecked();
         // Be runs after all attributes are written, so whatever it writes follows them inside
         // ContactViewOptions.
-        be(runtime, interneAddress, positionView, secondNameView, salutationSeparatetLine, salutationView, countryCodeView, countryView, personOverFirm, showProviderLayout, addressingType, type);
+        query_addressattributes(runtime, interneAddress, positionView, secondNameView, salutationSeparatetLine, salutationView, countryCodeView, countryView, personOverFirm, showProviderLayout, addressingType, type);
         output.WriteEndElement();
     }
     
@@ -336,7 +336,7 @@ public static partial class ContactMappingConverter {
         System.Xml.Xsl.Runtime.XmlQueryItemSequence firstEmpty = default, secondEmpty = default;
         firstEmpty = System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(firstEmpty, ((System.Xml.XPath.XPathItem)(System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 1, runtime))));
         secondEmpty = System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(secondEmpty, ((System.Xml.XPath.XPathItem)(System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 1, runtime))));
-        ah(runtime, text, functions, lcid, firstEmpty, secondEmpty);
+        ApplyFunctions(runtime, text, functions, lcid, firstEmpty, secondEmpty);
         System.Xml.XPath.XPathNavigator result = runtime.EndRtfConstruction(out output);
         resultOutput.WriteString(System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(result.Value, "##ENDFUNCTION##"));
     }

@@ -164,7 +164,7 @@ public static partial class ContactMappingConverter {
                                                         // produces an empty fragment, so later functions see
                                                         // empty text.
                                                         if (System.Xml.Xsl.Runtime.XsltFunctions.StartsWith(((tmp_y.Length != 0) ? (tmp_y + ":" + tmp_z) : tmp_z), "fSelectLine")) {
-                                                            aq(@as, text, current_lb);
+                                                            query_lines(@as, text, current_lb);
                                                         }
                                                     }
                                                 }
@@ -188,7 +188,7 @@ public static partial class ContactMappingConverter {
         }
         // Runs on every call, including the case where the functions value starts with a double
         // quote and no function is applied.
-        bd(@as, last, count, lcid, functions, text);
+        query_endfunction(@as, last, count, lcid, functions, text);
     }
     
     // Template: name="fFormattingNumber"
@@ -294,7 +294,7 @@ public static partial class ContactMappingConverter {
         // The kept length is max minus the ellipsis length, so the shortened result, ellipsis
         // included, fits within max. With no comma, the whole value is max. A blank value keeps
         // 1000 characters with no reduction for the ellipsis.
-        System.Xml.XPath.XPathNavigator seqTmp_qb = @as.TextRtfConstruction(((!System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @",") || System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(options.Value, @","))) == double.NaN) ? ((string.Equals(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(options.Value), @"") || (System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(options.Value))) == double.NaN) ? "1000" : System.Xml.Xsl.Runtime.XsltConvert.ToString((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(options.Value)) - System.Xml.Xsl.Runtime.XsltConvert.ToDouble(seqTmp.Value.Length)))) : System.Xml.Xsl.Runtime.XsltConvert.ToString((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(options.Value, @","))) - System.Xml.Xsl.Runtime.XsltConvert.ToDouble(seqTmp.Value.Length)))), "file:///c:/Users/developer/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
+        System.Xml.XPath.XPathNavigator seqTmp_qb = @as.TextRtfConstruction(((!System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @",") || double.IsNaN(System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(options.Value, @","))))) ? ((string.Equals(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(options.Value), @"") || double.IsNaN((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(options.Value))))) ? "1000" : System.Xml.Xsl.Runtime.XsltConvert.ToString((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(options.Value)) - System.Xml.Xsl.Runtime.XsltConvert.ToDouble(seqTmp.Value.Length)))) : System.Xml.Xsl.Runtime.XsltConvert.ToString((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(options.Value, @","))) - System.Xml.Xsl.Runtime.XsltConvert.ToDouble(seqTmp.Value.Length)))), "file:///c:/Users/developer/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
         // The position word is searched for anywhere in the options text. Middle wins over left,
         // and anything else means right.
         System.Xml.XPath.XPathNavigator seqTmp_mb = @as.TextRtfConstruction(((((System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @"middle") || System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @"Middle")) || System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @"mid")) || System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @"center")) ? "middle" : ((System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @"left") || System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @"Left")) ? "left" : "right")), "file:///c:/Users/developer/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
@@ -311,7 +311,7 @@ public static partial class ContactMappingConverter {
         System.Xml.Xsl.Runtime.XmlQueryOutput output_qb = output;
         // The level count is taken from after the second comma and passed on as a number string,
         // so "x,y,02" passes "2". With fewer than two commas it defaults to "1".
-        System.Xml.XPath.XPathNavigator seqTmp = @as.TextRtfConstruction(((System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @",") && System.Xml.Xsl.Runtime.XsltFunctions.Contains(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(options.Value, @","), @",")) ? ((System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(options.Value, @","), @","))) != double.NaN) ? System.Xml.Xsl.Runtime.XsltConvert.ToString(System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(options.Value, @","), @",")))) : "1") : "1"), "file:///c:/Users/developer/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
+        System.Xml.XPath.XPathNavigator seqTmp = @as.TextRtfConstruction(((System.Xml.Xsl.Runtime.XsltFunctions.Contains(options.Value, @",") && System.Xml.Xsl.Runtime.XsltFunctions.Contains(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(options.Value, @","), @",")) ? ((!double.IsNaN(System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(options.Value, @","), @","))))) ? System.Xml.Xsl.Runtime.XsltConvert.ToString(System.Xml.Xsl.Runtime.XsltConvert.ToDouble(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(options.Value, @","), @",")))) : "1") : "1"), "file:///c:/Users/developer/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
         System.String tmp;
         // "folder" or "Folder" anywhere in the options selects the directory functions, which
         // receive the level count. Otherwise only getFilename is called and the level count is

@@ -118,7 +118,7 @@ public static partial class ContactMappingConverter
                 }
             }
             // j runs even when no element matched, so every field is processed for every record.
-            j(rt_2, nav_2, seqMatches_1, companyOrPerson);
+            WriteCommunication(rt_2, nav_2, seqMatches_1, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_3 = rt;
             System.Xml.XPath.XPathNavigator nav_3 = rt.TextRtfConstruction("Phone_direct", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_2 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_2);
@@ -142,7 +142,7 @@ public static partial class ContactMappingConverter
                 seqMatches_34.AddClone(item_2);
                 seqMatches_34 = seqMatches_2;
             }
-            j(rt_3, nav_3, seqMatches_2, companyOrPerson);
+            WriteCommunication(rt_3, nav_3, seqMatches_2, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_4 = rt;
             System.Xml.XPath.XPathNavigator nav_4 = rt.TextRtfConstruction("Email_direct", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_3 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_3);
@@ -166,7 +166,7 @@ public static partial class ContactMappingConverter
                 seqMatches_35.AddClone(item_3);
                 seqMatches_35 = seqMatches_3;
             }
-            j(rt_4, nav_4, seqMatches_3, companyOrPerson);
+            WriteCommunication(rt_4, nav_4, seqMatches_3, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_5 = rt;
             System.Xml.XPath.XPathNavigator nav_5 = rt.TextRtfConstruction("Fax_direct", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_4 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_4);
@@ -190,7 +190,7 @@ public static partial class ContactMappingConverter
                 seqMatches_36.AddClone(item_4);
                 seqMatches_36 = seqMatches_4;
             }
-            j(rt_5, nav_5, seqMatches_4, companyOrPerson);
+            WriteCommunication(rt_5, nav_5, seqMatches_4, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_6 = rt;
             System.Xml.XPath.XPathNavigator nav_6 = rt.TextRtfConstruction("Mobile", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_5 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_5);
@@ -208,7 +208,7 @@ public static partial class ContactMappingConverter
                     seqMatches_37 = seqMatches_5;
                 }
             }
-            j(rt_6, nav_6, seqMatches_5, companyOrPerson);
+            WriteCommunication(rt_6, nav_6, seqMatches_5, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_7 = rt;
             System.Xml.XPath.XPathNavigator nav_7 = rt.TextRtfConstruction("Homepage", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_6 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_6);
@@ -225,7 +225,7 @@ public static partial class ContactMappingConverter
                     seqMatches_38 = seqMatches_6;
                 }
             }
-            j(rt_7, nav_7, seqMatches_6, companyOrPerson);
+            WriteCommunication(rt_7, nav_7, seqMatches_6, companyOrPerson);
         }
         else
         {
@@ -248,7 +248,7 @@ public static partial class ContactMappingConverter
                     seqMatches_39 = seqMatches_7;
                 }
             }
-            j(rt_8, nav_8, seqMatches_7, companyOrPerson);
+            WriteCommunication(rt_8, nav_8, seqMatches_7, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_9 = rt;
             System.Xml.XPath.XPathNavigator nav_9 = rt.TextRtfConstruction("Phone_direct", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_8 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_8);
@@ -267,7 +267,7 @@ public static partial class ContactMappingConverter
                     seqMatches_40 = seqMatches_8;
                 }
             }
-            j(rt_9, nav_9, seqMatches_8, companyOrPerson);
+            WriteCommunication(rt_9, nav_9, seqMatches_8, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_10 = rt;
             // Central phone is a company-only field. A person record never gets a Phone_central
             // lookup.
@@ -286,7 +286,7 @@ public static partial class ContactMappingConverter
                     seqMatches_41 = seqMatches_9;
                 }
             }
-            j(rt_10, nav_10, seqMatches_9, companyOrPerson);
+            WriteCommunication(rt_10, nav_10, seqMatches_9, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_11 = rt;
             System.Xml.XPath.XPathNavigator nav_11 = rt.TextRtfConstruction("Email_direct", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_10 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_10);
@@ -303,7 +303,7 @@ public static partial class ContactMappingConverter
                     seqMatches_42 = seqMatches_10;
                 }
             }
-            j(rt_11, nav_11, seqMatches_10, companyOrPerson);
+            WriteCommunication(rt_11, nav_11, seqMatches_10, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_12 = rt;
             // Central e-mail is company-only, under the key "Company_EmailCentral".
             System.Xml.XPath.XPathNavigator nav_12 = rt.TextRtfConstruction("Email_central", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -321,7 +321,7 @@ public static partial class ContactMappingConverter
                     seqMatches_43 = seqMatches_11;
                 }
             }
-            j(rt_12, nav_12, seqMatches_11, companyOrPerson);
+            WriteCommunication(rt_12, nav_12, seqMatches_11, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_13 = rt;
             System.Xml.XPath.XPathNavigator nav_13 = rt.TextRtfConstruction("Fax_direct", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_12 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_12);
@@ -338,7 +338,7 @@ public static partial class ContactMappingConverter
                     seqMatches_44 = seqMatches_12;
                 }
             }
-            j(rt_13, nav_13, seqMatches_12, companyOrPerson);
+            WriteCommunication(rt_13, nav_13, seqMatches_12, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_14 = rt;
             // Central fax is company-only, under the key "Company_FaxCentral".
             System.Xml.XPath.XPathNavigator nav_14 = rt.TextRtfConstruction("Fax_central", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
@@ -356,7 +356,7 @@ public static partial class ContactMappingConverter
                     seqMatches_45 = seqMatches_13;
                 }
             }
-            j(rt_14, nav_14, seqMatches_13, companyOrPerson);
+            WriteCommunication(rt_14, nav_14, seqMatches_13, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_15 = rt;
             System.Xml.XPath.XPathNavigator nav_15 = rt.TextRtfConstruction("Mobile", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_14 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_14);
@@ -373,7 +373,7 @@ public static partial class ContactMappingConverter
                     seqMatches_46 = seqMatches_14;
                 }
             }
-            j(rt_15, nav_15, seqMatches_14, companyOrPerson);
+            WriteCommunication(rt_15, nav_15, seqMatches_14, companyOrPerson);
             System.Xml.Xsl.Runtime.XmlQueryRuntime rt_16 = rt;
             System.Xml.XPath.XPathNavigator nav_16 = rt.TextRtfConstruction("Homepage", @"file:///c:/Users/devuser/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl");
             seqMatches_15 = System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(seqMatches_15);
@@ -390,7 +390,7 @@ public static partial class ContactMappingConverter
                     seqMatches_47 = seqMatches_15;
                 }
             }
-            j(rt_16, nav_16, seqMatches_15, companyOrPerson);
+            WriteCommunication(rt_16, nav_16, seqMatches_15, companyOrPerson);
         }
         // bf receives the key word ("Person" or "Company"), the name fragment built above, the raw
         // type and the context node. The name fragment is built the same way for both kinds of

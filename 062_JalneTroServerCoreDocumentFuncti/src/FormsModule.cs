@@ -1,8 +1,6 @@
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.Modularity;
 using JalneTro.DocumentEngine.Documents.Word;
-using JalneTro.DocumentEngine.DocumentFunctions;
-using JalneTro.DocumentEngine.DocumentFunctions.Wizard;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
@@ -27,6 +25,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Profile = JalneTro.Shared.DocumentFunction.Profile;
 
 namespace JalneTro.Server.CoreDocumentFunctions.Forms
 {
@@ -35,7 +34,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
     /// </summary>
     [Export(typeof(IServerFunctionModule))]
     [ModuleExport("Server.Forms", typeof(IServerFunctionModule))]
-    public class FormsModule : BaseDocumentFunctionModule
+    public class FormsModule : BaseDocumentFunctionModule, IServerFunctionModule
     {
         /// <summary>
         /// The name of the module.
@@ -260,7 +259,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
         /// <returns></returns>
         public override bool TryGetWizardUI(string configuration, Profile profile, int lcid, ConnectWizardTargetPlatform platform, KeyContainer keyContainer, IList<ConnectWizardError> errors, out IEnumerable<ConnectWizardPage> pages)
         {
-            if (platform == ConnectWizardTargetPlatform.WebBrowser)
+            if (platform == ConnectWizardTargetPlatform.Web)
             {
                 // ThrowOnError(false) is applied to the deserialization result before the page is
                 // built from its value.

@@ -1,7 +1,7 @@
 using JalneTro.DocumentEngine.Documents.Excel;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline;
-using JalneTro.DocumentEngine.Pipeline.Content.OpenXml;
+using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Server.CustomInterfaceConnector.Resources;
@@ -21,12 +21,13 @@ using System.Net;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
+using Configuration = JalneTro.Shared.DocumentFunction.Configuration;
 
 namespace JalneTro.Server.CustomInterfaceConnector
 {
     [ModuleExport("Server." + ModuleName, typeof(IServerFunctionModule))]
     [Export(typeof(IServerFunctionModule))]
-    public class CustomInterfaceConnectorModule : BaseDocumentFunctionModule, IServerFunctionModule
+    public class CustomInterfaceConnectorModule : BaseDocumentFunctionModule, IServerFunctionModule, IDocumentFunction
     {
         public const string ModuleName = "ConnectInterfaceDefinition";
 

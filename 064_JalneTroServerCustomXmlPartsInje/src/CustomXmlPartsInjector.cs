@@ -1,4 +1,5 @@
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Documents.Excel;
 using JalneTro.DocumentEngine.Documents.PowerPoint;
 using JalneTro.DocumentEngine.Documents.Word;

@@ -20,6 +20,7 @@ using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Infrastructure;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
 namespace JalneTro.Server.ExtendedBinding
 {

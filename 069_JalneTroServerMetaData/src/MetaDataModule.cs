@@ -24,9 +24,6 @@ namespace JalneTro.Server.MetaData
     using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
     using JalneTro.DocumentEngine.Pipeline.Infrastructure;
     using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
-    using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml.Word;
-    using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml.PowerPoint;
-    using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml.Excel;
     using JalneTro.DocumentEngine.Documents.PowerPoint;
     using JalneTro.DocumentEngine.Documents.Word;
     using JalneTro.DocumentEngine.Documents.Excel;

@@ -16,7 +16,6 @@ namespace JalneTro.Server.RecipientAddresses
     using JalneTro.DocumentEngine.Pipeline.Infrastructure;
     using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
     using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
-    using JalneTro.Extensions.AddressProvider.Messages;
     using JalneTro.Security.Cryptography;
     using JalneTro.Server.RecipientAddresses.AddressParser;
     using JalneTro.Server.RecipientAddresses.AddressParser.ML;
@@ -33,6 +32,10 @@ namespace JalneTro.Server.RecipientAddresses
     using JalneTro.Shared.Utilities;
     using System.Globalization;
     using System.Threading;
+    using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+    using Configuration = JalneTro.Shared.DocumentFunction.Configuration;
+    using Person = JalneTro.Shared.Contact.Person;
+    using Address = JalneTro.Shared.Contact.Address;
 
     /// <summary>
     ///     Recipient Functions FunctionModule
@@ -888,8 +891,8 @@ namespace JalneTro.Server.RecipientAddresses
                                 }
                         };
 
-            // The UI is offered only for the Office platform. The page list is never empty.
-            return pages.Any() && platform == ConnectWizardTargetPlatform.Office;
+            // The UI is offered only for the Wpf platform (the Office client). The page list is never empty.
+            return pages.Any() && platform == ConnectWizardTargetPlatform.Wpf;
         }
 
         private static GenderUtil.GenderCombination ResolveGenderFromSalutationShort(string salutationShort, IEnumerable<Salutation> salutations)

@@ -13,7 +13,6 @@ using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
-using JalneTro.Shared.Infrastructure;
 using JalneTro.Shared.NetStandard.Collections.Extensions;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.Shared.Repository;
@@ -32,7 +31,7 @@ namespace JalneTro.Server.Snippets.Resolver
 {
     [Export(typeof(IServerFunctionModule))]
     [ModuleExport("Server." + ModuleName, typeof(IServerFunctionModule))]
-    public class SnippetsResolverModule : BaseDocumentFunctionModule, IServerFunctionModule
+    public class SnippetsResolverModule : BaseDocumentFunctionModule, IServerFunctionModule, IDocumentFunction
     {
         public const string ModuleName = "SnippetsResolver";
 
@@ -228,7 +227,7 @@ namespace JalneTro.Server.Snippets.Resolver
                 {
                     // Only OpenXML snippets can become glossary entries. Any other type adds a
                     // warning and is skipped.
-                    if (data.Type != SnippetType.OpenXML)
+                    if (data.Type != SnippetType.OpenXml)
                     {
                         result.AddWarning("AutoText", $"Snippet, id: {snippet.Id}, is marked as auto text but is not of type OpenXML and hence, not supported");
                         continue;

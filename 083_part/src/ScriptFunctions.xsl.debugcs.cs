@@ -50,7 +50,7 @@ public static partial class ScriptToCustomDataPart
         newline = global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(newline, ScriptToCustomDataPart.newline_intern(runtime));
         // The output of this call lands in the outermost fragment, which is then copied to the
         // caller's output.
-        applyXPathFunctionValueEvaluateTrackedNoReplaceError(replaceRuntime, lines, placeholder, newline);
+        aw(replaceRuntime, lines, placeholder, newline);
         copyContent = global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(copyContent, runtime.EndRtfConstruction(out output));
         copyOf(copyRuntime, copyContent);
     }
@@ -90,7 +90,7 @@ public static partial class ScriptToCustomDataPart
         global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathItem> changeText = text;
         global::System.Xml.XPath.XPathNavigator changeFlag = runtime.TextRtfConstruction("false", "file:///c:/Users/devuser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl");
         emptyOptions = global::System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(emptyOptions, global::System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-        applyspecChange(changeRuntime, changeText, changeFlag, emptyOptions);
+        ao(changeRuntime, changeText, changeFlag, emptyOptions);
         global::System.Xml.XPath.XPathNavigator content = runtime.EndRtfConstruction(out output);
         // While content still holds a newline, only its first segment is handled here. The final
         // segment, which has no newline, goes through the branch below.
@@ -119,7 +119,7 @@ public static partial class ScriptToCustomDataPart
             lineContent = global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(lineContent, content);
             global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence replaceContent = lineContent;
             trackedFlag = global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(trackedFlag, runtime.TextRtfConstruction("false", "file:///c:/Users/devuser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Stylesheet/ScriptFunctions.xsl"));
-            applyspecChangeReplace(replaceRuntime, replaceContent, trackedFlag);
+            ap(replaceRuntime, replaceContent, trackedFlag);
             return;
         }
     }
@@ -336,7 +336,7 @@ public static partial class ScriptToCustomDataPart
             global::System.Xml.Xsl.Runtime.XmlQueryItemSequence value = unquoted;
             global::System.Xml.XPath.XPathNavigator evaluateXPath = xpath;
             emptyOptions = global::System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(emptyOptions, global::System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-            ScriptToCustomDataPart.applyXPathFunctionValueEvaluate(evaluateRuntime, value, evaluateXPath, emptyOptions);
+            ScriptToCustomDataPart.ax(evaluateRuntime, value, evaluateXPath, emptyOptions);
         }
     }
 
@@ -408,7 +408,7 @@ public static partial class ScriptToCustomDataPart
             global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence replaceContent = contentSequence;
             // contentEliminateStartLineBreak is passed both here and to applyChangeWatcher below.
             lineBreakSequence = global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(lineBreakSequence, contentEliminateStartLineBreak);
-            applyspecChangeReplace(replaceRuntime, replaceContent, lineBreakSequence);
+            ap(replaceRuntime, replaceContent, lineBreakSequence);
         }
         else
         {
@@ -419,7 +419,7 @@ public static partial class ScriptToCustomDataPart
         global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence watchedContent = elementContent;
         global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence watchedLineBreak = default(global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence);
         watchedLineBreak = global::System.Xml.Xsl.Runtime.XmlQueryNodeSequence.CreateOrReuse(watchedLineBreak, contentEliminateStartLineBreak);
-        applyChangeWatcher(watcherRuntime, watcherType, watchedContent, watchedLineBreak);
+        aj(watcherRuntime, watcherType, watchedContent, watchedLineBreak);
     }
 }
 

@@ -111,7 +111,7 @@ public static partial class ScriptToCustomDataPart {
                 whenBuilder.AddClone(whenNav);
                 whenBuilder = whenSeq;
             }
-            bj(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
+            evaluateConditions(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
             System.Xml.XPath.XPathNavigator whenResult = runtime.EndRtfConstruction(out output);
             runtime.StartRtfConstruction("file:///c:/Users/DevUser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Converter/ScriptToCustomDataPart.xsl", out output);
             System.Xml.Xsl.Runtime.XmlQueryRuntime secondaryRuntime = runtime;
@@ -123,7 +123,7 @@ public static partial class ScriptToCustomDataPart {
                 secondaryBuilder.AddClone(secondaryNav);
                 secondaryBuilder = secondarySeq;
             }
-            bk(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
+            evaluateConditionsIfNotEmpty(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
             System.Xml.XPath.XPathNavigator secondaryResult = runtime.EndRtfConstruction(out output);
             // For each ancestor that passes filter 3, the ancestor's own conditions are checked as
             // well. That ancestor's word is "true" only when both the element and the ancestor
@@ -147,7 +147,7 @@ public static partial class ScriptToCustomDataPart {
                     groupWhenBuilder.AddClone(groupWhenNav);
                     groupWhenBuilder = groupWhenSeq;
                 }
-                bj(groupWhenRuntime, groupWhenContext, groupWhenSeq, relativUrl, "", "", "");
+                evaluateConditions(groupWhenRuntime, groupWhenContext, groupWhenSeq, relativUrl, "", "", "");
                 System.Xml.XPath.XPathNavigator groupWhenResult = runtime.EndRtfConstruction(out output);
                 runtime.StartRtfConstruction("file:///c:/Users/DevUser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Converter/ScriptToCustomDataPart.xsl", out output);
                 System.Xml.Xsl.Runtime.XmlQueryRuntime groupSecondaryRuntime = runtime;
@@ -159,7 +159,7 @@ public static partial class ScriptToCustomDataPart {
                     groupSecondaryBuilder.AddClone(groupSecondaryNav);
                     groupSecondaryBuilder = groupSecondarySeq;
                 }
-                bk(groupSecondaryRuntime, groupSecondaryContext, groupSecondarySeq, relativUrl, "", "", "");
+                evaluateConditionsIfNotEmpty(groupSecondaryRuntime, groupSecondaryContext, groupSecondarySeq, relativUrl, "", "", "");
                 System.Xml.XPath.XPathNavigator groupSecondaryResult = runtime.EndRtfConstruction(out output);
                 string groupResult = "false";
                 // Every check compares against the exact string "true". Any other text from bj or
@@ -341,7 +341,7 @@ public static partial class ScriptToCustomDataPart {
                     whenBuilder.AddClone(whenNav);
                     whenBuilder = whenSeq;
                 }
-                bj(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
+                evaluateConditions(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
                 System.Xml.XPath.XPathNavigator whenResult = runtime.EndRtfConstruction(out output);
                 runtime.StartRtfConstruction("file:///c:/Users/DevUser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Converter/ScriptToCustomDataPart.xsl", out output);
                 System.Xml.Xsl.Runtime.XmlQueryRuntime secondaryRuntime = runtime;
@@ -353,7 +353,7 @@ public static partial class ScriptToCustomDataPart {
                     secondaryBuilder.AddClone(secondaryNav);
                     secondaryBuilder = secondarySeq;
                 }
-                bk(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
+                evaluateConditionsIfNotEmpty(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
                 System.Xml.XPath.XPathNavigator secondaryResult = runtime.EndRtfConstruction(out output);
                 if (string.Equals(whenResult.Value, "true") && !string.Equals(secondaryResult.Value, "true")) {
                     System.Xml.Xsl.Runtime.XmlQueryOutput imageOutput = output;
@@ -448,7 +448,7 @@ public static partial class ScriptToCustomDataPart {
                 whenBuilder.AddClone(whenNav);
                 whenBuilder = whenSeq;
             }
-            bj(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
+            evaluateConditions(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
             System.Xml.XPath.XPathNavigator whenResult = runtime.EndRtfConstruction(out output);
             runtime.StartRtfConstruction("file:///c:/Users/DevUser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Converter/ScriptToCustomDataPart.xsl", out output);
             System.Xml.Xsl.Runtime.XmlQueryRuntime secondaryRuntime = runtime;
@@ -460,7 +460,7 @@ public static partial class ScriptToCustomDataPart {
                 secondaryBuilder.AddClone(secondaryNav);
                 secondaryBuilder = secondarySeq;
             }
-            bk(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
+            evaluateConditionsIfNotEmpty(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
             secondaryResult = runtime.EndRtfConstruction(out output);
             if (string.Equals(whenResult.Value, "true") && !string.Equals(secondaryResult.Value, "true")) {
                 // The markers are written as consecutive strings with no separators. With id 7,
@@ -582,7 +582,7 @@ public static partial class ScriptToCustomDataPart {
                 whenBuilder.AddClone(whenNav);
                 whenBuilder = whenSeq;
             }
-            bj(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
+            evaluateConditions(whenRuntime, whenContext, whenSeq, relativUrl, "", "", "");
             System.Xml.XPath.XPathNavigator whenResult = runtime.EndRtfConstruction(out output);
             runtime.StartRtfConstruction("file:///c:/Users/DevUser/Dev/Source/Repos/JalneTro/JalneTro.Shared/Converter/ScriptToCustomDataPart.xsl", out output);
             System.Xml.Xsl.Runtime.XmlQueryRuntime secondaryRuntime = runtime;
@@ -594,7 +594,7 @@ public static partial class ScriptToCustomDataPart {
                 secondaryBuilder.AddClone(secondaryNav);
                 secondaryBuilder = secondarySeq;
             }
-            bk(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
+            evaluateConditionsIfNotEmpty(secondaryRuntime, secondaryContext, secondarySeq, relativUrl, "", "", "");
             secondaryResult = runtime.EndRtfConstruction(out output);
             if (string.Equals(whenResult.Value, "true") && !string.Equals(secondaryResult.Value, "true")) {
                 // h receives the condition element itself, not contextNode, while bj and bk are

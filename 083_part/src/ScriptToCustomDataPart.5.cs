@@ -336,7 +336,7 @@ using Functions = System.Xml.Xsl.Runtime.XsltFunctions;
             
             // Every attribute must be written before bu runs, because it may add child content
             // after them.
-            bu(runtime, unserializedElementFormat, validationMessage, regex, required, tooltip, multilineRows, multiline, visible, columnSpan, column, row, tracked, locked, contentEliminateStartLineBreak, content, label, id, type);
+            printCustomPartElement(runtime, unserializedElementFormat, validationMessage, regex, required, tooltip, multilineRows, multiline, visible, columnSpan, column, row, tracked, locked, contentEliminateStartLineBreak, content, label, id, type);
             output.WriteEndElement();
         }
     }

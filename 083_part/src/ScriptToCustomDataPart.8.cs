@@ -341,7 +341,7 @@ public static partial class ScriptToCustomDataPart {
         global::System.Xml.Xsl.Runtime.XmlQueryItemSequence ck = cc;
         global::System.Xml.Xsl.Runtime.XmlQueryItemSequence cd = default(global::System.Xml.Xsl.Runtime.XmlQueryItemSequence);
         cd = global::System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(cd, ((global::System.Xml.XPath.XPathItem)(global::System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue("", 1, @as))));
-        ay(cg, ch, ci, cj, ck, cd);
+        fxfunctions(cg, ch, ci, cj, ck, cd);
         global::System.Xml.XPath.XPathNavigator ce = @as.EndRtfConstruction(out by);
         cf.WriteString(global::System.Xml.Xsl.Runtime.XsltFunctions.SubstringBefore(ce.Value, "##ENDFUNCTION##"));
     }

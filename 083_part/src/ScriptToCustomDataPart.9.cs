@@ -146,7 +146,7 @@ public static partial class ScriptToCustomDataPart
 
                 else if (XsltFunctions.StartsWith(fnName, "fSelectLine"))
                 {
-                    bh(runtime, text, elem);
+                    printTextLines(runtime, text, elem);
                 }
 
                 // Whatever the branch wrote, or nothing if no branch matched, becomes the input of
@@ -156,7 +156,7 @@ public static partial class ScriptToCustomDataPart
             }
         }
         // Runs after the chain. It also runs alone when the value starts with a double quote.
-        bt(runtime, last, count, lcid, functions, text);
+        printFunctionText(runtime, last, count, lcid, functions, text);
     }
 
     private static void fxformattingnumber(XmlQueryRuntime runtime, IList<XPathItem> text, XPathNavigator options)

@@ -305,7 +305,7 @@ public static partial class ScriptToCustomDataPart {
                         firstConditionTarget.AddClone(firstConditionNav);
                         firstConditionTarget = firstConditionSeq;
                     }
-                    bj(firstConditionRuntime, firstConditionNode, firstConditionSeq, relativUrl, "", "", "");
+                    evaluateConditions(firstConditionRuntime, firstConditionNode, firstConditionSeq, relativUrl, "", "", "");
                     XPathNavigator firstResult = runtime.EndRtfConstruction(out output);
                     runtime.StartRtfConstruction("file:///c:/Users/CydeTo/Dev/Source/Repos/JalneTro/JalneTro.Shared/Converter/ScriptToCustomDataPart.xsl", out output);
                     XmlQueryRuntime secondConditionRuntime = runtime;
@@ -317,7 +317,7 @@ public static partial class ScriptToCustomDataPart {
                         secondConditionTarget.AddClone(secondConditionNav);
                         secondConditionTarget = secondConditionSeq;
                     }
-                    bk(secondConditionRuntime, secondConditionNode, secondConditionSeq, relativUrl, "", "", "");
+                    evaluateConditionsIfNotEmpty(secondConditionRuntime, secondConditionNode, secondConditionSeq, relativUrl, "", "", "");
                     XPathNavigator secondResult = runtime.EndRtfConstruction(out output);
                     if (string.Equals(firstResult.Value, "true")) {
                         if (!string.Equals(secondResult.Value, "true")) {

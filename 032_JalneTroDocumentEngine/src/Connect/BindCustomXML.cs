@@ -9,6 +9,7 @@ namespace JalneTro.DocumentEngine.Connect
     using JalneTro.DocumentEngine.Documents.Word;
     using JalneTro.DocumentEngine.Helpers;
     using JalneTro.Shared.Connect;
+    using JalneTro.Shared.Document;
     using JalneTro.Shared.NetStandard.Infrastructure;
 
     [UsedImplicitly(ImplicitUseTargetFlags.WithMembers)]
@@ -24,7 +25,7 @@ namespace JalneTro.DocumentEngine.Connect
             var overallResult = ExecutionResult.OK();
             // Binding only works on Word packages; other senders get a warning and the data is
             // left unchanged.
-            if (context.Sender == SenderType.Winword)
+            if (context.Sender == SenderType.Word)
             {
                 var current = context.Data.GetCurrentTemplateData<byte[]>();
                 var bind = new WordBinder();

@@ -1,5 +1,6 @@
 namespace JalneTro.DocumentEngine.Connect {
   using global::JalneTro.DocumentEngine.Pipeline;
+  using TemplatePipeline = global::JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
   using global::JalneTro.Shared.Connect;
   using global::JalneTro.Shared.DocumentFunction;
   using global::JalneTro.Shared.NetStandard.Infrastructure;
@@ -202,7 +203,7 @@ namespace JalneTro.DocumentEngine.Connect {
         FullPath = contexts?.FullPath,
         IsTemplate = contexts?.IsTemplate ?? true,
         IsDesignMode = contexts?.IsDesignMode ?? false,
-        Sender = contexts?.Sender ?? Shared.Document.SenderType.Unknown,
+        Sender = contexts?.Sender ?? Shared.Document.SenderType.Unkown,
         TemplateId = TemplateIds.Create(System.Guid.Empty, System.Guid.Empty),
         EntryIndex = null
       };

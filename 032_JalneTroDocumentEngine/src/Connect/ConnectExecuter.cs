@@ -12,6 +12,7 @@ namespace JalneTro.DocumentEngine.Connect
     using JalneTro.Shared.Document;
     using JalneTro.Shared.Document.Pipeline;
     using JalneTro.Shared.DocumentFunction;
+    using Profile = JalneTro.Shared.DocumentFunction.Profile;
     using JalneTro.Shared.NetStandard.Infrastructure;
 
     /// <summary>
@@ -84,7 +85,7 @@ namespace JalneTro.DocumentEngine.Connect
             ExecutionResult<Pipeline.TemplatePipeline.CreationContext> result = null;
             switch (entry.Action)
             {
-                case JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.UpdateDocument:
+                case JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.UpdateExistingDocument:
                     result = await this.UpdateDocument(inputFilePath, commander, entry);
                     break;
 
@@ -93,7 +94,7 @@ namespace JalneTro.DocumentEngine.Connect
                     break;
             }
 
-            var connectCommandContext = commander.CreateConnectCommandContext(result, inputFilePath, entry.Action == JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.PrintDocument, entry.Connect.Arguments.TreatWarningsAsErrors, null, entry.EntryIndex, createConnectorResult, createConnectorResultOnError);
+            var connectCommandContext = commander.CreateConnectCommandContext(result, inputFilePath, entry.Action == JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.EditTemplate, entry.Connect.Arguments.TreatWarningsAsErrors, null, entry.EntryIndex, createConnectorResult, createConnectorResultOnError);
             // An Unknown result means creation was handed to the template-not-found callback;
             // entry commands must not run now, because the callback delegates them itself once a
             // template is picked.
@@ -252,7 +253,7 @@ namespace JalneTro.DocumentEngine.Connect
         {
             var result = this.CreateDocumentInternal(entry, profileId, organizationUnitId, executionResult, owner);
 
-            return this.GetConnectCommander().Delegate(entry.Connect.Commands, result, inputFilePath, entry.Action == JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.PrintDocument, entry.Connect.Arguments.TreatWarningsAsErrors, null, entry.EntryIndex, createConnectorResult, createConnectorResultOnError);
+            return this.GetConnectCommander().Delegate(entry.Connect.Commands, result, inputFilePath, entry.Action == JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.EditTemplate, entry.Connect.Arguments.TreatWarningsAsErrors, null, entry.EntryIndex, createConnectorResult, createConnectorResultOnError);
         }
 
         private ExecutionResult<Pipeline.TemplatePipeline.CreationContext> CreateDocumentInternal(
@@ -270,11 +271,11 @@ namespace JalneTro.DocumentEngine.Connect
             }
 
             // Decide the creation mode for executing the pipeline
-            var mode = entry.Connect.Arguments.Version.ParseCreationMode(CreationMode.Default);
+            var mode = CreationModeEx.ParseCreationMode(entry.Connect.Arguments.Version, CreationMode.Published);
             TemplateIds templateIds;
             // Preview uses the internal template id and Published uses the published one, each
             // falling back to the other. Guid.Empty is used only when both are null.
-            if (mode.HasFlag(CreationMode.Preview))
+            if (mode.HasFlag(CreationMode.Draft))
             {
                 templateIds = TemplateIds.Internal(templateId.Value.InternalTemplateId ?? templateId.Value.TemplateId ?? Guid.Empty);
             }
@@ -290,8 +291,8 @@ namespace JalneTro.DocumentEngine.Connect
         private Pipeline.TemplatePipeline.CreationContext CreateDocument(JalneTroConnectAnalyser.ConnectAnalysis entry, Guid? profileId, Guid? organizationUnitId, CreationMode mode, TemplateIds templateId, IntPtr? owner)
         {
             var args = entry.Connect.Arguments;
-            var isDesignerModus = entry.Action == JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.PrintDocument;
-            // The initial-data set picks the start data: print requests use design data, which
+            var isDesignerModus = entry.Action == JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.EditTemplate;
+            // The initial-data set picks the start data: template editing uses design data, which
             // takes precedence over the Silent command, and otherwise silent runs use their own
             // set.
             var silent = entry.Connect.Commands.Any(c => c.Name == "Silent");
@@ -346,8 +347,8 @@ namespace JalneTro.DocumentEngine.Connect
             return new JalneTroConnectResult
             {
                 InputFile = inputFile,
-                Result = JalneTroConnectResult.ResultType.Failure,
-                Messages = resultException?.ExecutionResult?.GetAllMessages().ToArray() ?? new[] { new LogMessage(LogMessageType.Error, "Unexpected Error", ex.Message, innerException: ex) },
+                Result = JalneTroConnectResult.ResultType.Error,
+                Messages = resultException?.ExecutionResult?.GetAllMessages().ToArray() ?? new[] { new LogMessage(LogMessageType.Error, "Unexpected Error", ex.Message, null, ex, null) },
             };
         }
     }

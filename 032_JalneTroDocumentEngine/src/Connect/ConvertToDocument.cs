@@ -62,7 +62,7 @@ namespace JalneTro.DocumentEngine.Connect
                 // For an unknown sender the bytes are returned unchanged, with a warning.
                 switch (sender)
                 {
-                    case SenderType.Winword:
+                    case SenderType.Word:
                         using (var document = WordprocessingDocument.Open(documentStream, true))
                         {
                             document.ChangeDocumentType(WordprocessingDocumentType.Document);
@@ -70,7 +70,7 @@ namespace JalneTro.DocumentEngine.Connect
 
                         break;
 
-                    case SenderType.Powerpoint:
+                    case SenderType.PowerPoint:
                         using (var document = PresentationDocument.Open(documentStream, true))
                         {
                             document.ChangeDocumentType(PresentationDocumentType.Presentation);

@@ -25,7 +25,7 @@ namespace JalneTro.DocumentEngine.Connect
         public ExecutionResult Execute(ConnectCommandContext context)
         {
             // for now only support conversion of Microsoft Word documents
-            if (context.Sender == SenderType.Winword)
+            if (context.Sender == SenderType.Word)
             {
                 var current = context.Data.GetCurrentTemplateData<byte[]>();
                 using (Stream documentStream = new MemoryStream(current))

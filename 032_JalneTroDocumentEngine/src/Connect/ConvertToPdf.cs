@@ -27,7 +27,7 @@ namespace JalneTro.DocumentEngine.Connect
         public ExecutionResult Execute(ConnectCommandContext context)
         {
             ExecutionResult result = ExecutionResult.OK();
-            if (context.Sender == SenderType.WORD)
+            if (context.Sender == SenderType.Word)
             {
                 var data = context.Data.GetCurrentTemplateData<byte[]>();
                 // Binding runs here only when the pipeline has not bound yet; a failed bind still

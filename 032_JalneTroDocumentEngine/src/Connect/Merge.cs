@@ -127,7 +127,7 @@ namespace JalneTro.DocumentEngine.Connect
 						   {
 							   DocumentParser documentParser = new DocumentParser();
 							   DocumentParser.Result parsedDocument = documentParser.Parse(x.Value);
-							   if (parsedDocument.SenderType == SenderType.WORD && parsedDocument.DocumentData != null)
+							   if (parsedDocument.SenderType == SenderType.Word && parsedDocument.DocumentData != null)
 							   {
 								   // Parsed files have no template id, so Guid.Empty marks them;
 								   // only Word documents with data are kept.

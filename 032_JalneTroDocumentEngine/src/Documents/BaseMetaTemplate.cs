@@ -110,7 +110,7 @@ namespace JalneTro.DocumentEngine.Documents
             content.SetCurrentTemplateData(mergeSource.GetCurrentTemplateData<byte[]>(true));
         }
 
-        public virtual void MergeSubTemplate(CreationContext context, ContentContainer target, List<(string contentPlaceHolder, int contentIndex, ContentContainer content)> subContents)
+        public virtual void MergeSubTemplate(CreationContext context, ContentContainer target, List<(string, int, ContentContainer)> subContents)
         {
             // Only templates that override this can merge sub documents; CanMergeSubDocument
             // defaults to false to match.

@@ -178,14 +178,14 @@ namespace JalneTro.DocumentEngine.Documents
                 switch (this.Sender)
                 {
                     // Outlook shares the Word store.
-                    case SenderType.MicrosoftWord:
-                    case SenderType.MicrosoftOutlook:
+                    case SenderType.Word:
+                    case SenderType.Outlook:
                         _partHandler = new WordCxmlPartStore(this);
                         break;
-                    case SenderType.MicrosoftExcel:
+                    case SenderType.Excel:
                         _partHandler = new ExcelCxmlPartStore(this);
                         break;
-                    case SenderType.MicrosoftPowerpoint:
+                    case SenderType.PowerPoint:
                         _partHandler = new PowerPointCxmlPartStore(this);
                         break;
                     // Any other sender gets a no-op store: reads return empty objects and writes

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using JalneTro.Language;
 using JalneTro.Shared.Document;
 
 namespace JalneTro.DocumentEngine.Documents

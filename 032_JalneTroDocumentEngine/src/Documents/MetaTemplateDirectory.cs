@@ -8,7 +8,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using JalneTro.Shared.Helper;
-using JalneTro.Resource.Shared;
 using JalneTro.Shared.Enum;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -42,7 +41,7 @@ namespace JalneTro.DocumentEngine.Documents
 
             // Templates of each office package are registered only when the matching feature is
             // enabled; disabled packages' ids are then not found by Get.
-            if (FeaturesHelper.IsEnabled(Feature.WordPackage))
+            if (FeaturesHelper.IsEnabled(Feature.Word))
             {
                 _metaTemplates.Add(new Word.WordTemplate());
                 _metaTemplates.Add(new Word.WordVirtualTemplate());
@@ -53,7 +52,7 @@ namespace JalneTro.DocumentEngine.Documents
                 _metaTemplates.Add(new Word.WordLabelTemplate());
                 _metaTemplates.Add(new Word.WordCampaignTemplate());
             }
-            if (FeaturesHelper.IsEnabled(Feature.OutlookPackage))
+            if (FeaturesHelper.IsEnabled(Feature.Outlook))
             {
                 _metaTemplates.Add(new Outlook.OutlookCampaignTemplate());
                 _metaTemplates.Add(new Outlook.OutlookMessageTemplate());
@@ -61,11 +60,11 @@ namespace JalneTro.DocumentEngine.Documents
                 _metaTemplates.Add(new Outlook.OutlookDisclaimerTemplate());
                 _metaTemplates.Add(new Outlook.OutlookThemeTemplate());
             }
-            if (FeaturesHelper.IsEnabled(Feature.ExcelPackage))
+            if (FeaturesHelper.IsEnabled(Feature.Excel))
             {
                 _metaTemplates.Add(new Excel.ExcelTemplate());
             }
-            if (FeaturesHelper.IsEnabled(Feature.PowerPointPackage))
+            if (FeaturesHelper.IsEnabled(Feature.PowerPoint))
             {
                 _metaTemplates.Add(new PowerPoint.PowerPointTemplate());
             }
@@ -103,16 +102,16 @@ namespace JalneTro.DocumentEngine.Documents
 
             switch (sender)
             {
-                case SenderType.MicrosoftWord:
+                case SenderType.Word:
                     applicationId = MicrosoftWord.Application.Id;
                     break;
-                case SenderType.MicrosoftOutlook:
+                case SenderType.Outlook:
                     applicationId = MicrosoftOutlook.Application.Id;
                     break;
-                case SenderType.MicrosoftExcel:
+                case SenderType.Excel:
                     applicationId = MicrosoftExcel.Application.Id;
                     break;
-                case SenderType.MicrosoftPowerpoint:
+                case SenderType.PowerPoint:
                     applicationId = MicrosoftPowerPoint.Application.Id;
                     break;
                 // Unmapped senders map to the unknown application, which among the registered

@@ -1,6 +1,5 @@
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.Properties;
 using System;
 using System.ComponentModel.Composition;
 using System.Drawing;

@@ -42,7 +42,7 @@ namespace JalneTro.DocumentEngine.Documents
         }
 
         /// <summary>Returns the Sender Type of this Appliaction</summary>
-        public override SenderType SenderType => SenderType.MicrosoftOutlook;
+        public override SenderType SenderType => SenderType.Outlook;
     }
 
     /// <summary>Microsoft Word Application
@@ -63,7 +63,7 @@ namespace JalneTro.DocumentEngine.Documents
         }
 
         /// <summary>Returns the Sender Type of this Appliaction</summary>
-        public override SenderType SenderType => SenderType.MicrosoftWord;
+        public override SenderType SenderType => SenderType.Word;
     }
 
     /// <summary>Microsoft Office PowerPoint Application
@@ -84,7 +84,7 @@ namespace JalneTro.DocumentEngine.Documents
         }
 
         /// <summary>Returns the Sender Type of this Appliaction</summary>
-        public override SenderType SenderType => SenderType.MicrosoftPowerpoint;
+        public override SenderType SenderType => SenderType.PowerPoint;
     }
 
     /// <summary>Microsoft Excel Application
@@ -105,6 +105,6 @@ namespace JalneTro.DocumentEngine.Documents
         }
 
         /// <summary>Returns the Sender Type of this Appliaction</summary>
-        public override SenderType SenderType => SenderType.MicrosoftExcel;
+        public override SenderType SenderType => SenderType.Excel;
     }
 }

@@ -92,7 +92,7 @@ namespace JalneTro.DocumentEngine.Helpers
                             using (var wordDoc = WordprocessingDocument.Open(defaultxmldoc, false))
                             {
                                 flatOpcDoc = OpcHelper.OpcToFlatOpc(wordDoc.Package);
-                                result.SenderType = SenderType.WordProcessingTemplate;
+                                result.SenderType = SenderType.Word;
                             }
                             break;
 
@@ -100,7 +100,7 @@ namespace JalneTro.DocumentEngine.Helpers
                             using (var spreadDoc = SpreadsheetDocument.Open(defaultxmldoc, false))
                             {
                                 flatOpcDoc = OpcHelper.OpcToFlatOpc(spreadDoc.Package);
-                                result.SenderType = SenderType.SpreadsheetTemplate;
+                                result.SenderType = SenderType.Excel;
                             }
                             break;
 
@@ -108,7 +108,7 @@ namespace JalneTro.DocumentEngine.Helpers
                             using (var presDoc = PresentationDocument.Open(defaultxmldoc, false))
                             {
                                 flatOpcDoc = OpcHelper.OpcToFlatOpc(presDoc.Package);
-                                result.SenderType = SenderType.PresentationTemplate;
+                                result.SenderType = SenderType.PowerPoint;
                             }
                             break;
 

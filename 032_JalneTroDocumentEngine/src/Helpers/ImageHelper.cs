@@ -125,7 +125,7 @@ namespace JalneTro.DocumentEngine.Helpers
         t =>
         {
           var root = XDocument.Load(t.GetStream()).Root;
-          return root is { Name.NamespaceName: JalneTroDocumentPart.JalneTroDocumentPartNamespace1 };
+          return root is { Name.NamespaceName: JalneTroDocumentPart.Namespace };
         });
       var documentPart = customXmlPart == null ? null : XmlHelper.DeserializeNotStrict<JalneTroDocumentPart>(customXmlPart.GetStream());
       if (documentPart == null)

@@ -14,6 +14,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared;
 using JalneTro.Shared.Document;
@@ -50,7 +51,7 @@ namespace JalneTro.DocumentEngine.Helpers
         {
             var result = ExecutionResult.OK();
 
-            if ((arguments.Sender != SenderType.WordProcessing && arguments.Sender != SenderType.PrintComposer) ||
+            if ((arguments.Sender != SenderType.Word && arguments.Sender != SenderType.PrintComposer) ||
                 arguments.DocumentData == null)
             {
                 Trace.TraceInformation("Replacebookmarks: Nothing to do");
@@ -135,7 +136,7 @@ namespace JalneTro.DocumentEngine.Helpers
         public static void ReplaceBookmarks(TemplatePipeline.ContentContainer content, IDocumentFunctionArgs args,
             IDataRepositoryRegistration repository, ExecutionResult executionResult)
         {
-            if (args.Sender != SenderType.WordProcessing && args.Sender != SenderType.PrintComposer)
+            if (args.Sender != SenderType.Word && args.Sender != SenderType.PrintComposer)
             {
                 Trace.TraceInformation("Replacebookmarks: Nothing to do");
                 return;
@@ -632,7 +633,7 @@ namespace JalneTro.DocumentEngine.Helpers
                             if (snippet.Type?.ToLowerInvariant() == "html")
                             {
                                 isHtml = true;
-                                snippetType = SnippetType.OpenXML;
+                                snippetType = SnippetType.OpenXml;
                             }
                             else
                             {
@@ -643,7 +644,7 @@ namespace JalneTro.DocumentEngine.Helpers
 
                         // An inline OpenXML or HTML snippet uses snippet.Data directly instead of
                         // the encoded bytes, so the alt-chunk path below is skipped.
-                        if (snippetType == SnippetType.OpenXML)
+                        if (snippetType == SnippetType.OpenXml)
                         {
                             getEncoding = false;
                         }
@@ -658,7 +659,7 @@ namespace JalneTro.DocumentEngine.Helpers
 
                             break;
 
-                        case SnippetType.Rtf:
+                        case SnippetType.RichText:
 
                             var chunkId = $"AltChunkId{Guid.NewGuid().ToString().Replace("-", "")}";
                             var chunk = CreateChunk(mainElement, chunkId, AlternativeFormatImportPartType.Rtf);
@@ -697,7 +698,7 @@ namespace JalneTro.DocumentEngine.Helpers
                             replaced = true;
 
                             break;
-                        case SnippetType.OpenXML:
+                        case SnippetType.OpenXml:
 
                             if (getEncoding)
                             {

@@ -626,7 +626,7 @@ namespace JalneTro.DocumentEngine.Helpers
             content.SetCurrentTemplateData<WordProcessingDocContainer>(processingDocData);
         }
 
-        public static IMetaTemplate GetMetaTemplate(Guid metaTemplateId)
+        public static Documents.IMetaTemplate GetMetaTemplate(Guid metaTemplateId)
         {
             MetaTemplateDirectory templateDirectory = new MetaTemplateDirectory();
             return templateDirectory.Get(metaTemplateId);

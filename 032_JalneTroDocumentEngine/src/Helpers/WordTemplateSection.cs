@@ -11,7 +11,6 @@ using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.Helpers.Document;
 
 namespace JalneTro.DocumentEngine.Helpers
 {

@@ -24,7 +24,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         public override ExecutionResult Execute(CreationContext context, ContentContainer content)
         {
             // take the DOCX part as container for our part
-            var customXmlStore = content.GetCurrentTemplateData<ICustomXmlStore>(createIfNonExitent: true);
+            var customXmlStore = content.GetCurrentTemplateData<ICustomXmlStore>(throwOnConversionError: true);
 
             // When no store is available the step does nothing and still reports OK.
             if (customXmlStore != null)
@@ -41,8 +41,8 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                     // Design data mode is chosen only when the commands contain "DesignData";
                     // every other case binds at runtime.
                     part.BindingMode = documentFunctionArgs.Commands.Contains("DesignData")
-                    ? JalneTroDocumentModeEnum.DesignData
-                    : JalneTroDocumentModeEnum.Runtime;
+                    ? JalneTroDocumentModeEnum.EditTemplate
+                    : JalneTroDocumentModeEnum.NewDocument;
 
 
                     part.Name = documentFunctionArgs.FileName;

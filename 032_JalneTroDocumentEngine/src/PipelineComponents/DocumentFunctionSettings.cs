@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.Types;
 
 namespace JalneTro.DocumentEngine.PipelineComponents
 {

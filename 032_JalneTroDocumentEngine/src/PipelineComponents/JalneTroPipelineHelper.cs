@@ -3,6 +3,7 @@ using JalneTro.DocumentEngine.Documents.Outlook;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared;
 using JalneTro.Shared.Connect;
@@ -20,6 +21,8 @@ using System.Linq;
 using static JalneTro.DocumentEngine.Pipeline.TemplatePipeline.FluentExtensions;
 using IMetaTemplate = JalneTro.DocumentEngine.Pipeline.TemplatePipeline.IMetaTemplate;
 using DocumentFunction = JalneTro.DocumentEngine.Pipeline.TemplatePipeline.DocumentFunction;
+using Configuration = JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Configuration;
+using Profile = JalneTro.Shared.DocumentFunction.Profile;
 
 namespace JalneTro.DocumentEngine.PipelineComponents
 {
@@ -294,7 +297,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                 foreach (var subTemplate in template.TemplateRelations.Where(t => t.IsActive).OrderBy(t => t.Sort))
                 {
                     // A blank condition forces the None condition type, whatever type was stored.
-                    var conditionType = string.IsNullOrWhiteSpace(subTemplate.Condition) ? TemplateRelation.ConditionType_None : subTemplate.ConditionType;
+                    var conditionType = string.IsNullOrWhiteSpace(subTemplate.Condition) ? SubTemplateConditionType.None : subTemplate.ConditionType;
                     result.WithSubTemplates(new JalneTro.DocumentEngine.Pipeline.TemplatePipeline.SubTemplate(subTemplate.TargetTemplateId.ToString(), this.GetTemplate(TemplateIds.Published(subTemplate.TargetTemplateId), mode, pipelineVersion), subTemplate.Sort, subTemplate.RelationType, subTemplate.Condition, conditionType));
                 }
             }
@@ -502,12 +505,12 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                     //
                     // add new steps
                     //
-                    case MetaTemplate.OpenXmlWordTemplateType:
+                    case ContentTypes.WordTemplate:
                         if (initialData == null)
                         {
                             // With the design-data command, bookmarks are kept, and image binding
                             // below is given false.
-                            if (!commands.Any(x => x == JalneTroConnect.DesignData_Command))
+                            if (!commands.Any(x => x == DocumentFunctionCommands.DesignDataCommand))
                                 chain.Steps.Add(new LegacyReplaceBookmarksStep());
 
                             if (chain.SourceTemplate.MetaTemplate.Id == OutlookSignatureTemplate.ID.ToString())
@@ -515,7 +518,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                                 //with the time we move all steps to the new pipeline as this is a special case use evaluateproperty false here
                                 chain.Steps.Add(new LegacyImageBindingStep(false));
                             }
-                            else if (commands.Any(x => x == JalneTroConnect.DesignData_Command))
+                            else if (commands.Any(x => x == DocumentFunctionCommands.DesignDataCommand))
                             {
                                 chain.Steps.Add(new LegacyImageBindingStep(false));
                             }
@@ -530,10 +533,10 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                         }
 
                         break;
-                    case MetaTemplate.OpenXmlPowerPointTemplateType:
+                    case ContentTypes.PowerpointTemplate:
                         chain.Steps.Add(new LegacyPowerPointBinderStep());
                         break;
-                    case MetaTemplate.OpenXmlExcelTemplateType:
+                    case ContentTypes.ExcelTemplate:
                         chain.Steps.Add(new LegacyExcelBinderStep());
                         break;
                 }
@@ -602,17 +605,17 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             documentFunctionArgs.WindowHandle = hwnd;
             switch (contentType)
             {
-                case MetaTemplate.OpenXmlWordTemplateType:
-                    documentFunctionArgs.Sender = SenderType.Word_Toolbar;
+                case ContentTypes.WordTemplate:
+                    documentFunctionArgs.Sender = SenderType.Word;
                     break;
-                case MetaTemplate.OpenXmlExcelTemplateType:
-                    documentFunctionArgs.Sender = SenderType.Excel_Toolbar;
+                case ContentTypes.ExcelTemplate:
+                    documentFunctionArgs.Sender = SenderType.Excel;
                     break;
-                case MetaTemplate.OpenXmlPowerPointTemplateType:
-                    documentFunctionArgs.Sender = SenderType.Powerpoint_Toolbar;
+                case ContentTypes.PowerpointTemplate:
+                    documentFunctionArgs.Sender = SenderType.PowerPoint;
                     break;
                 default:
-                    documentFunctionArgs.Sender = SenderType.Undefined;
+                    documentFunctionArgs.Sender = SenderType.Unkown;
                     break;
             }
 
@@ -699,14 +702,14 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         private ITemplate LoadTemplateWithModeFallback(TemplateIds templateId, CreationMode mode)
         {
             var tpl = this.LoadTemplate(templateId, mode);
-            if (tpl == null && (mode.HasFlag(CreationMode.Default)) == false)
+            if (tpl == null && (mode.HasFlag(CreationMode.Published)) == false)
             {
                 if (templateId.InternalTemplateId == null)
                 {
                     templateId.InternalTemplateId = templateId.TemplateId;
                 }
                 
-                tpl = this.LoadTemplate(templateId, CreationMode.Default); //requested template is not available, fall back to the default mode.
+                tpl = this.LoadTemplate(templateId, CreationMode.Published); //requested template is not available, fall back to the default mode.
             }
 
             return tpl;
@@ -718,7 +721,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             var template = this.LoadTemplateWithModeFallback(templateId, mode);
             // Dependencies are walked in the mode of the template actually loaded, which can be
             // the Default fallback. A null template from both loads fails at IsPublished.
-            this.AddNodeToGraph(template, graph, template.IsPublished ? CreationMode.Published : CreationMode.Template, pipelineVersion);
+            this.AddNodeToGraph(template, graph, template.IsPublished ? CreationMode.Published : CreationMode.Draft, pipelineVersion);
             return graph;
         }
 

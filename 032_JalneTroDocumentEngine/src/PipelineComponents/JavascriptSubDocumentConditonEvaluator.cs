@@ -9,7 +9,6 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Scripting;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Enum;
-using JalneTro.Shared.Exceptions;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using System.Diagnostics;
 
@@ -24,7 +23,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
     {
         public Shared.NetStandard.Infrastructure.ExecutionResult<bool> Evaluate(CreationContext context, ContentContainer content, string condition)
         {
-            var documentPart = content.GetCurrentTemplateData<ICustomXmlStore>(createIfNonExitent: true).GetCustomXmlPart<JalneTroDocumentPart>();
+            var documentPart = content.GetCurrentTemplateData<ICustomXmlStore>(throwOnConversionError: true).GetCustomXmlPart<JalneTroDocumentPart>();
 
             // Sections must be built before getValue can look up nodes.
             documentPart.CreateSections();
@@ -44,8 +43,8 @@ namespace JalneTro.DocumentEngine.PipelineComponents
 
         public bool Supports(string conditionType)
         {
-            // Handles only conditions whose type text equals the Script enum name.
-            return conditionType == TemplateRelationConditionTypeEnum.Script.ToString();
+            // Handles only conditions whose type text equals the Javascript enum name.
+            return conditionType == TemplateRelationConditionTypeEnum.Javascript.ToString();
         }
     }
 

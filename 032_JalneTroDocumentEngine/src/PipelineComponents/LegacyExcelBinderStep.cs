@@ -5,7 +5,6 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.Exceptions;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.Shared.Repository;
 
@@ -23,16 +22,16 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         {
             ExecutionResult executionResult = ExecutionResult.OK();
 
-            var customXmlPart = content.GetCurrentTemplateData<ICustomXmlStore>(createIfNonExitent: true).GetCustomXmlPart<JalneTroDocumentPart>();
+            var customXmlPart = content.GetCurrentTemplateData<ICustomXmlStore>(throwOnConversionError: true).GetCustomXmlPart<JalneTroDocumentPart>();
 
             //Only runtime mode
-            if (customXmlPart.BindingMode == JalneTroDocumentModeEnum.Runtime)
+            if (customXmlPart.BindingMode == JalneTroDocumentModeEnum.NewDocument)
             { 
                 Documents.IWantToBindExistingCustomXml _binder = new Documents.Excel.ExcelBinder();
 
                 // Messages from the binder are merged into this step's result before the bound
                 // bytes are taken.
-                var boundTemplate = executionResult.MergeAndReturnValue<byte[]>(_binder.BindToBindingMarkup(content.GetCurrentTemplateData<byte[]>(createIfNonExitent: true)), string.Empty);
+                var boundTemplate = executionResult.MergeAndReturnValue<byte[]>(_binder.BindToBindingMarkup(content.GetCurrentTemplateData<byte[]>(throwOnConversionError: true)), string.Empty);
 
                 // Replaces the current template bytes so later steps work on the bound version.
                 content.SetCurrentTemplateData(boundTemplate, null);

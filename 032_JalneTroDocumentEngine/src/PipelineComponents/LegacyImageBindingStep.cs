@@ -1,7 +1,6 @@
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
-using JalneTro.Shared.Exceptions;
 using JalneTro.Shared.NetStandard.Infrastructure;
 
 namespace JalneTro.DocumentEngine.PipelineComponents

@@ -21,7 +21,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             var documentPart = customXmlStore.GetCustomXmlPart<JalneTroDocumentPart>();
             // Only templates whose stored document part is in binding-markup mode are bound here;
             // every other mode leaves the content untouched and the step reports OK.
-            var legacyBindingModeDetected = documentPart.BindingMode == JalneTroDocumentModeEnum.BindingMarkup;
+            var legacyBindingModeDetected = documentPart.BindingMode == JalneTroDocumentModeEnum.NewDocument;
 
             if (legacyBindingModeDetected)
             {

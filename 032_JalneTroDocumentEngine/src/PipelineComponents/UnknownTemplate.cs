@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JalneTro.Shared.Document.Configuration.Component;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Repository;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using JalneTro.Shared.Helper;
+using JalneTro.Shared.NetStandard.Collections.Extensions;
 
 namespace JalneTro.Server.CoreDocumentFunctions.Forms.Validation
 {

@@ -23,7 +23,7 @@ namespace JalneTro.Server.DocumentParameter.CustomXmlHandling
 		static DocumentParameterConverter()
 		{
 			Transformer = new XslCompiledTransform();
-			Transformer.Load(typeof(JalneTroDocParamToCustomXmlPart));
+			Transformer.Load(System.Xml.XmlReader.Create(typeof(DocumentParameterConverter).Assembly.GetManifestResourceStream("JalneTro.Server.DocumentParameter.CustomXmlHandling.JalneTroDocParamToCustomXmlPart.xsl")));
 		}
 
 		/// <summary>

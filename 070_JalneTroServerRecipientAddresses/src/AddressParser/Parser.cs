@@ -235,11 +235,11 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser
                     ShortCode = address.Country.Field1.TwoLetterISORegionName
                 };
                 // For these regions the localized display name replaces the English name.
-                if (address.Country.Field1.TwoLetterISORegionName == "de" ||
-                    address.Country.Field1.TwoLetterISORegionName == "at" ||
-                    address.Country.Field1.TwoLetterISORegionName == "ch" ||
-                    address.Country.Field1.TwoLetterISORegionName == "fr" ||
-                    address.Country.Field1.TwoLetterISORegionName == "it")
+                if (address.Country.Field1.TwoLetterISORegionName.ToLowerInvariant() == "de" ||
+                    address.Country.Field1.TwoLetterISORegionName.ToLowerInvariant() == "at" ||
+                    address.Country.Field1.TwoLetterISORegionName.ToLowerInvariant() == "ch" ||
+                    address.Country.Field1.TwoLetterISORegionName.ToLowerInvariant() == "fr" ||
+                    address.Country.Field1.TwoLetterISORegionName.ToLowerInvariant() == "it")
                 {
                     contactAddress.Country.Name = address.Country.Field1.DisplayName;
                 }

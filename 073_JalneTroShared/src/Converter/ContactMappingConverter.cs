@@ -22,7 +22,7 @@ namespace JalneTro.Shared.Converter
         static ContactMappingConverter()
         {
             Transformer = new XslCompiledTransform();
-            Transformer.Load(typeof(global::ContactMappingConverter));
+            Transformer.SafeLoadWithEmbeddedImportFiles(System.Xml.XmlReader.Create(typeof(ContactMappingConverter).Assembly.GetManifestResourceStream("JalneTro.Shared.Converter.ContactMappingConverter.xsl")));
         }
 
         public static ContactList Convert(XDocument input, XElement mapping, Dictionary<string, object> parameters = null)
@@ -38,6 +38,7 @@ namespace JalneTro.Shared.Converter
                 input.Root.Add(mapping);
 
                 var arguments = new XsltArgumentList();
+                arguments.AddExtensionObject("urn:JalneTro.ScriptFunctions", new System.Xml.Xsl.CompiledQuery.Script1());
                 parameters?.ToList().ForEach(x => arguments.AddParam(x.Key, string.Empty, x.Value));
 
                 var enhancedListBuilder = new StringWriter();

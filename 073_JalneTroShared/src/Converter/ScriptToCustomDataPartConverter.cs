@@ -29,7 +29,7 @@ namespace JalneTro.Shared.Converter
         {
             Transformer = new XslCompiledTransform();
             // Loaded once in the static constructor and reused for every conversion.
-            Transformer.Load(typeof(ScriptToCustomDataPart));
+            Transformer.SafeLoadWithEmbeddedImportFiles(XmlReader.Create(typeof(ScriptToCustomDataPartConverter).Assembly.GetManifestResourceStream("JalneTro.Shared.Converter.ScriptToCustomDataPart.xsl")));
         }
 
         #endregion Constructor and Destructor
@@ -46,6 +46,7 @@ namespace JalneTro.Shared.Converter
             try
             {
                 var xslArg = new XsltArgumentList();
+                xslArg.AddExtensionObject("urn:JalneTro.ScriptFunctions", new System.Xml.Xsl.CompiledQuery.Script1());
                 if (parameters != null)
                 {
                     parameters.ToList().ForEach(x => xslArg.AddParam(x.Key, string.Empty, x.Value));

@@ -1,15 +1,11 @@
 using JalneTro.DocumentEngine.PipelineComponents;
-using JalneTro.DocumentEngine.Pipeline.DocumentFunction;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
-using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Wizard;
-using JalneTro.DocumentEngine.Templates.ValueObjects;
-using JalneTro.Shared.Metadata;
 using JalneTro.Shared.Connect;
 using JalneTro.Shared.Connect.Wizard;
 using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.PortableData;
+using Profile = JalneTro.Shared.DocumentFunction.Profile;
 
 using System;
 using System.Collections.Generic;
@@ -32,9 +28,7 @@ namespace JalneTro.DocumentEngine.Connect.Wizard
 			result.MetaTemplateId = tree.Root.MetaTemplateId;
 			//Only create steps - do no actual processing
 			CreationChain chain = pipeline.CreateChain(tree, profile, docLcid, uiLcid,
-				keyContainer: null, fixedTypFallback: true,
-				pipelineVersion: pipelineVersion, in_isFinalPlatform: false,
-				in_createDocumentFunctionModules: true, in_includeStepsForEveryHiddenDocumentFunction: true);
+				initialData: null, pipelineVersion: pipelineVersion);
 
 			List<ConnectWizardError> errorCollector = new List<ConnectWizardError>();
 			foreach (var directDocumentFunction in chain.Steps.OfType<DocumentFunctionStep>())

@@ -390,7 +390,7 @@ namespace JalneTro.DocumentEngine.Documents.Excel
 
                 var relevantVmlShapeSearchResult =
                     vmlDrawingAsXmlBeforeChange.XPathSelectElement(
-                        ".//v:shape[id='" + shapeId + "']",
+                        ".//v:shape[@id='" + shapeId + "']",
                         nsManager);
 
                 if (relevantVmlShapeSearchResult == null)

@@ -3,13 +3,13 @@ using System.ComponentModel.Composition;
 using System.Drawing;
 using JalneTro.DocumentEngine.Helper;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
-using JalneTro.Shared.Document.FieldProcessor;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
 namespace JalneTro.DocumentEngine.Documents.Excel
 {
     //Used for MEF
     [Export(typeof (IMetaTemplate))]
-    public class ExcelTemplate : BaseMetaTemplate, IMetaTemplate
+    public class ExcelTemplate : BaseMetaTemplate, Pipeline.TemplatePipeline.IMetaTemplate
     {
         /// <summary>
         /// Found through the MEF export of IMetaTemplate. Its explicit string Id is this GUID in
@@ -32,7 +32,7 @@ namespace JalneTro.DocumentEngine.Documents.Excel
 
         public override string ContentType => "Excel Template";
 
-        string IMetaTemplate.Id => Id.ToString();
+        string Pipeline.TemplatePipeline.IMetaTemplate.Id => Id.ToString();
 
         /// <summary>
         /// No icon for any size.
@@ -45,7 +45,7 @@ namespace JalneTro.DocumentEngine.Documents.Excel
         /// <summary>
         /// Always throws NotSupportedException, so Excel templates take no sub-templates.
         /// </summary>
-        public override void MergeSubTemplate(TemplatePipeline.CreationContext context, TemplatePipeline.ContentContainer target, System.Collections.Generic.List<(string insertBookmarkName, int position, TemplatePipeline.ContentContainer subTemplateContent)> subContents)
+        public override void MergeSubTemplate(TemplatePipeline.CreationContext context, TemplatePipeline.ContentContainer target, System.Collections.Generic.List<(string, int, TemplatePipeline.ContentContainer)> subContents)
         {
             throw new NotSupportedException("Excel cannot merge subdocuments");
         }

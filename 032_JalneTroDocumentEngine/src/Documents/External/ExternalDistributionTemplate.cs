@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.Drawing;
 using JalneTro.DocumentEngine.Helper;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
 namespace JalneTro.DocumentEngine.Documents.External
 {
@@ -10,7 +11,7 @@ namespace JalneTro.DocumentEngine.Documents.External
     /// Also implements IMetaTemplate directly, so the explicit string Id below can be supplied.
     /// </summary>
     [Export(typeof (IMetaTemplate))]
-    public class ExternalDistributionTemplate : BaseMetaTemplate, IMetaTemplate
+    public class ExternalDistributionTemplate : BaseMetaTemplate, Pipeline.TemplatePipeline.IMetaTemplate
     {
         /// <summary>
         /// A package that is not ready for post processing.
@@ -73,7 +74,7 @@ namespace JalneTro.DocumentEngine.Documents.External
         /// <summary>
         /// The GUID in default format, in lower case: "2823f831-d57b-4271-87b7-e1ac0b80026c".
         /// </summary>
-        string IMetaTemplate.Id => Id.ToString();
+        string Pipeline.TemplatePipeline.IMetaTemplate.Id => Id.ToString();
 
         #endregion
     }

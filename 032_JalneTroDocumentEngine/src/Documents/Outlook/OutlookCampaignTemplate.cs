@@ -2,7 +2,6 @@ using System;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
-using JalneTro.DocumentEngine.Documents.OpenXml;
 using System.ComponentModel.Composition;
 using System.Drawing;
 
@@ -31,7 +30,7 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
 
         public override string Name
         {
-            get { return Documents.Resource.OutlookCampaignTemplateTitle; }
+            get { return Resource.OutlookCampaignTemplateTitle; }
         }
 
         public override IApplication Application
@@ -72,12 +71,12 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
             switch (dimension)
             {
                 case 16:
-                    return JalneTro.DocumentEngine.Documents.Resource.CampaignTemplateMarker16;
+                    return JalneTro.DocumentEngine.Resource.CampaignTemplateMarker16;
                 case 32:
-                    return JalneTro.DocumentEngine.Documents.Resource.CampaignTemplateMarker32;
+                    return JalneTro.DocumentEngine.Resource.CampaignTemplateMarker32;
                 case 64:
                 default:
-                    return JalneTro.DocumentEngine.Documents.Resource.CampaignTemplateMarker64;
+                    return JalneTro.DocumentEngine.Resource.CampaignTemplateMarker64;
             }
         }
 

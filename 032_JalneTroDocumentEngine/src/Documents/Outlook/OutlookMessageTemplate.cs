@@ -2,7 +2,6 @@ using System;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml; 
-using JalneTro.DocumentEngine.Documents.OpenXml;
 using System.ComponentModel.Composition;
 using System.Drawing;
 using JalneTro.DocumentEngine.Documents.MetaTemplateConfiguration;

@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.Drawing;
 using JalneTro.DocumentEngine.Helper;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
 namespace JalneTro.DocumentEngine.Documents.Outlook
 {

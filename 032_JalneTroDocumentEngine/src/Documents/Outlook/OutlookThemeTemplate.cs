@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using JalneTro.DocumentEngine.Helper;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
 namespace JalneTro.DocumentEngine.Documents.Outlook
 {

@@ -71,7 +71,7 @@ namespace JalneTro.DocumentEngine.Documents.PowerPoint
 				if (existingCxmlPart == null)
 				{
 					existingCxmlPart =
-						myDoc.PresentationPart.AddCustomXmlPart(CustomXmlPartType.Custom);
+						myDoc.PresentationPart.AddCustomXmlPart(CustomXmlPartType.CustomXml);
 				}
 
 				stream.Seek(0, SeekOrigin.Begin);

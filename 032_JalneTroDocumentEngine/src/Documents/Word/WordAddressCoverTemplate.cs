@@ -13,7 +13,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
     using System.Xml.Serialization;
     using Drawing = System.Drawing.Image;
     using JalneTro.Shared.Helper;
-    using Resource = JalneTro.DocumentEngine.Properties.Resources;
+    using Resource = JalneTro.DocumentEngine.Resource;
 
 
     #region WordAddressCoverTemplate

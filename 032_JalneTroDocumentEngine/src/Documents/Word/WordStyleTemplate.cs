@@ -12,7 +12,7 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 namespace JalneTro.DocumentEngine.Documents.Word
 {
 	[Export(typeof(IMetaTemplate))]
-	public class WordStyleTemplate : BaseMetaTemplate, IMetaTemplate
+	public class WordStyleTemplate : BaseMetaTemplate, Pipeline.TemplatePipeline.IMetaTemplate
 	{
 		// Do not change this id after publication, since it is a relation to the define document 
 		public static readonly Guid ID = new Guid("CD657936-612B-4C0B-96B6-F61894F6E3D3");
@@ -73,7 +73,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 			}
 		}
 		
-		string IMetaTemplate.Id => Id.ToString();
+		string Pipeline.TemplatePipeline.IMetaTemplate.Id => Id.ToString();
 		public override string ContentType => "Word Template";
 		public override byte[] GetEmptyTemplate() => Resource.NormalStyle;
 
@@ -114,7 +114,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 		}
 
 		// This meta template does not support subtemplate merging
-		public override void MergeSubTemplate(CreationContext context, ContentContainer target, System.Collections.Generic.List<(string range, int index, ContentContainer subTemplate)> subContents)
+		public override void MergeSubTemplate(CreationContext context, ContentContainer target, System.Collections.Generic.List<(string, int, ContentContainer)> subContents)
 		{
 			// Callers must check the sub-template capability before calling; this type always
 			// throws here.

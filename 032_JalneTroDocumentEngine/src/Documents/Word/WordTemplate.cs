@@ -10,7 +10,7 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 namespace JalneTro.DocumentEngine.Documents.Word
 {
 	[Export(typeof(IMetaTemplate))]
-	public class WordTemplate : BaseMetaTemplate, IMetaTemplate
+	public class WordTemplate : BaseMetaTemplate, Pipeline.TemplatePipeline.IMetaTemplate
 	{
 		// Do not change this id after publication, since it is a relation to the define document 
 		public static readonly Guid ID = new Guid("275AF32E-BC40-45C2-85B7-AFB1C0382653");
@@ -59,14 +59,14 @@ namespace JalneTro.DocumentEngine.Documents.Word
 			content.SetCurrentTemplateData(mergeSource.GetCurrentTemplateData<byte[]>());
 		}
 		// Defines how a sub template can be merged
-		public override void MergeSubTemplate(CreationContext context, ContentContainer target, System.Collections.Generic.List<(string range, int index, ContentContainer subTemplate)> subContents)
+		public override void MergeSubTemplate(CreationContext context, ContentContainer target, System.Collections.Generic.List<(string, int, ContentContainer)> subContents)
 		{
 			// Sub-templates are inserted by the shared merger, using the range and index given
 			// with each entry.
 			SubTemplateMerger.Merge(context, target, subContents);
 		}
 
-		string IMetaTemplate.Id => Id.ToString();
+		string Pipeline.TemplatePipeline.IMetaTemplate.Id => Id.ToString();
 		
 	}
 }

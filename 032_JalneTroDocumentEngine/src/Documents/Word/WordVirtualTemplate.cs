@@ -13,7 +13,7 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 namespace JalneTro.DocumentEngine.Documents.Word
 {
 	[Export(typeof(IMetaTemplate))]
-	public class WordVirtualTemplate : BaseMetaTemplate, IMetaTemplate
+	public class WordVirtualTemplate : BaseMetaTemplate, Pipeline.TemplatePipeline.IMetaTemplate
 	{
 		// Do not change this id after publication, since it is a relation to the define document 
 		public static readonly Guid ID = new Guid("0A3AC64D-EC36-4BCD-B057-41379A502FED");
@@ -51,13 +51,13 @@ namespace JalneTro.DocumentEngine.Documents.Word
 		public override void Combine(CreationContext context, ContentContainer content, ContentContainer mergeSource)
 		{
 		}
-		public override void MergeSubTemplate(CreationContext context, ContentContainer target, System.Collections.Generic.List<(string range, int index, ContentContainer subTemplate)> subContents)
+		public override void MergeSubTemplate(CreationContext context, ContentContainer target, System.Collections.Generic.List<(string, int, ContentContainer)> subContents)
 		{
 			SubTemplateMerger.Merge(context, target, subContents);
 		}
 		public override string ContentType => "Word Template";
 
-		string IMetaTemplate.Id => Id.ToString();
+		string Pipeline.TemplatePipeline.IMetaTemplate.Id => Id.ToString();
 	}
 
 	public static class WordDocumentExtensions
@@ -136,7 +136,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 			{
 				// A new custom part is created only when no part with the namespace exists yet,
 				// which keeps one part per namespace.
-				existingCxmlPart = wp.MainDocumentPart.AddCustomXmlPart(CustomXmlPartType.Custom);
+				existingCxmlPart = wp.MainDocumentPart.AddCustomXmlPart(CustomXmlPartType.CustomXml);
 			}
 
 			// Rewind, since a freshly written stream sits at its end and FeedData would copy
@@ -160,7 +160,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
 			}
 		}
 
-		public static JalneTro.Shared.NetStandard.Infrastructure.ExecutionResult UpdateAllContentsIncludingXmlAltChunks(MainDocumentPart mainDocPart, Action<BodyRootWrapper> actionToPerform)
+		public static JalneTro.Shared.NetStandard.Infrastructure.ExecutionResult UpdateAllContentsIncludingXmlAltChunks(this MainDocumentPart mainDocPart, Action<BodyRootWrapper> actionToPerform)
 		{
 			// Body, headers and footers are handled first, then XML alt chunks; only the alt chunk
 			// step reports warnings.

@@ -5,6 +5,7 @@ using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Helper;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
