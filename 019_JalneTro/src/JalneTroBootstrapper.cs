@@ -1030,12 +1030,12 @@ namespace JalneTro
 
             var addInInfos = new[]
             {
-                (Feature: Feature.WordEnabled, ProgId: "JalneTro.Word.Addin", Label: Resources.NotifyIconAddInsWord),
-                (Feature: Feature.OutlookEnabled, ProgId: "JalneTro.Outlook.Addin", Label: Resources.NotifyIconAddInsOutlook),
-                (Feature: Feature.ExcelEnabled, ProgId: "JalneTro.Excel.Addin", Label: Resources.NotifyIconAddInsExcel),
-                (Feature: Feature.PowerPointEnabled, ProgId: "JalneTro.PowerPoint.Addin", Label: Resources.NotifyIconAddInsPowerPoint),
-                (Feature: Feature.WordRegulationsEnabled, ProgId: "JalneTro.Word.Regulations.Addin", Label: Resources.NotifyIconAddInsBooklet),
-                (Feature: Feature.WordLawEnabled, ProgId: "JalneTro.Word.OfferOfEvidence.Addin", Label: Resources.NotifyIconAddInsLaw)
+                (Feature: Feature.Word, ProgId: "JalneTro.Word.Addin", Label: Resources.NotifyIconAddInsWord),
+                (Feature: Feature.Outlook, ProgId: "JalneTro.Outlook.Addin", Label: Resources.NotifyIconAddInsOutlook),
+                (Feature: Feature.Excel, ProgId: "JalneTro.Excel.Addin", Label: Resources.NotifyIconAddInsExcel),
+                (Feature: Feature.PowerPoint, ProgId: "JalneTro.PowerPoint.Addin", Label: Resources.NotifyIconAddInsPowerPoint),
+                (Feature: Feature.Booklet, ProgId: "JalneTro.Word.Regulations.Addin", Label: Resources.NotifyIconAddInsBooklet),
+                (Feature: Feature.Law, ProgId: "JalneTro.Word.OfferOfEvidence.Addin", Label: Resources.NotifyIconAddInsLaw)
             };
             var menuItemsWithProgIds = addInInfos
                 .Select(addInInfo =>

@@ -71,7 +71,7 @@ namespace JalneTro.AddIn.PowerPoint
 		/// </summary>
 		protected override void OnInitializationComplete()
 		{
-			if (FeaturesHelper.IsEnabled(Feature.PowerPointAddIn))
+			if (FeaturesHelper.IsEnabled(Feature.PowerPoint))
 			{
 				if (!IsRunningInOleMode)
 				{
@@ -116,7 +116,7 @@ namespace JalneTro.AddIn.PowerPoint
 
 		protected override string GetRibbonXml(string ribbonId)
 		{
-			if (FeaturesHelper.IsEnabled(Feature.PowerPointAddIn) && PowerPointApplication != null)
+			if (FeaturesHelper.IsEnabled(Feature.PowerPoint) && PowerPointApplication != null)
 			{
 				// Major version 12 and 14 get their own ribbon XML; every other version, including
 				// unknown ones, falls back to the 2013 layout.

@@ -90,7 +90,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
 		/// </summary>
 		protected override void OnInitializationComplete()
 		{
-			if (FeaturesHelper.IsEnabled(Feature.OOLaw) == false)
+			if (FeaturesHelper.IsEnabled(Feature.Law) == false)
 			{
 				return;
 			}
@@ -193,7 +193,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
 
 		protected override string GetRibbonXml(string ribbonId)
 		{
-			if (FeaturesHelper.IsEnabled(Feature.OOLaw))
+			if (FeaturesHelper.IsEnabled(Feature.Law))
 			{
 				// Word can ask for the ribbon before the application object is available.
 				// Returning null shows no ribbon.
@@ -220,7 +220,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
 
 		protected override bool OnUnhandledException(Exception ex)
 		{
-			if (FeaturesHelper.IsEnabled(Feature.OOLaw))
+			if (FeaturesHelper.IsEnabled(Feature.Law))
 			{
 				// Ok, shit happend:
 				// We might had an opened WaitCursor that is caused by this:

@@ -132,7 +132,7 @@ namespace JalneTro.Server.ExtendedBinding
 			var xDoc = result.MergeAndReturnValue(CreateXDocument(configuration, false), string.Empty);
 			// A configuration that does not parse leaves the document untouched. Any problems have
 			// already been merged into the result.
-			if (xDoc == null)
+			if (xDoc?.Root == null)
 			{
 				return result;
 			}

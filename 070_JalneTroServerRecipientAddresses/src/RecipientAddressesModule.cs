@@ -42,7 +42,7 @@ namespace JalneTro.Server.RecipientAddresses
     /// </summary>
     [ModuleExport("Server.RecipientAddresses", typeof(IServerFunctionModule))]
     [Export(typeof(IServerFunctionModule))]
-    public class RecipientAddressesModule : BaseRecipientDocumentFunctionModule
+    public class RecipientAddressesModule : BaseRecipientDocumentFunctionModule, IServerFunctionModule
     {
         /// <summary>
         ///     The module name

@@ -192,13 +192,13 @@ namespace JalneTro.Ribbon
             }
         }
 
-        public static bool WordTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.TemplateWord);
+        public static bool WordTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.Word);
 
-        public static bool ExcelTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.TemplateExcel);
+        public static bool ExcelTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.Excel);
 
-        public static bool OutlookTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.TemplateOutlook);
+        public static bool OutlookTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.Outlook);
 
-        public static bool PowerpointTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.TemplatePowerpoint);
+        public static bool PowerpointTemplatesEnabled => FeaturesHelper.IsEnabled(Feature.PowerPoint);
 
         public bool AdministrationViewEnabled
         {

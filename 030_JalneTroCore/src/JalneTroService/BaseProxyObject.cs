@@ -39,6 +39,7 @@ namespace JalneTro.Core.JalneTroService
         /// Keeps unknown data contract members through a round trip. MessagePack does not carry it.
         /// </summary>
         [IgnoreDataMember]
+        [System.Xml.Serialization.XmlIgnore]
         public ExtensionDataObject ExtensionData
         {
             get { return _extensionData; }

@@ -68,7 +68,7 @@ namespace JalneTro.Core.JalneTroService
         [System.ServiceModel.FaultContractAttribute(typeof(NotAuthenticatedFault), Action="NotAuthenticatedFault", Name="NotAuthenticatedFault", Namespace="")]
         [System.ServiceModel.FaultContractAttribute(typeof(NoTenantConfiguredForUserFault), Action="NoTenantConfiguredForUserFault", Name="NoTenantConfiguredForUserFault", Namespace="")]
         [System.ServiceModel.FaultContractAttribute(typeof(UnknownAudienceFault), Action="UnknownAudienceFault", Name="UnknownAudienceFault", Namespace="")]
-        RemoteFileInfo DownloadDocumentFunction(DownloadRequest request);
+        JalneTro.Shared.DocumentFunction.RemoteFileInfo DownloadDocumentFunction(JalneTro.Shared.DocumentFunction.DownloadRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://www.jalnetro.com/rp/v1/ISettingWebService/GetFieldDefinitionChanges", ReplyAction="http://www.jalnetro.com/rp/v1/ISettingWebService/GetFieldDefinitionChangesResponse" +
             "")]

@@ -65,14 +65,14 @@ namespace JalneTro.Core.JalneTroService
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        JalneTro.Core.JalneTroService.RemoteFileInfo JalneTro.Core.JalneTroService.ISettingWebService.DownloadDocumentFunction(JalneTro.Core.JalneTroService.DownloadRequest request) {
+        JalneTro.Shared.DocumentFunction.RemoteFileInfo JalneTro.Core.JalneTroService.ISettingWebService.DownloadDocumentFunction(JalneTro.Shared.DocumentFunction.DownloadRequest request) {
             return base.Channel.DownloadDocumentFunction(request);
         }
         
         public string DownloadDocumentFunction(System.Guid DocumentFunctionId, out long Length, out System.IO.Stream FileByteStream) {
-            JalneTro.Core.JalneTroService.DownloadRequest inValue = new JalneTro.Core.JalneTroService.DownloadRequest();
+            JalneTro.Shared.DocumentFunction.DownloadRequest inValue = new JalneTro.Shared.DocumentFunction.DownloadRequest();
             inValue.DocumentFunctionId = DocumentFunctionId;
-            JalneTro.Core.JalneTroService.RemoteFileInfo retVal = ((JalneTro.Core.JalneTroService.ISettingWebService)(this)).DownloadDocumentFunction(inValue);
+            JalneTro.Shared.DocumentFunction.RemoteFileInfo retVal = ((JalneTro.Core.JalneTroService.ISettingWebService)(this)).DownloadDocumentFunction(inValue);
             Length = retVal.Length;
             FileByteStream = retVal.FileByteStream;
             return retVal.FileName;

@@ -305,7 +305,7 @@ namespace JalneTro.Core.JalneTroService
 
         public bool IsDefaultEmailProfile()
         {
-            return (Defaults & (int)ProfileDefault.Email) > 0;
+            return (Defaults & (int)ProfileDefault.Outlook) > 0;
         }
 
         public bool IsDefault(ProfileDefault profileDefault)

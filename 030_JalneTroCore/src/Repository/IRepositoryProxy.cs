@@ -16,6 +16,8 @@ using JalneTro.Shared.Enum;
 using JalneTro.Shared.Exceptions;
 using JalneTro.Shared.Extensions;
 using JalneTro.Shared.Repository;
+using Profile = JalneTro.Core.JalneTroService.Profile;
+using Snippet = JalneTro.Core.JalneTroService.Snippet;
 
 namespace JalneTro.Core.Repository
 {
@@ -282,7 +284,7 @@ namespace JalneTro.Core.Repository
         /// <summary>
         /// Writes an Entry to the LogEntry-Database Table
         /// </summary>
-        void WriteLogEntry(LogActionType action, LogObjectType objectType = LogObjectType.Undefined, Guid objectId = new Guid(), String objectName = null, string message = null);
+        void WriteLogEntry(LogActionType action, LogObjectType objectType = LogObjectType.Unknown, Guid objectId = new Guid(), String objectName = null, string message = null);
 
         TagItem GetTag(Guid id);
         void DeleteTag(Guid id);

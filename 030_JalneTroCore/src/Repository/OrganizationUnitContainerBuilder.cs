@@ -146,7 +146,7 @@ namespace JalneTro.Core.Repository
 
         private static IEnumerable<Field> GetDefaultFields(FieldData data, DateTime validFrom)
         {
-            var defaultFields = data.Fields.Get("OwnerId", Guid.Empty).MapManyFrom<Field>().ToList();
+            var defaultFields = ObjectMapper.MapManyFrom(data.Fields.Get("OwnerId", Guid.Empty)).ToList();
             defaultFields.ForEach(x => x.ValidFrom = validFrom);
             Field.InjectFieldDefinitionData(defaultFields, data.FieldDefinitions);
             return defaultFields;
@@ -514,8 +514,8 @@ namespace JalneTro.Core.Repository
 
                 // Wird vererbt? --> Trotzdem neu anlegen
                 field.Field.Command = field.Field.Inherited
-                    ? SyncCommandEnum.Create
-                    : SyncCommandEnum.Update;
+                    ? SyncCommandEnum.Save
+                    : SyncCommandEnum.Save;
             }
             
             // The new date is appended without a duplicate check.
@@ -534,7 +534,7 @@ namespace JalneTro.Core.Repository
                 if (field.Field.Inherited) continue;
 
                 field.Field.ValidFrom = newValidFromDate;
-                field.Field.Command = SyncCommandEnum.Update;
+                field.Field.Command = SyncCommandEnum.Save;
             }
         }
     }

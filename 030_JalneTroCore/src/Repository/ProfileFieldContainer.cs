@@ -22,7 +22,7 @@ namespace JalneTro.Core.Repository
             {
                 // Picks the first field whose ImageType is Picture; returns null when there is no
                 // such field or it has no blob.
-                var fieldContainer = Fields.FirstOrDefault(x => x.Field.ImageType == ImageTypeEnum.Picture);
+                var fieldContainer = Fields.FirstOrDefault(x => x.Field.ImageType == ImageTypeEnum.ProfileImage);
                 return fieldContainer?.Blob?.GetImage();
             }
         }

@@ -211,7 +211,7 @@ namespace JalneTro.Core.Repository
                                       // the profile's own fields are marked for creation.
                                       if (!x.Field.Inherited)
                                       {
-                                          x.Field.Command = SyncCommandEnum.Create;
+                                          x.Field.Command = SyncCommandEnum.Save;
                                       }
                                   });
 
@@ -222,7 +222,7 @@ namespace JalneTro.Core.Repository
 
             if (result.Profile.IsDefaultEmailProfile())
             {
-                result.Profile.UnsetDefault(ProfileDefault.IsEMailDefault);
+                result.Profile.UnsetDefault(ProfileDefault.Outlook);
             }
 
             // The copy has no shares and only one signer, the new profile itself with priority 0.
@@ -370,7 +370,7 @@ namespace JalneTro.Core.Repository
         /// </summary>
         private static readonly HashSet<FieldPartOfEnum> s_fieldsToInclude = new HashSet<FieldPartOfEnum>
         {
-            FieldPartOfEnum.Organization,
+            FieldPartOfEnum.OrganizationUnit,
             FieldPartOfEnum.Profile
         };
 

@@ -37,7 +37,7 @@ namespace JalneTro.Core.Repository
         /// <param name="logWarningIfSyncIsRejected">Whether the attempt to start a sync should be logged as a warning if it was rejected becasue a sync is already going on.</param>
         /// <param name="isInitialSync">Whether it is the very first sync on the client immediately after program start.</param>
         /// <returns>Whether the syncing process could be started (will be refused if there already is an ongoing sync process).</returns>
-        public bool TrySync(bool logWarningIfSyncIsRejected = false, bool isInitialSync = false)
+        public bool TrySync(bool logWarningIfSyncIsRejected = true, bool isInitialSync = false)
         {
             // TrySync also runs from the ticket task, so the check must hold against concurrent
             // callers.

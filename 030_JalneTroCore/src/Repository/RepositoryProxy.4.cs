@@ -69,7 +69,7 @@ namespace JalneTro.Core.Repository
                         // get self and all subitems
                         var subGroupIDs =
                             new[] {groupToDelete}.SelectManyRecursive(
-                                    snippetGroup => ownSnippetRepository.GetSubGroups(snippetGroup.Id), false, true)
+                                    snippetGroup => ownSnippetRepository.GetSubGroups(snippetGroup.Id))
                                 .Select(g => g.Id).ToArray();
 
                         // All ids are collected before anything is deleted, because the lookups
@@ -154,7 +154,7 @@ namespace JalneTro.Core.Repository
         /// <param name="objectId">The affected object id.</param>
         /// <param name="objectName">Name of the affected object.</param>
         /// <param name="message">The message.</param>
-        public void WriteLogEntry(LogActionType action, LogObjectType objectType = LogObjectType.NoObject,
+        public void WriteLogEntry(LogActionType action, LogObjectType objectType = LogObjectType.Unknown,
             Guid objectId = new Guid(), string objectName = null, string message = null)
         {
             // There may be no default profile. In that case the entry gets Guid.Empty and "" for
@@ -519,7 +519,7 @@ namespace JalneTro.Core.Repository
             return Task.FromResult(ids.Select(id => _proxyDataSet.GlobalTranslations.Get(id)).ToArray()).AsITask();
         }
 
-        public ITask<IEnumerable<GlobalTranslation>> GetGlobalTranslationsAsync(IEnumerable<Guid> ids, IEnumerable<(string Key, int LCID)> keys)
+        public ITask<IEnumerable<GlobalTranslation>> GetGlobalTranslationsAsync(IEnumerable<Guid> ids, IEnumerable<(string, int)> keys)
         {
             var result = ids.Distinct().Select(id => _proxyDataSet.GlobalTranslations.Get(id)).ToArray().AsEnumerable();
 

@@ -156,7 +156,7 @@ namespace JalneTro.Core.Repository
 				// for insert.
 				if (!x.Field.Inherited)
 				{
-					x.Field.Command = SyncCommandEnum.Insert;
+					x.Field.Command = SyncCommandEnum.Save;
 				}
 			});
 			// For example, the title "Sales" becomes "Sales*".
@@ -197,7 +197,7 @@ namespace JalneTro.Core.Repository
 
 		private static IEnumerable<Field> GetDefaultFields(FieldData data)
 		{
-			List<Field> fields = data.Fields.Get("OwnerId", Guid.Empty).MapManyFrom<Field>().ToList();
+			List<Field> fields = ObjectMapper.MapManyFrom(data.Fields.Get("OwnerId", Guid.Empty)).ToList();
 			fields.ForEach(delegate(Field x)
 			{
 				x.ValidFrom = Field.DefaultValidFromDateTime;

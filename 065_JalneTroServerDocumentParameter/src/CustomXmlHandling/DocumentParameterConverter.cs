@@ -39,7 +39,7 @@ namespace JalneTro.Server.DocumentParameter.CustomXmlHandling
 			// The value is either a section object, which is serialized first, or already XML
 			// text; any other type makes the cast throw.
 			var xml = value is CustomContentSection
-				? ((CustomContentSection)value).Serialize()
+				? XmlHelper.Serialize((CustomContentSection)value)
 				: (string)value;
 
 			var xslArg = new XsltArgumentList();

@@ -13,6 +13,9 @@ namespace JalneTro.Shared.Document
         Word = 1,
         Outlook = 2,
         Excel = 3,
-        PowerPoint = 4
+        PowerPoint = 4,
+        JalneTroDesigner = 5,
+        JalneTroDesignerServer = 6,
+        PrintComposer = 7
     }
 }

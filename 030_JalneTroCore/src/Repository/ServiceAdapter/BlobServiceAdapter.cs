@@ -2,7 +2,6 @@ using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository.DataTable;
 using JalneTro.Core.Repository.ServiceAdapter.WebApi;
 using JalneTro.Shared.Enum;
-using JalneTro.Shared.WepApi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,7 +26,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter
 
         public List<Blob> ResolveConflict(List<Blob> conflicts)
         {
-            var result = LargeBlobWebApiAdapter.ResolveConflics(WebApiAdapter.GetDatasourceId(), conflicts).StreamToList();
+            var result = LargeBlobWebApiAdapter.ResolveConflics(WebApiAdapter.GetDatasourceId(), conflicts).ToList();
             // Rebuilds each reference as a chunk named by the blob id, keeping its content; a blob
             // with a null BRef throws here.
             result.ForEach(blob => blob.BRef = new BlobReferenceChunk(blob.Id.ToString()) { Content = blob.BRef.Content });
@@ -55,7 +54,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter
 
         public List<Blob> GetAll(List<Guid> ids)
         {
-            return LargeBlobWebApiAdapter.GetAll(WebApiAdapter.GetDatasourceId(), ids).StreamToList();
+            return LargeBlobWebApiAdapter.GetAll(WebApiAdapter.GetDatasourceId(), ids).ToList();
         }
     }
 }

@@ -70,11 +70,11 @@ namespace JalneTro.Core.Repository.ServiceAdapter
             // modification.
             if (result.IsDelta)
             {
-                return result.Changes.ToDictionary(k => k.Key, k => k.Value == null ? ProxyDataObjectChangeState.Deleted : ProxyDataObjectChangeState.Modified);
+                return result.Changes.ToDictionary(k => k.Key, k => k.Value == null ? ProxyDataObjectChangeState.Deleted : ProxyDataObjectChangeState.NewOrUpdated);
             }
 
             // Otherwise the response lists every server id with its row version. Example: latest
-            // 100, client {A, B}, server {A:120, C:50} gives A Modified, B Deleted, C Modified.
+            // 100, client {A, B}, server {A:120, C:50} gives A NewOrUpdated, B Deleted, C NewOrUpdated.
             var changes = result.Changes;
             var resultingChanges = new Dictionary<TId, ProxyDataObjectChangeState>();
 
@@ -84,7 +84,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter
                 {
                     if (changedOn > latestClientRowVersion)
                     {
-                        resultingChanges.Add(clientId, ProxyDataObjectChangeState.Modified);
+                        resultingChanges.Add(clientId, ProxyDataObjectChangeState.NewOrUpdated);
                     }
                 }
                 else
@@ -93,9 +93,9 @@ namespace JalneTro.Core.Repository.ServiceAdapter
                 }
             }
 
-            // Ids known only to the server count as Modified whatever their version. A repeated id
+            // Ids known only to the server count as NewOrUpdated whatever their version. A repeated id
             // in clientTable makes Add throw.
-            changes.Keys.Except(clientTable).ForEach(id => resultingChanges.Add(id, ProxyDataObjectChangeState.Modified));
+            changes.Keys.Except(clientTable).ForEach(id => resultingChanges.Add(id, ProxyDataObjectChangeState.NewOrUpdated));
 
             return resultingChanges;
         }

@@ -2,7 +2,6 @@ using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository.DataTable;
 using JalneTro.Core.Repository.ServiceAdapter.WebApi;
 using JalneTro.Shared.Enum;
-using JalneTro.Shared.WepApi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +27,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter
         public List<TemplateDocument> ResolveConflict(List<TemplateDocument> conflicts)
         {
             // The conflict count is passed alongside the list, so conflicts must not be null.
-            return TemplateDocumentWebApiAdapter.ResolveConflics(WebApiAdapter.GetDatasourceId(), conflicts, conflicts.Count).StreamToList();
+            return TemplateDocumentWebApiAdapter.ResolveConflics(WebApiAdapter.GetDatasourceId(), conflicts, conflicts.Count).ToList();
         }
 
         public void Save(TemplateDocument dataObject)
@@ -48,7 +47,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter
 
         public List<TemplateDocument> GetAll(List<Guid> ids)
         {
-            return TemplateDocumentWebApiAdapter.GetAll(WebApiAdapter.GetDatasourceId(), ids).StreamToList();
+            return TemplateDocumentWebApiAdapter.GetAll(WebApiAdapter.GetDatasourceId(), ids).ToList();
         }
     }
 }
