@@ -1,0 +1,176 @@
+// Stand-in for NetOffice PowerPointApi.dll: PowerPoint's Application, presentations and their windows. The application
+// holds the presentations opened through it and keeps what is set; no PowerPoint runs, saving does no conversion.
+using System.IO;
+using NetOffice.OfficeApi;
+using NetOffice.OfficeApi.Enums;
+using NetOffice.PowerPointApi.Enums;
+
+namespace NetOffice.PowerPointApi
+{
+    public delegate void EApplication_NewPresentationEventHandler(Presentation Pres);
+
+    public delegate void EApplication_PresentationOpenEventHandler(Presentation Pres);
+
+    public delegate void EApplication_PresentationCloseEventHandler(Presentation Pres);
+
+    public delegate void EApplication_PresentationCloseFinalEventHandler(Presentation Pres);
+
+    public delegate void EApplication_PresentationBeforeCloseEventHandler(Presentation Pres, ref bool Cancel);
+
+    public delegate void EApplication_PresentationBeforeSaveEventHandler(Presentation Pres, ref bool Cancel);
+
+    public delegate void EApplication_WindowActivateEventHandler(Presentation Pres, DocumentWindow Wn);
+
+    public class _Application : COMObject
+    {
+        public _Application()
+        {
+            UnderlyingComponentName = "Microsoft PowerPoint";
+            Presentations = new Presentations(this);
+        }
+
+        public _Application(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+            UnderlyingComponentName = "Microsoft PowerPoint";
+            Presentations = new Presentations(this);
+        }
+
+        public string Version { get; set; } = "16.0";
+
+        public Presentations Presentations { get; }
+
+        public Presentation ActivePresentation { get; set; }
+
+        public DocumentWindow ActiveWindow => ActivePresentation?.Windows[1];
+
+        public FileDialog FileDialog(MsoFileDialogType Type)
+        {
+            return new FileDialog();
+        }
+
+        /// <summary>The windows of the presentations it holds.</summary>
+        public DocumentWindows Windows
+        {
+            get
+            {
+                var windows = new DocumentWindows();
+                foreach (var presentation in Presentations)
+                {
+                    windows.InnerList.AddRange(presentation.Windows);
+                }
+
+                return windows;
+            }
+        }
+    }
+
+    public class Application : _Application
+    {
+        public Application()
+        {
+        }
+
+        public Application(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public event EApplication_NewPresentationEventHandler NewPresentationEvent;
+
+        public event EApplication_PresentationOpenEventHandler PresentationOpenEvent;
+
+        public event EApplication_PresentationCloseEventHandler PresentationCloseEvent;
+
+        public event EApplication_PresentationCloseFinalEventHandler PresentationCloseFinalEvent;
+
+        public event EApplication_PresentationBeforeCloseEventHandler PresentationBeforeCloseEvent;
+
+        public event EApplication_PresentationBeforeSaveEventHandler PresentationBeforeSaveEvent;
+
+        public event EApplication_WindowActivateEventHandler WindowActivateEvent;
+    }
+
+    public class Presentations : StandInCollection<Presentation>
+    {
+        private readonly _Application application;
+
+        public Presentations(_Application application)
+        {
+            this.application = application;
+        }
+    }
+
+    public class _Presentation : COMObject
+    {
+        public _Presentation(_Application application)
+        {
+            Application = (Application)application;
+            Windows.InnerList.Add(new DocumentWindow((Presentation)this));
+        }
+
+        public Application Application { get; }
+
+        public string FullName { get; set; }
+
+        public string Name => Path.GetFileName(FullName);
+
+        public MsoLanguageID DefaultLanguageID { get; set; }
+
+        public MsoTriState Saved { get; set; }
+
+        public CustomXMLParts CustomXMLParts { get; } = new CustomXMLParts();
+
+        public DocumentWindows Windows { get; } = new DocumentWindows();
+
+        /// <summary>Takes the new name; the file it was opened from is copied there (no conversion).</summary>
+        public void SaveAs(string FileName, PpSaveAsFileType FileFormat = default, MsoTriState EmbedTrueTypeFonts = MsoTriState.msoFalse)
+        {
+            var target = Path.GetFullPath(FileName);
+            if (File.Exists(FullName) && target != FullName)
+            {
+                File.Copy(FullName, target, true);
+            }
+
+            FullName = target;
+        }
+
+        /// <summary>Leaves the application.</summary>
+        public void Close()
+        {
+            Application.Presentations.InnerList.Remove((Presentation)this);
+            if (Application.ActivePresentation == this)
+            {
+                Application.ActivePresentation = null;
+            }
+        }
+    }
+
+    public class Presentation : _Presentation
+    {
+        public Presentation(_Application application) : base(application)
+        {
+        }
+    }
+
+    public class DocumentWindows : StandInCollection<DocumentWindow>
+    {
+    }
+
+    public class DocumentWindow : COMObject
+    {
+        public DocumentWindow(Presentation presentation)
+        {
+            Presentation = presentation;
+        }
+
+        public Presentation Presentation { get; }
+
+        public PpViewType ViewType { get; set; } = PpViewType.ppViewSlide;
+
+        public Pane ActivePane { get; } = new Pane();
+    }
+
+    public class Pane : COMObject
+    {
+        public PpViewType ViewType { get; set; } = PpViewType.ppViewSlide;
+    }
+}
