@@ -442,9 +442,9 @@ namespace JalneTro
     {
       var repository = ServiceLocator.Current.GetInstance<IRepositoryProxy>();
       ClientSideConnectExecuter connectExecutor = new(
-        repository: repository,
-        mainViewHandle: null,
-        retrieveTemplateIdFromUserCallback: Callback);
+        repositoryProxy: repository,
+        windowHandle: null,
+        onTemplateNotFound: Callback);
 
       JalneTroConnectAnalyser analyser = new(SingleHttpClient.HttpClient);
 

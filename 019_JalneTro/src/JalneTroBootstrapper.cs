@@ -1045,7 +1045,7 @@ namespace JalneTro
                     {
                         mi.Click += (sender, args) =>
                         {
-                            if (AddInHelper.GetAddInState(addInInfo.ProgId) == AddInState.Connected)
+                            if (AddInHelper.GetAddInState(addInInfo.ProgId) == AddInState.Activated)
                                 AddInHelper.Deactivate(addInInfo.ProgId);
                             else
                                 AddInHelper.TryActivateAddIn(addInInfo.ProgId);
@@ -1082,16 +1082,16 @@ namespace JalneTro
         }
 
         /// <summary>
-        /// NotInstalled hides the item, Error and SecurityError disable it, and Connected checks
+        /// NotRegistered hides the item, Unknown and SecurityException disable it, and Activated checks
         /// it. A hidden item keeps its earlier Enabled and Checked values.
         /// </summary>
         private static void SetAddInMenuItem(MenuItem addinItem, AddInState addInState)
         {
-            addinItem.Visible = addInState != AddInState.NotInstalled;
+            addinItem.Visible = addInState != AddInState.NotRegistered;
             if (addinItem.Visible)
             {
-                addinItem.Enabled = (addInState != AddInState.NotInstalled) && (addInState != AddInState.SecurityError) && (addInState != AddInState.Error);
-                addinItem.Checked = addInState == AddInState.Connected;
+                addinItem.Enabled = (addInState != AddInState.NotRegistered) && (addInState != AddInState.SecurityException) && (addInState != AddInState.Unknown);
+                addinItem.Checked = addInState == AddInState.Activated;
             }
         }
 

@@ -567,7 +567,7 @@ namespace JalneTro.DocumentParameter
             };
             // A page is always returned, but the result reports wizard UI as available only for
             // the Windows platform.
-            return platform == ConnectWizardTargetPlatform.Windows;
+            return platform == ConnectWizardTargetPlatform.Wpf;
         }
 
         public string ShowWizardPage(ConnectWizard wizard, ConnectWizardPage page, IntPtr ownerWindow)

@@ -985,7 +985,7 @@ namespace JalneTro.RecipientAddresses {
             IList<ConnectWizardError> errorList, out IEnumerable<ConnectWizardPage> pages) {
             // On Windows the wizard shows its own WPF page. Other platforms use the base
             // implementation.
-            if (platform == ConnectWizardTargetPlatform.Windows) {
+            if (platform == ConnectWizardTargetPlatform.Wpf) {
                pages =  new List<ConnectWizardPage>() { new ConnectWizardPage() { Configuration = configuration, Type = "IWpfWizardModule" } };
                return true;
             }

@@ -17,7 +17,7 @@ namespace JalneTro.Server.GlobalConfigurationProvider
 {
     [ModuleExport("Server.GlobalConfigurationProvider", typeof(IServerFunctionModule))]
     [Export(typeof (IServerFunctionModule))]
-    public class GlobalConfigurationProviderModule : BaseFunctionModule, IDocumentFunctionConfigurationPreprocessor
+    public class GlobalConfigurationProviderModule : BaseFunctionModule, IDocumentFunctionConfigurationPreprocessor, IServerFunctionModule
     {
         protected readonly ReaderWriterLockSlim KeywordMapLock = new ReaderWriterLockSlim();
 

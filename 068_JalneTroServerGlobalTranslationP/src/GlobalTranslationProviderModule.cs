@@ -24,7 +24,7 @@ namespace JalneTro.Server.GlobalTranslationProvider
 	/// </summary>
 	[ModuleExport("Server.GlobalTranslationProvider", typeof(IServerFunctionModule))]
 	[Export(typeof(IServerFunctionModule))]
-	public class GlobalTranslationProviderModule : BaseFunctionModule, IDocumentFunctionConfigurationPreprocessor
+	public class GlobalTranslationProviderModule : BaseFunctionModule, IDocumentFunctionConfigurationPreprocessor, IServerFunctionModule
 	{
 		protected const string ModuleName = "GlobalTranslationProvider";
 

@@ -33,7 +33,7 @@ namespace JalneTro.Server.MetaData
 
     [ModuleExport("Server.MetaData", typeof(IServerFunctionModule))]
     [Export(typeof(IServerFunctionModule))]
-    public class MetaDataModule : BaseDocumentFunctionModule
+    public class MetaDataModule : BaseDocumentFunctionModule, IServerFunctionModule
     {
         public const String ModuleName = "MetaData";
 

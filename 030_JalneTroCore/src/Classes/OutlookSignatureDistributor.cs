@@ -1,6 +1,5 @@
 using MorseCode.ITask;
 using Newtonsoft.Json.Linq;
-using JalneTro.Controls;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository;
 using JalneTro.Core.Settings;

@@ -18,6 +18,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Template = JalneTro.Core.JalneTroService.Template;
 
 namespace JalneTro.Core.Classes
 {

@@ -3,6 +3,7 @@ using JalneTro.DocumentEngine.PipelineComponents;
 using JalneTro.DocumentEngine.Connect;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.Connect;
 using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
@@ -26,7 +27,7 @@ namespace JalneTro.Core.Connect
         private readonly IntPtr? _windowHandle;
 
         public ClientSideConnectExecuter(IRepositoryProxy repositoryProxy, IntPtr? windowHandle,
-            Action<JalneTroConnectAnalyser.ConnectAnalysis, CreateDocumentDelegate> onTemplateNotFound)
+            Action<JalneTroConnectAnalyser.ConnectAnalysis, CreateDocumentDelegate> onTemplateNotFound = null)
             : base(onTemplateNotFound)
         {
             _repositoryProxy = repositoryProxy;
@@ -69,7 +70,7 @@ namespace JalneTro.Core.Connect
             return ExecutionResult.OK(_repositoryProxy.GetProfileByTitle(profileId)?.Id);
         }
 
-        protected override async Task<(bool TemplatesFound, TemplateIds? SelectedTemplate)>
+        protected override async Task<(bool didWork, TemplateIds? templateIds)>
             ResolveTagFilterAsync(List<string> templateTagFilter, int? lcid)
         {
             var newFilter = new TemplateFilter(_repositoryProxy, true, templateTagFilter);

@@ -222,13 +222,13 @@ namespace JalneTro.Core.Helper
                 });
 
                 //enable the current user AddIn
-                using (var hkcu = s_registryHelper.OpenKey64BitOr32Bit(RegistryHive.CurrentUser, $@"Software\Microsoft\Office\\{type}\AddIns\{progid}", true))
+                using (var hkcu = s_registryHelper.OpenKey64BitOr32Bit(RegistryHive.CurrentUser, $@"Software\Microsoft\Office\{type}\AddIns\{progid}", true))
                 {
                     hkcu.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                 }
 
                 //enable for all users, if possible
-                using (var hklm = s_registryHelper.OpenKey64BitOr32Bit(RegistryHive.LocalMachine, $@"Software\Microsoft\Office\{type}\\AddIns\{progid}", true))
+                using (var hklm = s_registryHelper.OpenKey64BitOr32Bit(RegistryHive.LocalMachine, $@"Software\Microsoft\Office\{type}\AddIns\{progid}", true))
                 {
                     hklm.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                 } 

@@ -277,24 +277,24 @@ namespace JalneTro.Core.JalneTroService
         {
             var repository = ServiceLocator.Current.GetInstance<IRepositoryProxy>();
 
-            return repository.CurrentUserId == UserId || CurrentUserHasPermission(ProfileShares, PermissionsEnum.ProfileUse);
+            return repository.CurrentUserId == UserId || CurrentUserHasPermission(ProfileShares, PermissionsEnum.UseSharedProfile);
         }
 
         public bool CanUseProfileImageOfSharedProfile()
         {
             var repository = ServiceLocator.Current.GetInstance<IRepositoryProxy>();
 
-            return repository.CurrentUserId == UserId || CurrentUserHasPermission(ProfileShares, PermissionsEnum.ProfilePicture);
+            return repository.CurrentUserId == UserId || CurrentUserHasPermission(ProfileShares, PermissionsEnum.UseProfileImageOfSharedProfile);
         }
 
         public bool CanUseSharedProfileOnBehalfOf()
         {
-            return CurrentUserHasPermission(ProfileShares, PermissionsEnum.ProfileOnBehalfOf);
+            return CurrentUserHasPermission(ProfileShares, PermissionsEnum.UseSharedProfileOnBehaveOf);
         }
 
         public bool CanUseSharedProfileAsAuthor()
         {
-            return CurrentUserHasPermission(ProfileShares, PermissionsEnum.ProfileAuthor);
+            return CurrentUserHasPermission(ProfileShares, PermissionsEnum.UseSharedProfileAsAuthor);
         }
 
         public bool IsForeignProfile()

@@ -307,7 +307,7 @@ namespace JalneTro.Core.JalneTroService
 
         public bool IsSysAdmin()
         {
-            return IsInRole(RoleEnum.Sysadmin);
+            return IsInRole(RoleEnum.SysAdmin);
         }
 
         public bool CanAdministrateOrganizations()
@@ -317,17 +317,17 @@ namespace JalneTro.Core.JalneTroService
 
         public bool IsOrganisationAdmin()
         {
-            return IsInRole(RoleEnum.Organisationadmin);
+            return IsInRole(RoleEnum.OrganisationAdmin);
         }
 
         public bool IsUserAdmin()
         {
-            return IsInRole(RoleEnum.Useradmin);
+            return IsInRole(RoleEnum.UserAdmin);
         }
 
         public bool IsTemplateAdmin()
         {
-            return IsInRole(RoleEnum.Templateadmin);
+            return IsInRole(RoleEnum.TemplateAdmin);
         }
 
         public bool IsDeveloper()
@@ -337,12 +337,12 @@ namespace JalneTro.Core.JalneTroService
 
         public bool IsSnippetAdmin()
         {
-            return IsInRole(RoleEnum.Snippetadmin);
+            return IsInRole(RoleEnum.SnippetAdmin);
         }
 
         public bool IsCampaignAdmin()
         {
-            return IsInRole(RoleEnum.Campaignadmin);
+            return IsInRole(RoleEnum.CampaignAdmin);
         }
     }
 }

@@ -4,9 +4,7 @@ using System.Linq;
 using JalneTro.Shared.Enum;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository.DataTable;
-using DocumentPipeline;
 using JalneTro.Shared.NetStandard.Collections.Extensions;
-using JalneTro.Shared.Service.Response;
 
 namespace JalneTro.Core.Repository
 {

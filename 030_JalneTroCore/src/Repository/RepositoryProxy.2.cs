@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 
 using JalneTro.Core.Classes;
-using JalneTro.Core.Helpers;
 using JalneTro.Core.Network;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Security;
@@ -13,7 +12,6 @@ using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Enum;
 using JalneTro.Shared.Events;
-using JalneTro.Shared.Net;
 using JalneTro.Shared.Repository;
 
 namespace JalneTro.Core.Repository
@@ -99,21 +97,21 @@ namespace JalneTro.Core.Repository
 
 		public Template GetTemplate(TemplateIds id, CreationMode mode)
 		{
-			// Returns null when neither id is set. When several flags are set, CreateNewDocument
-			// wins over EditExisting, and EditExisting wins over EditDraft.
+			// Returns null when neither id is set. When several flags are set, Specific
+			// wins over Published, and Published wins over Draft.
 			if (id.InternalTemplateId == null && (id.TemplateId == null)) return null;
 
-			// CreateNewDocument looks up one version by its row key; the edit modes look up the
+			// Specific looks up one version by its row key; the other modes look up the
 			// version by the shared TemplateId.
-			if (mode.HasFlag(CreationMode.CreateNewDocument))
+			if (mode.HasFlag(CreationMode.Specific))
 			{
 				return _proxyDataSet.Templates.Get(id.InternalTemplateId.GetValueOrDefault());
 			}
-			if (mode.HasFlag(CreationMode.EditExisting))
+			if (mode.HasFlag(CreationMode.Published))
 			{
 				return _proxyDataSet.Templates.GetViaIndex("TemplateId", id.TemplateId.GetValueOrDefault()).FirstOrDefault(t => t.IsPublished);
 			}
-			if (mode.HasFlag(CreationMode.EditDraft))
+			if (mode.HasFlag(CreationMode.Draft))
 			{
 				return _proxyDataSet.Templates.GetViaIndex("TemplateId", id.TemplateId.GetValueOrDefault()).FirstOrDefault(t => t.IsDraft);
 			}
@@ -125,15 +123,15 @@ namespace JalneTro.Core.Repository
 			// Uses the same checks and mode order as GetTemplate.
 			if (id.InternalTemplateId == null && (id.TemplateId == null)) return false;
 
-			if (mode.HasFlag(CreationMode.CreateNewDocument))
+			if (mode.HasFlag(CreationMode.Specific))
 			{
 				return _proxyDataSet.Templates.Any(t => t.Id == id.InternalTemplateId);
 			}
-			if (mode.HasFlag(CreationMode.EditExisting))
+			if (mode.HasFlag(CreationMode.Published))
 			{
 				return _proxyDataSet.Templates.Any(t => t.TemplateId == id.TemplateId && t.IsPublished);
 			}
-			if (mode.HasFlag(CreationMode.EditDraft))
+			if (mode.HasFlag(CreationMode.Draft))
 			{
 				return _proxyDataSet.Templates.Any(t => t.TemplateId == id.TemplateId && t.IsDraft);
 			}
@@ -394,7 +392,7 @@ namespace JalneTro.Core.Repository
 			int currentUILCID = GetUILanguage().LCID;
 
 			var srcTree = srcPipeline.CreateTreeFromTemplate(id, mode, pipelineVersion);
-			var creationChain = srcPipeline.CreateChain(srcTree, new JalneTro.Shared.DocumentFunction.Profile(profileId), lcid, currentUILCID, null, keepPartContent: true, pipelineVersion, debugOutput: true, checkLicense: true, interactive: true);
+			var creationChain = srcPipeline.CreateChain(srcTree, new JalneTro.Shared.DocumentFunction.Profile(profileId), lcid, currentUILCID, null, pipelineVersion: pipelineVersion);
 
 			var result = creationChain.Execute(srcPipeline.GetLegacyServices(srcTree, creationChain, null, IntPtr.Zero, new JalneTro.Shared.DocumentFunction.Profile(profileId), lcid, currentUILCID, null, null));
 

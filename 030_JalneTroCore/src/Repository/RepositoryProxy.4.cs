@@ -9,32 +9,17 @@ using System.Windows.Input;
 using CubicOrange.Windows.Forms.ActiveDirectory;
 using Microsoft.Practices.Prism.Logging;
 using MorseCode.ITask;
-using JalneTro.Common.Interfaces;
-using JalneTro.Components.Configurator.Services;
 using JalneTro.Core.Classes;
-using JalneTro.Core.Cloudows;
-using JalneTro.Core.Controls;
-using JalneTro.Core.Documents;
-using JalneTro.Core.Extensions;
-using JalneTro.Core.Globalization;
-using JalneTro.Core.NativeMethods;
 using JalneTro.Core.Network;
 using JalneTro.Core.JalneTroService;
-using JalneTro.Core.OutlookIntegration;
-using JalneTro.Core.Profiles;
 using JalneTro.Core.Repository.Cache;
-using JalneTro.Core.Repository.Files;
 using JalneTro.Core.Security;
 using JalneTro.Core.Settings;
 using JalneTro.DocumentEngine.Documents;
-using JalneTro.DocumentEngine.Pipeline.Controls.Profile;
-using JalneTro.DocumentEngine.Pipeline.Controls.Settings.SettingItems;
-using JalneTro.DocumentEngine.Pipeline.Controls.SnippetItem;
 using JalneTro.Shared.Enum;
+using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Collections.Extensions;
 using JalneTro.Shared.Repository;
-using JalneTro.Shared.Security;
-using JalneTro.SignalR.Client.AssemblyContracts.Messages;
 using Path = System.IO.Path;
 
 namespace JalneTro.Core.Repository
@@ -341,7 +326,7 @@ namespace JalneTro.Core.Repository
                 }
 
                 // log
-                WriteLogEntry(LogActionType.TagDeleted, LogObjectType.Tag, id, objectName);
+                WriteLogEntry(LogActionType.Delete, LogObjectType.Tag, id, objectName);
             }
         }
 
@@ -362,7 +347,7 @@ namespace JalneTro.Core.Repository
             }
             
             // log
-            WriteLogEntry(isNewTag ? LogActionType.TagAdded : LogActionType.TagChanged, LogObjectType.Tag, item.Id,
+            WriteLogEntry(isNewTag ? LogActionType.Create : LogActionType.Update, LogObjectType.Tag, item.Id,
                 item.Name);
         }
 

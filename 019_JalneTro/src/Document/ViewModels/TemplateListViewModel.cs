@@ -877,7 +877,7 @@ namespace JalneTro.Document.ViewModels
 
             List<TemplateViewModel> templateViewModels;
 
-            using (PerformanceStatistics.MeasureTime(perfCategory: "UI", perfMessage: "Template List: Loading and Mapping View Models"))
+            using (PerformanceStatistics.MeasureTime(category: "UI", name: "Template List: Loading and Mapping View Models"))
             {
                 var templateFilter = new TemplateFilter(this.repository)
                 {

@@ -12,8 +12,6 @@ using JalneTro.Core.Network;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Shared;
 using JalneTro.Shared.Enum;
-using JalneTro.Shared.Exceptions;
-using JalneTro.Shared.Extension;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.WebApi.v1;
 

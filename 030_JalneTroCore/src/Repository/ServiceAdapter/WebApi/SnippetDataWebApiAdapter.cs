@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository.DataTable;
-using JalneTro.Core.Repository.DataTable.Filter;
 using JalneTro.Shared.Enum;
 using JalneTro.Shared.WebApi.v1;
 
@@ -40,7 +39,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
 
         public List<SnippetData> GetAll(List<Guid> ids)
         {
-            return HttpClientWebApiAdapter.StreamPost(ids, "v2", "SnippetData/Get", readerDelegate: EntityReaderExtractorMethods.SnippetDataReader).ToList();
+            return HttpClientWebApiAdapter.StreamPost(ids, "v2", "SnippetData/Get", null, entityReader: EntityReaderExtractorMethods.SnippetDataReader).ToList();
         }
 
         public Dictionary<Guid, ProxyDataObjectChangeState> GetChanges(ulong latestRowVersion, List<Guid> clientTable, out ulong hardDeleteRowVersion)
@@ -53,7 +52,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
         public List<SnippetData> ResolveConflict(List<SnippetData> conflicts)
         {
             var result = HttpClientWebApiAdapter.UploadStreamPost<Dictionary<Guid, ulong?>, SnippetData>("v2", "SnippetData/Save", null, conflicts.Count, conflicts,
-                svisr: EntityReaderExtractorMethods.SnippetDataHeaderExtractor, secsr: EntityReaderExtractorMethods.SnippetDataContentExtractor);
+                header: EntityReaderExtractorMethods.SnippetDataHeaderExtractor, content: EntityReaderExtractorMethods.SnippetDataContentExtractor);
 
             foreach (var conflict in conflicts)
             {
@@ -80,7 +79,7 @@ namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
         public void Save(SnippetData dataObject)
         {
             var result = HttpClientWebApiAdapter.UploadStreamPost<Dictionary<Guid, ulong?>, SnippetData>("v2", "SnippetData/Save", null, 1, new[] {dataObject},
-                svisr: EntityReaderExtractorMethods.SnippetDataHeaderExtractor, secsr: EntityReaderExtractorMethods.SnippetDataContentExtractor);
+                header: EntityReaderExtractorMethods.SnippetDataHeaderExtractor, content: EntityReaderExtractorMethods.SnippetDataContentExtractor);
 
             // Unlike ResolveConflict, a missing id counts as failure here, as does a null value.
             if (!result.TryGetValue(dataObject.Id, out var saveResult) || saveResult == null)

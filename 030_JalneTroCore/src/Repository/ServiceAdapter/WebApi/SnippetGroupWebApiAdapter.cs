@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository.DataTable;
-using JalneTro.Core.Repository.DataTable.Filter;
 using JalneTro.Shared.Enum;
 
 namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
