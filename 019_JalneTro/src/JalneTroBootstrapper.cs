@@ -795,12 +795,12 @@ namespace JalneTro
                 if (ConnectivityManager.ConnectionState == ConnectionState.OffLine)
                 {
                     ConnectivityManager.ManuallyGoOnline();
-                    repository.TrySync(ignoreEmailSignature: true);
+                    repository.TrySync();
                    
                 }
                 else
                 {
-                    repository.TrySync(ignoreEmailSignature: true);
+                    repository.TrySync();
                    
                     if (ConnectivityManager.ConnectionState == ConnectionState.NotAuthenticated)
                         GoToBackstage(null);
@@ -860,7 +860,7 @@ namespace JalneTro
             {
                 if (repository != null)
                 {
-                    repository.TrySync(ignoreEmailSignature: true);
+                    repository.TrySync();
                 }
             })
             {

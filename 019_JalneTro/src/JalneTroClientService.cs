@@ -696,7 +696,7 @@ namespace JalneTro
             var callback = OperationContext.Current.GetCallbackChannel<IJalneTroClientServiceCallback>();
             Task.Factory.StartNew(() =>
             {
-                var data = repositoryProxy.GetTemplateData(templateId, BlobTypeEnum.SignaturePackage);
+                var data = repositoryProxy.GetTemplateData(templateId, BlobTypeEnum.MailSignature);
                 callback.OnGetSignaturePackage(data);
             });
         }

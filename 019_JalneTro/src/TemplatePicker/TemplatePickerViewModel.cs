@@ -403,7 +403,7 @@ namespace JalneTro.TemplatePicker
                 PreviewImage = JalneTro.Core.Resources.EmptyDocument;
                 return;
             }
-            var previewBytes = _repository.GetTemplateData(_selectedTemplate.Id, BlobTypeEnum.PngTemplateTile);
+            var previewBytes = _repository.GetTemplateData(_selectedTemplate.Id, BlobTypeEnum.Preview);
             // The stream is not disposed, because the GDI+ Bitmap built from it still reads from
             // it.
             PreviewImage = previewBytes != null ? new Bitmap(new MemoryStream(previewBytes)) : JalneTro.Core.Resources.EmptyDocument;

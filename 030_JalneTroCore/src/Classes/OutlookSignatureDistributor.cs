@@ -121,7 +121,7 @@ namespace JalneTro.Core.Classes
                     // suppressed.
                     var result = OutlookSignatureFactory.Build(proxy, sig,
                             new JalneTro.Shared.DocumentFunction.Profile(defaultProfile.Id), lcid,
-                            campaignId, false,CreationMode.Refresh);
+                            campaignId, false,CreationMode.Specific);
 
                     // Build returns null when the template has no data. Such a signature gets no
                     // config entry and no preserved file name.
@@ -204,7 +204,7 @@ namespace JalneTro.Core.Classes
             var templateId = OutlookSignatureConfigHandler.GetTemplateIdFromDefaultSignature(configFile, lcid, profile.OrganizationId, domain, forNewMail);
 
             // we cannot use GetTemplates, because of resolved custom content and possibly other not serializable content (like template content which decides to reuse)
-            var template = repositoryProxy.GetTemplate(TemplateIds.Internal(templateId), CreationMode.Refresh);
+            var template = repositoryProxy.GetTemplate(TemplateIds.Internal(templateId), CreationMode.Specific);
 
             if (template == null)
             {
@@ -214,7 +214,7 @@ namespace JalneTro.Core.Classes
             
             Trace.TraceInformation(string.Format("Build Signature for TId:'{0}'.", template.Id)); 
 
-            var result = OutlookSignatureFactory.Build(repositoryProxy, template, profile, lcid, preferredEmailCampaignId, suppressCampaign, CreationMode.Refresh);
+            var result = OutlookSignatureFactory.Build(repositoryProxy, template, profile, lcid, preferredEmailCampaignId, suppressCampaign, CreationMode.Specific);
 
             // A null build result means the template has no data, and nothing is extracted.
             if (result == null) return null;
@@ -273,7 +273,7 @@ namespace JalneTro.Core.Classes
                     lcidOfCurrentUser,
                 orgIdOfFolderProfile, "*", true);
 
-          var sigTemplate  = repositoryProxy.GetTemplate(TemplateIds.Internal(templateId), CreationMode.Refresh);
+          var sigTemplate  = repositoryProxy.GetTemplate(TemplateIds.Internal(templateId), CreationMode.Specific);
 
             // Uses the same naming as Build, which makes the file name match the one used when the
             // default signature was published.

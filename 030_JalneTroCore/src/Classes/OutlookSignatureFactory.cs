@@ -37,7 +37,7 @@ namespace JalneTro.Core.Classes
         /// rethrown as InvalidOperationException; earlier failures, for example from the pipeline
         /// or the name check, propagate unchanged.
         /// </summary>
-        public static OutlookSignatureBuildAndDeployResult Build(IRepositoryProxy proxy, Template template, JalneTro.Shared.DocumentFunction.Profile profile, int lcid, Guid preferredCampaign, bool suppressCampaign, CreationMode mode = CreationMode.Refresh)
+        public static OutlookSignatureBuildAndDeployResult Build(IRepositoryProxy proxy, Template template, JalneTro.Shared.DocumentFunction.Profile profile, int lcid, Guid preferredCampaign, bool suppressCampaign, CreationMode mode = CreationMode.Specific)
         {
             // Computed first, so a template without a usable name throws before any pipeline work.
             var signatureFilename = GetSignatureFilename(template, proxy.GetDefaultUiLanguage().LCID);
@@ -45,11 +45,11 @@ namespace JalneTro.Core.Classes
             var clientSidePipeline = new ClientSideJalneTroPipeline(proxy);
 
             var documentUILcid = proxy.GetUILanguage().LCID;
-            var tree = clientSidePipeline.CreateTreeFromTemplate(JalneTro.Shared.DocumentFunction.TemplateIds.Internal(template.Id), mode: mode);
+            var tree = clientSidePipeline.CreateTreeFromTemplate(JalneTro.Shared.DocumentFunction.TemplateIds.Internal(template.Id), mode, PipelineVersion.V2);
 
-            var chain = clientSidePipeline.CreateChain(tree, profile, lcid, documentUILcid, includeBackendOnlyFunctions: true, creationInUseCase: JalneTro.DocumentEngine.Pipeline.TemplatePipeline.UseCases.RefreshData);
+            var chain = clientSidePipeline.CreateChain(tree, profile, lcid, documentUILcid, null, commands: DocumentFunctionCommands.RefreshDataCommand);
 
-            var context = clientSidePipeline.GetLegacyServices(tree, chain, null, IntPtr.Zero, profile, lcid, documentUILcid, new Dictionary<string, bool>(), UseCases.RefreshData);
+            var context = clientSidePipeline.GetLegacyServices(tree, chain, null, IntPtr.Zero, profile, lcid, documentUILcid, new Dictionary<string, bool>(), DocumentFunctionCommands.RefreshDataCommand);
 
             var documentFunctionArgs = context.GetService<IDocumentFunctionArgs>();
 
@@ -86,7 +86,7 @@ namespace JalneTro.Core.Classes
             {
                 // The root id of the tree must parse as a Guid. Data is fetched for the root
                 // template, not for any sub-templates.
-                var contentStore = proxy.GetTemplateData(Guid.Parse(tree.Root.Id), BlobTypeEnum.Ofdbinary);
+                var contentStore = proxy.GetTemplateData(Guid.Parse(tree.Root.Id), BlobTypeEnum.Document);
                 if (contentStore == null)
                 {
                     System.Diagnostics.Trace.TraceInformation($"Signature with Id '{tree.Root.Id}' has no template data and will be skipped.");
@@ -98,7 +98,7 @@ namespace JalneTro.Core.Classes
                 if (hasCampaign && !suppressCampaign)
                 {
                     // get campaign files
-                    var campaignTemplates = proxy.GetCurrentCampaignTemplates(SenderType.private_, documentFunctionArgs.DocumentLanguageId, documentFunctionArgs.Profile.ProfileId).ToList();
+                    var campaignTemplates = proxy.GetCurrentCampaignTemplates(SenderType.Outlook, documentFunctionArgs.DocumentLanguageId, documentFunctionArgs.Profile.ProfileId).ToList();
                     Template campaignTemplate = null;
 
                     Trace.TraceInformation($"Try to select campaign with preferred template id: '{preferredCampaign}'");
@@ -122,7 +122,7 @@ namespace JalneTro.Core.Classes
 
                     if (campaignTemplate != null)
                     {
-                        var campaignData = campaignTemplate.GetTemplateData(BlobTypeEnum.Ofdbinary);
+                        var campaignData = campaignTemplate.GetTemplateData(BlobTypeEnum.Document);
                         if (campaignData != null)
                         {
                             // The campaign is merged before the disclaimer, so the content store
@@ -141,10 +141,10 @@ namespace JalneTro.Core.Classes
                 if (hasDisclaimer)
                 {
                     // get disclaimer files
-                    var disclaimerTemplate = proxy.GetCurrentDisclaimerTemplate(SenderType.private_, documentFunctionArgs.DocumentLanguageId, documentFunctionArgs.Profile.ProfileId);
+                    var disclaimerTemplate = proxy.GetCurrentDisclaimerTemplate(SenderType.Outlook, documentFunctionArgs.DocumentLanguageId, documentFunctionArgs.Profile.ProfileId);
                     if (disclaimerTemplate != null)
                     {
-                        var disclaimerData = disclaimerTemplate.GetTemplateData(BlobTypeEnum.Ofdbinary);
+                        var disclaimerData = disclaimerTemplate.GetTemplateData(BlobTypeEnum.Document);
 
                         if (disclaimerData != null)
                         {

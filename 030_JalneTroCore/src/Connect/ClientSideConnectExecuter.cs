@@ -140,7 +140,7 @@ namespace JalneTro.Core.Connect
 
         protected override bool ValidateTemplateId(TemplateIds templateIds)
         {
-            return this._repositoryProxy.GetTemplate(templateIds, CreationMode.Openxml) != null;
+            return this._repositoryProxy.GetTemplate(templateIds, CreationMode.Published) != null;
         }
     }
 }

@@ -104,8 +104,9 @@ namespace JalneTro.DocumentEngine.Helpers
                     var sourceUri = new Uri(folder + "/" + sourceName, UriKind.Relative);
                     foreach (var relationship in flatPart.Descendants(Rel + "Relationship"))
                     {
-                        var target = new Uri((string)relationship.Attribute("Target"), UriKind.RelativeOrAbsolute);
                         var mode = (string)relationship.Attribute("TargetMode") == "External" ? TargetMode.External : TargetMode.Internal;
+                        // Internal targets are always relative ("/word/document.xml" would read as a file URI on Mono).
+                        var target = new Uri((string)relationship.Attribute("Target"), mode == TargetMode.Internal ? UriKind.Relative : UriKind.RelativeOrAbsolute);
                         var type = (string)relationship.Attribute("Type");
                         var id = (string)relationship.Attribute("Id");
                         if (isPackageLevel)

@@ -112,7 +112,7 @@ namespace JalneTro.Shared.DocumentFunction
 			return ExecutionResult.OK();
 		}
 
-		protected string GetDefaultConfigurationFromResource(string embeddedConfigurationResource, bool encodeLineBreak, Type type = null)
+		protected string GetDefaultConfigurationFromResource(string embeddedConfigurationResource, bool encodeLineBreak = false, Type type = null)
 		{
 			using (var stream = (type ?? GetType()).Assembly.GetManifestResourceStream(embeddedConfigurationResource))
 			{

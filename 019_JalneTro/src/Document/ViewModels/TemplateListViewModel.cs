@@ -382,7 +382,7 @@ namespace JalneTro.Document.ViewModels
                     }
                     else
                     {
-                        byte[] thumbnail = this.repository.GetTemplateData(this.selectedTemplate.Id, BlobTypeEnum.LargeThumbnailPng);
+                        byte[] thumbnail = this.repository.GetTemplateData(this.selectedTemplate.Id, BlobTypeEnum.Preview);
                         // The MemoryStream is left open on purpose. A GDI+ Bitmap built from a
                         // stream needs that stream for as long as the bitmap lives, and disposing
                         // the bitmap is the only cleanup.

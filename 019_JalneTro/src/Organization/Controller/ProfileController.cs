@@ -175,8 +175,8 @@ namespace JalneTro.Organization.Controller
                     profileItem.UseSharedProfileOnBehalfOf = false;
                     if (profileShare.Permissions != null)
                     {
-                        profileItem.UseSharedProfileOnBehalfOf = profileShare.Permissions.Contains(PermissionsEnum.ProfileShare_OnBehalfOf);
-                        profileItem.UseSharedProfileAsAuthor = profileShare.Permissions.Contains(PermissionsEnum.ProfileShare_Owner);
+                        profileItem.UseSharedProfileOnBehalfOf = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileOnBehaveOf);
+                        profileItem.UseSharedProfileAsAuthor = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsAuthor);
                         profileItem.UseSharedProfileAsCoSignerCertified = profileShare.Permissions.Contains(PermissionsEnum.ProfileShare_Cosigner_Author_Certified);
                         profileItem.UseSharedProfileAsCoSigner = profileShare.Permissions.Contains(PermissionsEnum.ProfileShare_Cosigner_Author);
                     }
@@ -242,11 +242,11 @@ namespace JalneTro.Organization.Controller
 
                             if (item.UseSharedProfileOnBehalfOf)
                             {
-                                profileShare.Permissions.Add(PermissionsEnum.ProfileShare_OnBehalfOf);
+                                profileShare.Permissions.Add(PermissionsEnum.UseSharedProfileOnBehaveOf);
                             }
                             if (item.UseSharedProfileAsAuthor)
                             {
-                                profileShare.Permissions.Add(PermissionsEnum.ProfileShare_Owner);
+                                profileShare.Permissions.Add(PermissionsEnum.UseSharedProfileAsAuthor);
                             }
                             if (item.UseSharedProfileAsCoSignerCertified)
                             {
@@ -550,7 +550,7 @@ namespace JalneTro.Organization.Controller
                 RaiseChanged();
             }
 
-            profile.Profile.SetDefault(ProfileDefault.Email);
+            profile.Profile.SetDefault(ProfileDefault.Outlook);
             ribbonProfileGroupBox.DefaultEmailProfileButton.IsChecked = true;
         }
         #endregion

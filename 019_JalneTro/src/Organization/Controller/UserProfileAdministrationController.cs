@@ -600,7 +600,7 @@ namespace JalneTro.Organization.Controller
                                 if (claim != null && field.Text != claim.m_value && field.LCID == JalneTroSettingsProvider<JalneTroSettings>.Settings.DefaultDocumentLanguageLcid)
                                 {
                                     field.Text = claim.m_value;
-                                    field.Command = SyncCommandEnum.AddOrUpdate;
+                                    field.Command = SyncCommandEnum.Save;
                                 }
                             }
                         }
@@ -773,7 +773,7 @@ namespace JalneTro.Organization.Controller
                 this.RaiseChanged();
             }
 
-            profileContainer.Profile.SetDefault(ProfileDefault.Email);
+            profileContainer.Profile.SetDefault(ProfileDefault.Outlook);
             ribbonProfileGroupBox.DefaultEmailProfileButton.IsChecked = true;
         }
 
@@ -961,7 +961,7 @@ namespace JalneTro.Organization.Controller
 
                     if (profileShare.Permissions != null)
                     {
-                        profileItem.UseSharedProfileOnBehalfOf = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileOnBehalfOf);
+                        profileItem.UseSharedProfileOnBehalfOf = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileOnBehaveOf);
                         profileItem.UseSharedProfileAsAuthor = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsAuthor);
                         profileItem.UseSharedProfileAsCoSignerCertified = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsCoSignerCertified);
                         profileItem.UseSharedProfileAsCoSigner = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsCoSigner);
@@ -1018,7 +1018,7 @@ namespace JalneTro.Organization.Controller
 
                             if (profileShare.UseSharedProfileOnBehalfOf)
                             {
-                                shareToProfile.Permissions.Add(PermissionsEnum.UseSharedProfileOnBehalfOf);
+                                shareToProfile.Permissions.Add(PermissionsEnum.UseSharedProfileOnBehaveOf);
                             }
 
                             if (profileShare.UseSharedProfileAsAuthor)

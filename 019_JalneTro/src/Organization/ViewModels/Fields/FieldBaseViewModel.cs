@@ -44,9 +44,9 @@ namespace JalneTro.Organization.ViewModels.Fields
             get
             {
                 // Any field type other than image or checkbox falls back to the text wording.
-                var fieldName = this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.TextField ? Core.Resources.FieldThisText
-                                    : this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.ImageField ? Core.Resources.FieldThisImage
-                                    : this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.CheckboxField ? Core.Resources.FieldThisCheckbox : Core.Resources.FieldThisText;
+                var fieldName = this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.Text ? Core.Resources.FieldThisText
+                                    : this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.Image ? Core.Resources.FieldThisImage
+                                    : this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.Checkbox ? Core.Resources.FieldThisCheckbox : Core.Resources.FieldThisText;
 
                 // A field neither locked nor inherited, or one with an empty OwnerId, is treated
                 // as defined at this level.
@@ -158,7 +158,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                 this.UnderlyingFieldContainer.Field.Level = 0;
             }
 
-            this.MarkUnderlyingFieldAsChanged(Shared.Enum.SyncCommandEnum.Update);
+            this.MarkUnderlyingFieldAsChanged(Shared.Enum.SyncCommandEnum.Save);
         }
 
         /// <summary>
@@ -168,17 +168,17 @@ namespace JalneTro.Organization.ViewModels.Fields
         {
             this.UnderlyingFieldContainer.Field.Level = int.MaxValue;
 
-            if (this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.TextField)
+            if (this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.Text)
             {
                 this.UnderlyingFieldContainer.Field.Text = this.UnderlyingFieldContainer.Field.InheritedText;
             }
 
-            if (this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.CheckboxField)
+            if (this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.Checkbox)
             {
                 this.UnderlyingFieldContainer.Field.Checked = this.UnderlyingFieldContainer.Field.InheritedChecked;
             }
 
-            if (this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.ImageField)
+            if (this.UnderlyingFieldContainer.Field.FieldType == FieldTypeEnum.Image)
             {
                 this.UnderlyingFieldContainer.Blob = this.UnderlyingFieldContainer.InheritedBlob;
             }

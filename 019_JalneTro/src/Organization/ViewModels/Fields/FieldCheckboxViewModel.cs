@@ -40,7 +40,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                         this.UnderlyingFieldContainer.Field.Level = 0;
                         this.UnderlyingFieldContainer.Field.Checked = value;
 
-                        this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Update);
+                        this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Save);
                     }
                 }
             }

@@ -78,7 +78,7 @@ namespace JalneTro.Organization.ViewModels.Fields
 
             this.UnderlyingFieldContainer.Field.Inherited = false;
             this.UnderlyingFieldContainer.Field.Level = 0;
-            this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Update);
+            this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Save);
         }
 
         internal void AddImage(Image image)
@@ -95,7 +95,7 @@ namespace JalneTro.Organization.ViewModels.Fields
             // BlobId is set after SetImage so the field references the blob only once it holds
             // content.
             this.UnderlyingFieldContainer.Field.BlobId = this.UnderlyingFieldContainer.Blob.Id;
-            this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Update);
+            this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Save);
         }
     }
 }

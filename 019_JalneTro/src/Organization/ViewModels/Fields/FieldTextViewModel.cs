@@ -54,7 +54,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                         this.UnderlyingFieldContainer.Field.Inherited = false;
                         this.UnderlyingFieldContainer.Field.Level = 0;
                         this.UnderlyingFieldContainer.Field.Text = value;
-                        this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Update);
+                        this.MarkUnderlyingFieldAsChanged(SyncCommandEnum.Save);
                     }
                 }
             }

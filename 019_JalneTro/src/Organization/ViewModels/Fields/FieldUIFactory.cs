@@ -71,7 +71,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                 {
                     switch (fieldDef.Value.FieldType)
                     {
-                        case FieldTypeEnum.TextField:
+                        case FieldTypeEnum.Text:
                             {
                                 var fieldRow = new FieldTextRowViewModel();
                                 fieldRow.Title = GetFieldTitle(fieldDef.Value, currentUiLcid);
@@ -80,7 +80,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                                 break;
                             }
 
-                        case FieldTypeEnum.ImageField:
+                        case FieldTypeEnum.Image:
                             {
                                 var fieldRow = new FieldImageRowViewModel();
                                 fieldRow.Title = GetFieldTitle(fieldDef.Value, currentUiLcid);
@@ -89,7 +89,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                                 break;
                             }
 
-                        case FieldTypeEnum.CheckboxField:
+                        case FieldTypeEnum.Checkbox:
                             {
                                 var fieldRow = new FieldCheckboxRowViewModel();
                                 fieldRow.Title = GetFieldTitle(fieldDef.Value, currentUiLcid);

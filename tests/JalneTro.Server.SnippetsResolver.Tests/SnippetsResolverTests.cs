@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
+using JalneTro.DocumentEngine.Documents;
+using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
+using JalneTro.DocumentEngine.PipelineComponents;
+using JalneTro.Server.Snippets.Resolver;
+using JalneTro.Shared.Document;
+using JalneTro.Shared.DocumentFunction;
+using JalneTro.Shared.Enum;
+using JalneTro.Shared.NetStandard.Infrastructure;
+using JalneTro.Shared.Repository;
+using Xunit;
+
+namespace JalneTro.Server.SnippetsResolver.Tests
+{
+    public class SnippetsResolverTests
+    {
+        private class Group : ISnippetGroup
+        {
+            public int Sort => 0;
+            public Guid Id { get; } = Guid.NewGuid();
+            public Guid? ParentId => null;
+            public string Usage => "Public";
+            public IEnumerable<IPermission> Permissions => new IPermission[0];
+        }
+
+        private class AutoText : ISnippet
+        {
+            public int Sort => 0;
+            public Guid Id { get; } = Guid.NewGuid();
+            public Guid SnippetGroupId { get; set; }
+            public Guid SnippetId => Id;
+            public IEnumerable<IPermission> Permissions => new IPermission[0];
+            public bool IsAutoText => true;
+            public string AutoTextName { get; set; }
+        }
+
+        private class Data : ISnippetData
+        {
+            public int LCID { get; set; } = 1033;
+            public SnippetType Type { get; set; } = SnippetType.OpenXml;
+            public string BlobEncoding => "utf-8";
+            public Guid SnippetId { get; set; }
+            public string Text { get; set; } = "Kind regards";
+            public Task<byte[]> GetBlobBinaryDataAsync() => Task.Run(() => Encoding.UTF8.GetBytes(WordprocessingDocument.Open(Docx(Text), false).ToFlatOpcString()));
+        }
+
+        private class Repository : IDataRepositoryRegistration, IDocumentFunctionRepository<IDocumentFunctionData>, ISnippetRepository<ISnippetData, ISnippet, ISnippetGroup>
+        {
+            private readonly SnippetContainer<ISnippetData, ISnippet, ISnippetGroup> container;
+
+            public Repository()
+            {
+                var group = new Group();
+                var snippet = new AutoText { SnippetGroupId = group.Id, AutoTextName = "Greet<ing>" };
+                container = new SnippetContainer<ISnippetData, ISnippet, ISnippetGroup>(new[] { snippet }, new[] { group },
+                    new[] { new Data { SnippetId = snippet.Id, LCID = 1031, Text = "Freundliche Grüsse" }, new Data { SnippetId = snippet.Id } }, new Guid[0], false, false, Guid.Empty, new HashSet<string>());
+            }
+
+            public bool AreRepositoriesAvailable => true;
+            public ITemplateRepository<ITemplate, ITemplateRelation> TemplateRepository => null;
+            public IDocumentFunctionRepository<IDocumentFunctionData> DocumentFunctionRepository => this;
+            public IProfileRepository<IProfile> ProfileRepository => null;
+            public ISnippetRepository<ISnippetData, ISnippet, ISnippetGroup> SnippetRepository => this;
+            public ISettingsRepository SettingsRepository => null;
+            public IGlobalConfigurationRepository<IGlobalConfiguration> GlobalConfigurations => null;
+            public IGlobalTranslationRepository<IGlobalTranslation> GlobalTranslations => null;
+            public IEnumerable<IDocumentFunctionData> GetDocumentFunctions() => new IDocumentFunctionData[0];
+            public void Save(IDocumentFunctionData documentFunction) => throw new NotSupportedException();
+            public bool IsDocumentFunctionActive(Guid documentFunctionId) => throw new NotSupportedException();
+            public ISnippetContainer<ISnippetData, ISnippet, ISnippetGroup> GetSnippetContainer(params Guid[] snippetIds) => container;
+        }
+
+        private static MemoryStream Docx(string text)
+        {
+            var stream = new MemoryStream();
+            using (var document = WordprocessingDocument.Create(stream, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                document.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text(text)))));
+            }
+
+            return stream;
+        }
+
+        private static (ExecutionResult Result, ContentContainer Content) Run(string configuration, string autoTextDisabled = null)
+        {
+            // Composed through MEF, as the host finds its server function modules.
+            var module = new CompositionContainer(new AssemblyCatalog(typeof(SnippetsResolverModule).Assembly)).GetExportedValues<IServerFunctionModule>().OfType<SnippetsResolverModule>().Single();
+            module.Initialize(new Repository());
+            var settings = new DocumentFunctionSettings();
+            if (autoTextDisabled != null)
+            {
+                settings.GetViewFor(module)["AutoTextDisabled"] = autoTextDisabled;
+            }
+
+            var context = new CreationContext(null, PipelineVersion.V2);
+            context.AddService<IDocumentFunctionArgs>(new DocumentFunctionArgs { Commands = new[] { "InitialData" }, Sender = SenderType.Word, DocumentLanguageId = 1033 });
+            context.AddService<DocumentFunctionSettings>(settings);
+            context.AddService("Arguments_" + module.Id, XElement.Parse("<Arguments><Snippet bookmark='Closing' type='OpenXml' /><Snippet type='OpenXml' /></Arguments>"));
+            var content = new ContentContainer(Docx("Letter").ToArray(), "Word Template");
+            return (module.Execute(context, content, configuration), content);
+        }
+
+        private static DocPart[] Glossary(ContentContainer content) =>
+            content.GetCurrentTemplateData<WordProcessingDocContainer>().Document.MainDocumentPart.GlossaryDocumentPart?.GlossaryDocument.DocParts.Elements<DocPart>().ToArray() ?? new DocPart[0];
+
+        [Fact]
+        public void InitialDataStoresTheRequestedSnippetsAndTheAutoTextGlossary()
+        {
+            var (result, content) = Run(null);
+
+            Assert.Equal(ExecutionResultType.OK, result.GetResultType(true));
+            Assert.Equal(new[] { "Closing" }, content.GetCurrentTemplateData<ICustomXmlStore>().GetCustomXmlPart<JalneTroSnippetsPart>().Snippets.Select(s => s.Bookmark));
+            var entry = Glossary(content).Single();
+            Assert.Equal("Greeting", entry.DocPartProperties.DocPartName.Val.Value);
+            Assert.Equal("Public", entry.DocPartProperties.Category.Name.Val.Value);
+            Assert.Equal("Kind regards", entry.DocPartBody.InnerText);
+        }
+
+        [Theory]
+        [InlineData("<Configuration><AutoText Disabled='true' /></Configuration>", null, 0, 0)]
+        [InlineData("<Configuration><AutoText Disabled='false' /></Configuration>", "true", 0, 0)]
+        [InlineData("<Configuration><AutoText Disabled='yes' /></Configuration>", null, 1, 1)]
+        [InlineData("<Configuration>", null, 1, 1)]
+        public void AutoTextCanBeSwitchedOffByConfigurationOrDocumentSetting(string configuration, string setting, int entries, int warnings)
+        {
+            var (result, content) = Run(configuration, setting);
+
+            Assert.Equal(entries, Glossary(content).Length);
+            Assert.Equal(warnings, result.GetMessages(LogMessageType.Warning).Count());
+        }
+
+        [Fact]
+        public void GlossaryNamesAreMadeUniqueAndOnlyOpenXmlSnippetsAreTaken()
+        {
+            var group = new Group();
+            (ISnippetGroup, ISnippet, ISnippetData) Entry(SnippetType type) => (group, new AutoText { AutoTextName = "Greeting" }, new Data { Type = type });
+
+            using (var document = WordprocessingDocument.Open(Docx("Letter"), true))
+            {
+                var result = new SnippetsResolverModule().InsertGlossary(document, new[] { Entry(SnippetType.OpenXml), Entry(SnippetType.Text), Entry(SnippetType.OpenXml) });
+
+                Assert.Equal(new[] { "Greeting", "Greeting 2" }, document.MainDocumentPart.GlossaryDocumentPart.GlossaryDocument.DocParts.Elements<DocPart>().Select(p => p.DocPartProperties.DocPartName.Val.Value));
+                Assert.Single(result.GetMessages(LogMessageType.Warning));
+            }
+        }
+    }
+}
