@@ -1,0 +1,333 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Http;
+using System.Security;
+using System.ServiceModel;
+using System.ServiceModel.Security;
+using IdentityModel.Client;
+using IdentityModel.OidcClient;
+using JalneTro.Core.JalneTroService;
+using JalneTro.Core.Repository;
+using JalneTro.Core.Repository.Cache;
+using JalneTro.Core.Repository.ServiceAdapter;
+using JalneTro.Shared.Helper;
+
+namespace JalneTro.Core.Network
+{
+    /// <summary>
+    /// Connects the client to the JalneTro web service and tracks the connection: its state, the
+    /// login (Windows or OIDC tokens), the data source and whether the user chose to work offline.
+    /// Everything is static, one connection per process.
+    /// </summary>
+    public static class ConnectivityManager
+    {
+        /// <summary>
+        /// URI scheme the identity provider redirects to after an OIDC login.
+        /// </summary>
+        public const string OidcProtocol = "jalnetro-oidc";
+
+        private static readonly object s_lock = new object();
+        private static ConnectionState s_connectionState = ConnectionState.Unknown;
+        private static ServiceInfo s_serviceInfo;
+        private static DateTime? s_syncStartedUtc;
+        private static IdentityServerAuthenticatorResult s_loginInfo;
+
+        /// <summary>
+        /// Raised whenever <see cref="ConnectionState"/> changes.
+        /// </summary>
+        public static event EventHandler<ConnectionStateChangedEventArgs> ConnectivityChanged;
+
+        /// <summary>
+        /// Raised when the server announces a newer client.
+        /// </summary>
+        public static event EventHandler<ClientVersionChangedEventArgs> ClientVersionChanged;
+
+        public static ConnectionState ConnectionState => s_connectionState;
+
+        /// <summary>
+        /// Until this time the client stays offline; DateTime.MinValue when the user did not choose
+        /// to work offline.
+        /// </summary>
+        public static DateTime ForceOfflineModeTimestamp { get; private set; } = DateTime.MinValue;
+
+        public static string ServiceUrl => JalneTroEnvironment.ConfigValueForServiceUrl;
+
+        /// <summary>
+        /// From the configuration: a client secret means the client-credentials flow, a client id
+        /// alone the interactive OIDC login, neither the Windows login.
+        /// </summary>
+        public static Authenticator UsedAuthenticator
+        {
+            get
+            {
+                if (string.IsNullOrWhiteSpace(JalneTroEnvironment.ConfigValueForAuthClientId))
+                    return Authenticator.None;
+                return string.IsNullOrWhiteSpace(JalneTroEnvironment.ConfigValueForAuthClientSecret) ? Authenticator.Oidc : Authenticator.ClientCredentials;
+            }
+        }
+
+        /// <summary>
+        /// The data source the user picked (command line /DatasourceId or the account page); it wins
+        /// over the one the server reports.
+        /// </summary>
+        public static Guid? PreferredDataSourceId { get; set; }
+
+        public static string ServiceVersion => s_serviceInfo?.ServiceVersion;
+
+        public static bool IsReadonly => s_serviceInfo?.IsReadonly ?? false;
+
+        public static bool IsInTrialMode => s_serviceInfo?.IsInTrialMode ?? false;
+
+        public static List<ConnectedDatasourceDto> ConnectedDatasources { get; private set; }
+
+        public static WindowsClientUpdateVersionInfo WindowsClientUpdateInfo { get; private set; }
+
+        /// <summary>
+        /// The tokens of the last login, read from the client cache when not yet in memory.
+        /// </summary>
+        public static IdentityServerAuthenticatorResult IdentityServerLoginInfo
+        {
+            get
+            {
+                return s_loginInfo ?? (s_loginInfo = ObjectFileCache.Instance.GetOrDefault<IdentityServerAuthenticatorResult>(WellKnownCacheKeys.IdentityServerLoginInfo)
+                                                      ?? new IdentityServerAuthenticatorResult());
+            }
+            set
+            {
+                s_loginInfo = value;
+                ObjectFileCache.Instance.Insert(WellKnownCacheKeys.IdentityServerLoginInfo, value);
+            }
+        }
+
+        /// <summary>
+        /// Pings the web service and sets <see cref="ConnectionState"/> from the answer. Returns
+        /// false without trying while the user works offline or no service is configured.
+        /// </summary>
+        public static bool Connect()
+        {
+            if (ForceOfflineModeTimestamp > DateTime.Now)
+            {
+                SetConnectionState(ConnectionState.OffLineManually);
+                return false;
+            }
+
+            if (string.IsNullOrWhiteSpace(ServiceUrl))
+            {
+                SetConnectionState(ConnectionState.NoConnectionPossible);
+                return false;
+            }
+
+            try
+            {
+                using (var client = WcfProxyFactory.CreateInstance<SettingWebServiceClient>())
+                {
+                    s_serviceInfo = client.Ping();
+                    ConnectedDatasources = client.GetConnectedDatabases();
+                }
+
+                SetConnectionState(ConnectionState.ConnectedAndAuthenticated);
+                return true;
+            }
+            catch (FaultException<NotAuthenticatedFault> e)
+            {
+                Trace.TraceWarning("Connect: not authenticated: {0}", e.Message);
+                SetConnectionState(ConnectionState.NotAuthenticated);
+            }
+            catch (Exception e) when (e is SecurityAccessDeniedException || e is SecurityException)
+            {
+                Trace.TraceWarning("Connect: not authorized: {0}", e.Message);
+                SetConnectionState(ConnectionState.NotAuthorized);
+            }
+            catch (MessageSecurityException e)
+            {
+                Trace.TraceWarning("Connect: not authenticated: {0}", e.Message);
+                SetConnectionState(ConnectionState.NotAuthenticated);
+            }
+            catch (Exception e)
+            {
+                Trace.TraceWarning("Connect: service '{0}' not reachable: {1}", ServiceUrl, e.ToMessageStack());
+                SetConnectionState(ConnectionState.OffLine);
+            }
+
+            return false;
+        }
+
+        public static bool IsConnected()
+        {
+            return s_connectionState == ConnectionState.Connected || s_connectionState == ConnectionState.ConnectedAndAuthenticated;
+        }
+
+        /// <summary>
+        /// On premises the client logs in with Windows; in the cloud with an identity provider.
+        /// </summary>
+        public static bool IsOnPremises()
+        {
+            return UsedAuthenticator == Authenticator.None || UsedAuthenticator == Authenticator.Windows;
+        }
+
+        /// <summary>
+        /// Works offline until the given time, without one for good (until ManuallyGoOnline).
+        /// </summary>
+        public static void ManuallyGoOffline(DateTime? until = null)
+        {
+            ForceOfflineModeTimestamp = until ?? DateTime.MaxValue;
+            SetConnectionState(ConnectionState.OffLineManually);
+        }
+
+        public static void ManuallyGoOnline()
+        {
+            ForceOfflineModeTimestamp = DateTime.MinValue;
+            Connect();
+        }
+
+        /// <summary>
+        /// The preferred data source, else the one the server reported, else the one cached at the
+        /// last successful sync; Guid.Empty for the primary data source of a fresh client.
+        /// </summary>
+        public static Guid GetCurrentExactDatasourceIdEvenForPrimaryDataSource()
+        {
+            if (PreferredDataSourceId.HasValue)
+                return PreferredDataSourceId.Value;
+            if (s_serviceInfo != null && s_serviceInfo.DatasourceId != Guid.Empty)
+                return s_serviceInfo.DatasourceId;
+            return ObjectFileCache.Instance.GetOrDefaultStruct<Guid>("DatasourceId");
+        }
+
+        /// <summary>
+        /// A sync may start unless another one of this client runs; a sync that did not report its
+        /// end within an hour is taken as dead.
+        /// </summary>
+        public static SyncTicket GetSyncTicket()
+        {
+            lock (s_lock)
+            {
+                var running = s_syncStartedUtc.HasValue && s_syncStartedUtc.Value.AddHours(1) > DateTime.UtcNow;
+                return new SyncTicket
+                {
+                    CanSync = !running,
+                    WaitingClients = running ? 1 : 0,
+                    ExpectedSyncTimeUtc = running ? s_syncStartedUtc.Value.AddHours(1) : DateTime.UtcNow
+                };
+            }
+        }
+
+        public static void StartSync()
+        {
+            lock (s_lock)
+            {
+                s_syncStartedUtc = DateTime.UtcNow;
+            }
+        }
+
+        public static void SyncFinished()
+        {
+            lock (s_lock)
+            {
+                s_syncStartedUtc = null;
+            }
+        }
+
+        public static bool HasNewVersion()
+        {
+            return WindowsClientUpdateInfo != null && WindowsClientUpdateInfo.Version > JalneTroEnvironment.GetVersion();
+        }
+
+        /// <summary>
+        /// Takes note of a client version the server announced and tells the listeners.
+        /// </summary>
+        internal static void OnClientVersionAnnounced(WindowsClientUpdateVersionInfo info)
+        {
+            WindowsClientUpdateInfo = info;
+            ClientVersionChanged?.Invoke(null, new ClientVersionChangedEventArgs(info));
+        }
+
+        /// <summary>
+        /// Gets new tokens with the refresh token, without showing a login page.
+        /// </summary>
+        public static IdentityServerAuthenticatorResult OidcTokenSilentRefresh(string refreshToken, Dictionary<string, string> claims, bool storeResult)
+        {
+            var client = new OidcClient(new OidcClientOptions
+            {
+                Authority = JalneTroEnvironment.ConfigValueForAuthAuthority,
+                ClientId = JalneTroEnvironment.ConfigValueForAuthClientId,
+                Scope = "openid profile offline_access",
+                RedirectUri = OidcProtocol + "://callback",
+                LoadProfile = false
+            });
+            var refreshed = client.RefreshTokenAsync(refreshToken).GetAwaiter().GetResult();
+            var result = refreshed.IsError
+                ? new IdentityServerAuthenticatorResult { Error = refreshed.Error, Claims = claims }
+                : new IdentityServerAuthenticatorResult
+                {
+                    AccessToken = refreshed.AccessToken,
+                    RefreshToken = refreshed.RefreshToken ?? refreshToken,
+                    AccessTokenExpiration = refreshed.AccessTokenExpiration,
+                    Claims = claims
+                };
+            return Store(result, storeResult);
+        }
+
+        /// <summary>
+        /// Gets a token for the configured client id and secret (no user involved).
+        /// </summary>
+        public static IdentityServerAuthenticatorResult OidcTokenRefreshWithClientCredentialFlow(bool storeResult)
+        {
+            using (var http = new HttpClient())
+            {
+                var discovery = http.GetDiscoveryDocumentAsync(JalneTroEnvironment.ConfigValueForAuthAuthority).GetAwaiter().GetResult();
+                if (discovery.IsError)
+                {
+                    return Store(new IdentityServerAuthenticatorResult { Error = discovery.Error }, storeResult);
+                }
+
+                var response = http.RequestClientCredentialsTokenAsync(new ClientCredentialsTokenRequest
+                {
+                    Address = discovery.TokenEndpoint,
+                    ClientId = JalneTroEnvironment.ConfigValueForAuthClientId,
+                    ClientSecret = JalneTroEnvironment.ConfigValueForAuthClientSecret
+                }).GetAwaiter().GetResult();
+                var result = response.IsError
+                    ? new IdentityServerAuthenticatorResult { Error = response.Error }
+                    : new IdentityServerAuthenticatorResult
+                    {
+                        AccessToken = response.AccessToken,
+                        AccessTokenExpiration = DateTime.Now.AddSeconds(response.ExpiresIn)
+                    };
+                return Store(result, storeResult);
+            }
+        }
+
+        /// <summary>
+        /// Failed refreshes are not stored, so the last good tokens stay; a failure throws, because
+        /// the caller needs a token.
+        /// </summary>
+        private static IdentityServerAuthenticatorResult Store(IdentityServerAuthenticatorResult result, bool storeResult)
+        {
+            if (!string.IsNullOrEmpty(result.Error))
+            {
+                SetConnectionState(ConnectionState.NotAuthenticated);
+                throw new InvalidOperationException("Token refresh failed: " + result.Error);
+            }
+
+            if (storeResult)
+            {
+                IdentityServerLoginInfo = result;
+            }
+
+            return result;
+        }
+
+        private static void SetConnectionState(ConnectionState newState)
+        {
+            var oldState = s_connectionState;
+            s_connectionState = newState;
+            if (oldState != newState)
+            {
+                Trace.TraceInformation("ConnectionState changed from {0} to {1}", oldState, newState);
+                ConnectivityChanged?.Invoke(null, new ConnectionStateChangedEventArgs { OldState = oldState, NewState = newState });
+            }
+        }
+    }
+}

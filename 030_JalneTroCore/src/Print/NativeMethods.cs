@@ -1,0 +1,72 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace JalneTro.Core.Print
+{
+    /// <summary>
+    /// The Win32 calls PrinterHelper reads printer drivers with.
+    /// </summary>
+    internal static class NativeMethods
+    {
+        [DllImport("winspool.drv", EntryPoint = "DeviceCapabilitiesA", CharSet = CharSet.Ansi, SetLastError = true)]
+        private static extern int DeviceCapabilitiesNative(string device, string port, short capability, IntPtr output, IntPtr devMode);
+
+        /// <summary>
+        /// The driver's answer in <paramref name="result"/>; false when the driver reports an error
+        /// (-1) or the call itself fails.
+        /// </summary>
+        public static bool DeviceCapabilities(string device, string port, DeviceCapabilitiesFlags capability, IntPtr output, IntPtr devMode, out int result)
+        {
+            try
+            {
+                result = DeviceCapabilitiesNative(device, port, (short)capability, output, devMode);
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                result = -1;
+            }
+            return result != -1;
+        }
+
+        /// <summary>
+        /// Unmanaged memory of the given size, freed on Dispose.
+        /// </summary>
+        public static IMemory AllocateCoTaskMemory(int size)
+        {
+            return new CoTaskMemory(Marshal.AllocCoTaskMem(Math.Max(size, 1)));
+        }
+
+        /// <summary>
+        /// Reads an ANSI string from a fixed slot of <paramref name="maxLength"/> bytes; it ends at
+        /// the first NUL or at the end of the slot.
+        /// </summary>
+        public static string SafePtrToStringAnsi(IntPtr pointer, int maxLength)
+        {
+            var length = 0;
+            while (length < maxLength && Marshal.ReadByte(pointer, length) != 0)
+            {
+                length++;
+            }
+            return Marshal.PtrToStringAnsi(pointer, length);
+        }
+
+        private sealed class CoTaskMemory : IMemory
+        {
+            public CoTaskMemory(IntPtr pointer)
+            {
+                IntPtr = pointer;
+            }
+
+            public IntPtr IntPtr { get; private set; }
+
+            public void Dispose()
+            {
+                if (IntPtr != IntPtr.Zero)
+                {
+                    Marshal.FreeCoTaskMem(IntPtr);
+                    IntPtr = IntPtr.Zero;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace JalneTro.Core.Settings.AddInStates
+{
+    /// <summary>
+    /// Whether the user wants the Law add-in loaded; the add-in and AddInHelper read it.
+    /// </summary>
+    public class LawAddInState
+    {
+        [DefaultValue(true)]
+        public bool Enabled { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalneTro.Server
+{
+    internal static partial class ServerPipeline
+    {
+        private static System.Reflection.Assembly ModuleAssembly => typeof(global::JalneTro.Server.CustomXmlPartsInjector.CustomXmlPartsInjector).Assembly;
+    }
+}
