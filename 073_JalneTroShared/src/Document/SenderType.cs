@@ -16,6 +16,8 @@ namespace JalneTro.Shared.Document
         PowerPoint = 4,
         JalneTroDesigner = 5,
         JalneTroDesignerServer = 6,
-        PrintComposer = 7
+        PrintComposer = 7,
+        Client = 8,
+        Server = 9
     }
 }
