@@ -1,7 +1,5 @@
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.Tasks;
-using JalneTro.Shared.Trace;
 using System.ComponentModel.Composition;
 
 namespace JalneTro.CustomXmlPartsInjector
