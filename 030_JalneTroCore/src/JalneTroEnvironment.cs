@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using JalneTro.Shared.DocumentFunction;
 using Microsoft.Win32;
 
 namespace JalneTro.Core
@@ -61,6 +62,16 @@ namespace JalneTro.Core
         public static bool ConfigValueForIgnoreSslErrors => GetConfigFlag("IgnoreSslErrors", false);
 
         /// <summary>
+        /// Settings of the installation, from the configuration values.
+        /// </summary>
+        public static EnvironmentSetting Setting { get; } = new EnvironmentSetting();
+
+        /// <summary>
+        /// How the client addresses the templates of its repository.
+        /// </summary>
+        public static EnvironmentTemplateRepository TemplateRepository { get; } = new EnvironmentTemplateRepository();
+
+        /// <summary>
         /// Creates the client's folders.
         /// </summary>
         public static void Init()
@@ -108,6 +119,25 @@ namespace JalneTro.Core
             var path = Path.Combine(Path.GetTempPath(), ProductFolder, name);
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        public class EnvironmentSetting
+        {
+            /// <summary>
+            /// Internal document functions are offered (configuration value AllowInternal).
+            /// </summary>
+            public bool AllowInternal => GetConfigFlag("AllowInternal", false);
+        }
+
+        public class EnvironmentTemplateRepository
+        {
+            /// <summary>
+            /// The ids that address one stored template version by its internal id.
+            /// </summary>
+            public TemplateIds CreateInternalIdentifier(Guid internalTemplateId)
+            {
+                return TemplateIds.Internal(internalTemplateId);
+            }
         }
 
         private static bool GetConfigFlag(string name, bool defaultValue)

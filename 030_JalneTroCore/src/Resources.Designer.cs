@@ -46,5 +46,24 @@ namespace JalneTro.Core
         public static string PrinterStatusManualFeed => ResourceManager.GetString("PrinterStatusManualFeed", Culture);
         public static string OfflineWarningTitle => ResourceManager.GetString("OfflineWarningTitle", Culture);
         public static string OfflineWarningText => ResourceManager.GetString("OfflineWarningText", Culture);
+        public static string ButtonOK => ResourceManager.GetString("ButtonOK", Culture);
+        public static string ButtonCancel => ResourceManager.GetString("ButtonCancel", Culture);
+        public static string PermissionDialogPermissionForOU => ResourceManager.GetString("PermissionDialogPermissionForOU", Culture);
+        public static string PermissionDialogUseOrganizationUnit => ResourceManager.GetString("PermissionDialogUseOrganizationUnit", Culture);
+        public static string PermissionDialogPermissionForTemplate => ResourceManager.GetString("PermissionDialogPermissionForTemplate", Culture);
+        public static string PermissionDialogUseTemplate => ResourceManager.GetString("PermissionDialogUseTemplate", Culture);
+        public static string PermissionDialogModifyTemplate => ResourceManager.GetString("PermissionDialogModifyTemplate", Culture);
+        public static string PermissionDialogAddAccount => ResourceManager.GetString("PermissionDialogAddAccount", Culture);
+        public static string PermissionDialogRemoveAccount => ResourceManager.GetString("PermissionDialogRemoveAccount", Culture);
+        public static string PermissionDialogAddOrganizationUnit => ResourceManager.GetString("PermissionDialogAddOrganizationUnit", Culture);
+        public static string JalneTroPeoplePickerTitle => ResourceManager.GetString("JalneTroPeoplePickerTitle", Culture);
+        public static string JalneTroPeoplePickerSearch => ResourceManager.GetString("JalneTroPeoplePickerSearch", Culture);
+        public static string JalneTroPeoplePickerEveryoneName => ResourceManager.GetString("JalneTroPeoplePickerEveryoneName", Culture);
+        public static string ProfilePermissionDialogTitle => ResourceManager.GetString("ProfilePermissionDialogTitle", Culture);
+        public static string ProfilePermissionDialogOnBehalfOf => ResourceManager.GetString("ProfilePermissionDialogOnBehalfOf", Culture);
+        public static string ProfilePermissionDialogAsAuthor => ResourceManager.GetString("ProfilePermissionDialogAsAuthor", Culture);
+        public static string ProfilePermissionDialogAsCoSigner => ResourceManager.GetString("ProfilePermissionDialogAsCoSigner", Culture);
+        public static string ProfilePermissionDialogAsCoSignerCertified => ResourceManager.GetString("ProfilePermissionDialogAsCoSignerCertified", Culture);
+        public static string PrintSectionName => ResourceManager.GetString("PrintSectionName", Culture);
     }
 }

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using JalneTro.DocumentFunction.PeoplePicker.Configuration;
 using JalneTro.Shared.Converter;
 using JalneTro.Shared.Wpf;
+using Microsoft.Practices.Prism.Commands;
 using System.Diagnostics;
 using System.Xml.Linq;
 using JalneTro.Shared.Document;
@@ -111,13 +112,13 @@ namespace JalneTro.DocumentFunction.PeoplePicker.ViewModel
 
 		#region CommandBindingLists
 
-		public ICommand CancelCommand => new RelayCommand(() =>
+		public ICommand CancelCommand => new DelegateCommand(() =>
 		{
 			this.DialogResult = false;
 			this.OnClosingRequest();
 		});
 
-		public ICommand OkCommand => new RelayCommand(() =>
+		public ICommand OkCommand => new DelegateCommand(() =>
 		{
 			// Without a selection the dialog still closes as confirmed, with no fields changed.
 			if (SelectedEntry != null && IsPeoplePickerProfile)

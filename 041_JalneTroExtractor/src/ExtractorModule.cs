@@ -14,6 +14,7 @@ using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
 using System.Xml.Xsl;
@@ -120,7 +121,7 @@ namespace JalneTro.Extractor
 
 			// Unbound documents or those without the custom part produce no companion file.
 			var documentPart = wordPackageContainer.GetCustomXmlPart<JalneTroDocumentPart>();
-			if (documentPart == null || documentPart.BindingMode == JalneTroDocumentModeEnum.Unbound)
+			if (documentPart == null || documentPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate)
 			{
 				return;
 			}

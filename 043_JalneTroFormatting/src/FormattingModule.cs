@@ -65,9 +65,9 @@ namespace JalneTro.Formatting
                 case "DesignData":
                 case "SilentInitialData":
                 {
-                    // With createDefaultOnError false, a configuration that fails to load is not
+                    // With invalidAsError false, a configuration that fails to load is not
                     // replaced by the default, and the part then gets a null Configuration.
-                    var createResult = CreateConfiguration(GetCurrentConfiguration(configuration), createDefaultOnError: false);
+                    var createResult = CreateConfiguration(GetCurrentConfiguration(configuration), invalidAsError: false);
                     formattingPart.Configuration = createResult.Value?.Xml.Root;
                     // The creation result is returned as is, so a configuration error reaches the
                     // caller.

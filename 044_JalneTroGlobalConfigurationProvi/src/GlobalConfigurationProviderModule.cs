@@ -31,7 +31,7 @@ namespace JalneTro.GlobalConfigurationProvider
 
             _eventAggregator.GetEvent<ProxyDataTableChangedEvent<GlobalConfiguration, Guid>>().Subscribe(arg =>
             {
-                if (arg.Ids?.Any() == true)
+                if (arg.GetDataObjects()?.Any() == true)
                 {
                     // Any stored configuration entry that is added, changed or removed rebuilds
                     // the whole keyword list; a change event with a null or empty id list triggers

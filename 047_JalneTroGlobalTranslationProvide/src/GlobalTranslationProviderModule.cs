@@ -39,7 +39,7 @@ namespace JalneTro.GlobalTranslationProvider
             // empty id list is ignored.
             _eventAggregator.GetEvent<ProxyDataTableChangedEvent<GlobalTranslation, Guid>>().Subscribe(arg =>
             {
-                if(arg.Ids?.Any() ?? false)
+                if(arg.GetDataObjects()?.Any() ?? false)
                 {
                     InitializeTranslations();
                 }

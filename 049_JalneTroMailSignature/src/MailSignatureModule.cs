@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using JalneTro.DocumentEngine.Contracts;
 using JalneTro.DocumentEngine.Documents.Outlook;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.DocumentFunction;

@@ -10,6 +10,7 @@ using JalneTro.DocumentEngine.Documents.Excel;
 using JalneTro.DocumentEngine.Documents.PowerPoint;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
@@ -130,9 +131,9 @@ namespace JalneTro.OutputManagement.Save
     {
       var functionArgs = context.GetService<IDocumentFunctionArgs>();
 
-      // Only saving a Word document, sending a Word mail or regenerating a document-related mail
-      // set a target; any other sender gets a warning but the result stays OK.
-      if (functionArgs.Sender != SenderType.SaveWordDocument && functionArgs.Sender != SenderType.SendWordMail && functionArgs.Sender != SenderType.RegenerateDocumentRelatedMail)
+      // Only Word (saving a Word document) and Outlook (sending or regenerating a document-related
+      // mail) set a target; any other sender gets a warning but the result stays OK.
+      if (functionArgs.Sender != SenderType.Word && functionArgs.Sender != SenderType.Outlook)
       {
         var message = $"Invalid sender type {functionArgs.Sender}";
         return ExecutionResult.OK().AddWarning(message, message);

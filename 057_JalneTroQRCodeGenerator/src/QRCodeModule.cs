@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.QRCodeGenerator.Resource;
 using JalneTro.Shared.Document;

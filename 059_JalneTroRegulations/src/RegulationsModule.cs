@@ -4,6 +4,7 @@ using System.Diagnostics;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;

@@ -24,9 +24,20 @@ namespace JalneTro.DocumentEngine.Tests
         /// </summary>
         public static void InstallFeatures()
         {
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
-                key.SetValue("Features", "Word, Outlook");
+            // Once per run, before any test reads it: Mono's registry does not take a write while
+            // another thread holds the same key.
+            lock (FeaturesLock)
+            {
+                if (featuresInstalled)
+                    return;
+                using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
+                    key.SetValue("Features", "Word, Outlook");
+                featuresInstalled = true;
+            }
         }
+
+        private static readonly object FeaturesLock = new object();
+        private static bool featuresInstalled;
 
         /// <summary>A Word document (or template) with the given body content, a section and a settings part.</summary>
         public static byte[] Word(bool template, params OpenXmlElement[] body)

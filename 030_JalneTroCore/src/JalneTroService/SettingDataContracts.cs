@@ -95,9 +95,18 @@ namespace JalneTro.Core.JalneTroService
         [DataMember] public Guid DatasourceId { get; set; }
     }
 
+    /// <summary>
+    /// A data source the service can connect the client to; the active one is in use.
+    /// </summary>
     [DataContract]
     public class ConnectedDatasourceDto
     {
+        [DataMember] public Guid Id { get; set; }
+        [DataMember] public string Name { get; set; }
+        [DataMember] public string DbName { get; set; }
+        [DataMember] public string DbHost { get; set; }
+        [DataMember] public bool IsActive { get; set; }
+        [DataMember] public bool IsPrimary { get; set; }
     }
 
     [DataContract]

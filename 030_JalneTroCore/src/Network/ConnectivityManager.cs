@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Security;
 using System.ServiceModel;
 using System.ServiceModel.Security;
+using System.Threading.Tasks;
 using IdentityModel.Client;
 using IdentityModel.OidcClient;
 using JalneTro.Core.JalneTroService;
@@ -33,6 +34,18 @@ namespace JalneTro.Core.Network
         private static ServiceInfo s_serviceInfo;
         private static DateTime? s_syncStartedUtc;
         private static IdentityServerAuthenticatorResult s_loginInfo;
+
+        /// <summary>
+        /// True from the start of an interactive login or logout until it is processed or
+        /// cancelled; whichever of the two comes second has no effect.
+        /// </summary>
+        private static volatile bool s_oidcFlowPending;
+
+        /// <summary>
+        /// The browser of the interactive login; the client hands it the identity provider's
+        /// redirect to <see cref="OidcProtocol"/>.
+        /// </summary>
+        public static OidcFlowCompletion OidcFlowCompletionFlow { get; } = new OidcFlowCompletion();
 
         /// <summary>
         /// Raised whenever <see cref="ConnectionState"/> changes.
@@ -168,6 +181,22 @@ namespace JalneTro.Core.Network
         }
 
         /// <summary>
+        /// Only a user who logged in at the identity provider can log out.
+        /// </summary>
+        public static bool CanLogout()
+        {
+            return UsedAuthenticator == Authenticator.Oidc;
+        }
+
+        /// <summary>
+        /// Whether the data source is the primary one of the connected service.
+        /// </summary>
+        public static bool IsDefaultDatabase(Guid datasourceId)
+        {
+            return ConnectedDatasources != null && ConnectedDatasources.Any(x => x.Id == datasourceId && x.IsPrimary);
+        }
+
+        /// <summary>
         /// Works offline until the given time, without one for good (until ManuallyGoOnline).
         /// </summary>
         public static void ManuallyGoOffline(DateTime? until = null)
@@ -244,18 +273,95 @@ namespace JalneTro.Core.Network
         }
 
         /// <summary>
+        /// Shows the identity provider's login page in the browser and waits for its answer. With
+        /// showFullLoginUi the provider asks for the credentials even if it still knows the user.
+        /// The result's Error is "UserCancel" when the flow was cancelled.
+        /// </summary>
+        public static async Task<LoginResult> OidcLoginWindow(bool showFullLoginUi)
+        {
+            s_oidcFlowPending = true;
+            var request = new LoginRequest();
+            if (showFullLoginUi)
+            {
+                request.FrontChannelExtraParameters = new Dictionary<string, string> { { "prompt", "login" } };
+            }
+
+            try
+            {
+                return await CreateOidcClient().LoginAsync(request);
+            }
+            catch (Exception e)
+            {
+                Trace.TraceError("OIDC login failed: {0}", e.ToMessageStack());
+                return new LoginResult(e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Ends a waiting login as cancelled by the user.
+        /// </summary>
+        public static void OidcLoginWindowCancel()
+        {
+            if (!s_oidcFlowPending)
+                return;
+            s_oidcFlowPending = false;
+            OidcFlowCompletionFlow.Cancel();
+        }
+
+        /// <summary>
+        /// Keeps the tokens of a successful login and connects with them.
+        /// </summary>
+        public static void OidcLoginProcess(LoginResult result)
+        {
+            if (!s_oidcFlowPending || result == null || result.IsError)
+                return;
+            s_oidcFlowPending = false;
+
+            IdentityServerLoginInfo = new IdentityServerAuthenticatorResult
+            {
+                AccessToken = result.AccessToken,
+                RefreshToken = result.RefreshToken,
+                AccessTokenExpiration = result.AccessTokenExpiration,
+                Claims = result.User?.Claims.GroupBy(c => c.Type).ToDictionary(g => g.Key, g => g.First().Value) ?? new Dictionary<string, string>()
+            };
+            SetConnectionState(ConnectionState.OidcValidating);
+            Connect();
+        }
+
+        /// <summary>
+        /// Ends the session at the identity provider in the browser.
+        /// </summary>
+        public static async Task OidcLogoutWindow()
+        {
+            s_oidcFlowPending = true;
+            try
+            {
+                await CreateOidcClient().LogoutAsync(new LogoutRequest());
+            }
+            catch (Exception e)
+            {
+                Trace.TraceWarning("OIDC logout at the identity provider failed: {0}", e.ToMessageStack());
+            }
+        }
+
+        /// <summary>
+        /// Drops the tokens; the user has to log in again.
+        /// </summary>
+        public static void OidcLogoutProcess()
+        {
+            if (!s_oidcFlowPending)
+                return;
+            s_oidcFlowPending = false;
+            IdentityServerLoginInfo = new IdentityServerAuthenticatorResult();
+            SetConnectionState(ConnectionState.OidcPage);
+        }
+
+        /// <summary>
         /// Gets new tokens with the refresh token, without showing a login page.
         /// </summary>
         public static IdentityServerAuthenticatorResult OidcTokenSilentRefresh(string refreshToken, Dictionary<string, string> claims, bool storeResult)
         {
-            var client = new OidcClient(new OidcClientOptions
-            {
-                Authority = JalneTroEnvironment.ConfigValueForAuthAuthority,
-                ClientId = JalneTroEnvironment.ConfigValueForAuthClientId,
-                Scope = "openid profile offline_access",
-                RedirectUri = OidcProtocol + "://callback",
-                LoadProfile = false
-            });
+            var client = CreateOidcClient();
             var refreshed = client.RefreshTokenAsync(refreshToken).GetAwaiter().GetResult();
             var result = refreshed.IsError
                 ? new IdentityServerAuthenticatorResult { Error = refreshed.Error, Claims = claims }
@@ -297,6 +403,20 @@ namespace JalneTro.Core.Network
                     };
                 return Store(result, storeResult);
             }
+        }
+
+        private static OidcClient CreateOidcClient()
+        {
+            return new OidcClient(new OidcClientOptions
+            {
+                Authority = JalneTroEnvironment.ConfigValueForAuthAuthority,
+                ClientId = JalneTroEnvironment.ConfigValueForAuthClientId,
+                Scope = "openid profile offline_access",
+                RedirectUri = OidcProtocol + "://callback",
+                PostLogoutRedirectUri = OidcProtocol + "://logout",
+                Browser = OidcFlowCompletionFlow,
+                LoadProfile = false
+            });
         }
 
         /// <summary>

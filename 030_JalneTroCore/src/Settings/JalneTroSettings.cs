@@ -94,6 +94,9 @@ namespace JalneTro.Core.Settings
         [Description("Largest number of users listed at once")]
         public int MaxUserListCount { get; set; }
 
+        [Description("Template rules shared by the template editors; none when not set")]
+        public SharedTemplateSettings SharedTemplateSettings { get; set; }
+
         public double WindowTop { get; set; }
 
         public double WindowLeft { get; set; }
@@ -104,6 +107,30 @@ namespace JalneTro.Core.Settings
 
         public WindowState WindowState { get; set; }
 
+        [DefaultValue(800)]
+        [Description("Height of the template editor window")]
+        public double TemplateEditorWindowHeight { get; set; }
+
+        [DefaultValue(1200)]
+        [Description("Width of the template editor window")]
+        public double TemplateEditorWindowWidth { get; set; }
+
+        [DefaultValue(600)]
+        [Description("Height of the global configuration window")]
+        public double GlobalConfigurationProviderWindowHeight { get; set; }
+
+        [DefaultValue(900)]
+        [Description("Width of the global configuration window")]
+        public double GlobalConfigurationProviderWindowWidth { get; set; }
+
+        [DefaultValue(600)]
+        [Description("Height of the global translation window")]
+        public double GlobalTranslationProviderWindowHeight { get; set; }
+
+        [DefaultValue(900)]
+        [Description("Width of the global translation window")]
+        public double GlobalTranslationProviderWindowWidth { get; set; }
+
         /// <summary>
         /// The neutral culture of the UI language, e.g. "de" for de-CH.
         /// </summary>
@@ -112,5 +139,16 @@ namespace JalneTro.Core.Settings
             var culture = new CultureInfo(CurrentUiLanguageId);
             return culture.IsNeutralCulture || culture.Parent == CultureInfo.InvariantCulture ? culture : culture.Parent;
         }
+    }
+
+    /// <summary>
+    /// Rules for all template editors.
+    /// </summary>
+    public class SharedTemplateSettings
+    {
+        /// <summary>
+        /// A template is saved only with at least one test case.
+        /// </summary>
+        public bool IsTestCaseForced { get; set; }
     }
 }
