@@ -17,6 +17,7 @@ namespace JalneTro.DocumentFunction.DrabeVan
     using JalneTro.Scripting.Mapping.Sources;
     using JalneTro.Scripting.Mapping.ObjectMapping;
     using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
+    using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
     [ModuleExport(DrabeVanModule.ModuleName, typeof(IFunctionModule))]
     [Export(typeof(IFunctionModule))]

@@ -21,7 +21,7 @@ namespace JalneTro.ProfileData
         /// <param name="valueElements">incoming arguments</param>
         /// <param name="possibleSignerNumber">Optional, a signer number, for Signer_1 that would be 1</param>
         /// <returns>returns a list of merged field containers</returns>
-        public static List<FieldContainer> MergeFieldsWithIncommingArgs(List<FieldContainer> fieldContainers, List<XElement> valueElements, int? possibleSignerNumber)
+        public static List<FieldContainer> MergeFieldsWithIncommingArgs(List<FieldContainer> fieldContainers, List<XElement> valueElements, int? possibleSignerNumber = null)
         {
             // Checked first, so a null field list is returned as is when there are no values.
             if (valueElements == null)

@@ -361,7 +361,7 @@ namespace JalneTro.ProfileData
                             signerProfileContainer.Fields.FindAll(x => x.Field.ImageType == ImageTypeEnum.Freelance).ForEach(t => t.Blob = null);
 
                             if (!signerProfileContainer.Profile.CanUseProfileImageOfSharedProfile())
-                                signerProfileContainer.Fields.FindAll(x => x.Field.ImageType == ImageTypeEnum.Profile).ForEach(t => t.Blob = null);
+                                signerProfileContainer.Fields.FindAll(x => x.Field.ImageType == ImageTypeEnum.ProfileImage).ForEach(t => t.Blob = null);
 
                             // Design data always renders the real signer. Otherwise a signer whose
                             // shared profile may not be used is written as an empty profile in its
