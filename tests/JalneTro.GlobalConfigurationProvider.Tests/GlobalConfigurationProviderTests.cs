@@ -41,22 +41,8 @@ namespace JalneTro.GlobalConfigurationProvider.Tests
             public ITask<IEnumerable<IGlobalConfiguration>> GetGlobalConfigurationAsync(IEnumerable<Guid> ids, IEnumerable<string> keys) => throw new NotSupportedException();
         }
 
-        private class Register : IDocumentFunctionModuleRegister
-        {
-            public List<string> TranslationProviderKeywords { get; set; }
-            public List<string> ConfigurationProviderKeywords { get; set; }
-            public void Initialize() { }
-            public IEnumerable<IDocumentFunctionModule> GetDefaultDocumentFunctionModules(bool includeInactive = false) => throw new NotSupportedException();
-            public IFunctionModule GetFunctionModule(Guid id) => throw new NotSupportedException();
-            public IDocumentFunctionModule GetDocumentFunctionModule(Guid id) => throw new NotSupportedException();
-            public IEnumerable<IFunctionModule> GetFunctionModules(bool includeInactive = false) => throw new NotSupportedException();
-            public IEnumerable<IFunctionModule> GetGlobalFunctionModules(bool includeInactive = false) => throw new NotSupportedException();
-            public IEnumerable<IDocumentFunctionModule> GetDocumentFunctionModules(bool includeInactive = false) => throw new NotSupportedException();
-            public bool IsDocumentFunctionActive(Guid id) => throw new NotSupportedException();
-        }
-
         private readonly IEventAggregator _events = new EventAggregator();
-        private readonly Register _register = new Register();
+        private readonly ModuleRegister _register = new ModuleRegister();
         private readonly Repository _repository = new Repository();
         private readonly IFunctionModule _module;
 
