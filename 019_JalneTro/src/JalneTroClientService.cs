@@ -169,14 +169,14 @@ namespace JalneTro
 
         public void OpenMailTemplate(Guid templateId, IntPtr windowHandle)
         {
-            var template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId), JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations);
+            var template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published);
             var languageId = JalneTroSettingsProvider.Settings.CurrentEmailLanguageId;
             var profile = new JalneTro.Shared.DocumentFunction.Profile(repositoryProxy.GetDefaultMailProfileId());
 
             // Creating the email must be in its own STA thread
             var strategyThread = new Thread(() => template.CreateDocument(
                 languageId, windowHandle, null, false, null, null,
-                false, false, profile, null, JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations, false));
+                false, false, profile, null, JalneTro.Shared.Document.Pipeline.CreationMode.Published, false));
 
             // The document is created on a background STA thread. This call returns without
             // waiting, and errors on that thread are not reported to the caller.
@@ -194,7 +194,7 @@ namespace JalneTro
                 Thread.CurrentThread.CurrentUICulture = culture;
 
                 var ooDocPart = args.GetCxml<JalneTroDocumentPart>();
-                var creationMode = ooDocPart?.TemplateTree?.CreationMode ?? JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations;
+                var creationMode = ooDocPart?.TemplateTree?.CreationMode ?? JalneTro.Shared.Document.Pipeline.CreationMode.Published;
                 var pipelineVersion = ooDocPart?.TemplateTree?.PipelineVersion ?? PipelineVersion.V1;
 
                 var repoPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
@@ -218,7 +218,7 @@ namespace JalneTro
                 {
                     if (item.RelationType == "AdditionalContent")
                     {
-                        var subTemplate = repositoryProxy.GetTemplate(TemplateIds.Internal(Guid.Parse(item.Template.Id)), JalneTro.Shared.Document.Pipeline.CreationMode.WithoutData);
+                        var subTemplate = repositoryProxy.GetTemplate(TemplateIds.Internal(Guid.Parse(item.Template.Id)), JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
                         // The same sub-template can appear more than once in the tree, and only
                         // its first occurrence is kept.
                         if (!assignedSubTemplates.ContainsKey(subTemplate.TemplateId))
@@ -387,7 +387,7 @@ namespace JalneTro
 
         public byte[] GetPreviewByPublishedId(Guid id)
         {
-            var template = repositoryProxy.GetTemplate(TemplateIds.Published(id), JalneTro.Shared.Document.Pipeline.CreationModeEx.GetModeForDependencies(JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations));
+            var template = repositoryProxy.GetTemplate(TemplateIds.Published(id), JalneTro.Shared.Document.Pipeline.CreationModeEx.GetModeForDependencies(JalneTro.Shared.Document.Pipeline.CreationMode.Published));
             return repositoryProxy.GetTemplateData(template.Id, JalneTro.Shared.Enum.BlobTypeEnum.Preview);
         }
 
@@ -406,7 +406,7 @@ namespace JalneTro
 
                 var ooDoc = wordDoc.GetCxml<JalneTroDocumentPart>();
 
-                var createMode = ooDoc?.TemplateTree?.CreationMode ?? JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations;
+                var createMode = ooDoc?.TemplateTree?.CreationMode ?? JalneTro.Shared.Document.Pipeline.CreationMode.Published;
 
                 // Here ooDoc is used without a null check, so the document must carry a JalneTro
                 // document part or this throws.
@@ -642,7 +642,7 @@ namespace JalneTro
             if (templateId != null && !repositoryProxy.TemplateAdminMode)
             {
                 var template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId.Value),
-                    JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations);
+                    JalneTro.Shared.Document.Pipeline.CreationMode.Published);
                 if (template != null)
                 {
                     possibleOuIds = template.GetAllOrganizationUnitsThatCanSee(repositoryProxy);
@@ -917,7 +917,7 @@ namespace JalneTro
                 try
                 {
                     Trace.WriteLine("JalneTroClientService::Executing command");
-                    var template = repositoryProxy.GetTemplate(args.TemplateId, JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations);
+                    var template = repositoryProxy.GetTemplate(args.TemplateId, JalneTro.Shared.Document.Pipeline.CreationMode.Published);
 
                     var uiLanguageId = repositoryProxy.GetUILanguage().LCID;
 
@@ -1004,7 +1004,7 @@ namespace JalneTro
         private static void CreateCustomXmlPartsAndMerge(IDocumentFunctionArgs args, JalneTro.Core.Repository.ClientSideJalneTroPipeline pipeline, ContentContainer target, int currentUiLanguage)
         {
             // cut away all document functions because we need a document without functions.
-            var td = pipeline.CreateTreeFromTemplate(args.TemplateId, JalneTro.Shared.Document.Pipeline.CreationMode.WithoutRelations);
+            var td = pipeline.CreateTreeFromTemplate(args.TemplateId, JalneTro.Shared.Document.Pipeline.CreationMode.Published);
             // This removes every document function below the root of the tree.
             td.RemoveAll<JalneTro.DocumentEngine.Pipeline.TemplatePipeline.DocumentFunction>(td.Root);
 
@@ -1120,7 +1120,7 @@ namespace JalneTro
 
         public void UpdateTemplateConfiguration(TemplateIds templateId, Guid documentFunctionId, string configuration)
         {
-            var template = repositoryProxy.GetTemplate(templateId, JalneTro.Shared.Document.Pipeline.CreationMode.WithoutData);
+            var template = repositoryProxy.GetTemplate(templateId, JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
             if (template == null)
                 return;
 
@@ -1537,7 +1537,7 @@ namespace JalneTro
             args.UpdateCxml(new JalneTroDocumentPart()
             {
                 Name = "",
-                BindingMode = JalneTro.Shared.Document.JalneTroDocumentModeEnum.Bound,
+                BindingMode = JalneTro.Shared.Document.JalneTroDocumentModeEnum.NewDocument,
                 Id = args.DocumentId,
                 TemplateId = args.TemplateId.TemplateId ?? Guid.Empty,
                 InternalTemplateId = args.TemplateId.InternalTemplateId ?? Guid.Empty,
@@ -1785,7 +1785,7 @@ namespace JalneTro
 
                     // Each color mode with an applicable theme configuration for the profile's
                     // unit is added to the returned flags. With no profile, the result is None.
-                    foreach (var checkMode in new[] { DocumentColorMode.Black, DocumentColorMode.White, DocumentColorMode.Full })
+                    foreach (var checkMode in new[] { DocumentColorMode.BlackWhite, DocumentColorMode.GrayScale, DocumentColorMode.Color })
                     {
                         if (Themes.ThemesModule.FindApplicableThemeConfig(configDoc, profile.OrganizationUnitId, repositoryProxy, checkMode) != null)
                         {

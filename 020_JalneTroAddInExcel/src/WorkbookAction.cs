@@ -162,7 +162,7 @@ namespace JalneTro.AddIn.Excel
             if (customPart == null)
                 return false;
 
-            return customPart.BindingMode == JalneTroDocumentModeEnum.Editor;
+            return customPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate;
         }
 
         private object IsDesignBindingPanelVisible(RibbonFactoryActionArgs arg)
@@ -220,7 +220,7 @@ namespace JalneTro.AddIn.Excel
                 var mode = Workbook.GetJalneTroDocumentPart();
 
                 // if a document mode has changed normal file save dialog is shown
-                if (mode == null || mode.BindingMode != JalneTroDocumentModeEnum.Printer)
+                if (mode == null || mode.BindingMode != JalneTroDocumentModeEnum.NewDocument)
                 {
                     return;
                 }

@@ -55,7 +55,7 @@ namespace JalneTro.AddIn.PowerPoint
             var customXml = Presentation.GetJalneTroDocumentPart();
             if (customXml == null) return;
 
-            if (customXml.BindingMode == JalneTroDocumentModeEnum.Locked) return;
+            if (customXml.BindingMode == JalneTroDocumentModeEnum.SavedDocument) return;
 
             try
             {
@@ -172,7 +172,7 @@ namespace JalneTro.AddIn.PowerPoint
 
             if (customXmlPart == null) return false;
 
-            return customXmlPart.BindingMode == JalneTroDocumentModeEnum.Editor;
+            return customXmlPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate;
         }
 
         private void DesginBindingTaskPanelVisibleChanged(object sender, EventArgs e)
@@ -217,7 +217,7 @@ namespace JalneTro.AddIn.PowerPoint
             if (cancel || Presentation.IsSaving || !Presentation.IsJalneTroDocument()) return; // already prcessed
 
             var jalneTroDocumentPart = Presentation.GetJalneTroDocumentPart();
-            if (jalneTroDocumentPart == null || jalneTroDocumentPart.BindingMode != JalneTroDocumentModeEnum.Document) return;
+            if (jalneTroDocumentPart == null || jalneTroDocumentPart.BindingMode != JalneTroDocumentModeEnum.NewDocument) return;
 
             var customXml = Presentation.GetJalneTroCustomXmlPart<DocumentFunctionSavePart>();
             if (customXml == null) return;

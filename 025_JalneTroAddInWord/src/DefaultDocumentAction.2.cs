@@ -38,7 +38,7 @@ namespace JalneTro.AddIn.Word
 
                 // Design mode gets the binding, extended-binding and subdocument panes; any other
                 // mode gets only the input-fields pane. The snippet pane is added in both cases.
-                if (EvalBindingMode() == JalneTroDocumentModeEnum.DesignMode)
+                if (EvalBindingMode() == JalneTroDocumentModeEnum.EditTemplate)
                 {
                     Trace.WriteLine("Register binding pane");
                     var extendedBindingControl = new ExtendedBindingControl(new ExtendedBindingController(this));

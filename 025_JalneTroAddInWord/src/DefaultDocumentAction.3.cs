@@ -68,7 +68,7 @@ namespace JalneTro.AddIn.Word
                     if (isDestroyed)
                         return false;
 
-                    return EvalBindingMode() == JalneTroDocumentModeEnum.Design;
+                    return EvalBindingMode() == JalneTroDocumentModeEnum.EditTemplate;
                 });
 
             invoker.Invoke()

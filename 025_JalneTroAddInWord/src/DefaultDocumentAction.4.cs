@@ -177,7 +177,7 @@ namespace JalneTro.AddIn.Word
                             // A stale template opens the input fields pane and flags it;
                             // DispatcherPriority.Send runs the view model update ahead of other
                             // queued UI work.
-                            if (documentPart.BindingMode == JalneTroDocumentModeEnum.Template
+                            if (documentPart.BindingMode == JalneTroDocumentModeEnum.SavedDocument
                                 && basicData.DocumentStaleDateConfigured)
                             {
                                 Trace.TraceWarning($"Document seems stale - Stale Date was set to: {basicData.DocumentStaleDate} and your document was generated on {documentPart.Created}.");
@@ -199,12 +199,12 @@ namespace JalneTro.AddIn.Word
                             isAddressCoverEnabled =
                                 IsDocumentFunctionAssigned("AddressCover") &&
                                 documentPart.MetaTemplateId != WordAddressCoverTemplate.ID &&
-                                (documentPart.BindingMode != JalneTroDocumentModeEnum.Binding);
+                                (documentPart.BindingMode != JalneTroDocumentModeEnum.EditTemplate);
                             UpdateDocumentParameterButton(documentPart);
 
                             // savePending is computed here, on the pool thread, and only acted on
                             // later in the UI callback once the window is visible.
-                            var savePending = IsDocumentFunctionAssigned("Save") && (args as ICxmlPartStorage).GetCxml<DocumentFunctionSavePart>().SaveNewDocumentOnOpen && documentPart.BindingMode == JalneTroDocumentModeEnum.New;
+                            var savePending = IsDocumentFunctionAssigned("Save") && (args as ICxmlPartStorage).GetCxml<DocumentFunctionSavePart>().SaveNewDocumentOnOpen && documentPart.BindingMode == JalneTroDocumentModeEnum.NewDocument;
 
                             _fileSaveAction.OnDocumentBasicData(basicData);
 
@@ -233,7 +233,7 @@ namespace JalneTro.AddIn.Word
 
                                     if (!documentPart.IsFinalized)
                                     {
-                                        if (documentPart.BindingMode != JalneTroDocumentModeEnum.Template)
+                                        if (documentPart.BindingMode != JalneTroDocumentModeEnum.SavedDocument)
                                         {
                                             SetDocumentLanguage();
                                         }

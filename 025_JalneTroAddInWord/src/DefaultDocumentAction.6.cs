@@ -293,7 +293,7 @@ namespace JalneTro.AddIn.Word
 					// The button is offered only when the service returns a single defined mode
 					// other than Normal. A combination of several flags is not a defined enum
 					// value and disables the button.
-					return (Enum.IsDefined(typeof(DocumentColorMode), availableModes) && (availableModes != DocumentColorMode.Normal));
+					return (Enum.IsDefined(typeof(DocumentColorMode), availableModes) && (availableModes != DocumentColorMode.Color));
 				}
 			}
 
@@ -341,7 +341,7 @@ namespace JalneTro.AddIn.Word
 					// Past the highest mode the cycle wraps to Normal, which is chosen without
 					// checking the available set, so Normal is always reachable.
 					if (nextCandidate > DocumentColorMode.BlackWhite)
-						nextCandidate = DocumentColorMode.Normal;
+						nextCandidate = DocumentColorMode.Color;
 					documentPart.ColorMode = nextCandidate;
 					Document.SetJalneTroDocumentPart(documentPart);
 					RibbonUi.InvalidateControl("ColorMode");

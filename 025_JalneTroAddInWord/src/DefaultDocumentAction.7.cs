@@ -158,7 +158,7 @@ namespace JalneTro.AddIn.Word
 
             var documentPart = documentFunctionArgs.GetCxml<JalneTroDocumentPart>();
             // set the dialog bindings mode
-            documentPart.BindingMode = JalneTroDocumentModeEnum.DialogBindings;
+            documentPart.BindingMode = JalneTroDocumentModeEnum.NewDocument;
             documentFunctionArgs.UpdateCxml(documentPart);
 
             new JalneTroClientServiceProxy(this).CommandDelegate(documentFunctionArgs);
@@ -181,7 +181,7 @@ namespace JalneTro.AddIn.Word
 
             var documentPart = documentFunctionArgs.GetCxml<JalneTroDocumentPart>();
             // set the dialog bindings mode
-            documentPart.BindingMode = JalneTroDocumentModeEnum.DialogBindings;
+            documentPart.BindingMode = JalneTroDocumentModeEnum.NewDocument;
             documentFunctionArgs.UpdateCxml(documentPart);
 
             new JalneTroClientServiceProxy(this).CommandDelegate(documentFunctionArgs);

@@ -355,7 +355,7 @@ namespace JalneTro.AddIn.Word
 
         public override bool GetDesignMode()
         {
-            return EvalBindingMode() == JalneTroDocumentModeEnum.Design;
+            return EvalBindingMode() == JalneTroDocumentModeEnum.EditTemplate;
         }
 
         public override nint GetActiveOfficeWindow()

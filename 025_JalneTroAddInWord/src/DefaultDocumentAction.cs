@@ -125,7 +125,7 @@ namespace JalneTro.AddIn.Word
         private void CreateTempJalneTroDocumentParts(Guid templateId, Guid internalTemplateId)
         {
             var jalneTroDocumentPart = new JalneTroDocumentPart()
-            { BindingMode = JalneTroDocumentModeEnum.TemplateEditing, TemplateId = templateId, InternalTemplateId = internalTemplateId };
+            { BindingMode = JalneTroDocumentModeEnum.NewDocument, TemplateId = templateId, InternalTemplateId = internalTemplateId };
             Document.SetJalneTroDocumentPart(jalneTroDocumentPart);
         }
 
@@ -209,7 +209,7 @@ namespace JalneTro.AddIn.Word
         private JalneTroDocumentModeEnum EvalBindingMode()
         {
             // Documents that are not bound to a template are treated as TemplateEditing.
-            return !IsJalneTroDocument ? JalneTroDocumentModeEnum.TemplateEditing : Document.GetJalneTroDocumentPart().BindingMode;
+            return !IsJalneTroDocument ? JalneTroDocumentModeEnum.NewDocument : Document.GetJalneTroDocumentPart().BindingMode;
         }
 
         public override void OpenDocument()
@@ -238,7 +238,7 @@ namespace JalneTro.AddIn.Word
 
             Trace.TraceInformation("ADDIN::JalneTroDocumentOpen start {0}", documentMode);
 
-            if (documentMode != JalneTroDocumentModeEnum.DocumentGenerating)
+            if (documentMode != JalneTroDocumentModeEnum.SavedDocument)
             {
                 PrepareDocument();
             }
@@ -607,9 +607,9 @@ namespace JalneTro.AddIn.Word
 
                 // A document saved while still in TemplateEditing mode is switched to
                 // DocumentGenerating, and a second save is requested to persist that change.
-                if (jalneTroDocumentPart != null && jalneTroDocumentPart.BindingMode == JalneTroDocumentModeEnum.TemplateEditing)
+                if (jalneTroDocumentPart != null && jalneTroDocumentPart.BindingMode == JalneTroDocumentModeEnum.NewDocument)
                 {
-                    jalneTroDocumentPart.BindingMode = JalneTroDocumentModeEnum.DocumentGenerating;
+                    jalneTroDocumentPart.BindingMode = JalneTroDocumentModeEnum.SavedDocument;
                     Document.SetJalneTroDocumentPart(jalneTroDocumentPart);
                     requiresSecondSave = true;
                 }
@@ -792,7 +792,7 @@ namespace JalneTro.AddIn.Word
             // thread, or when no pane exists, saving is not cancelled.
             return extendedBindingControl != null
                 && extendedBindingControl.CheckAccess()
-                && !extendedBindingControl.SavePart(EvalBindingMode() == JalneTroDocumentModeEnum.Template);
+                && !extendedBindingControl.SavePart(EvalBindingMode() == JalneTroDocumentModeEnum.SavedDocument);
         }
 
         private bool OnSaveAction(string filename, bool updateXPathNodes = false)

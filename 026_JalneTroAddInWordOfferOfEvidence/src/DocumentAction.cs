@@ -859,7 +859,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
         {
             // DocumentId stays Guid.Empty when no document is attached.
             args.DocumentId = Guid.Empty;
-            args.Sender = SenderType.ClickInDocumentAddInWord2003;
+            args.Sender = SenderType.Word;
             if (this.Document != null)
             {
                 JalneTroDocumentPart dp = this.Document.GetJalneTroDocumentPart();

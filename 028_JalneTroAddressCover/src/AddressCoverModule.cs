@@ -215,7 +215,7 @@ namespace JalneTro.AddressCover
             // Extra pages are cloned only for more than one contact and only outside static mode.
             // Cloning is skipped when "Covers" already exists, so repeated commands such as
             // ChangeRecipientAddress do not multiply pages.
-            if (contactsPart?.Contacts.Count > 1 && documentPart.BindingMode != JalneTroDocumentModeEnum.StaticMode)
+            if (contactsPart?.Contacts.Count > 1 && documentPart.BindingMode != JalneTroDocumentModeEnum.EditTemplate)
             {
                 if (documentPart.Sections.All(x => x.Name != "Covers"))
                 {
@@ -394,7 +394,7 @@ namespace JalneTro.AddressCover
                             var executer = new ClientSideConnectExecuter(repositoryProxy, arguments.WindowHandle);
                             return executer.HandleSingleConnectAsync(null, false, false, new ClientSideConnectCommander(), new JalneTroConnectAnalyser.ConnectAnalysis
                             {
-                                Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.Connect,
+                                Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument,
                                 Connect = new JalneTroConnect
                                 {
                                     Arguments = new Arguments

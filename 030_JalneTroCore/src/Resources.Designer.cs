@@ -65,5 +65,6 @@ namespace JalneTro.Core
         public static string ProfilePermissionDialogAsCoSigner => ResourceManager.GetString("ProfilePermissionDialogAsCoSigner", Culture);
         public static string ProfilePermissionDialogAsCoSignerCertified => ResourceManager.GetString("ProfilePermissionDialogAsCoSignerCertified", Culture);
         public static string PrintSectionName => ResourceManager.GetString("PrintSectionName", Culture);
+        public static string ResourceDictionaryServerSkin => ResourceManager.GetString("ResourceDictionaryServerSkin", Culture);
     }
 }

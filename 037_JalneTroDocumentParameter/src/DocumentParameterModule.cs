@@ -275,7 +275,7 @@ namespace JalneTro.DocumentParameter
                         .GetCurrentTemplateData<ICustomXmlStore>()
                         .GetCustomXmlPart<JalneTroDocumentPart>();
 
-                    if (doc.BindingMode == JalneTroDocumentModeEnum.Document)
+                    if (doc.BindingMode == JalneTroDocumentModeEnum.NewDocument)
                     {
                         doc.CreateSections();
                         var customSection = doc.Sections.FirstOrDefault(s => s.Name == "Parameter");

@@ -273,7 +273,7 @@ namespace JalneTro.DynamicsCRM
 				// Senders other than the three listed leave the name without an extension.
 				switch (arguments.Sender)
 				{
-					case SenderType.WinWord:
+					case SenderType.Word:
 						// An existing extension is kept as it is, so "Bericht.pdf" stays unchanged
 						// and "Bericht" becomes "Bericht.docx".
 						modifiedFileName = $"{modifiedFileName}.docx";

@@ -201,7 +201,7 @@ namespace JalneTro.LabelData
                 GetShippingMethodsConfiguration(configuration),
                 profileSection,
                 isLayoutEditableTemplate,
-                documentPart.BindingMode == JalneTroDocumentModeEnum.Static);
+                documentPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate);
 
             // Only an explicit true counts as confirmation; false or null cancels the execution.
             var dialogResult = dialogService.ShowDialog(dlgViewModel, arguments.WindowHandle);
@@ -241,7 +241,7 @@ namespace JalneTro.LabelData
                                         new ClientSideConnectCommander(),
                                         new JalneTroConnectAnalyser.ConnectAnalysis
                                         {
-                                            Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.Default,
+                                            Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument,
                                             Connect = new JalneTroConnect
                                             {
                                                 Arguments = new JalneTro.Shared.Connect.Arguments
@@ -454,8 +454,8 @@ namespace JalneTro.LabelData
             var converterContactLabel = new AddressBlockGenerator();
             // In static binding mode, placeholders are inserted so that empty fields remain
             // visible and can be edited.
-            var missingContactParameter = new Dictionary<string, object> { { "Cmd", command }, { "LCID", documentPart.LCID }, { "Prefix", "" }, { "InsertPlaceholders", documentPart.BindingMode == JalneTroDocumentModeEnum.Static } };
-            var missingAdressParameter = new Dictionary<string, object> { { "InsertPlaceholders", documentPart.BindingMode == JalneTroDocumentModeEnum.Static }, { "LCID", documentPart.LCID } };
+            var missingContactParameter = new Dictionary<string, object> { { "Cmd", command }, { "LCID", documentPart.LCID }, { "Prefix", "" }, { "InsertPlaceholders", documentPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate } };
+            var missingAdressParameter = new Dictionary<string, object> { { "InsertPlaceholders", documentPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate }, { "LCID", documentPart.LCID } };
 
             var dimensions = GetDimensions(configuration);
             if (dimensions != null)
@@ -478,7 +478,7 @@ namespace JalneTro.LabelData
                         missingContactParameter,
                         missingAdressParameter,
                         templateConfiguration,
-                        documentPart.BindingMode == JalneTroDocumentModeEnum.Static,
+                        documentPart.BindingMode == JalneTroDocumentModeEnum.EditTemplate,
                         profileSection));
                 }
             }

@@ -354,7 +354,7 @@ namespace JalneTro.Nestise
                 doc.ActiveWindow.View.Type = WdViewType.wdPrintView;
                 // Must run after the view switch and before ExportAsFixedFormat so the exported
                 // shapes match the document language given by lcid.
-                var shapeHandler = new ShapeStateHolder(doc, JalneTro.Shared.Document.SenderType.Template, () => lcid);
+                var shapeHandler = new ShapeStateHolder(doc, JalneTro.Shared.Document.SenderType.Word, () => lcid);
                 shapeHandler.Init();
 
                 doc.ExportAsFixedFormat(outputFile, format, false, WdExportOptimizeFor.wdExportOptimizeForPrint, WdExportRange.wdExportAllDocument, 1, 1, WdExportItem.wdExportDocumentContent, false, true, WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, true);

@@ -552,7 +552,7 @@ namespace JalneTro.OutputManagement.Mail
                             var bindingMode = documentPart.BindingMode;
                             // The document part is switched to Detached only while the file is
                             // rendered, and its previous binding mode is restored afterwards.
-                            documentPart.BindingMode = JalneTroDocumentModeEnum.Detached;
+                            documentPart.BindingMode = JalneTroDocumentModeEnum.EditTemplate;
                             arguments.UpdateCxml(documentPart);
                             result = this.GenerateFileFromTemplate(
                                  attachment,
@@ -819,7 +819,7 @@ namespace JalneTro.OutputManagement.Mail
                         // The shape switches chosen in the dialog are applied to the opened copy
                         // for the e-mail sender type, so logo, draft, stamp, signature and
                         // campaign appear as selected.
-                        var shapeStateHolder = new ShapeStateHolder(document, SenderType.Email, () => lcid);
+                        var shapeStateHolder = new ShapeStateHolder(document, SenderType.Outlook, () => lcid);
                         shapeStateHolder.Init();
                         shapeStateHolder.OverrideShapeState(
                             new Dictionary<string, bool>()
@@ -1007,7 +1007,7 @@ namespace JalneTro.OutputManagement.Mail
             // mail is created and the wait dialog stays as it was.
             if (!pipeline.TryCreateTreeFromTemplate(
                 TemplateIds.Published(Guid.Parse(id)),
-                JalneTro.Shared.Document.Pipeline.CreationMode.Suite,
+                JalneTro.Shared.Document.Pipeline.CreationMode.Published,
                 PipelineVersion.V2,
                 out var tree))
             {
@@ -1175,7 +1175,7 @@ namespace JalneTro.OutputManagement.Mail
                                         // The document part is stored in Normal binding mode on
                                         // the mail, unlike the Detached mode used while rendering
                                         // the attachment.
-                                        documentPart.BindingMode = JalneTroDocumentModeEnum.Normal;
+                                        documentPart.BindingMode = JalneTroDocumentModeEnum.SavedDocument;
                                         var docPart = documentPart.Serialize();
                                         wordDoc.CustomXMLParts.Add(docPart);
                                     }

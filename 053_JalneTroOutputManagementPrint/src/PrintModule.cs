@@ -251,7 +251,7 @@ namespace JalneTro.OutputManagement.Print
                 // print as unbound document and restore the binding mode afterwards
                 var documentPart = arguments.GetCxml<JalneTroDocumentPart>();
                 var bindingMode = documentPart.BindingMode;
-                documentPart.BindingMode = JalneTroDocumentModeEnum.Unbound;
+                documentPart.BindingMode = JalneTroDocumentModeEnum.EditTemplate;
                 arguments.UpdateCxml(documentPart);
                 this.Print(arguments);
                 documentPart.BindingMode = bindingMode;
@@ -362,7 +362,7 @@ namespace JalneTro.OutputManagement.Print
 
                     // SaveAs = Copy
                     JalneTroDocumentPart documentStateInformation = childArguments.GetCxml<JalneTroDocumentPart>();
-                    documentStateInformation.BindingMode = JalneTroDocumentModeEnum.Unbound;
+                    documentStateInformation.BindingMode = JalneTroDocumentModeEnum.EditTemplate;
                     childArguments.UpdateCxml(documentStateInformation);
 
                     // primary select one contact
@@ -496,7 +496,7 @@ namespace JalneTro.OutputManagement.Print
                         // The active printer is remembered before it is switched so the finally
                         // block can restore it.
                         currentPrinter = wordApp.ActivePrinter;
-                        var shapeHolder = new ShapeStateHolder(document, SenderType.Print, () => arguments.DocumentLanguageId);
+                        var shapeHolder = new ShapeStateHolder(document, SenderType.PrintComposer, () => arguments.DocumentLanguageId);
                         shapeHolder.OverrideShapeState(new Dictionary<string, bool> {
                             { "###Logo###", layoutData.Logo.HasValue && layoutData.Logo.Value },
                             { "###DraftMode###", layoutData.Draft.HasValue && layoutData.Draft.Value },

@@ -112,7 +112,7 @@ namespace JalneTro.Providers.Cobra.AdressPlus
 
                 var documentFunctionArgs = ((ServiceContainer)context).GetService<IDocumentFunctionArgs>();
 
-                var template = repositoryProxy.GetTemplate(documentFunctionArgs.TemplateId, CreationMode.Full);
+                var template = repositoryProxy.GetTemplate(documentFunctionArgs.TemplateId, CreationMode.Published);
 
                 // An unknown template id yields an OK result with no changes.
                 if (template != null)
@@ -159,7 +159,7 @@ namespace JalneTro.Providers.Cobra.AdressPlus
                     var jalneTroDocumentPart = new JalneTroDocumentPart
                     {
                         Name = template.GetName(),
-                        BindingMode = JalneTroDocumentModeEnum.StrictWithExceptions,
+                        BindingMode = JalneTroDocumentModeEnum.NewDocument,
                         Id = documentFunctionArgs.DocumentId,
                         TemplateId = documentFunctionArgs.TemplateId.TemplateId.Value,
                         InternalTemplateId = template.Id,

@@ -465,7 +465,7 @@ namespace JalneTro.RecipientAddresses {
 
                 // Add document mode part (binding mode)
                 var documentModePart = documentFunctionArgs.GetCxml<JalneTroDocumentPart>();
-                documentModePart.BindingMode = JalneTroDocumentModeEnum.MultiLetterBinding;
+                documentModePart.BindingMode = JalneTroDocumentModeEnum.NewDocument;
                 documentFunctionArgs.UpdateCxml(documentModePart);
 
                 // Ensure single contact is selected and update document args
@@ -529,7 +529,7 @@ namespace JalneTro.RecipientAddresses {
                     string pdfPath = combineDocuments ? Path.GetTempFileName() : FileHelper.GetUniqueFileName(path, GetPdfFilename(contactSection, contactNumber++, filename) + ".pdf");
 
                     //update the content
-                    var shapeStateHolder = new ShapeStateHolder(contactDocument, SenderType.Settled, () => arguments.DocumentLanguageId);
+                    var shapeStateHolder = new ShapeStateHolder(contactDocument, SenderType.Word, () => arguments.DocumentLanguageId);
                     shapeStateHolder.Init();
 
 

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading.Tasks;
 using JalneTro.Core.JalneTroService;
+using JalneTro.Core.Repository;
 using JalneTro.Core.Repository.DataTable;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Repository;
@@ -41,17 +44,26 @@ namespace JalneTro.GlobalConfigurationProvider.Tests
             public ITask<IEnumerable<IGlobalConfiguration>> GetGlobalConfigurationAsync(IEnumerable<Guid> ids, IEnumerable<string> keys) => throw new NotSupportedException();
         }
 
+        /// <summary>The client's repository proxy, which the module register imports; these tests ask it nothing.</summary>
+        private class RepositoryProxy : RealProxy
+        {
+            public RepositoryProxy() : base(typeof(IRepositoryProxy)) { }
+
+            public override IMessage Invoke(IMessage msg) => throw new NotSupportedException(((IMethodCallMessage)msg).MethodName);
+        }
+
         private readonly IEventAggregator _events = new EventAggregator();
-        private readonly ModuleRegister _register = new ModuleRegister();
+        private readonly IDocumentFunctionModuleRegister _register;
         private readonly Repository _repository = new Repository();
         private readonly IFunctionModule _module;
 
         public GlobalConfigurationProviderTests()
         {
             // Composed through MEF with the client's event aggregator and module register, as the client finds its modules.
-            var container = new CompositionContainer(new AssemblyCatalog(typeof(GlobalConfigurationProviderModule).Assembly));
+            var container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(GlobalConfigurationProviderModule).Assembly), new TypeCatalog(typeof(DocumentFunctionModuleRegister))));
             container.ComposeExportedValue(_events);
-            container.ComposeExportedValue<IDocumentFunctionModuleRegister>(_register);
+            container.ComposeExportedValue((IRepositoryProxy)new RepositoryProxy().GetTransparentProxy());
+            _register = container.GetExportedValue<IDocumentFunctionModuleRegister>();
             _module = container.GetExportedValues<IFunctionModule>().Single();
             _module.Initialize(_repository);
         }

@@ -64,7 +64,7 @@ namespace JalneTro.GlobalTranslationProvider.Tests
         }
 
         private readonly IEventAggregator _events = new EventAggregator();
-        private readonly ModuleRegister _register = new ModuleRegister();
+        private readonly IDocumentFunctionModuleRegister _register;
         private readonly Repository _repository = new Repository();
         private readonly IFunctionModule _module;
 
@@ -72,10 +72,10 @@ namespace JalneTro.GlobalTranslationProvider.Tests
         {
             // Composed through MEF with the client's services, as the client finds its modules. The module's type
             // alone: the assembly's WPF converter does not load under Mono.
-            var container = new CompositionContainer(new TypeCatalog(typeof(GlobalTranslationProviderModule)));
+            var container = new CompositionContainer(new TypeCatalog(typeof(GlobalTranslationProviderModule), typeof(DocumentFunctionModuleRegister)));
             container.ComposeExportedValue((IRepositoryProxy)new RepositoryProxy().GetTransparentProxy());
             container.ComposeExportedValue(_events);
-            container.ComposeExportedValue<IDocumentFunctionModuleRegister>(_register);
+            _register = container.GetExportedValue<IDocumentFunctionModuleRegister>();
             _module = container.GetExportedValues<IFunctionModule>().Single();
             _module.Initialize(_repository);
         }

@@ -308,8 +308,8 @@ namespace JalneTro.Ribbon
             // Outside the administration view only templates marked to show in the Windows client
             // are listed; administrators also see hidden and indifferent ones.
             if (!IsAdministrationView)
-                return new[] { WindowsClientVisibility.Show };
-            return new[] { WindowsClientVisibility.Show, WindowsClientVisibility.Hide, WindowsClientVisibility.Indifferent };
+                return new[] { WindowsClientVisibility.Always };
+            return new[] { WindowsClientVisibility.Always, WindowsClientVisibility.Never, WindowsClientVisibility.ConnectPickerOnly };
         }
 
         public IRibbonButton TemplateDetailsButton { get; set; }

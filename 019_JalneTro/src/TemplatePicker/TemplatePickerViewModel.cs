@@ -272,9 +272,9 @@ namespace JalneTro.TemplatePicker
             ProfileSelectionCommand = new DelegateCommand<ProfileItem>(ProfileCommand_Execute);
             SearchCommand = new DelegateCommand(SearchCommand_Execute);
             CancelCommand = new DelegateCommand<Window>(CancelCommand_Execute);
-            // Admin mode also lets templates marked with the visibility All through, beyond
-            // Desktop and Web.
-            Filter = new TemplateFilter(_repository, true, tagNamesFilter) { AllowToSearchTemplateGroup = true, AllowedWindowsClientVisibilities = _repository.TemplateAdminMode ? new[] { WindowsClientVisibility.All, WindowsClientVisibility.Desktop, WindowsClientVisibility.Web } : new[] { WindowsClientVisibility.Desktop, WindowsClientVisibility.Web } };
+            // Admin mode also lets templates marked Never through, beyond Always and
+            // ConnectPickerOnly.
+            Filter = new TemplateFilter(_repository, true, tagNamesFilter) { AllowToSearchTemplateGroup = true, AllowedWindowsClientVisibilities = _repository.TemplateAdminMode ? new[] { WindowsClientVisibility.Never, WindowsClientVisibility.Always, WindowsClientVisibility.ConnectPickerOnly } : new[] { WindowsClientVisibility.Always, WindowsClientVisibility.ConnectPickerOnly } };
             ConnectAnalysis = new ConnectAnalysis();
             UpdateProfiles();
             UpdateLanguages();

@@ -189,7 +189,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                     documentStream.Position = 0;
 
                     // save the document and avoid that jump labels are added
-                    jalneTroClientService.SaveTemplateData(GetTemplateId().InternalTemplateId ?? GetTemplateId().TemplateId.Value, BlobTypeEnum.TEMPLATE, "application/vnd.openxmlformats-officedocument.wordprocessingml.template", documentStream);
+                    jalneTroClientService.SaveTemplateData(GetTemplateId().InternalTemplateId ?? GetTemplateId().TemplateId.Value, BlobTypeEnum.Document, "application/vnd.openxmlformats-officedocument.wordprocessingml.template", documentStream);
                 }
 
                 // cancel item saving
@@ -228,7 +228,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                 using (var ms = new MemoryStream(jpegBytes))
                 {
                     // Save Template Preview
-                    jalneTroClientService.SaveTemplateData(templateId, BlobTypeEnum.PREVIEW, "image/jpeg", ms);
+                    jalneTroClientService.SaveTemplateData(templateId, BlobTypeEnum.Preview, "image/jpeg", ms);
                 }
 
                 // The temporary XPS file is removed only after the preview upload, and only when

@@ -112,7 +112,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
         {
             var proxy = new JalneTroClientServiceProxy(this);
             
-            signaturePackage = proxy.GetTemplateData(TemplateId, BlobTypeEnum.Signature);
+            signaturePackage = proxy.GetTemplateData(TemplateId, BlobTypeEnum.MailSignature);
 
             if (signaturePackage != null)
             {
@@ -261,7 +261,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                         // when a package was actually produced.
                         signaturPackageStream.Position = 0;
 
-                        proxy.SaveTemplateData(oofficeDocumentPart.TemplateId, BlobTypeEnum.Signature,
+                        proxy.SaveTemplateData(oofficeDocumentPart.TemplateId, BlobTypeEnum.MailSignature,
                             "application/zip", signaturPackageStream);
 
                         Document.WordDocument.Saved = true;
@@ -545,7 +545,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
 
             // The document part is switched to edit mode before the HTML export, so the saved HTML
             // reflects that mode.
-            jalneTroDocumentPart.BindingMode = JalneTroDocumentModeEnum.Edit;
+            jalneTroDocumentPart.BindingMode = JalneTroDocumentModeEnum.EditTemplate;
 
             var outputStream = new MemoryStream();
             // A fresh GUID-named temp folder holds the HTML export and its supporting files, so

@@ -728,7 +728,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                             client.SaveTemplateData(templateId.InternalTemplateId == null
                                                         ? (Guid)templateId.TemplateId
                                                         : (Guid)templateId.InternalTemplateId,
-                                                    BlobTypeEnum.Signature,
+                                                    BlobTypeEnum.MailSignature,
                                                     "application/zip",
                                                     signaturePackage);
                             client.Close();
@@ -763,7 +763,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                                                               current.Replace(singleChar, '-'));
 
             // The document part is switched to localized binding before the HTML export below.
-            documentPart.BindingMode = JalneTroDocumentModeEnum.Localized;
+            documentPart.BindingMode = JalneTroDocumentModeEnum.NewDocument;
 
             MemoryStream stream = new MemoryStream();
             var tempFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

@@ -82,7 +82,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
       set => Document.WordDocument.Application.ScreenUpdating = value;
     }
 
-    public override SenderType GetApplicationType() => SenderType.OUTLOOKMAILEDITOR;
+    public override SenderType GetApplicationType() => SenderType.Outlook;
 
     public override Document GetActiveDocument() => Document;
 
@@ -282,7 +282,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
           using (var memoryStream = OpcHelper.FlatToOpc(XDocument.Parse(DocumentExtension.WordOpenXMLSafe(Document.WordDocument))))
           {
             memoryStream.Position = 0;
-            client.SaveTemplateData(TemplateId, BlobTypeEnum.RoamingClientSetting, "application/vnd.openxmlformats-officedocument.wordprocessingml.template", memoryStream);
+            client.SaveTemplateData(TemplateId, BlobTypeEnum.Document, "application/vnd.openxmlformats-officedocument.wordprocessingml.template", memoryStream);
           }
 
           // Disposing s twice is harmless. Position must be reset after the zip was written, or an
@@ -290,7 +290,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
           using (s)
           {
             s.Position = 0;
-            client.SaveTemplateData(TemplateId, BlobTypeEnum.WordQuickstyleSet, "application/zip", s);
+            client.SaveTemplateData(TemplateId, BlobTypeEnum.Zip, "application/zip", s);
           }
 
           client.Close();
@@ -408,7 +408,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
     /// </summary>
     private void LoadPackage() {
       var client = new JalneTroClientServiceProxy(this);
-      var zipFile = client.GetTemplateData(TemplateId, BlobTypeEnum.WordQuickstyleSet);
+      var zipFile = client.GetTemplateData(TemplateId, BlobTypeEnum.Zip);
       client.Close();
 
       if (zipFile != null) {

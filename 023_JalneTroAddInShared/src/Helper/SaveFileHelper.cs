@@ -135,7 +135,7 @@ namespace JalneTro.AddIn.Shared.Helper
                 if (dialog.Show() != 0)
                 {
                     var documentPart = presentation.GetJalneTroDocumentPart();
-                    documentPart.BindingMode = JalneTroDocumentModeEnum.Normal;
+                    documentPart.BindingMode = JalneTroDocumentModeEnum.SavedDocument;
                     presentation.SetJalneTroDocumentPart(documentPart);
 
                     // The presentation is marked saved right away so that a pending close does not

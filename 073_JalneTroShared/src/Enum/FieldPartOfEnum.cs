@@ -27,6 +27,11 @@ namespace JalneTro.Shared.Enum
         /// <summary>
         /// All
         /// </summary>
-        All = 3
+        All = 3,
+
+        /// <summary>
+        /// Fields of a signer, kept out of the author's section
+        /// </summary>
+        Signer = 4
     }
 }

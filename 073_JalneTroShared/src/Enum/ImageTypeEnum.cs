@@ -18,6 +18,8 @@ namespace JalneTro.Shared.Enum
         /// <summary>
         /// Signature Image
         /// </summary>
-        SignatureImage = 3
+        SignatureImage = 3,
+        Machine = 4,
+        Freelance = 5
     }
 }

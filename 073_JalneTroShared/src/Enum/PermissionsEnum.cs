@@ -111,6 +111,16 @@ namespace JalneTro.Shared.Enum
         /// Allows the use og a shared profile's profile picture used by a shared profile.
         /// </summary>
         [StringValue("use-profile-image-of-shared-profile")]
-        UseProfileImageOfSharedProfile = 19
+        UseProfileImageOfSharedProfile = 19,
+        /// <summary>
+        /// Allows the use of a shared profile as co-signer.
+        /// </summary>
+        [StringValue("use-shared-profile-as-cosigner")]
+        UseSharedProfileAsCoSigner = 20,
+        /// <summary>
+        /// Allows the use of a shared profile as certified co-signer.
+        /// </summary>
+        [StringValue("use-shared-profile-as-cosigner-certified")]
+        UseSharedProfileAsCoSignerCertified = 21
     }
 }

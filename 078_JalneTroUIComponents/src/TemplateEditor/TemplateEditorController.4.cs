@@ -82,7 +82,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                         // Captured before any assignment below, because those assignments can set
                         // Changed themselves.
                         bool currentChangeState = currentViewModel.Changed;
-                        var contentsAndUpdates = this._repository.GetTemplate(TemplateIds.Published(templateId), CreationMode.Update);
+                        var contentsAndUpdates = this._repository.GetTemplate(TemplateIds.Published(templateId), CreationMode.Published);
                         currentViewModel.Template.State = (TemplateState)contentsAndUpdates.TemplateState;
                         currentViewModel.Template.IsSubDocument = contentsAndUpdates.IsSubDocument;
                         if (contentsAndUpdates.DocumentStaleDate.HasValue)
@@ -163,7 +163,7 @@ namespace JalneTro.UI.Components.TemplateEditor
         /// </summary>
         private BitmapSource LoadPreviewImage(Guid internalTemplateId)
         {
-            var imageData = _repository.GetTemplateData(internalTemplateId, BlobTypeEnum.ContentImage);
+            var imageData = _repository.GetTemplateData(internalTemplateId, BlobTypeEnum.Preview);
             BitmapSource image = Misc.BitmapToBitmapSource((imageData != null) ? new System.Drawing.Bitmap(new MemoryStream(imageData)) : Core.Resources.EmptyDocument, true);
             return image;
         }
@@ -173,7 +173,7 @@ namespace JalneTro.UI.Components.TemplateEditor
             var moduleRegister = ServiceLocator.Current.GetInstance<IDocumentFunctionModuleRegister>();
             // Only modules registered for this template's meta template are offered. ToDictionary
             // throws if two modules share an Id.
-            var allAvailableDFs = moduleRegister.GetDocumentFunctionModules(forceMetaReload: false).Where(df => df.MetaTemplateIds.Contains(template.MetaTemplateId)).ToDictionary(df => df.Id);
+            var allAvailableDFs = moduleRegister.GetDocumentFunctionModules(includeInactive: false).Where(df => df.MetaTemplateIds.Contains(template.MetaTemplateId)).ToDictionary(df => df.Id);
 
             IOrderedEnumerable<TemplateDocumentFunction> documentFunctions = template.DocumentFunctions.OrderBy(x => x.Sort);
             Dictionary<Guid, DocumentFunctionViewModel> allDocumentFunctionsAsViewModel = new Dictionary<Guid, DocumentFunctionViewModel>();

@@ -139,7 +139,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                                    IsPublished  = true,
                                    IsDraft      = true,
                                    TemplateGroup_Id = viewModel.TemplateGroupId,
-                                   TemplateState = (short)TemplateState.TemplateStart_Resumable,
+                                   TemplateState = (short)TemplateState.InProgress,
                                    IsSubDocument = false,
                                    WindowsClientVisibility = (byte)TemplateClientVisibility.AsStartTemplate,
                                    WebClientVisibility     = (byte)TemplateClientVisibility.Hidden,

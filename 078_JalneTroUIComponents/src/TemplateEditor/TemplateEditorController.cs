@@ -199,22 +199,22 @@ namespace JalneTro.UI.Components.TemplateEditor
         {
             // Content is the blob used for every non-Outlook meta template. The export and import
             // commands below read and write this blob type.
-            var relevantDocumentBlobType = BlobTypeEnum.Content;
+            var relevantDocumentBlobType = BlobTypeEnum.Document;
             var meta = MetaTemplateDirectory.Instance.Get(template.MetaTemplateId);
             if (meta != null && meta.Application is MicrosoftOutlook)
             {
                 if (meta.Id == OutlookThemeTemplate.ID)
                 {
-                    relevantDocumentBlobType = BlobTypeEnum.Overlay;
+                    relevantDocumentBlobType = BlobTypeEnum.Document;
                 }
                 else
                 {
-                    relevantDocumentBlobType = BlobTypeEnum.Template;
+                    relevantDocumentBlobType = BlobTypeEnum.Document;
                 }
 
                 // This assignment runs unconditionally inside the Outlook branch, so every Outlook
                 // template ends up with the Template blob type whatever the if/else above chose.
-                relevantDocumentBlobType = BlobTypeEnum.Template;
+                relevantDocumentBlobType = BlobTypeEnum.Document;
             }
 
             viewModel.SaveCommand = new DelegateCommand<object>(d =>
@@ -289,7 +289,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                      // and this one through TemplateUpdated, react to it. Because Saving is
                      // expected to be set, a DataChanged event for this same template would not
                      // trigger a reload.
-                     _eventAggregator.RaiseTemplateUpdate(template.Id, viewModel.Template.TemplateId.Value, TemplateUpdateEventArgs.EventType.Modified);
+                     _eventAggregator.RaiseTemplateUpdate(template.Id, viewModel.Template.TemplateId.Value, TemplateUpdateEventArgs.EventType.InsertedOrUpdated);
                  }
                  catch (Exception ex)
                  {
@@ -709,11 +709,11 @@ namespace JalneTro.UI.Components.TemplateEditor
                         return;
                     }
 
-                    if (args.Event == TemplateUpdateEventArgs.EventType.PreviewUpdated)
+                    if (args.Event == TemplateUpdateEventArgs.EventType.UpdatedPreview)
                     {
                         ReloadPreviewImage(args.Id, viewModel);
                     }
-                    else if (args.Event == TemplateUpdateEventArgs.EventType.DataChanged)
+                    else if (args.Event == TemplateUpdateEventArgs.EventType.InsertedOrUpdated)
                     {
                         // A reload is skipped while this editor is saving, so its own save does
                         // not reopen it. Only the main relation entry is refreshed in that case.
@@ -733,7 +733,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                     }
                 }
 
-                if (args.Event == TemplateUpdateEventArgs.EventType.Deleted || args.Event == TemplateUpdateEventArgs.EventType.DataChanged)
+                if (args.Event == TemplateUpdateEventArgs.EventType.Deleted || args.Event == TemplateUpdateEventArgs.EventType.InsertedOrUpdated)
                 {
                     ReloadBranches(args.TemplateId, viewModel);
                 }
@@ -742,7 +742,7 @@ namespace JalneTro.UI.Components.TemplateEditor
             {
                 Trace.TraceInformation($"TemplateEditor - TemplateUpdateEvent: From Other Template '{args.Id}' ");
 
-                var affectedTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(args.Id), JalneTro.Shared.Document.Pipeline.CreationMode.Minimal);
+                var affectedTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(args.Id), JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
                 // When the affected template is no longer found, Guid.Empty is passed as its meta
                 // id.
                 var affectedMetaId = affectedTemplate != null ? affectedTemplate.MetaTemplateId : Guid.Empty;
@@ -869,7 +869,7 @@ namespace JalneTro.UI.Components.TemplateEditor
 
         private void RefreshCategoryName(EditorWindowViewModel viewModel)
         {
-            var reloadedTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(viewModel.Template.Id), JalneTro.Shared.Document.Pipeline.CreationMode.Minimal);
+            var reloadedTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(viewModel.Template.Id), JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
 
             if (reloadedTemplate != null)
             {

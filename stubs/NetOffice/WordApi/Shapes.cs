@@ -61,6 +61,8 @@ namespace NetOffice.WordApi
 
         public string AlternativeText { get; set; }
 
+        public MsoTriState Visible { get; set; } = MsoTriState.msoTrue;
+
         public float Left { get; set; }
 
         public float Top { get; set; }

@@ -695,7 +695,7 @@ namespace JalneTro.Document.ViewModels
                         createAsPrototype: false,
                         alwaysShowNewDocumentDialog: false,
                         profile: profile,
-                        creationMode: CreationMode.CreateWritableDocumentWithFavorites
+                        creationMode: CreationMode.Published
                     );
 
                     // A cancelled creation is not treated as a failure. Only a completed,

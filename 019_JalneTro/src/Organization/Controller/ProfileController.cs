@@ -177,8 +177,8 @@ namespace JalneTro.Organization.Controller
                     {
                         profileItem.UseSharedProfileOnBehalfOf = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileOnBehaveOf);
                         profileItem.UseSharedProfileAsAuthor = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsAuthor);
-                        profileItem.UseSharedProfileAsCoSignerCertified = profileShare.Permissions.Contains(PermissionsEnum.ProfileShare_Cosigner_Author_Certified);
-                        profileItem.UseSharedProfileAsCoSigner = profileShare.Permissions.Contains(PermissionsEnum.ProfileShare_Cosigner_Author);
+                        profileItem.UseSharedProfileAsCoSignerCertified = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsCoSignerCertified);
+                        profileItem.UseSharedProfileAsCoSigner = profileShare.Permissions.Contains(PermissionsEnum.UseSharedProfileAsCoSigner);
                     }
 
                     profilePermissionDialogViewModel.ProfileItems.Add(profileItem);
@@ -250,11 +250,11 @@ namespace JalneTro.Organization.Controller
                             }
                             if (item.UseSharedProfileAsCoSignerCertified)
                             {
-                                profileShare.Permissions.Add(PermissionsEnum.ProfileShare_Cosigner_Author_Certified);
+                                profileShare.Permissions.Add(PermissionsEnum.UseSharedProfileAsCoSignerCertified);
                             }
                             if (item.UseSharedProfileAsCoSigner)
                             {
-                                profileShare.Permissions.Add(PermissionsEnum.ProfileShare_Cosigner_Author);
+                                profileShare.Permissions.Add(PermissionsEnum.UseSharedProfileAsCoSigner);
                             }
                             // Only shares that grant at least one right are stored.
                             if (profileShare.Permissions.Count > 0)

@@ -589,7 +589,7 @@ namespace JalneTro.Organization.Controller
                     {
                         var field = fieldContainer.Field;
                         var definition = this.repository.FieldDefinitions.FirstOrDefault(t => t.Id == field.FieldDefinitionId);
-                        if (definition != null && definition.FieldType == FieldTypeEnum.User)
+                        if (definition != null && definition.FieldType == FieldTypeEnum.Text)
                         {
                             if (!string.IsNullOrEmpty(definition.ExternalReference))
                             {
@@ -944,7 +944,7 @@ namespace JalneTro.Organization.Controller
                     var profileItem = new ProfileItem()
                                           {
                                               Changable = true,
-                                              ImageSource = profileShare.AccountType == AccountTypeEnum.User ? (StaticResources.AccountTypeIconUserSmall) : (profileShare.AccountType == AccountTypeEnum.Ad ? StaticResources.AccountTypeIconUserGroupSmall : StaticResources.AccountTypeIconJalneTroUserGroupSmall),
+                                              ImageSource = profileShare.AccountType == AccountTypeEnum.User ? (StaticResources.AccountTypeIconUserSmall) : (profileShare.AccountType == AccountTypeEnum.Group ? StaticResources.AccountTypeIconUserGroupSmall : StaticResources.AccountTypeIconJalneTroUserGroupSmall),
                                               ProfileShareId = profileShare.Id,
                                               AccountId = profileShare.AccountId,
                                               AccountType = profileShare.AccountType,

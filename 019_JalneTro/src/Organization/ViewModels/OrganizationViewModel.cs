@@ -133,11 +133,11 @@ namespace JalneTro.Organization.ViewModels
             // ToDictionary throws on duplicate Ids, so definition Ids must be unique within a
             // column.
             var fieldDefinitionsColumnLeft = (from x in Repository.FieldDefinitions
-                                              where x.Column == 0 && x.PartOf == FieldPartOfEnum.Organization
+                                              where x.Column == 0 && x.PartOf == FieldPartOfEnum.OrganizationUnit
                                               select x).ToDictionary(x => x.Id, x => x);
 
             var fieldDefinitionsColumnRight = (from x in Repository.FieldDefinitions
-                                               where x.Column == 1 && x.PartOf == FieldPartOfEnum.Organization
+                                               where x.Column == 1 && x.PartOf == FieldPartOfEnum.OrganizationUnit
                                                select x).ToDictionary(x => x.Id, x => x);
 
             // The same bitmap goes to both columns.

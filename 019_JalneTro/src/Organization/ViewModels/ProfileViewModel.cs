@@ -259,7 +259,7 @@ namespace JalneTro.Organization.ViewModels
                 _isOrganizationUnitSelected = value;
                 
                 if(!_isOrganizationUnitSelected ) return;
-                _partOf = FieldPartOfEnum.Organization;
+                _partOf = FieldPartOfEnum.OrganizationUnit;
                 RefreshFieldUI();
                 RaisePropertyChanged(() => IsOrganizationUnitSelected);
             }

@@ -287,7 +287,7 @@ namespace JalneTro.Setting.Controller
         /// </summary>
         private string GetMembersOfGroup(UserGroupItem item)
         {
-            if (item.AccountType == AccountTypeEnum.UserGroup)
+            if (item.AccountType == AccountTypeEnum.Group)
             {
                 return this.GetMembersOfGroup(item.SID);
             }
@@ -399,7 +399,7 @@ namespace JalneTro.Setting.Controller
                     // Only the "user" schema class counts as a user; every other class is treated
                     // as a directory group. Directory accounts carry Guid.Empty as their id.
                     var icon = selectedObject.SchemaClassName == "user" ? Core.StaticResources.AccountTypeIconUserSmall : Core.StaticResources.AccountTypeIconUserGroupSmall;
-                    var type = selectedObject.SchemaClassName == "user" ? AccountTypeEnum.User : AccountTypeEnum.UserGroup;
+                    var type = selectedObject.SchemaClassName == "user" ? AccountTypeEnum.User : AccountTypeEnum.Group;
                     this.AddAccount(new UserGroupItem { AccountId = Guid.Empty, AccountType = type, SID = sid, Text = selectedObject.Name, LoginName = selectedObject.Upn, ImageSource = icon });
                 }
             }
@@ -475,7 +475,7 @@ namespace JalneTro.Setting.Controller
                                 SID = x.SID,
                                 Text = x.Name,
                                 LoginName = x.LoginName,
-                                ImageSource = x.AccountType == AccountTypeEnum.User ? Core.StaticResources.AccountTypeIconUserSmall : x.AccountType == AccountTypeEnum.UserGroup ? Core.StaticResources.AccountTypeIconUserGroupSmall : Core.StaticResources.AccountTypeIconJalneTroUserGroupSmall
+                                ImageSource = x.AccountType == AccountTypeEnum.User ? Core.StaticResources.AccountTypeIconUserSmall : x.AccountType == AccountTypeEnum.Group ? Core.StaticResources.AccountTypeIconUserGroupSmall : Core.StaticResources.AccountTypeIconJalneTroUserGroupSmall
                             })
                             .ToList()
                             .ForEach(x =>

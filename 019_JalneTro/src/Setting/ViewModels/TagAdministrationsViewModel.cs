@@ -176,13 +176,13 @@ namespace JalneTro.Setting.ViewModels
                 if (changedTag.IsDeleted == false)
                 {
                     this.repositoryProxy.AddOrUpdateTag(tagItem);
-                    var tagUpdateEvent = new TagUpdateEventArgs(tagItem, TagUpdateEventArgs.EventType.Create);
+                    var tagUpdateEvent = new TagUpdateEventArgs(tagItem, TagUpdateEventArgs.EventType.InsertedOrUpdated);
                     this.eventAggregator.GetEvent<TagUpdateEvent>().Publish(tagUpdateEvent);
                 }
                 else if (changedTag.IsNew == false)
                 {
                     this.repositoryProxy.DeleteTag(tagItem.Id);
-                    var tagUpdateEvent = new TagUpdateEventArgs(tagItem, TagUpdateEventArgs.EventType.Delete);
+                    var tagUpdateEvent = new TagUpdateEventArgs(tagItem, TagUpdateEventArgs.EventType.Deleted);
                     this.eventAggregator.GetEvent<TagUpdateEvent>().Publish(tagUpdateEvent);
                 }
             }

@@ -156,7 +156,7 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
 			// Parent is dereferenced without a null check, so this relies on design mode never
 			// asking about the root.
 			if (MainViewModel.IsDesignMode)
-				return Parent.Usage != SnippetUsage.GroupOnly.ToString();
+				return Parent.Usage != SnippetUsage.Private.ToString();
 			else
 				return false;
 		}
@@ -380,10 +380,9 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
 				{
 					case SnippetType.RichText:
 						return ImageDictionary.Image;
-					case SnippetType.Excel:
-					case SnippetType.PowerPoint:
+					case SnippetType.OpenXml:
 						return ImageDictionary.OpenXml;
-					case SnippetType.PlainText:
+					case SnippetType.Text:
 					// Unknown types fall back to the plain text icon.
 					default:
 						return ImageDictionary.PlainText;

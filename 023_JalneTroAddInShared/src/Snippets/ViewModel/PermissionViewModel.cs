@@ -74,7 +74,7 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
         /// <summary>
         /// Every account type other than Role shows the user icon.
         /// </summary>
-        public BitmapImage ImageSource => AccountType == AccountTypeEnum.Role ? s_jalneTroUserGroupImage.Value : s_userImage.Value;
+        public BitmapImage ImageSource => AccountType == AccountTypeEnum.JalneTroUserGroup ? s_jalneTroUserGroupImage.Value : s_userImage.Value;
 
         /// <summary>
         /// Returns a new view model with the same field values. Edits on the copy do not touch this

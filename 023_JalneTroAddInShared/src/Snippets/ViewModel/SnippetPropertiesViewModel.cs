@@ -249,7 +249,7 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
                 // clears IsAutoText and AutoText on the snippet.
                 if (Item is SnippetViewModel svm)
                 {
-                    svm.IsAutoTextAvailable = SelectedType?.SnippetType == SnippetType.Document;
+                    svm.IsAutoTextAvailable = SelectedType?.SnippetType == SnippetType.OpenXml;
                 }
             }
         }

@@ -88,20 +88,20 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
             string encoding;
             switch (SnippetType)
             {
-                case SnippetType.WordTemplateTextOnly:
-                case SnippetType.RtfTextOnly:
-                case SnippetType.Document:
+                case SnippetType.Text:
+                case SnippetType.RichText:
+                case SnippetType.OpenXml:
                     data = dataObj != null ? global::System.Text.Encoding.UTF8.GetBytes((string)dataObj) : null;
                     encoding = global::System.Text.Encoding.UTF8.WebName;
                     switch (SnippetType)
                     {
-                        case SnippetType.Document:
+                        case SnippetType.OpenXml:
                             contentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.document";
                             break;
-                        case SnippetType.RtfTextOnly:
+                        case SnippetType.RichText:
                             contentType = "text/rtf";
                             break;
-                        case SnippetType.WordTemplateTextOnly:
+                        case SnippetType.Text:
                             contentType = "text/plain";
                             break;
                     }

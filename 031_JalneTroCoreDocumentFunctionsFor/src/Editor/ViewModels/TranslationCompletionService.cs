@@ -97,7 +97,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 
 			using (_dictionaryLock.AcquireWriteLock())
 			{
-				if (obj.ChangeType == ProxyDataTableChangeType.Delete)
+				if (obj.ChangeType == ProxyDataTableChangeType.Deleted)
 				{
 					foreach (var entry in obj.GetDataObjects())
 					{

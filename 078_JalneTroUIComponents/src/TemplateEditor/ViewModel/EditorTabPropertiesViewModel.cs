@@ -91,9 +91,9 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       // Only these three states are offered for selection.
       this.SelectableTemplateStates = (IEnumerable<TemplateState>) new List<TemplateState>()
       {
-        TemplateState.Design,
-        TemplateState.Instance,
-        TemplateState.RealTime
+        TemplateState.InProgress,
+        TemplateState.ReadyForExamination,
+        TemplateState.Released
       };
       // These properties are excluded from change tracking, so setting them does not mark the
       // editor as changed; publish/draft flags and their audit fields are managed separately from

@@ -97,7 +97,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             // and sub template.
             MainRelation = new TemplateRelationViewModel(MainTemplate.Name, MainTemplate.Id, MainTemplate.Id, "Composition");            
 
-            var allpublishedSubTemplates = repository.GetSubDocuments(SenderType.DocumentDesign);
+            var allpublishedSubTemplates = repository.GetSubDocuments(SenderType.Word);
             var availablesubtemplates = new List<SimpleTemplateViewModel>();
             foreach (var item in allpublishedSubTemplates)
             {
@@ -125,7 +125,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             {
                 // Loads the published version of every target, one repository call per relation.
                 // If the call does not return a Template, the GetName call throws.
-                var relation = new TemplateRelationViewModel((repository.GetTemplate(TemplateIds.Published(temp.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.EditorTemplateDocument) as Template).GetName(), MainTemplate.Id, temp.TargetTemplateId, "Composition");
+                var relation = new TemplateRelationViewModel((repository.GetTemplate(TemplateIds.Published(temp.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published) as Template).GetName(), MainTemplate.Id, temp.TargetTemplateId, "Composition");
 
                 relation.IsActive = temp.IsActive;
                 relation.Condition = temp.Condition;
@@ -188,7 +188,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
                 relation.MainTemplateId = MainTemplate.Id;
                 relation.IsActive = temp.IsActive;
 
-                var subTemplate = repository.GetTemplate(TemplateIds.Published(temp.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.EditorTemplateDocument) as Template;
+                var subTemplate = repository.GetTemplate(TemplateIds.Published(temp.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published) as Template;
                 relation.Name = subTemplate.GetName();
 
                 tmpStaticRelations.Add(relation);

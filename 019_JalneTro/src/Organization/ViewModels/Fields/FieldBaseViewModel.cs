@@ -97,7 +97,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                     }
                 }
 
-                if (this.UnderlyingFieldContainer.Field.PartOf == FieldPartOfEnum.Organization)
+                if (this.UnderlyingFieldContainer.Field.PartOf == FieldPartOfEnum.OrganizationUnit)
                 {
                     return !this.Locked
                             ? string.Format(Core.Resources.FieldLanguageOrganization, fieldName, cultureName)
