@@ -15,7 +15,6 @@ using JalneTro.Core.Interfaces;
 using JalneTro.Core.Network;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared.Helper;
-using ZefixAddressProvider.Properties;
 
 namespace AddressProvider.ZefixAddressProvider
 {

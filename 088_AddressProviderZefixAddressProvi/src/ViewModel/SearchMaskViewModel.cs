@@ -8,7 +8,7 @@ using JalneTro.Controls.Prism;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared.Contact;
 using JalneTro.Shared.Helper;
-using ZefixAddressProvider.Properties;
+using AddressProvider.ZefixAddressProvider.Properties;
 
 namespace AddressProvider.ZefixAddressProvider.ViewModel
 {
