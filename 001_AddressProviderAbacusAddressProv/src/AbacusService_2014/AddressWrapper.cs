@@ -437,6 +437,7 @@
                     dateData[i].Name = dateParams[i].Name;
                     dateData[i].Value = Convert.ToDateTime(dateParams[i].Value);
                 }
+                objectDataType.DateData = dateData;
             }
 
             return objectDataType;

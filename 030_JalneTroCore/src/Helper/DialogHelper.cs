@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
@@ -45,6 +46,14 @@ namespace JalneTro.Core.Helper
                 window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
             return window.ShowDialog();
+        }
+
+        /// <summary>
+        /// The active window of the application, the owner of the dialogs it opens; null when none is active.
+        /// </summary>
+        public static Window GetActiveUiWindow()
+        {
+            return Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
         }
     }
 }
