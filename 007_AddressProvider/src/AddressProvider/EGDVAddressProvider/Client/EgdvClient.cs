@@ -101,6 +101,8 @@ public class EgdvSearchResult : List<List<EgdvProperty>>
     public string? RuntimeId { get; set; }
     public ResultState ResultState { get; set; }
 
+    public EgdvSearchResult() { }
+
     public EgdvSearchResult(ExecuteMethodResponse result)
     {
         ResultState = result.State;

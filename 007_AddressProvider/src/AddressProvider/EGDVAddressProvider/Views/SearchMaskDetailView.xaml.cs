@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace AddressProvider.EGDVAddressProvider.Views;
+
+public partial class SearchMaskDetailView : Window
+{
+    public SearchMaskDetailView()
+    {
+        InitializeComponent();
+    }
+}
