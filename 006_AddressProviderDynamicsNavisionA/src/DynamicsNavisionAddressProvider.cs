@@ -16,6 +16,7 @@ using JalneTro.Core.Interfaces;
 using JalneTro.Extensions.AddressProvider;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared.Contact;
+using Company = JalneTro.Shared.Contact.Company;
 using JalneTro.Shared.Helper;
 using static JalneTro.Controls.Helper.GdiToWpfConverter;
 namespace AddressProvider.DynamicsNavisionAddressProvider
@@ -139,7 +140,7 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
             Domain = GetConfigurationValue<string>(configuration, "Domain", string.Empty);
             DisplayName = GetConfigurationValue(configuration, "Title", Resource.DisplayName);
             // A configured icon is kept, and the built-in logo is used only when none was set.
-            Icon = Icon ?? ConvertGdiToWpf(Resource.navision_logo);
+            Icon = Icon ?? Resource.navision_logo.ConvertGdiToWpf();
         }
 
         internal void RaiseBeginSearch()

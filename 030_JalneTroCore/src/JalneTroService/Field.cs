@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using MessagePack;
+using JalneTro.DocumentEngine.Pipeline.Infrastructure.MimeType;
 using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
 
@@ -191,6 +192,27 @@ namespace JalneTro.Core.JalneTroService
                     return new Bitmap(image);
                 }
             }
+        }
+
+        /// <summary>
+        /// Stores the image in its own format.
+        /// </summary>
+        public void SetImage(Image image)
+        {
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, image.RawFormat);
+                SetImage(stream.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Stores the bytes as content, with the MIME type their magic bytes show.
+        /// </summary>
+        public void SetImage(byte[] content)
+        {
+            Content = content;
+            ContentType = MimeTypeDetector.Detect(content)?.MimeType;
         }
     }
 }
