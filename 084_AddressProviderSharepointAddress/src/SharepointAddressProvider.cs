@@ -201,13 +201,8 @@ namespace AddressProvider.SharepointAddressProvider
                         var searchValue = ((string)searchParameter.Value).Replace("'", "''");
                         if (searchParameter.Fields.Any())
                         {
-                            foreach (var field in searchParameter.Fields)
-                            {
-                                // Each field of one parameter is appended with no "and" or "or"
-                                // between them, so a parameter with two or more fields yields
-                                // adjacent startswith clauses with no operator joining them.
-                                odataQuery.Append($"(startswith({field},'{searchValue}'))");
-                            }
+                            // The fields of one parameter are alternatives: the value may start any of them.
+                            odataQuery.Append("(" + string.Join("%20or%20", searchParameter.Fields.Select(field => $"(startswith({field},'{searchValue}'))")) + ")");
                         }
                         else
                         {
@@ -258,6 +253,7 @@ namespace AddressProvider.SharepointAddressProvider
                     Name = "Title",
                     Label = Resource.NameLabel,
                     Type = "String",
+                    Fields = new List<string>(),
                     Length = 100,
                     Sort = 1,
                 });
