@@ -109,7 +109,7 @@ namespace AddressProvider.ExchangeAddressProvider
             // Keeps an icon already set by the base configuration and only falls back to the
             // embedded Outlook bitmap.
             this.Icon = this.Icon ?? GdiToWpfConverter.ConvertGdiToWpf(Resource.Outlook_small);
-            this.Uri = this.GetConfigurationValue(configuration, "Uri", string.Empty);
+            this.Uri = GetConfigurationValue(configuration, "Uri", string.Empty);
 
             if (!string.IsNullOrEmpty(this.Uri))
             {
@@ -119,7 +119,7 @@ namespace AddressProvider.ExchangeAddressProvider
             }
 
             // Missing setting defaults to false.
-            this.IgnoreSSLErrors = this.GetConfigurationValue(configuration, "IgnoreSSLErrors", false);
+            this.IgnoreSSLErrors = GetConfigurationValue(configuration, "IgnoreSSLErrors", false);
             // Empty strings rather than null; the search treats both as no filter for that field.
             this.viewModel.Company = "";
             this.viewModel.FirstName = "";

@@ -359,7 +359,7 @@ namespace AddressProvider.ExchangeAddressProvider.ViewModels
                         // Rewind so the deserializer reads the transform output from the start.
                         memoryStream.Position = 0;
 
-                        var result = XmlHelper.DeserializeNotStrict<ContactList>(memoryStream);
+                        var result = JalneTro.Shared.Helper.XmlHelper.DeserializeNotStrict<ContactList>(memoryStream);
                         this.provider.RaiseSearchResults(result.ContactItems);
                     }
                 }
