@@ -66,5 +66,17 @@ namespace JalneTro.Core
         public static string ProfilePermissionDialogAsCoSignerCertified => ResourceManager.GetString("ProfilePermissionDialogAsCoSignerCertified", Culture);
         public static string PrintSectionName => ResourceManager.GetString("PrintSectionName", Culture);
         public static string ResourceDictionaryServerSkin => ResourceManager.GetString("ResourceDictionaryServerSkin", Culture);
+        public static string OutlookAddressbooksRetrieving => ResourceManager.GetString("OutlookAddressbooksRetrieving", Culture);
+        public static string OutlookAddressbooksRetrievedNone => ResourceManager.GetString("OutlookAddressbooksRetrievedNone", Culture);
+        public static string RecipientListMessageTitle => ResourceManager.GetString("RecipientListMessageTitle", Culture);
+        public static string DistributionListMessageTitle => ResourceManager.GetString("DistributionListMessageTitle", Culture);
+        public static string DistributionListMessageWarningName => ResourceManager.GetString("DistributionListMessageWarningName", Culture);
+        public static string DistributionListMessageWarningOverride => ResourceManager.GetString("DistributionListMessageWarningOverride", Culture);
+        public static string DistributionListMessageWarningDelete => ResourceManager.GetString("DistributionListMessageWarningDelete", Culture);
+        public static string DistributionListMessageWarningLoad => ResourceManager.GetString("DistributionListMessageWarningLoad", Culture);
+        public static string DistributionListMessageInfoSaved => ResourceManager.GetString("DistributionListMessageInfoSaved", Culture);
+        public static string DistributionListMessageInfoRenamed => ResourceManager.GetString("DistributionListMessageInfoRenamed", Culture);
+        public static string DistributionListMessageErrorDefaultAddressbookNotFound => ResourceManager.GetString("DistributionListMessageErrorDefaultAddressbookNotFound", Culture);
+        public static string DistributionListErrorMessage => ResourceManager.GetString("DistributionListErrorMessage", Culture);
     }
 }

@@ -28,7 +28,6 @@ using JalneTro.DocumentEngine.PipelineComponents;
 using JalneTro.RecipientAddresses.ViewModel;
 using JalneTro.Security.Cryptography;
 using JalneTro.Server.RecipientAddresses.ResourceProviders;
-using JalneTro.Server.RecipientAddresses.ViewModel;
 using JalneTro.Shared.Connect.Wizard;
 using JalneTro.Shared.Contact;
 using JalneTro.Shared.Document;
@@ -37,7 +36,9 @@ using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
-using Resources = JalneTro.RecipientAddresses.Properties.Resources;
+using Resources = JalneTro.RecipientAddresses.Resources;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using Configuration = JalneTro.Shared.DocumentFunction.Configuration;
 
 namespace JalneTro.RecipientAddresses {
     /// <summary>
@@ -1010,7 +1011,7 @@ namespace JalneTro.RecipientAddresses {
             sb.Append("<Arguments>");
             var contactList = new ContactList();
             contactList.ContactItems.AddRange(recipientDialogViewModel.RecipientList.Select(cItem => cItem.Item));
-            sb.Append(contactList.SerializeWithoutXmlDecleration());
+            sb.Append(XmlHelper.SerializeWithoutXmlDecleration(contactList));
             sb.Append("</Arguments>");
             // A cancelled dialog returns null, so nothing is saved.
             return executionResult.IsCancelled ? null : sb.ToString();

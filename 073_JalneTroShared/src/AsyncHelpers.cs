@@ -1,5 +1,7 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 
 namespace JalneTro.Shared
 {
@@ -16,6 +18,25 @@ namespace JalneTro.Shared
         public static T RunSync<T>(Func<Task<T>> task)
         {
             return Task.Run(task).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Like <see cref="RunSync{T}"/>, but on a thread with a dispatcher (the UI thread) its
+        /// messages are pumped until the task has finished, so work the task hands to that thread
+        /// (a dialog, an event handler touching UI elements) still runs.
+        /// </summary>
+        public static T RunSyncWithMessageLoop<T>(Func<Task<T>> task)
+        {
+            if (Dispatcher.FromThread(Thread.CurrentThread) == null)
+            {
+                return RunSync(task);
+            }
+
+            var running = task();
+            var frame = new DispatcherFrame();
+            running.ContinueWith(_ => frame.Continue = false, TaskScheduler.Default);
+            Dispatcher.PushFrame(frame);
+            return running.GetAwaiter().GetResult();
         }
     }
 }

@@ -13,5 +13,13 @@ namespace JalneTro.Core.Extensions
         {
             return source.Where(predicate).DefaultIfEmpty(new T()).First();
         }
+
+        /// <summary>
+        /// The first element that matches, preferring those that match <paramref name="preferred"/>, or a new one.
+        /// </summary>
+        public static T FirstOrNew<T>(this IEnumerable<T> source, Func<T, bool> predicate, Func<T, bool> preferred) where T : new()
+        {
+            return source.Where(predicate).OrderBy(x => preferred(x) ? 0 : 1).DefaultIfEmpty(new T()).First();
+        }
     }
 }

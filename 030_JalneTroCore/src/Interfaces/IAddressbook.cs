@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using JalneTro.Shared.Contact;
 using NetOffice.OutlookApi;
 
 namespace JalneTro.Core.Interfaces
@@ -24,5 +25,12 @@ namespace JalneTro.Core.Interfaces
         IDistributionList CreateDistributionList(string name);
 
         IEnumerable<IDistributionList> GetDistributionList();
+
+        /// <summary>
+        /// The conflicts of the contacts with those in the address book, as <see cref="Save"/> expects them.
+        /// </summary>
+        IEnumerable<ContactConflict> ResolveContacts(IEnumerable<ContactItem> contactList);
+
+        void Save(IEnumerable<ContactItem> contactList, IEnumerable<ContactConflict> conflictList);
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Practices.Prism.ViewModel;
 using JalneTro.Core.Extensions;
 using JalneTro.Shared.Contact;
-using JalneTro.Shared.Extensions;
 
 namespace JalneTro.RecipientAddresses.ViewModel
 {

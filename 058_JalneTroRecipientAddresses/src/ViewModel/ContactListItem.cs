@@ -297,7 +297,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
             {   
                 // The mapping is an XPath evaluated against the serialized contact; when it
                 // matches, its first result replaces the phone number.
-                var xdoc = XElement.Parse(contact.Serialize());
+                var xdoc = XElement.Parse(XmlHelper.Serialize(contact));
                 // A scalar XPath result such as a number, string or boolean is not a sequence, so
                 // it returns here and the phone number stays.
                 var splittedXml = xdoc.XPathEvaluate(DetailsColumnMapping) as IEnumerable<object>;

@@ -15,7 +15,7 @@ using JalneTro.Core.Extensions;
 using JalneTro.RecipientAddresses.View;
 using JalneTro.Server.RecipientAddresses;
 using JalneTro.Server.RecipientAddresses.AddressParser;
-using JalneTro.Server.RecipientAddresses.ML;
+using JalneTro.Server.RecipientAddresses.AddressParser.ML;
 using JalneTro.Server.RecipientAddresses.ResourceProviders;
 using JalneTro.Shared.Contact;
 using JalneTro.Shared.Converter;
@@ -150,7 +150,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
             }
             else
             {
-                this.ContactItem = this.RecipientDialogViewModel.RecipientSelectedItem.Item.Copy();
+                this.ContactItem = this.RecipientDialogViewModel.RecipientSelectedItem.Item.Clone();
             }
 
             InitializeByContactItem();
@@ -246,7 +246,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
                 // The letter salutation names are refreshed with the contact's own person and
                 // country code. The constructor used the selected item's person, without a country
                 // code.
-                this.PersonMain.LetterSalutationsProvider.UpdateNames(contactItem.Person, contactItem.GetCountryCode());
+                this.PersonMain.LetterSalutationsProvider.UpdateNames(contactItem.Person, RecipientAddressesModule.GetCountryCode(contactItem));
 
                 this.PersonMain.PersonContact.Title = contactItem.Person.Title;
                 this.PersonMain.PersonContact.FirstName = contactItem.Person.FirstName;
@@ -340,7 +340,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
 
             if (contactItem.AdditionalPerson != null)
             {
-                this.PersonAdditional.LetterSalutationsProvider.UpdateNames(contactItem.AdditionalPerson, contactItem.GetCountryCode());
+                this.PersonAdditional.LetterSalutationsProvider.UpdateNames(contactItem.AdditionalPerson, RecipientAddressesModule.GetCountryCode(contactItem));
 
                 this.PersonAdditional.PersonContact.Title = contactItem.AdditionalPerson.Title;
                 this.PersonAdditional.PersonContact.FirstName = contactItem.AdditionalPerson.FirstName;
