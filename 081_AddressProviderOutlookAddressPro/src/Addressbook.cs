@@ -99,6 +99,20 @@ namespace AddressProvider.OutlookAddressProvider
         }
 
         /// <summary>
+        /// The distribution lists held in this folder, under their names. Address-list books have none.
+        /// </summary>
+        public IEnumerable<IDistributionList> GetDistributionList()
+        {
+            var current = this.Current;
+            if (current == null)
+            {
+                return Enumerable.Empty<IDistributionList>();
+            }
+
+            return current.Items.OfType<DistListItem>().Select(x => new DistributionList(x.EntryID, x.DLName, this._logger)).ToList();
+        }
+
+        /// <summary>
         /// Address lists never report conflicts, because nothing can be saved to them.
         /// </summary>
         public IEnumerable<ContactConflict> ResolveContacts(IEnumerable<ContactItem> contactList)

@@ -11,7 +11,6 @@ using JalneTro.Core.AddressProviders;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Interfaces;
 using JalneTro.Shared.Contact;
-using JalneTro.Shared.Xml;
 using OutlookAddressbookProvider = AddressProvider.OutlookAddressProvider.OutlookAddressbookProvider;
 
 namespace AddressProvider.OutlookAddressProvider

@@ -17,6 +17,8 @@ using JalneTro.Core.Interfaces;
 using JalneTro.Core.Network;
 using JalneTro.Shared.Contact;
 using Exception = System.Exception;
+using DelegateCommand = JalneTro.Controls.Prism.DelegateCommand;
+using Resources = JalneTro.Core.Resources;
 
 namespace AddressProvider.OutlookAddressProvider.ViewModels
 {

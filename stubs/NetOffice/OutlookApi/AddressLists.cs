@@ -1,5 +1,5 @@
 // Stand-in for NetOffice OutlookApi.dll: the session's address lists and their entries (as filled by whoever
-// drives the stand-in). No directory is reached: lookups behind an entry give null.
+// drives the stand-in). No directory is reached: an entry finds only the session's own contacts.
 namespace NetOffice.OutlookApi
 {
     public class AddressLists : StandInCollection<AddressList>
@@ -14,10 +14,13 @@ namespace NetOffice.OutlookApi
 
         public AddressEntries AddressEntries { get; } = new AddressEntries();
 
-        /// <summary>No store behind the lists here: null (as for a list without a contacts folder).</summary>
+        /// <summary>Stand-in only (not NetOffice): the contacts folder the list shows, as set by whoever drives the stand-in.</summary>
+        public MAPIFolder ContactsFolder { get; set; }
+
+        /// <summary>The contacts folder the list shows; null for a directory list.</summary>
         public MAPIFolder GetContactsFolder()
         {
-            return null;
+            return ContactsFolder;
         }
     }
 
@@ -38,10 +41,12 @@ namespace NetOffice.OutlookApi
 
         public Enums.OlAddressEntryUserType AddressEntryUserType { get; set; }
 
-        /// <summary>No directory to look in: null.</summary>
+        internal _NameSpace Session { get; set; }
+
+        /// <summary>The contact of the session's folders with this e-mail address, else null.</summary>
         public _ContactItem GetContact()
         {
-            return null;
+            return Session?.FindContact(Address);
         }
 
         /// <summary>No Exchange directory to look in: null.</summary>

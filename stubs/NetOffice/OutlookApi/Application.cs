@@ -155,7 +155,13 @@ namespace NetOffice.OutlookApi
 
         public Recipient CreateRecipient(string RecipientName)
         {
-            return new Recipient { Name = RecipientName, Address = RecipientName };
+            return new Recipient { Name = RecipientName, Address = RecipientName, Session = this };
+        }
+
+        internal _ContactItem FindContact(string address)
+        {
+            return AllFolders().SelectMany(f => f.Items).OfType<_ContactItem>().FirstOrDefault(c =>
+                !string.IsNullOrEmpty(address) && new[] { c.Email1Address, c.Email2Address, c.Email3Address }.Contains(address));
         }
 
         /// <summary>No directory to look in: null.</summary>

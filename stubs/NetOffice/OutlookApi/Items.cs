@@ -1,6 +1,6 @@
 // Stand-in for NetOffice OutlookApi.dll: folders and the items they hold (mail, contacts, distribution lists),
-// recipients, user properties and MAPI properties. Everything keeps what is set; sending and filtering need
-// Outlook and do nothing.
+// recipients, user properties and MAPI properties. Everything keeps what is set; sending needs Outlook and does
+// nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,10 +50,13 @@ namespace NetOffice.OutlookApi
 
     public class _Items : StandInCollection<object>
     {
-        /// <summary>Outlook's filter language needs Outlook: nothing matches.</summary>
+        /// <summary>The contacts that match the filter (see <see cref="ItemFilter"/>).</summary>
         public _Items Restrict(string Filter)
         {
-            return new _Items();
+            var filter = new ItemFilter(Filter);
+            var items = new _Items();
+            items.InnerList.AddRange(InnerList.OfType<_ContactItem>().Where(filter.Matches));
+            return items;
         }
 
         /// <summary>1-based, as in Outlook.</summary>
@@ -150,10 +153,14 @@ namespace NetOffice.OutlookApi
 
         public PropertyAccessor PropertyAccessor { get; } = new PropertyAccessor();
 
-        /// <summary>No address book to check the name against: the recipient counts as resolved.</summary>
+        /// <summary>The session that made the recipient, whose contacts its address entry finds.</summary>
+        internal _NameSpace Session { get; set; }
+
+        /// <summary>No address book to check the name against: the recipient counts as resolved, as an SMTP address.</summary>
         public bool Resolve()
         {
             Resolved = true;
+            AddressEntry = AddressEntry ?? new AddressEntry { ID = Address, Name = Name, Address = Address, Type = "SMTP", Session = Session };
             return true;
         }
     }

@@ -105,19 +105,45 @@ namespace NetOffice.OutlookApi
 
         public string EntryID { get; } = Guid.NewGuid().ToString("N").ToUpperInvariant();
 
-        public string Email1Address { get; set; }
+        // Text properties are empty, never null, as in Outlook.
+        public string FirstName { get; set; } = string.Empty;
 
-        public string Email2Address { get; set; }
+        public string LastName { get; set; } = string.Empty;
 
-        public string Email3Address { get; set; }
+        public string CompanyName { get; set; } = string.Empty;
 
-        public string Email1AddressType { get; set; }
+        /// <summary>4501-01-01 is Outlook's "none".</summary>
+        public DateTime Birthday { get; set; } = new DateTime(4501, 1, 1);
 
-        public string Email2AddressType { get; set; }
+        public string BusinessAddressStreet { get; set; } = string.Empty;
 
-        public string Email3AddressType { get; set; }
+        public string BusinessAddressPostalCode { get; set; } = string.Empty;
 
-        public string FullNameAndCompany { get; set; }
+        public string BusinessAddressCity { get; set; } = string.Empty;
+
+        public string BusinessAddressCountry { get; set; } = string.Empty;
+
+        public string HomeAddressStreet { get; set; } = string.Empty;
+
+        public string HomeAddressPostalCode { get; set; } = string.Empty;
+
+        public string HomeAddressCity { get; set; } = string.Empty;
+
+        public string HomeAddressCountry { get; set; } = string.Empty;
+
+        public string Email1Address { get; set; } = string.Empty;
+
+        public string Email2Address { get; set; } = string.Empty;
+
+        public string Email3Address { get; set; } = string.Empty;
+
+        public string Email1AddressType { get; set; } = string.Empty;
+
+        public string Email2AddressType { get; set; } = string.Empty;
+
+        public string Email3AddressType { get; set; } = string.Empty;
+
+        public string FullNameAndCompany { get; set; } = string.Empty;
 
         public UserProperties UserProperties { get; } = new UserProperties();
 
