@@ -166,7 +166,7 @@ namespace DraviVel
 
         private HttpClient CreateHttpClient()
         {
-            if (ConnectivityManager.UsedAuthenticator != Authenticator.Windows)
+            if (ConnectivityManager.UsedAuthenticator != Authenticator.None)
             {
                 // false keeps the shared static handler alive when a client is disposed; both
                 // handlers are shared by every instance.
@@ -187,7 +187,7 @@ namespace DraviVel
             {
                 switch (ConnectivityManager.UsedAuthenticator)
                 {
-                    case Authenticator.BearerToken:
+                    case Authenticator.ClientCredentials:
                         accessToken = ConnectivityManager.OidcTokenRefreshWithClientCredentialFlow(true).AccessToken;
                         break;
                     case Authenticator.Oidc:

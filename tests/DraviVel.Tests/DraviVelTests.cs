@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Windows.Input;
+using System.Xml.Linq;
+using DraviVelService;
+using JalneTro.Core.AddressProviders;
+using JalneTro.Core.Interfaces;
+using JalneTro.Security.Cryptography;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace DraviVel.Tests
+{
+    public class DraviVelTests : IDisposable
+    {
+        private static readonly PinnedArray Key = new PinnedArray(Secure.GetStrongRandom(32));
+        private static readonly Dictionary<string, Assembly> WpfPlaceholders = new Dictionary<string, Assembly>();
+        private readonly string url = ServiceUrl();
+        private readonly AddressService service;
+
+        static DraviVelTests()
+        {
+            // The installation's symmetric key, which the client and the service share.
+            KeyContainer.UnprotectedKeyContainer("SymmetricEncryptionKey", (byte[])Key.Array.Clone());
+            AppDomain.CurrentDomain.AssemblyResolve += WpfPlaceholder;
+        }
+
+        public DraviVelTests()
+        {
+            service = new AddressService(url, Key);
+        }
+
+        public void Dispose() => service.Dispose();
+
+        /// <summary>
+        /// Mono has no WPF. The provider's contract names BitmapSource and Control, and the settings it reads hold a
+        /// WindowState, so empty types of those names let its classes load; nothing of WPF runs.
+        /// </summary>
+        private static Assembly WpfPlaceholder(object sender, ResolveEventArgs e)
+        {
+            var name = new AssemblyName(e.Name);
+            if (name.Name != "PresentationCore" && name.Name != "PresentationFramework")
+                return null;
+            lock (WpfPlaceholders)
+            {
+                if (!WpfPlaceholders.TryGetValue(name.Name, out var assembly))
+                {
+                    var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
+                    var module = builder.DefineDynamicModule(name.Name);
+                    if (name.Name == "PresentationCore")
+                    {
+                        module.DefineType("System.Windows.Media.Imaging.BitmapSource", TypeAttributes.Public).CreateType();
+                    }
+                    else
+                    {
+                        module.DefineType("System.Windows.Controls.Control", TypeAttributes.Public).CreateType();
+                        module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int)).CreateType();
+                    }
+
+                    WpfPlaceholders[name.Name] = assembly = builder;
+                }
+
+                return assembly;
+            }
+        }
+
+        private static string ServiceUrl()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return $"http://127.0.0.1:{port}/app/addressservice/api/v1/Address";
+        }
+
+        /// <summary>The service locator over the MEF container, as the bootstrapper sets it.</summary>
+        private class Locator : ServiceLocatorImplBase
+        {
+            private readonly CompositionContainer container;
+
+            public Locator(CompositionContainer container)
+            {
+                this.container = container;
+            }
+
+            protected override object DoGetInstance(Type serviceType, string key) => container.GetExports(serviceType, null, key).Single().Value;
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => container.GetExports(serviceType, null, null).Select(x => x.Value);
+        }
+
+        /// <summary>
+        /// The provider as the recipient dialog gets it: composed from its assembly, picked by id and initialized with a
+        /// configuration that wraps a provider of the service.
+        /// </summary>
+        private static IAddressSearchProvider Provider(string serviceUrl, Guid wrappedProviderId)
+        {
+            var container = new CompositionContainer(new AssemblyCatalog(typeof(DraviVel).Assembly));
+            container.ComposeExportedValue<ICompositionService>(container);
+            ServiceLocator.SetLocatorProvider(() => new Locator(container));
+            var provider = container.GetExports<IAddressSearchProvider, IAddressSearchProviderMetadata>()
+                .Single(p => p.Metadata.Id.Equals(DraviVel.ID, StringComparison.InvariantCultureIgnoreCase)).Value;
+            provider.Init(XElement.Parse($@"<AddressProvider id='{DraviVel.ID}' active='true' ServiceUrl='{serviceUrl}'>
+  <AddressProvider id='{wrappedProviderId}' />
+</AddressProvider>"));
+            return provider;
+        }
+
+        /// <summary>
+        /// Under Mono only the paths without a search configuration run: the provider applies a configuration through
+        /// Dispatcher.Invoke(Action), which Mono's WindowsBase lacks.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AProviderTheServiceLacksOrAnUnreachableServiceIsNotAvailable(bool unreachable)
+        {
+            var provider = unreachable ? Provider(ServiceUrl(), AddressService.Provider.Id) : Provider(url, Guid.NewGuid());
+            var viewModel = (GenericSearchMaskViewModel)typeof(DraviVel).GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(provider);
+
+            Assert.False(provider.IsAvailable);
+            Assert.Equal(unreachable ? Resources.AddressProviderServiceNotAvailable : Resources.AddressProviderNotAvailable, viewModel.OverlayMessage);
+            Assert.False(((ICommand)viewModel.SearchCommand).CanExecute(null));
+        }
+    }
+}
