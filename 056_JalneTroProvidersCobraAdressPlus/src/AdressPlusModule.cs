@@ -117,7 +117,7 @@ namespace JalneTro.Providers.Cobra.AdressPlus
                 // An unknown template id yields an OK result with no changes.
                 if (template != null)
                 {
-                    var mergedWordTemplateData = repositoryProxy.GetMergedTemplateData(TemplateIds.Published(template.Id), documentFunctionArgs.DocumentLanguageId, documentFunctionArgs.Profile.ProfileId);
+                    var mergedWordTemplateData = repositoryProxy.GetMergedTemplateData(TemplateIds.Published(template.Id), documentFunctionArgs.DocumentLanguageId, documentFunctionArgs.Profile.ProfileId, CreationMode.Published, context.Version);
                     documentFunctionArgs.MetaTemplateId = template.MetaTemplateId;
 
                     var memoryStreamOrigin = new MemoryStream();

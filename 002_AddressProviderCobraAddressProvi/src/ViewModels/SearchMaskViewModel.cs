@@ -1,4 +1,3 @@
-using AddressProvider.CobraAddressProvider.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

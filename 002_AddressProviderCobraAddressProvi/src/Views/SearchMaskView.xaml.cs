@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using JalneTro.Extensions.AddressProvider;
-using JalneTro.Extensions.AddressProvider.Formatter;
 
 namespace AddressProvider.CobraAddressProvider.Views
 {
