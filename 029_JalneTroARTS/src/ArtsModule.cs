@@ -15,14 +15,13 @@ using JalneTro.Core.Helper;
 using JalneTro.Core.WaitDialog;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.Module;
 using JalneTro.Shared.NetStandard;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.ARTS.Resources;
 using JalneTro.DocumentEngine.Documents.Word;
-using JalneTro.DocumentEngine.Documents.Word.Content.Ooxml;
 using JalneTro.DocumentEngine.Pipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using Image = System.Drawing.Image;
 
@@ -90,7 +89,7 @@ namespace JalneTro.ARTS
                     // the command before the wait dialog or any file is created.
                     var configurationResult = CreateConfiguration(GetCurrentConfiguration(configuration));
                     result.Merge(configurationResult);
-                    if (configurationResult.GetResultType() == ExecutionResultType.OK)
+                    if (configurationResult.GetResultType(true) == ExecutionResultType.OK)
                     {
                         var documentPart =
                         content.GetCurrentTemplateData<ICustomXmlStore>()
@@ -103,7 +102,7 @@ namespace JalneTro.ARTS
                         // both steps succeed, so on either failure it stays on disk.
                         var filenameresult = SaveTemporaryFile(content);
                         result.Merge(filenameresult);
-                        if (filenameresult.GetResultType() == ExecutionResultType.OK)
+                        if (filenameresult.GetResultType(true) == ExecutionResultType.OK)
                         {
                             var callArtsResult = CallARTS(filenameresult.Value, configurationResult.Value.Xml,
                                 documentPart);
@@ -116,7 +115,7 @@ namespace JalneTro.ARTS
                                 DialogHelper.MessageBox(windowHandle,
                                     JalneTro.ARTS.Resources.Resources.MessageBoxTextARTSError,
                                     JalneTro.ARTS.Resources.Resources.MessageBoxTitleARTSError,
-                                    DialogHelper.MessageBoxOptions.OK
+                                    DialogHelper.MessageBoxOptions.OkOnly
                                 );
                                 return ExecutionResult.Cancelled();
                             }
@@ -129,7 +128,7 @@ namespace JalneTro.ARTS
                                 DialogHelper.MessageBox(windowHandle,
                                     JalneTro.ARTS.Resources.Resources.MessageBoxTextARTSError,
                                     JalneTro.ARTS.Resources.Resources.MessageBoxTitleARTSError,
-                                    DialogHelper.MessageBoxOptions.OK
+                                    DialogHelper.MessageBoxOptions.OkOnly
                                 );
                                 return ExecutionResult.Cancelled();
                             }
