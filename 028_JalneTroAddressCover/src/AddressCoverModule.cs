@@ -20,6 +20,7 @@ using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared;
 using JalneTro.Shared.Connect;
@@ -33,6 +34,8 @@ using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.Shared.Repository;
 using DataBinding = DocumentFormat.OpenXml.Wordprocessing.DataBinding;
 using Exception = System.Exception;
+using Configuration = JalneTro.Shared.DocumentFunction.Configuration;
+using DocumentFunction = JalneTro.Shared.Connect.DocumentFunction;
 
 namespace JalneTro.AddressCover
 {
@@ -369,7 +372,7 @@ namespace JalneTro.AddressCover
             {
                 // With no selection, Guid.Empty is looked up, and a null result skips the opening
                 // entirely.
-                var template = repositoryProxy.GetTemplate(TemplateIds.Published(vm.SelectedAddressCoverTemplate?.Id ?? Guid.Empty));
+                var template = repositoryProxy.GetTemplate(TemplateIds.Published(vm.SelectedAddressCoverTemplate?.Id ?? Guid.Empty), CreationMode.Published);
                 if (!(template is null))
                 {
                     // The cover template opens on a separate background thread. EditAddressCover
@@ -464,7 +467,7 @@ namespace JalneTro.AddressCover
                 return !string.IsNullOrWhiteSpace(id) ? Guid.Parse(id) : Guid.Empty;
             }))
             {
-                var template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId));
+                var template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId), CreationMode.Published);
                 if (template is null)
                 {
                     string warning = string.Format("Template not found {0}", templateId);

@@ -78,5 +78,34 @@ namespace JalneTro.Core
         public static string DistributionListMessageInfoRenamed => ResourceManager.GetString("DistributionListMessageInfoRenamed", Culture);
         public static string DistributionListMessageErrorDefaultAddressbookNotFound => ResourceManager.GetString("DistributionListMessageErrorDefaultAddressbookNotFound", Culture);
         public static string DistributionListErrorMessage => ResourceManager.GetString("DistributionListErrorMessage", Culture);
+        public static string WindowTitleDocumentFunctionsPrint => ResourceManager.GetString("WindowTitleDocumentFunctionsPrint", Culture);
+        public static string MainViewTitle => ResourceManager.GetString("MainViewTitle", Culture);
+        public static string ButtonYes => ResourceManager.GetString("ButtonYes", Culture);
+        public static string ButtonNo => ResourceManager.GetString("ButtonNo", Culture);
+        public static string ComboboxEntryPriorityLow => ResourceManager.GetString("ComboboxEntryPriorityLow", Culture);
+        public static string ComboboxEntryPriorityMedium => ResourceManager.GetString("ComboboxEntryPriorityMedium", Culture);
+        public static string ComboboxEntryPriorityHigh => ResourceManager.GetString("ComboboxEntryPriorityHigh", Culture);
+        public static string ComboboxEntryWebClientVisibilityAlways => ResourceManager.GetString("ComboboxEntryWebClientVisibilityAlways", Culture);
+        public static string ComboboxEntryWebClientVisibilityNever => ResourceManager.GetString("ComboboxEntryWebClientVisibilityNever", Culture);
+        public static string ComboboxEntryWindowsClientVisibilityAlways => ResourceManager.GetString("ComboboxEntryWindowsClientVisibilityAlways", Culture);
+        public static string ComboboxEntryWindowsClientVisibilityNever => ResourceManager.GetString("ComboboxEntryWindowsClientVisibilityNever", Culture);
+        public static string ComboboxEntryWindowsClientVisibilityConnectPickerOnly => ResourceManager.GetString("ComboboxEntryWindowsClientVisibilityConnectPickerOnly", Culture);
+
+        /// <summary>
+        /// The preview of a template without one: a blank white page.
+        /// </summary>
+        public static System.Drawing.Bitmap EmptyDocument
+        {
+            get
+            {
+                var page = new System.Drawing.Bitmap(210, 297);
+                using (var graphics = System.Drawing.Graphics.FromImage(page))
+                {
+                    graphics.Clear(System.Drawing.Color.White);
+                    graphics.DrawRectangle(System.Drawing.Pens.Gray, 0, 0, page.Width - 1, page.Height - 1);
+                }
+                return page;
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@ using JalneTro.Core.WaitDialog;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
@@ -24,6 +25,7 @@ using System.Windows.Input;
 using System.Xml.XPath;
 using JalneTro.DynamicsCRM.View;
 using JalneTro.DynamicsCRM.ViewModel;
+using Configuration = JalneTro.Shared.DocumentFunction.Configuration;
 
 // Das Modul wird über die Schnittstelle 'IFunctionModule' in JalneTro eingebunden. Es besitzt einen Eindeutige Bezeichner, eine Beschreibung
 // des Konfigurationsschema als XSD, sowie eine Default XML Datei, einen Anzeigenamen, und verschiedene andere Eigenschaften.
@@ -232,8 +234,8 @@ namespace JalneTro.DynamicsCRM
                 catch (Exception ex)
                 {
                     DialogHelper.MessageBox(args.WindowHandle,
-                        Resources.Resources.ErrorTitle,
-                        Resources.Resources.ErrorMessage);
+                        Resources.Resources.ErrorMessage,
+                        Resources.Resources.ErrorTitle, DialogHelper.MessageBoxOptions.OkOnly);
 
                     // httpResult is still empty here when the failure came before or inside
                     // DoUpload, because it is only assigned after DoUpload returns.
@@ -362,8 +364,8 @@ namespace JalneTro.DynamicsCRM
 				// A missing reference only shows a message; nothing is thrown, so Execute still
 				// returns Cancelled without an error result.
 				DialogHelper.MessageBox(arguments.WindowHandle,
-                    Resources.Resources.ErrorTitle,
-                    Resources.Resources.ErrorMessage);
+                    Resources.Resources.ErrorMessage,
+                    Resources.Resources.ErrorTitle, DialogHelper.MessageBoxOptions.OkOnly);
             }
 
             return webClientResult;

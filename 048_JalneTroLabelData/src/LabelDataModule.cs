@@ -28,9 +28,8 @@ using JalneTro.Shared;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Extensions.AddressProvider;
 using JalneTro.DocumentEngine.Pipeline;
-using JalneTro.DocumentEngine.Pipeline.Extensions;
-using JalneTro.Shared.DocumentPreview;
 using JalneTro.Core.Connect;
+using DocumentFunction = JalneTro.Shared.Connect.DocumentFunction;
 
 namespace JalneTro.LabelData
 {
@@ -159,7 +158,7 @@ namespace JalneTro.LabelData
             if (isLabelTemplate)
             {
                 isLayoutEditableTemplate = false;
-                Core.JalneTroService.Template template = repositoryProxy.GetTemplate(arguments.TemplateId);
+                Core.JalneTroService.Template template = repositoryProxy.GetTemplate(arguments.TemplateId, CreationMode.Specific);
                 if (template == null)
                 {
                     var errorMessage = string.Format("Template with template id {0} not found.", arguments.TemplateId);
@@ -212,7 +211,7 @@ namespace JalneTro.LabelData
                 // and only the contacts are stored.
                 if (dlgViewModel.GenerateDocument)
                 {
-                    var template = repositoryProxy.GetTemplate(TemplateIds.Published(dlgViewModel.SelectedLabelTemplate.Id));
+                    var template = repositoryProxy.GetTemplate(TemplateIds.Published(dlgViewModel.SelectedLabelTemplate.Id), CreationMode.Published);
                     if (template != null)
                     {
                         // The lambda captures contactsPart, so the new document receives the
@@ -313,7 +312,7 @@ namespace JalneTro.LabelData
             }).Select(x => (Guid)x.Attribute("id"));
             foreach (var templateId in templateIds)
             {
-                Core.JalneTroService.Template template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId));
+                Core.JalneTroService.Template template = repositoryProxy.GetTemplate(TemplateIds.Published(templateId), CreationMode.Published);
                 if (template == null)
                 {
                     var message = string.Format("Template not found {0}", templateId);
@@ -542,7 +541,7 @@ namespace JalneTro.LabelData
                 // Unassigned labels get fresh profile nodes through CreateNew, which also takes
                 // the design flag; assigned labels get clones of the profile data.
                 profileSection.DataNodes.ForEach(x => newList.DataNodes.Add(
-                    contact == null ? x.CreateNew(isDesignMode) : x.Clone()));
+                    contact == null ? x.CreateNew(isDesignMode) : (CustomDataNode)x.Clone()));
             }
 
             // A temporary document part is used only so that the "Init" script can run against

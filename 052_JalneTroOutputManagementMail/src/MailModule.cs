@@ -401,7 +401,7 @@ namespace JalneTro.OutputManagement.Mail
             {
                 // The subject is computed only after the dialog, because draft mode may have been
                 // changed there.
-                var documentSubject = this.GetSubject(
+                var documentSubject = GetSubject(
                     subjectNode,
                     this.viewModel.Xml,
                     this.viewModel.IsDraftMode,
@@ -950,7 +950,7 @@ namespace JalneTro.OutputManagement.Mail
         private void DistributeMailThemeAndBuildSignature(int lcid, Profile profile)
         {
             this.repositoryProxy.DistributeTemplates(OutlookThemeTemplate.ID, profile.ProfileId, lcid);
-            OutlookSignatureDistributor.BuildAndPublishFor(this.repositoryProxy, lcid, profile, DefaultDomain, true, JalneTroSettingsProvider<JalneTroSettings>.Settings.PreferredEmailCampaignId);
+            OutlookSignatureDistributor.BuildAndPublishFor(this.repositoryProxy, lcid, profile, DefaultDomain, true, JalneTroSettingsProvider<JalneTroSettings>.Settings.PreferredEmailCampaignId, false);
         }
 
         /// <summary>
@@ -1176,13 +1176,13 @@ namespace JalneTro.OutputManagement.Mail
                                         // the mail, unlike the Detached mode used while rendering
                                         // the attachment.
                                         documentPart.BindingMode = JalneTroDocumentModeEnum.SavedDocument;
-                                        var docPart = documentPart.Serialize();
+                                        var docPart = XmlHelper.Serialize(documentPart);
                                         wordDoc.CustomXMLParts.Add(docPart);
                                     }
 
                                     if (contactsPart != null)
                                     {
-                                        var contactsPartString = contactsPart.Serialize();
+                                        var contactsPartString = XmlHelper.Serialize(contactsPart);
                                         wordDoc.CustomXMLParts.Add(contactsPartString);
                                     }
 

@@ -6,7 +6,7 @@ using System.Windows.Threading;
 namespace JalneTro.Shared
 {
     /// <summary>
-    /// Runs asynchronous work synchronously.
+    /// Runs asynchronous work synchronously, and work on a dispatcher's thread.
     /// </summary>
     public static class AsyncHelpers
     {
@@ -37,6 +37,25 @@ namespace JalneTro.Shared
             running.ContinueWith(_ => frame.Continue = false, TaskScheduler.Default);
             Dispatcher.PushFrame(frame);
             return running.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Runs the action at once on the dispatcher's own thread, otherwise queues it there.
+        /// </summary>
+        public static Task InvokeWithCheckAccessAsync(Dispatcher dispatcher, Action action)
+        {
+            if (dispatcher.CheckAccess())
+            {
+                action();
+                return Task.CompletedTask;
+            }
+
+            return dispatcher.InvokeAsync(action).Task;
+        }
+
+        public static Task<T> InvokeWithCheckAccessAsync<T>(Dispatcher dispatcher, Func<T> func)
+        {
+            return dispatcher.CheckAccess() ? Task.FromResult(func()) : dispatcher.InvokeAsync(func).Task;
         }
     }
 }

@@ -2,9 +2,14 @@
 // AddressProvider.DynamicsCRMAddressProvider: the entity sets contacts and accounts under .../api/data/v<version>/ as
 // OData JSON on an HttpListener, behind Basic authentication of its own domain account (the network credentials the
 // client sends), answering from its own small data by the request's $top and $filter (contains(), joined by and/or)
-// or by its fetchXml (attributes, top/count, nested and/or filters with like and eq conditions).
+// or by its fetchXml (attributes, top/count, nested and/or filters with like and eq conditions). Also the 2011 organization
+// data service's AnnotationSet, to which JalneTro.DynamicsCRM posts a document as a note: the regarding record is looked up
+// in its own contacts and accounts, and the annotation is stored (Annotations) and answered as created. That service takes
+// the caller's Windows login, which the stand-in does not check.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -41,6 +46,9 @@ namespace DynamicsCrmService
         };
 
         private readonly HttpListener listener = new HttpListener();
+
+        /// <summary>The annotations posted to the AnnotationSet, in their order.</summary>
+        public ConcurrentQueue<JObject> Annotations { get; } = new ConcurrentQueue<JObject>();
 
         /// <summary>Starts answering under the given prefix, e.g. http://127.0.0.1:5555/Contoso/.</summary>
         public CrmService(string prefix)
@@ -85,10 +93,16 @@ namespace DynamicsCrmService
             }
         }
 
-        private static void Answer(HttpListenerContext context)
+        private void Answer(HttpListenerContext context)
         {
             using (var response = context.Response)
             {
+                if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath.EndsWith("/XRMServices/2011/OrganizationData.svc/AnnotationSet"))
+                {
+                    CreateAnnotation(context.Request, response);
+                    return;
+                }
+
                 if (!IsAuthorized(context.Request.Headers["Authorization"]))
                 {
                     response.StatusCode = (int)HttpStatusCode.Unauthorized;
@@ -122,6 +136,35 @@ namespace DynamicsCrmService
 
                 Write(response, HttpStatusCode.OK, result);
             }
+        }
+
+        /// <summary>A note whose regarding record (ObjectId: LogicalName and Id) is one of the contacts or accounts.</summary>
+        private void CreateAnnotation(HttpListenerRequest request, HttpListenerResponse response)
+        {
+            JObject annotation;
+            string logicalName, id;
+            try
+            {
+                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+                    annotation = JObject.Parse(reader.ReadToEnd());
+                logicalName = (string)annotation["ObjectId"]?["LogicalName"];
+                id = Guid.Parse((string)annotation["ObjectId"]?["Id"] ?? string.Empty).ToString();
+            }
+            catch (Exception exc) when (exc is JsonException || exc is FormatException)
+            {
+                Write(response, HttpStatusCode.BadRequest, Error(exc.Message));
+                return;
+            }
+
+            if (!Sets.TryGetValue(logicalName + "s", out var set) || !set.Records.Any(r => (string)r[set.Key] == id))
+            {
+                Write(response, HttpStatusCode.NotFound, Error($"{logicalName} With Id = {id} Does Not Exist"));
+                return;
+            }
+
+            annotation["AnnotationId"] = Guid.NewGuid().ToString();
+            Annotations.Enqueue(annotation);
+            Write(response, HttpStatusCode.Created, new JObject { ["d"] = annotation });
         }
 
         /// <summary>Basic credentials of the domain account, sent as DOMAIN\user:password.</summary>

@@ -18,7 +18,8 @@ namespace JalneTro.Core.Helper
         public enum MessageBoxOptions : uint
         {
             OkOnly = 0x000000,
-            IconError = 0x000010
+            IconError = 0x000010,
+            Modal = 0x002000
         }
 
         [DllImport("user32.dll")]

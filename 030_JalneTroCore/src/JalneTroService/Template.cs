@@ -46,6 +46,23 @@ namespace JalneTro.Core.JalneTroService
         [DataMember] [Key(26)] public List<TemplatePermission> Permissions { get; set; } = new List<TemplatePermission>();
         [DataMember] [Key(27)] public List<TagItem> TagItems { get; set; } = new List<TagItem>();
         [DataMember] [Key(28)] public List<TemplateDocumentFunction> DocumentFunctions { get; set; } = new List<TemplateDocumentFunction>();
+        [DataMember] [Key(29)] public DateTime CreatedOn { get; set; }
+        [DataMember] [Key(30)] public string CreatedBy { get; set; }
+        [DataMember] [Key(31)] public DateTime? ModifiedOn { get; set; }
+        [DataMember] [Key(32)] public string ModifiedBy { get; set; }
+        [DataMember] [Key(33)] public string Label { get; set; }
+        [DataMember] [Key(34)] public string Information { get; set; }
+        [DataMember] [Key(35)] public int WebClientVisibility { get; set; }
+        [DataMember] [Key(36)] public int Version { get; set; }
+        [DataMember] [Key(37)] public int Revision { get; set; }
+        [DataMember] [Key(38)] public Guid? XlfId { get; set; }
+
+        /// <summary>
+        /// No other version of the template was branched from this one.
+        /// </summary>
+        [IgnoreDataMember]
+        [IgnoreMember]
+        public bool IsCurrent => !ServiceLocator.Current.GetInstance<Repository.IRepositoryProxy>().GetAllVersions(TemplateId).Any(x => x.BranchedFrom == Id);
 
         [IgnoreDataMember]
         [IgnoreMember]
@@ -76,6 +93,57 @@ namespace JalneTro.Core.JalneTroService
         public string GetName(int lcid)
         {
             return (LocalizedText?.FirstOrDefault(x => x.Lcid == lcid) ?? LocalizedText?.FirstOrDefault())?.Name ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The name in the language, else in the default language, else as GetName(lcid).
+        /// </summary>
+        public string GetNameByLcid(int lcid, int defaultLcid)
+        {
+            return LocalizedText?.FirstOrDefault(x => x.Lcid == lcid)?.Name ?? GetName(defaultLcid);
+        }
+
+        /// <summary>
+        /// The description in the current UI culture, else the first localized one, else "".
+        /// </summary>
+        public string GetDescription()
+        {
+            var lcid = System.Globalization.CultureInfo.CurrentUICulture.LCID;
+            return (LocalizedText?.FirstOrDefault(x => x.Lcid == lcid) ?? LocalizedText?.FirstOrDefault())?.Description ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The name with the version label, e.g. "Letter (v2)"; the name alone without a label.
+        /// </summary>
+        public string GetFullName()
+        {
+            return string.IsNullOrWhiteSpace(Label) ? GetName() : $"{GetName()} ({Label})";
+        }
+
+        public DocumentEngine.Documents.IMetaTemplate GetMetaData()
+        {
+            return DocumentEngine.Documents.MetaTemplateDirectory.Instance.Get(MetaTemplateId);
+        }
+
+        /// <summary>
+        /// The Configuration read by the meta template; null for meta templates without one.
+        /// </summary>
+        public DocumentEngine.Pipeline.TemplatePipeline.IMetaTemplateConfiguration GetMetaTemplateConfiguration()
+        {
+            return DocumentEngine.Helpers.TemplateHelper.GetMetaTemplateConfigurationForTemplate(MetaTemplateId, Configuration);
+        }
+
+        public void SetMetaTemplateConfiguration(DocumentEngine.Pipeline.TemplatePipeline.IMetaTemplateConfiguration configuration)
+        {
+            Configuration = GetMetaData().ConfigurationToString(configuration);
+        }
+
+        /// <summary>
+        /// A modify permission given to the user or one of the user's groups.
+        /// </summary>
+        public bool CanUserModify(User user)
+        {
+            return user != null && Permissions != null && Permissions.Any(p => p.HasModifyPermission && p.Account != null && p.Account.AccountType != AccountTypeEnum.OrganisationUnit && user.IsMemberOf(p.Account.SID));
         }
 
         /// <summary>
@@ -213,6 +281,14 @@ namespace JalneTro.Core.JalneTroService
         {
             var lcid = System.Globalization.CultureInfo.CurrentUICulture.LCID;
             return (LocalizedText?.FirstOrDefault(x => x.Lcid == lcid) ?? LocalizedText?.FirstOrDefault())?.Name ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The current user may edit the templates of the group (template or campaign admin).
+        /// </summary>
+        public bool IsTemplateAuthorized()
+        {
+            return ServiceLocator.Current.GetInstance<Repository.IRepositoryProxy>().CurrentUser?.CanAdministrateTemplates(true) == true;
         }
     }
 

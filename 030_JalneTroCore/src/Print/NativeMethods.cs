@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 namespace JalneTro.Core.Print
@@ -6,7 +7,7 @@ namespace JalneTro.Core.Print
     /// <summary>
     /// The Win32 calls PrinterHelper reads printer drivers with.
     /// </summary>
-    internal static class NativeMethods
+    public static class NativeMethods
     {
         [DllImport("winspool.drv", EntryPoint = "DeviceCapabilitiesA", CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern int DeviceCapabilitiesNative(string device, string port, short capability, IntPtr output, IntPtr devMode);
@@ -26,6 +27,18 @@ namespace JalneTro.Core.Print
                 result = -1;
             }
             return result != -1;
+        }
+
+        /// <summary>
+        /// True when a winspool call succeeded (a result above zero); otherwise the Win32 error is
+        /// traced with the printer's name.
+        /// </summary>
+        public static bool CheckForWin32Error(int result, string printerName)
+        {
+            if (result > 0)
+                return true;
+            Trace.TraceError("Printer '{0}': Win32 error {1}", printerName, Marshal.GetLastWin32Error());
+            return false;
         }
 
         /// <summary>

@@ -115,6 +115,12 @@ namespace JalneTro.OutputManagement.Print.View
             }
         }
 
+        private void ButtonOk_OnClick(object sender, RoutedEventArgs e)
+        {
+            // Hides the dialog (see OnClosing); the bound OkCommand then writes the choices.
+            Close();
+        }
+
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
             // Toggling Topmost on and back brings the window to the front without leaving it

@@ -32,4 +32,12 @@ namespace JalneTro.Shared.Events
             Event = eventType;
         }
     }
+
+    public static class TemplateUpdateEventExtensions
+    {
+        public static void RaiseTemplateUpdate(this IEventAggregator eventAggregator, Guid id, Guid templateId, TemplateUpdateEventArgs.EventType eventType)
+        {
+            eventAggregator.GetEvent<TemplateUpdateEvent>().Publish(new TemplateUpdateEventArgs(id, templateId, eventType));
+        }
+    }
 }

@@ -13,5 +13,13 @@ namespace JalneTro.Shared.Helper
             int result;
             return int.TryParse(value, out result) ? (int?)result : null;
         }
+
+        /// <summary>
+        /// The text, or null where it is empty or white space.
+        /// </summary>
+        public static string NullIfWhiteSpace(this string value)
+        {
+            return string.IsNullOrWhiteSpace(value) ? null : value;
+        }
     }
 }
