@@ -428,7 +428,7 @@ namespace JalneTro.Core.Network
             if (!string.IsNullOrEmpty(result.Error))
             {
                 SetConnectionState(ConnectionState.NotAuthenticated);
-                throw new InvalidOperationException("Token refresh failed: " + result.Error);
+                throw new MessageSecurityException("Token refresh failed: " + result.Error);
             }
 
             if (storeResult)
