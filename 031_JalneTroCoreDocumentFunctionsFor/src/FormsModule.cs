@@ -20,11 +20,11 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.Fields;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.Document.Embedded.Helper;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using ExecutionResult = JalneTro.Shared.NetStandard.Infrastructure.ExecutionResult;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using Resources = JalneTro.Server.CoreDocumentFunctions.Forms.Resources.Resources;
 
 namespace JalneTro.CoreDocumentFunctions.Forms
@@ -206,7 +206,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms
 
         public string GetXml(object viewModel)
         {
-            return ((EditorMainViewModel) viewModel).CreateConfiguration().Serialize();
+            return XmlHelper.Serialize(((EditorMainViewModel) viewModel).CreateConfiguration());
         }
 
         public ImageSource RenderPreview(string xml)

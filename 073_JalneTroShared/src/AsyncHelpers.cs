@@ -20,6 +20,11 @@ namespace JalneTro.Shared
             return Task.Run(task).GetAwaiter().GetResult();
         }
 
+        public static void RunSync(Func<Task> task)
+        {
+            Task.Run(task).GetAwaiter().GetResult();
+        }
+
         /// <summary>
         /// Like <see cref="RunSync{T}"/>, but on a thread with a dispatcher (the UI thread) its
         /// messages are pumped until the task has finished, so work the task hands to that thread
@@ -51,6 +56,21 @@ namespace JalneTro.Shared
             }
 
             return dispatcher.InvokeAsync(action).Task;
+        }
+
+        /// <summary>
+        /// Runs the action at once on the dispatcher's own thread, otherwise on that thread and waits.
+        /// </summary>
+        public static void InvokeWithCheckAccess(this Dispatcher dispatcher, Action action)
+        {
+            if (dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                dispatcher.Invoke(action);
+            }
         }
 
         public static Task<T> InvokeWithCheckAccessAsync<T>(Dispatcher dispatcher, Func<T> func)

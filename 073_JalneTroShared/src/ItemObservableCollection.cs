@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 
 namespace JalneTro.Shared
@@ -25,6 +26,32 @@ namespace JalneTro.Shared
         }
 
         public event EventHandler<PropertyChangedEventArgs> ItemPropertyChanged;
+
+        /// <summary>
+        /// While set, the collection raises no CollectionChanged; clearing it raises one Reset.
+        /// </summary>
+        public bool SuspendEvents
+        {
+            get => _suspendEvents;
+            set
+            {
+                _suspendEvents = value;
+                if (!value)
+                {
+                    OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                }
+            }
+        }
+
+        private bool _suspendEvents;
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (!_suspendEvents)
+            {
+                base.OnCollectionChanged(e);
+            }
+        }
 
         protected override void InsertItem(int index, T item)
         {

@@ -1,11 +1,20 @@
 using System;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace JalneTro.Core.Helper
 {
     public static class ThreadHelper
     {
+        /// <summary>
+        /// Runs the action on a thread-pool thread without waiting for it.
+        /// </summary>
+        public static void RunBackground(Action action)
+        {
+            Task.Run(action);
+        }
+
         /// <summary>
         /// Runs the function on a new STA thread (Office and WPF objects need one) and waits for
         /// it; an exception of the function is rethrown here.

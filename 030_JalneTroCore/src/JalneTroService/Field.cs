@@ -131,6 +131,16 @@ namespace JalneTro.Core.JalneTroService
         [DataMember] [Key(6)] public int Column { get; set; }
         [DataMember] [Key(7)] public int Row { get; set; }
         [DataMember] [Key(8)] public int Sort { get; set; }
+        [DataMember] [Key(9)] public bool Active { get; set; }
+        [DataMember] [Key(10)] public Dictionary<int, string> Title { get; set; } = new Dictionary<int, string>();
+        [DataMember] [Key(11)] public Dictionary<int, string> Group { get; set; } = new Dictionary<int, string>();
+        [DataMember] [Key(12)] public FieldTextLengthEnum FieldTextLength { get; set; }
+        [DataMember] [Key(13)] public bool Multiline { get; set; }
+
+        /// <summary>
+        /// The claim type whose value the field takes over from the user's claims.
+        /// </summary>
+        [DataMember] [Key(14)] public string ExternalReference { get; set; }
     }
 
     /// <summary>
@@ -172,6 +182,11 @@ namespace JalneTro.Core.JalneTroService
             var clone = (Blob)MemberwiseClone();
             clone.BRef = new BlobReference { Content = (byte[])Content?.Clone() };
             return clone;
+        }
+
+        public bool HasContent()
+        {
+            return Content != null && Content.Length > 0;
         }
 
         /// <summary>

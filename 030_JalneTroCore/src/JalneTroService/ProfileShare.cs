@@ -16,6 +16,12 @@ namespace JalneTro.Core.JalneTroService
     {
         [DataMember] [Key(0)] public string SID { get; set; }
         [DataMember] [Key(1)] public List<PermissionsEnum> Permissions { get; set; } = new List<PermissionsEnum>();
+        [DataMember] [Key(2)] public Guid Id { get; set; }
+        [DataMember] [Key(3)] public Guid ProfileId { get; set; }
+        [DataMember] [Key(4)] public Guid AccountId { get; set; }
+        [DataMember] [Key(5)] public AccountTypeEnum AccountType { get; set; }
+        [DataMember] [Key(6)] public string Title { get; set; }
+        [DataMember] [Key(7)] public string LoginName { get; set; }
 
         public ProfileShare Clone()
         {
@@ -56,9 +62,15 @@ namespace JalneTro.Core.JalneTroService
         [DataMember] public List<PermissionsEnum> Permissions { get; set; }
     }
 
+    /// <summary>
+    /// A user found by the user search, with the titles of its profiles by profile id.
+    /// </summary>
     [DataContract]
     public class UserAndProfiles
     {
+        [DataMember] public Guid Id { get; set; }
+        [DataMember] public string Title { get; set; }
+        [DataMember] public Dictionary<Guid, string> Profiles { get; set; } = new Dictionary<Guid, string>();
     }
 
     [DataContract]

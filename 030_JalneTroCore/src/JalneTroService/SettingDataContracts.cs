@@ -73,9 +73,14 @@ namespace JalneTro.Core.JalneTroService
         [DataMember] [Key(2)] public Guid SnippetId { get; set; }
     }
 
+    /// <summary>
+    /// A claim of a user as the service sends it: the fields of System.Security.Claims.Claim.
+    /// </summary>
     [DataContract]
     public class Claim
     {
+        [DataMember] public string m_type { get; set; }
+        [DataMember] public string m_value { get; set; }
     }
 
     [DataContract]

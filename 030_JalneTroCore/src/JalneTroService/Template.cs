@@ -4,9 +4,12 @@ using System.Linq;
 using System.Runtime.Serialization;
 using MessagePack;
 using Microsoft.Practices.ServiceLocation;
+using JalneTro.Shared;
+using JalneTro.Shared.Connect;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
+using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.Shared.Repository;
 
 namespace JalneTro.Core.JalneTroService
@@ -113,11 +116,48 @@ namespace JalneTro.Core.JalneTroService
         }
 
         /// <summary>
+        /// The description in the language, else the first localized one, else "".
+        /// </summary>
+        public string GetDescriptionByLcid(int lcid)
+        {
+            return (LocalizedText?.FirstOrDefault(x => x.Lcid == lcid) ?? LocalizedText?.FirstOrDefault())?.Description ?? string.Empty;
+        }
+
+        /// <summary>
         /// The name with the version label, e.g. "Letter (v2)"; the name alone without a label.
         /// </summary>
         public string GetFullName()
         {
             return string.IsNullOrWhiteSpace(Label) ? GetName() : $"{GetName()} ({Label})";
+        }
+
+        /// <summary>
+        /// A new document from this template's published version; see the static overload.
+        /// </summary>
+        public ExecutionResult CreateDocument(int languageLcid, IntPtr owner, JalneTroConnect connect, JalneTro.Shared.DocumentFunction.Profile profile)
+        {
+            return CreateDocument(TemplateIds.Published(TemplateId), languageLcid, owner, connect, profile);
+        }
+
+        /// <summary>
+        /// A new document from the published template, as a Connect request of the client: in the
+        /// language, with the profile (else the default one), then the connect's commands run on
+        /// it; without a connect the UI's default ones (the document is opened).
+        /// </summary>
+        public static ExecutionResult CreateDocument(TemplateIds templateId, int languageLcid, IntPtr owner, JalneTroConnect connect, JalneTro.Shared.DocumentFunction.Profile profile = null)
+        {
+            connect = connect ?? new JalneTroConnect { Commands = CommonCommands.UiDefaultCommands() };
+            connect.Arguments.TemplateId = templateId.TemplateId;
+            connect.Arguments.LanguageLcid = languageLcid;
+            if (profile != null && profile.ProfileId != Guid.Empty)
+            {
+                connect.Arguments.ProfileId = profile.ProfileId.ToString();
+            }
+
+            var executer = new Connect.ClientSideConnectExecuter(ServiceLocator.Current.GetInstance<Repository.IRepositoryProxy>(), owner);
+            var context = AsyncHelpers.RunSync(() => executer.HandleSingleConnectAsync(null, false, false, new Connect.ClientSideConnectCommander(),
+                new JalneTroConnectAnalyser.ConnectAnalysis { Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument, Connect = connect }));
+            return context.DocumentCreationResult.MergeIfNotNull(context.ConnectCommandResult);
         }
 
         public DocumentEngine.Documents.IMetaTemplate GetMetaData()
@@ -273,6 +313,49 @@ namespace JalneTro.Core.JalneTroService
     public class TemplateGroup : SortableBaseProxyObject
     {
         [DataMember] [Key(3)] public List<TemplateLocalize> LocalizedText { get; set; } = new List<TemplateLocalize>();
+
+        /// <summary>
+        /// The group that lists the user's favourite templates.
+        /// </summary>
+        [DataMember] [Key(4)] public bool IsFavouritesGroup { get; set; }
+
+        /// <summary>
+        /// The group that lists the templates the user used last.
+        /// </summary>
+        [DataMember] [Key(5)] public bool IsRecentGroup { get; set; }
+
+        /// <summary>
+        /// The name in the current UI culture (see GetName); set, it becomes that language's name.
+        /// </summary>
+        [IgnoreDataMember]
+        [IgnoreMember]
+        public string Name
+        {
+            get { return GetName(); }
+            set { Names = new Dictionary<int, string> { [System.Globalization.CultureInfo.CurrentUICulture.LCID] = value }; }
+        }
+
+        /// <summary>
+        /// The names by LCID; set, each language's name is replaced or added, the others stay.
+        /// </summary>
+        [IgnoreDataMember]
+        [IgnoreMember]
+        public Dictionary<int, string> Names
+        {
+            get { return LocalizedText.ToDictionary(x => x.Lcid, x => x.Name); }
+            set
+            {
+                foreach (var name in value)
+                {
+                    var text = LocalizedText.FirstOrDefault(x => x.Lcid == name.Key);
+                    if (text == null)
+                    {
+                        LocalizedText.Add(text = new TemplateLocalize { Lcid = name.Key });
+                    }
+                    text.Name = name.Value;
+                }
+            }
+        }
 
         /// <summary>
         /// The name in the current UI culture, else the first localized name, else "".

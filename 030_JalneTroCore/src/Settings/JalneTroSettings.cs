@@ -78,6 +78,10 @@ namespace JalneTro.Core.Settings
         [Description("Snippet hot keys set on the server")]
         public string SnippetHotKeyConfig { get; set; }
 
+        [DefaultValue(true)]
+        [Description("Render the user interface with the graphics card")]
+        public bool HardwareRendering { get; set; }
+
         [Description("Minutes between two synchronizations")]
         public double SynchronizationInterval { get; set; }
 

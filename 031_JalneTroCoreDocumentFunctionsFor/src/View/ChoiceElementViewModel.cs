@@ -81,7 +81,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.View
 
         internal static ChoiceElementViewModel CreateFromConfig(FormsViewModel viewModel, Choice choice)
         {
-            var emptyOptionLabel = choice.EmptyOptionLabel ?? Resources.Forms_DefaultChoiceOption;
+            var emptyOptionLabel = choice.EmptyOptionLabel ?? Server.CoreDocumentFunctions.Forms.Resources.Resources.Forms_DefaultChoiceOption;
             // An empty placeholder option always comes first, so an unset selection maps to it.
             var options = new List<Option> { new Option(emptyOptionLabel, string.Empty) };
 

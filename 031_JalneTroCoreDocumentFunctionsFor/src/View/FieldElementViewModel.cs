@@ -18,7 +18,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.View
 
             FieldId = fieldId;
             Description = description;
-            ValidationMessage = validationMessage ?? Resources.Forms_DefaultValidationMessage;
+            ValidationMessage = validationMessage ?? Server.CoreDocumentFunctions.Forms.Resources.Resources.Forms_DefaultValidationMessage;
             Label = label;
 
             // Assigned last so validation sees the message and other fields already set.
@@ -40,7 +40,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.View
         public virtual object Value
         {
             get => _value;
-            set => RaisePropertyChanged(ref _value, value, internalValidationMethod);
+            set => RaisePropertyChanged(ref _value, value, validation: internalValidationMethod);
         }
 
         public string FieldId { get; }

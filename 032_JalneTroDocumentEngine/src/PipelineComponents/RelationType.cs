@@ -14,6 +14,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         UsedAsBaseTemplate = 8,
         VersionOf = 16,
         Version = 32,
-        NotFound = 64
+        NotFound = 64,
+        DraftSubTemplate = 128
     }
 }

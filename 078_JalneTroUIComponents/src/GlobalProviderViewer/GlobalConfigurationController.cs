@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using FontAwesome.WPF;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.ServiceLocation;
-using JalneTro.Controls.Behaviors;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository;
 using JalneTro.Core.Settings;
@@ -479,17 +478,16 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                         FontAwesomeIcon.ExclamationTriangle).WithButton(
                         Resource.GlobalProvidersWindow_MergeConflict_KeepBackgroundChanges,
                         false,
-                        toolTipContent: Resource.GlobalProvidersWindow_MergeConflict_KeepBackgroundChanges_ToolTip)
+                        tooltip: Resource.GlobalProvidersWindow_MergeConflict_KeepBackgroundChanges_ToolTip)
                     .WithButton(
                         Resource.GlobalProvidersWindow_MergeConflict_KeepMyChanges,
                         true,
-                        toolTipContent: Resource.GlobalProvidersWindow_MergeConflict_KeepMyChanges_ToolTip)
+                        tooltip: Resource.GlobalProvidersWindow_MergeConflict_KeepMyChanges_ToolTip)
                     .WithButton(
                         Resource.GlobalProvidersWindow_MergeConflict_Cancel,
                         null,
-                        toolTipContent: Resource.GlobalProvidersWindow_MergeConflict_Cancel_ToolTip,
-                        cancelMessageBox: true,
-                        cancelButton: true)
+                        tooltip: Resource.GlobalProvidersWindow_MergeConflict_Cancel_ToolTip,
+                        isCancel: true)
                     .WithMaxWidth(650)
                     .DefaultResult(null)
                     .ShowAsync();
@@ -602,17 +600,16 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                     FontAwesomeIcon.ExclamationTriangle).WithButton(
                         Resource.GlobalProvidersWindow_MergeConflict_KeepBackgroundChanges,
                         false,
-                        toolTipContent: Resource.GlobalProvidersWindow_MergeConflict_KeepBackgroundChanges_ToolTip)
+                        tooltip: Resource.GlobalProvidersWindow_MergeConflict_KeepBackgroundChanges_ToolTip)
                     .WithButton(
                         Resource.GlobalProvidersWindow_MergeConflict_KeepMyChanges,
                         true,
-                        toolTipContent: Resource.GlobalProvidersWindow_MergeConflict_KeepMyChanges_ToolTip)
+                        tooltip: Resource.GlobalProvidersWindow_MergeConflict_KeepMyChanges_ToolTip)
                     .WithButton(
                         Resource.GlobalProvidersWindow_MergeConflict_Cancel,
                         null,
-                        toolTipContent: Resource.GlobalProvidersWindow_MergeConflict_Cancel_ToolTip,
-                        cancelMessageBox: true,
-                        cancelButton: true)
+                        tooltip: Resource.GlobalProvidersWindow_MergeConflict_Cancel_ToolTip,
+                        isCancel: true)
                     .WithMaxWidth(650)
                     .DefaultResult(null)
                     .ShowAsync();
@@ -774,7 +771,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                             FontAwesomeIcon.ExclamationTriangle)
                         .WithButton(Resource.TemplateEditorWindow_Closing_SaveChanges_ButtonYes, true)
                         .WithButton(Resource.TemplateEditorWindow_Closing_SaveChanges_ButtonNo, false)
-                        .WithButton(JalneTro.Core.Resources.ButtonCancel, null, cancelMessageBox: true, cancelButton: true)
+                        .WithButton(JalneTro.Core.Resources.ButtonCancel, null, isCancel: true)
                         .Show(
                             async result =>
                             {

@@ -415,9 +415,9 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
 
         private void FilterByChangedSince()
         {
-            GenericMessageBox.ShowDialog(_ownerWindow, Resource.GlobalProvidersControl_FilterByChangedSinceDialogTitle, Resource.GlobalProvidersControl_FilterByChangedSinceDialogText, FontAwesomeIcon.Calendar)
+            GenericMessageBox.ShowDialog<bool>(_ownerWindow, Resource.GlobalProvidersControl_FilterByChangedSinceDialogTitle, Resource.GlobalProvidersControl_FilterByChangedSinceDialogText, FontAwesomeIcon.Calendar)
                 .WithDateInput("date", Resource.GlobalProvidersControl_FilterByChangedSinceDialogLabel,
-                               DateTime.Now.AddDays(-1), valueValidationFunc: val =>
+                               DateTime.Now.AddDays(-1), validation: val =>
                                {
                                    if (val.Date > DateTime.Now.Date)
                                    {
@@ -426,8 +426,8 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
 
                                    return null;
                                })
-                .WithButton(Core.Resources.ButtonOK, isOkButton: true, isDefault: true, isCancel: false, FontAwesomeIcon.Check)
-                .WithButton(Core.Resources.ButtonCancel, isOkButton: false, isDefault: false, isCancel: true, FontAwesomeIcon.Times)
+                .WithButton(Core.Resources.ButtonOK, resultObject: true, isDefault: true, isCancel: false, FontAwesomeIcon.Check)
+                .WithButton(Core.Resources.ButtonCancel, resultObject: false, isDefault: false, isCancel: true, FontAwesomeIcon.Times)
                 .DefaultResult(false)
                 .Show((result, options) =>
                 {
@@ -443,9 +443,9 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
 
         private void FilterByUser()
         {
-            GenericMessageBox.ShowDialog(_ownerWindow, Resource.GlobalProvidersControl_FilterByUserDialogTitle, Resource.GlobalProvidersControl_FilterByUserDialogText, FontAwesomeIcon.User)
+            GenericMessageBox.ShowDialog<bool>(_ownerWindow, Resource.GlobalProvidersControl_FilterByUserDialogTitle, Resource.GlobalProvidersControl_FilterByUserDialogText, FontAwesomeIcon.User)
                             .WithTextInput("username", Resource.GlobalProvidersControl_FilterByUserDialogLabel,
-                                           _currentUserLoginName, "", valueValidationFunc: val =>
+                                           _currentUserLoginName, "", validation: val =>
                                                                       {
                                                                           if (string.IsNullOrWhiteSpace(val))
                                                                           {
@@ -454,8 +454,8 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
 
                                                                           return null;
                                                                       })
-                            .WithButton(Core.Resources.ButtonOK, isOkButton: true, isDefault: true, isCancel: false, FontAwesomeIcon.Check)
-                            .WithButton(Core.Resources.ButtonCancel, isOkButton: false, isDefault: false, isCancel: true, FontAwesomeIcon.Times)
+                            .WithButton(Core.Resources.ButtonOK, resultObject: true, isDefault: true, isCancel: false, FontAwesomeIcon.Check)
+                            .WithButton(Core.Resources.ButtonCancel, resultObject: false, isDefault: false, isCancel: true, FontAwesomeIcon.Times)
                             .DefaultResult(false)
                             .Show((result, options) =>
                             {
@@ -630,13 +630,13 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
             var oldName = groupToRename.Key;
             var groupsByKey = GroupsAll.ToDictionary(g => g.Key);
 
-            GenericMessageBox.ShowDialog(WindowHandleHelper.GetActiveWpfWindow(), Resource.GlobalProvidersWindow_RenameWindowTitle, string.Format(Resource.GlobalProvidersWindow_RenameGroupDetail, oldName), FontAwesomeIcon.PencilSquareOutline)
+            GenericMessageBox.ShowDialog<bool>(WindowHandleHelper.GetActiveWpfWindow(), Resource.GlobalProvidersWindow_RenameWindowTitle, string.Format(Resource.GlobalProvidersWindow_RenameGroupDetail, oldName), FontAwesomeIcon.PencilSquareOutline)
                              .DefaultResult(false).InvokeCallbackOn(Dispatcher.CurrentDispatcher)
                              .WithButton(Resource.GlobalProvidersWindow_RenameOk, true, true, false)
                              .WithButton(Resource.GlobalProvidersWindow_RenameCancel, false, false, true)
                              .WithExactWidth(450)
                              .WithTextInput("name", Resource.GlobalProvidersWindow_RenameNewNameLabel, oldName, "",
-                                            valueValidationFunc: newName =>
+                                            validation: newName =>
                                             {
                                                 var alreadyExistingKeys = localKeys.Select(l => newName + '.' + l).Intersect(allIds).ToArray();
                                                 if (newName == oldName)
@@ -712,13 +712,13 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
             var groupsByKey = GroupsAll.ToDictionary(g => g.Key);
             var oldName = entryToRename.Key;
 
-            GenericMessageBox.ShowDialog(WindowHandleHelper.GetActiveWpfWindow(), Resource.GlobalProvidersWindow_RenameWindowTitle, string.Format(Resource.GlobalProvidersWindow_RenameDetail, oldName), FontAwesomeIcon.PencilSquareOutline)
+            GenericMessageBox.ShowDialog<bool>(WindowHandleHelper.GetActiveWpfWindow(), Resource.GlobalProvidersWindow_RenameWindowTitle, string.Format(Resource.GlobalProvidersWindow_RenameDetail, oldName), FontAwesomeIcon.PencilSquareOutline)
                              .DefaultResult(false).InvokeCallbackOn(Dispatcher.CurrentDispatcher)
                              .WithButton(Resource.GlobalProvidersWindow_RenameOk, true, true, false)
                              .WithButton(Resource.GlobalProvidersWindow_RenameCancel, false, false, true)
                              .WithExactWidth(450)
                              .WithTextInput("name", Resource.GlobalProvidersWindow_RenameNewNameLabel, oldName, "",
-                                            valueValidationFunc: newName =>
+                                            validation: newName =>
                                             {
                                                 if (newName == oldName)
                                                 {
@@ -803,13 +803,13 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                 defaultDuplicateName += "*";
             } while (allIds.Contains(defaultDuplicateName));
 
-            GenericMessageBox.ShowDialog(WindowHandleHelper.GetActiveWpfWindow(), Resource.GlobalProvidersWindow_DuplicateWindowTitle, string.Format(Resource.GlobalProvidersWindow_DuplicateDetail, nameOfExisting), FontAwesomeIcon.Clone)
+            GenericMessageBox.ShowDialog<bool>(WindowHandleHelper.GetActiveWpfWindow(), Resource.GlobalProvidersWindow_DuplicateWindowTitle, string.Format(Resource.GlobalProvidersWindow_DuplicateDetail, nameOfExisting), FontAwesomeIcon.Clone)
                              .DefaultResult(false).InvokeCallbackOn(Dispatcher.CurrentDispatcher)
                              .WithButton(Resource.GlobalProvidersWindow_DuplicateOk, true, true, false)
                              .WithButton(Resource.GlobalProvidersWindow_DuplicateCancel, false, false, true)
                              .WithExactWidth(450)
                              .WithTextInput("name", Resource.GlobalProvidersWindow_DuplicateNewNameLabel, defaultDuplicateName, "",
-                                            valueValidationFunc: newName =>
+                                            validation: newName =>
                                             {
                                                 if (newName == nameOfExisting)
                                                 {
@@ -977,7 +977,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
 
             using (var key = KeyContainerEx.SymmetricKey.GetUnprotected())
             {
-                textEditor.SelectedText = key.EncryptSecretString(textEditor.SelectedText).Value;
+                textEditor.SelectedText = Secure.EncryptSecretString(key, textEditor.SelectedText).Value;
             }
         }
 

@@ -7,8 +7,6 @@ using JalneTro.Core;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Repository;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
-using JalneTro.UI.Components.Base;
-using JalneTro.UI.Components.DocumentEdit;
 using JalneTro.UI.Components.Infrastructure;
 using JalneTro.UI.Components.Localization;
 using JalneTro.UI.Components.Shared.MessageBox;

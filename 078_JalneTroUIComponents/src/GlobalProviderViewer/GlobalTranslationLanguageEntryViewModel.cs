@@ -1,11 +1,7 @@
 using System;
 using JalneTro.Core.Repository;
-using JalneTro.UI.Components.Base;
-using JalneTro.UI.Components.DocumentEntry;
 using JalneTro.UI.Components.Infrastructure;
 using JalneTro.UI.Components.Localization;
-using JalneTro.UI.Components.Package;
-using JalneTro.UI.Components.Selection;
 
 namespace JalneTro.UI.Components.GlobalProviderViewer
 {

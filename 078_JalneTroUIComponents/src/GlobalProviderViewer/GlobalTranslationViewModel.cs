@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using JalneTro.Shared;
 using JalneTro.Shared.Helper;
+using JalneTro.Shared.NetStandard.Collections.Extensions;
 
 namespace JalneTro.UI.Components.GlobalProviderViewer
 {
@@ -34,11 +35,11 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                 if (entry.Language.DocumentLanguageToInheritFrom != null)
                 {
                     // Stays null when the language to inherit from has no entry here.
-                    entry.EntryToInheritFromDocumentLanguage = cahedEntries.TryGetValueOrDefault(entry.Language.DocumentLanguageToInheritFrom);
+                    entry.EntryToInheritFromDocumentLanguage = cahedEntries.GetOrDefault(entry.Language.DocumentLanguageToInheritFrom);
                 }
                 if (entry.Language.UiLanguageToInheritFrom != null)
                 {
-                    entry.EntryToInheritFromUiLanguage = cahedEntries.TryGetValueOrDefault(entry.Language.UiLanguageToInheritFrom);
+                    entry.EntryToInheritFromUiLanguage = cahedEntries.GetOrDefault(entry.Language.UiLanguageToInheritFrom);
                 }
             }
         }

@@ -98,7 +98,7 @@ namespace JalneTro.UI.Components.HealthCheck
 
         private void DeleteSelectedTestCase(object obj)
         {
-            GenericMessageBox.ShowDialog<bool>(Owner, "Delete?", "Unwiderruflich gelöscht", FontAwesomeIcon.Trash, iconForeground: null, caption: null)
+            GenericMessageBox.ShowDialog<bool>(Owner, "Delete?", "Unwiderruflich gelöscht", FontAwesomeIcon.Trash, iconBrush: null, helpText: null)
             .WithButton("Delete", true)
             .WithButton("Cancel", false)
             .DefaultResult(false)

@@ -2869,5 +2869,131 @@ namespace JalneTro.UI.Components.Localization {
                 return ResourceManager.GetString("VersionHistory_VersionLine", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error.
+        /// </summary>
+        public static string Dialog_DocumentCreator_CaptionError {
+            get {
+                return ResourceManager.GetString("Dialog_DocumentCreator_CaptionError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The template cannot be saved: test cases are required, but it has none..
+        /// </summary>
+        public static string TemplateEditorWindow_Test_MissingTestCasesWhenTestCasesAreRequiredError {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_Test_MissingTestCasesWhenTestCasesAreRequiredError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The template could not be saved..
+        /// </summary>
+        public static string DocumentManager_Message_Save_Failed {
+            get {
+                return ResourceManager.GetString("DocumentManager_Message_Save_Failed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to To get the permission to change this template, please contact your helpdesk..
+        /// </summary>
+        public static string Template_Authorization_Helpdesk {
+            get {
+                return ResourceManager.GetString("Template_Authorization_Helpdesk", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Template not found.
+        /// </summary>
+        public static string TemplateEditorWindow_Authorization_OpenDocument_TemplateNotFoundCaption {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_Authorization_OpenDocument_TemplateNotFoundCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The template could not be found..
+        /// </summary>
+        public static string TemplateEditorWindow_Authorization_OpenDocument_TemplateNotFound {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_Authorization_OpenDocument_TemplateNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The document could not be opened..
+        /// </summary>
+        public static string DocumentManager_Message_Open_Failed {
+            get {
+                return ResourceManager.GetString("DocumentManager_Message_Open_Failed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Import failed.
+        /// </summary>
+        public static string TemplateEditorWindow_RibbonTemplateGroup_ExportReplace_ErrorCaption {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_RibbonTemplateGroup_ExportReplace_ErrorCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file could not be read: {0}.
+        /// </summary>
+        public static string TemplateEditorWindow_RibbonTemplateGroup_ExportReplace_ErrorText {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_RibbonTemplateGroup_ExportReplace_ErrorText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Only the version open in this editor can be published here..
+        /// </summary>
+        public static string TemplateEditorWindow_RibbonTemplateGroup_Paste_Cannot_Publish_other_BranchVersion {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_RibbonTemplateGroup_Paste_Cannot_Publish_other_BranchVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Only the version open in this editor can be marked as draft here..
+        /// </summary>
+        public static string TemplateEditorWindow_RibbonTemplateGroup_Paste_Cannot_Draft_other_BranchVersion {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_RibbonTemplateGroup_Paste_Cannot_Draft_other_BranchVersion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Export failed.
+        /// </summary>
+        public static string TemplateEditorWindow_RibbonTemplateGroup_ExportPreview_ErrorCaption {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_RibbonTemplateGroup_ExportPreview_ErrorCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The preview could not be exported: {0}.
+        /// </summary>
+        public static string TemplateEditorWindow_RibbonTemplateGroup_ExportPreview_ErrorText {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindow_RibbonTemplateGroup_ExportPreview_ErrorText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Use the default configuration.
+        /// </summary>
+        public static string TemplateEditorWindowTabDocFuncs_UseDefaultConfig {
+            get {
+                return ResourceManager.GetString("TemplateEditorWindowTabDocFuncs_UseDefaultConfig", resourceCulture);
+            }
+        }
     }
 }

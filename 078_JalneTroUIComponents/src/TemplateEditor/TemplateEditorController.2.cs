@@ -183,7 +183,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                     // relation keeps no condition type.
                     if (string.IsNullOrWhiteSpace(rel.Condition) == false)
                     {
-                        rel.ConditionType = Shared.Enum.TemplateRelationConditionTypeEnum.Javascript.ToString();
+                        rel.ConditionType = JalneTro.Shared.Enum.TemplateRelationConditionTypeEnum.Javascript.ToString();
                     }
 
                     rel.TargetTemplateId = item.SubTemplateId;
@@ -243,7 +243,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                 var fileType = MimeTypeDetector.Detect(blobData);
 
                 // An unknown type is passed as an empty string rather than null.
-                _repository.SaveTemplateData(viewModel.Template.Id, Shared.Enum.BlobTypeEnum.Preview, fileType.MimeType ?? string.Empty, blobData);
+                _repository.SaveTemplateData(viewModel.Template.Id, JalneTro.Shared.Enum.BlobTypeEnum.Preview, fileType.MimeType ?? string.Empty, blobData);
             }
 
             if (viewModel.Template.DocumentDataFromChange != null)
@@ -328,7 +328,7 @@ namespace JalneTro.UI.Components.TemplateEditor
 
         private EditorWindowViewModel GetViewModel(Guid internalTemplateId, EditorWindow window)
         {
-            var template = _repository.GetTemplate(TemplateIds.Internal(internalTemplateId), Shared.Document.Pipeline.CreationMode.Specific);
+            var template = _repository.GetTemplate(TemplateIds.Internal(internalTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
 
             // if the old viewmodel has an assigned selected DF, save this setting;
             // we will restore it later. DFs are reloaded, this is the only way to determine which [V] has been visible

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JalneTro.Controls.Helper;
 using JalneTro.Core.Repository;
-using JalneTro.Core.Repository.RepositoryUpdate;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.Enum;
@@ -10,6 +9,8 @@ using JalneTro.Shared.NetStandard.Collections.Extensions;
 using JalneTro.UI.Components.TemplateEditor.ViewModel;
 using System.Collections.Generic;
 using JalneTro.Core.JalneTroService;
+using Template = JalneTro.Core.JalneTroService.Template;
+using IMetaTemplate = JalneTro.DocumentEngine.Documents.IMetaTemplate;
 
 namespace JalneTro.UI.Components.TemplateEditor
 {

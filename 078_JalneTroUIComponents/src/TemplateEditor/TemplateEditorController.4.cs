@@ -3,15 +3,11 @@ using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;
 using Microsoft.Practices.ServiceLocation;
-using JalneTro.Core.AuditTrail;
-using JalneTro.Core.AuditTrail.Events;
-using JalneTro.Core.Dispatching.EventTypes;
 using JalneTro.Core.Extensions;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository;
 using JalneTro.Core.Settings;
-using JalneTro.DocumentEngine.Debugging;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Pipeline;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
@@ -26,14 +22,8 @@ using JalneTro.Shared.Wpf;
 using JalneTro.UI.Components.GlobalProviderViewer;
 using JalneTro.UI.Components.Infrastructure;
 using JalneTro.UI.Components.Localization;
-using JalneTro.UI.Components.StartStatistics.ViewModels;
-using JalneTro.UI.Components.TemplateEditor.Helpers;
 using JalneTro.UI.Components.TemplateEditor.ViewModel;
-using JalneTro.UI.Components.TemplateEditor.ViewModel.TemplatePreview;
 using JalneTro.UI.Components.TemplateEditor.Views;
-using JalneTro.UI.Components.TemplateEditor.Views.AuthorityConfiguration;
-using JalneTro.UI.Components.TemplateEditor.Views.IntegrityConfiguration;
-using JalneTro.UI.Components.TemplateEditor.Views.StaleDate;
 using JalneTro.UI.Resources;
 using System;
 using System.Collections.Generic;
@@ -47,7 +37,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using XamlColorSchemeGenerator;
-using static JalneTro.Core.AuditTrail.Events.TestPrintEvent;
 using TreeViewItem = System.Windows.Controls.TreeViewItem;
 using UiResources = JalneTro.UI.Components.Localization.Resource;
 
@@ -164,7 +153,7 @@ namespace JalneTro.UI.Components.TemplateEditor
         private BitmapSource LoadPreviewImage(Guid internalTemplateId)
         {
             var imageData = _repository.GetTemplateData(internalTemplateId, BlobTypeEnum.Preview);
-            BitmapSource image = Misc.BitmapToBitmapSource((imageData != null) ? new System.Drawing.Bitmap(new MemoryStream(imageData)) : Core.Resources.EmptyDocument, true);
+            BitmapSource image = JalneTro.Controls.Helper.GdiToWpfConverter.ConvertGdiToWpf((imageData != null) ? new System.Drawing.Bitmap(new MemoryStream(imageData)) : Core.Resources.EmptyDocument);
             return image;
         }
 
@@ -232,14 +221,11 @@ namespace JalneTro.UI.Components.TemplateEditor
             // Display order is alphabetical by DisplayName, which UpdateDFViewModel has just
             // filled in, so this must run after the loop above.
             viewModel.DocumentFunctionConfiguration.DocumentFunctions.AddRange(allDocumentFunctionsAsViewModel.Values.OrderBy(x => x.DisplayName));
-            viewModel.DocumentFunctionConfiguration.ReboundAllOrFilteredDocumentFunctions();
+            viewModel.DocumentFunctionConfiguration.ReboundAllOrFilteredDocumentFunctions(viewModel.DocumentFunctionConfiguration.ChooserViewModel.Filter);
         }
 
         private void UpdateDFViewModel(Core.JalneTroService.Template template, EditorWindow window, EditorWindowViewModel editorWindowViewModel, DocumentFunctionViewModel vm, IDocumentFunctionModule knownDf)
         {
-            var docLanguage = template.SupportedLanguages.FirstOrDefault(x => x == GlobalSettings.Settings.CurrentDocumentLanguageId);
-            var currentUiLanguage = _repository.GetUILanguage().LCID;
-
             if (knownDf != null)
             {
                 vm.Config = template.DocumentFunctions.FirstOrDefault(df => df.DocumentFunctionId == vm.Id)?.Configuration;
@@ -255,24 +241,17 @@ namespace JalneTro.UI.Components.TemplateEditor
                 vm.UseDefaultConfig = template.DocumentFunctions.FirstOrDefault(df => df.DocumentFunctionId == vm.Id)?.Configuration == null;
                 vm.Schema = knownDf.ConfigurationSchema;
 
-                // The creation chain is built lazily on each call and reads vm.Config at that
-                // moment, so later configuration edits are picked up.
-                vm.CreationChainOfDf = () => CreateDebuggingCreationChain(knownDf.GetType(), docLanguage, currentUiLanguage, editorWindowViewModel.Template.Id, vm.Config);
-
                 vm.DialogHelper = GetServices(window).GetService<IDialogHelper>();
+                vm.CustomUi = knownDf as IHaveCustomUI;
+                // Gives the configuration commands, the custom UI and the move to the global
+                // configuration.
+                InitializeDocumentFunctionControl(knownDf, editorWindowViewModel, template, vm, window);
 
-                var previewCommand = new UiCommand<String>(async message =>
+                // The preview shows the merged configuration with the module's validation of it.
+                var previewCommand = new UiCommand<String>(message => vm.DialogHelper.ShowModal(() => new ProcessedMergedConfigWindow
                 {
-                    // Preview is disabled while it runs, which also turns off its CanExecute;
-                    // StartPrintPreview is expected to re-enable it.
-                    vm.IsDFPreviewEnabled = false;
-                    window?.ShowMessageFlyout(UiResources.PrintPreview_Started, false);
-
-                    if (await vm.StartPrintPreview())
-                    {
-                        window?.ShowMessageFlyout(UiResources.PrintPreview_Completed, false);
-                    }
-                }, args => vm.IsDFPreviewEnabled)
+                    DataContext = new ProcessedMergedConfigViewModel(knownDf.ValidateConfiguration(vm.MergedConfig), vm.MergedConfig, vm.Name)
+                }, result => { }), args => vm.IsActive)
                 {
                     Icon = FontAwesomeIcon.Cog,
                     Text = JalneTro.Controls.Resources.PreviewText,
@@ -284,43 +263,20 @@ namespace JalneTro.UI.Components.TemplateEditor
                 // custom UI toggle may be added below.
                 if (!vm.IsReadonly)
                 {
-                    commands.AddRange(knownDf.ConfigurationCommands.Select(configCommand => new UiCommand<String>(async arg =>
-                    {
-                        // Configuration commands run against an empty creation chain and a
-                        // placeholder file name rather than a real document.
-                        knownDf.PerformConfigurationCommand(configCommand.CommandName, arg, vm.Config, new DebuggingCreationChain(), new FileInfo("empty.jalnetro"));
-                        if (configCommand.NeedCommandButton)
-                        {
-                            await vm.StartPrintConfiguration();
-                        }
-                    })
-                    {
-                        Icon = GetFontAwesomeIconFromName(configCommand.Icon),
-                        Text = configCommand.ButtonText,
-                        ToolTip = configCommand.ToolTip
-                    }).Append(previewCommand));
+                    commands.AddRange(vm.ConvertedCustomConfigCommands ?? new List<UiCommand<String>>());
+                    commands.Add(previewCommand);
                 }
 
-                vm.CustomUi = knownDf as IHaveCustomUI;
                 if (vm.HasCustomUi)
                 {
                     vm.IsInCustomUiMode = vm.CustomUi.CanShowEditor(vm.Config);
-                    // After the custom editor closes, the configuration is replaced by the
-                    // editor's result and the custom UI mode is recomputed for the new
-                    // configuration.
-                    vm.OpenCustomUICommand = new UiCommand<object>(h => vm.CustomUi.ShowEditor(vm.Config, arg =>
-                    {
-                        vm.Config = vm.CustomUi.UpdateConfiguration(vm.Config);
-                        vm.IsInCustomUiMode = vm.CustomUi.CanShowEditor(vm.Config);
-                    }, new DisplayMetaDataProvider(_repository)));
+                    vm.OpenCustomUICommand = vm.ConfigurationUiCommand;
                     vm.ToggleViewCommand = new UiCommand<String>(message => vm.IsInCustomUiMode = !vm.IsInCustomUiMode)
                     {
                         Icon = FontAwesomeIcon.MousePointer,
                         Text = UiResources.TemplateEditor_DocumentFunctions_CustomUi
                     };
-                    // The cast holds because ToggleViewCommand was just assigned a
-                    // UiCommand<String>.
-                    commands.Add((UiCommand<String>)vm.ToggleViewCommand);
+                    commands.Add(vm.ToggleViewCommand);
                 }
 
                 vm.CustomCommands = commands;
@@ -333,10 +289,6 @@ namespace JalneTro.UI.Components.TemplateEditor
                 vm.Icon = FontAwesomeIcon.QuestionCircle;
                 vm.Description = Localization.Resource.TemplateEditorWindowTabDocFuncs_UnkownDocFunc;
             }
-
-            // The move-to-global command is attached in both branches, so unknown functions have
-            // it too.
-            vm.MoveToGlobalConfigCommand = new DelegateCommand<Object>(arg => MoveToGlobalConfigCommand(vm, arg, window), arg => CanExecuteMoveToGlobalConfigCommand(vm, arg));
         }
 
 

@@ -1,22 +1,12 @@
 using FontAwesome.WPF;
 using JalneTro.Core;
-using JalneTro.Core.DocumentFunction.Metadata;
-using JalneTro.Core.DocumentFunction.Metadata.Localize;
-using JalneTro.Core.HealthCheck;
-using JalneTro.Core.Localization;
-using JalneTro.Core.Metadata;
-using JalneTro.Core.Metadata.Localize;
 using JalneTro.Core.Network;
 using JalneTro.Core.Security.ViewModels;
 using JalneTro.Core.Security.Views;
 using JalneTro.Core.Settings;
 using JalneTro.Core.WaitDialog;
 using JalneTro.DocumentEngine.Documents;
-using JalneTro.DocumentEngine.Documents.Blocks.Tags;
-using JalneTro.DocumentEngine.Documents.Blocks.Tags.TagPropertyAdapters;
-using JalneTro.DocumentEngine.Documents.Queries;
 using JalneTro.DocumentEngine.Pipeline;
-using JalneTro.DocumentEngine.Pipeline.AccessDenied;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared;
 using JalneTro.Shared.DocumentFunction;
@@ -25,18 +15,11 @@ using JalneTro.Shared.Events;
 using JalneTro.Shared.NetStandard;
 using JalneTro.Shared.Repository;
 using JalneTro.UI.Components.Infrastructure;
-using JalneTro.UI.Components.Infrastructure.TemplateEditor;
 using JalneTro.UI.Components.Localization;
 using JalneTro.UI.Components.Shared.MessageBox;
-using JalneTro.UI.Components.Shared.Notification;
-using JalneTro.UI.Components.Shared.ViewModels;
-using JalneTro.UI.Components.TemplateEditor.Editors.TextEditor;
-using JalneTro.UI.Components.TemplateEditor.Editors.TextEditor.Highlighting;
 using JalneTro.UI.Components.TemplateEditor.Events;
-using JalneTro.UI.Components.TemplateEditor.Interfaces;
 using JalneTro.UI.Components.TemplateEditor.ViewModel;
 using JalneTro.UI.Components.TemplateEditor.ViewModel.MetaTemplateConfiguration;
-using JalneTro.UI.Components.TemplateEditor.ViewModel.PropertyBag;
 using JalneTro.UI.Components.TemplateEditor.Views;
 using System;
 using System.Collections.Generic;
@@ -47,6 +30,7 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Threading;
 using JalneTroService = JalneTro.Core.JalneTroService;
+using IMetaTemplate = JalneTro.DocumentEngine.Documents.IMetaTemplate;
 
 namespace JalneTro.UI.Components.TemplateEditor
 {   
@@ -141,8 +125,8 @@ namespace JalneTro.UI.Components.TemplateEditor
                                    TemplateGroup_Id = viewModel.TemplateGroupId,
                                    TemplateState = (short)TemplateState.InProgress,
                                    IsSubDocument = false,
-                                   WindowsClientVisibility = (byte)TemplateClientVisibility.AsStartTemplate,
-                                   WebClientVisibility     = (byte)TemplateClientVisibility.Hidden,
+                                   WindowsClientVisibility = (byte)WindowsClientVisibility.Always,
+                                   WebClientVisibility     = (byte)WebClientVisibility.Never,
                                    Configuration           = string.Empty,
                                    MetaTemplateId = viewModel.SelectedMetaTemplate
                                                              .Id,

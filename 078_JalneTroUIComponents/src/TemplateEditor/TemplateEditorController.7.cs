@@ -5,8 +5,6 @@ using MorseCode.ITask;
 using Newtonsoft.Json;
 
 using JalneTro.Core;
-using JalneTro.Core.ApplicationContext;
-using JalneTro.Core.ExtensionMethods;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository;
 using JalneTro.Core.WaitDialog;
@@ -16,8 +14,6 @@ using Microsoft.Practices.ServiceLocation;
 
 using JalneTro.DocumentEngine;
 using JalneTro.DocumentEngine.Documents;
-using JalneTro.DocumentEngine.ExtensionMethods;
-using JalneTro.DocumentEngine.Internal;
 using JalneTro.DocumentEngine.Pipeline;
 using JalneTro.DocumentEngine.PipelineComponents;
 using JalneTro.Shared.DocumentFunction;
@@ -29,7 +25,6 @@ using JalneTro.UI.Components.Shared.MessageBox;
 using JalneTro.UI.Components.TemplateEditor.Events;
 using JalneTro.UI.Components.TemplateEditor.ViewModel;
 using JalneTro.UI.Components.TemplateEditor.Views;
-using JalneTro.Shared.DocumentFunction.Utils;
 
 using JalneTro.Shared.Repository;
 using System;
@@ -45,11 +40,9 @@ using JalneTro.Core.Settings;
 using JalneTro.Shared.Document;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared;
-using JalneTro.Shared.Filters;
-using JalneTro.Shared.Licensing.SharedFunctionCalls;
 using JalneTro.Shared.NetStandard.Collections;
-using JalneTro.Core.Documents;
 using Template = JalneTro.Core.JalneTroService.Template;
+using Resource = JalneTro.UI.Components.Localization.Resource;
 
 namespace JalneTro.UI.Components.TemplateEditor
 {
@@ -79,17 +72,17 @@ namespace JalneTro.UI.Components.TemplateEditor
                     var byTemplateLookup = graph.Nodes.ToLookup(t => t.TemplateId);
                     // One entry per dependent template: several edges into different versions of
                     // the same template collapse into one item.
-                    foreach (var group in forwardDependencies.GroupBy(g => g.to.TemplateId))
+                    foreach (var group in forwardDependencies.GroupBy(g => g.To.TemplateId))
                     {
                         var item = new EditorTabDependenciesViewModel.Dependency()
                         {
                             Id = group.Key.ToString(),
-                            IsDraft = group.Any(t => t.to.IsDraft),
-                            IsPublished = group.Any(t => t.to.IsPublished),
+                            IsDraft = group.Any(t => t.To.IsDraft),
+                            IsPublished = group.Any(t => t.To.IsPublished),
                             Versions = new List<EditorTabDependenciesViewModel.Version>()
                         };
                         // Set when any edge into this template is a draft sub-template relation.
-                        item.IsDraftSubTemplateParent = group.Any(t => t.type == RelationType.DraftSubTemplate);
+                        item.IsDraftSubTemplateParent = group.Any(t => t.Edge == RelationType.DraftSubTemplate);
                         var byTemplatesTemplates = byTemplateLookup[group.Key];
                         // Picks the representative version: published first, then draft, otherwise
                         // the current version. First throws if none matches, and that is caught
@@ -104,7 +97,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                         }
                         else
                         {
-                            item.Template = (Template)byTemplatesTemplates.First(t => t.IsCurrent);
+                            item.Template = (Template)byTemplatesTemplates.First(t => ((Template)t).IsCurrent);
                         }
 
                         // The content type is read for the chosen representative version only.
@@ -116,7 +109,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                             item.Versions.Add(new EditorTabDependenciesViewModel.Version()
                             {
                                 Id = version.Id.ToString(),
-                                IsDependent = group.Any(d => d.to.Id == version.Id),
+                                IsDependent = group.Any(d => d.To.Id == version.Id),
                                 IsDraft = version.IsDraft,
                                 IsPublished = version.IsPublished,
                                 Name = version.GetName()
@@ -166,7 +159,7 @@ namespace JalneTro.UI.Components.TemplateEditor
             };
 
             // Apply custom configuration commands
-            vm.CustomConfigCommands = typeof(IDocumentFunctionModule).GetCachedAttributeValue<IDocumentFunctionModule, ConfigurationCommand[]>(a => a.CustomConfigurationCommands);
+            vm.CustomConfigCommands = knownDf.ConfigurationCommands?.ToArray();
 
             // Stays null when the module declares no custom configuration commands. Each command
             // is wrapped so that its failure is handled by ExecuteDFCommandSafely.

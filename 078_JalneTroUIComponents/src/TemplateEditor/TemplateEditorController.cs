@@ -2,7 +2,6 @@ using FontAwesome.WPF;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
-using JalneTro.Client.Core.EventArgs;
 using JalneTro.Core;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.JalneTroService;
@@ -19,7 +18,6 @@ using JalneTro.Shared.Repository;
 using JalneTro.UI.Components.Infrastructure;
 using JalneTro.UI.Components.Localization;
 using JalneTro.UI.Components.Shared.MessageBox;
-using JalneTro.UI.Components.Shared.MessageBox.Views;
 using JalneTro.UI.Components.TemplateEditor.Events;
 using JalneTro.UI.Components.TemplateEditor.ViewModel;
 using JalneTro.UI.Components.TemplateEditor.Views;
@@ -173,23 +171,16 @@ namespace JalneTro.UI.Components.TemplateEditor
                                      // window stays open.
                                      if (result == true)
                                      {
-                                         // This calls the static
-                                         // EditorWindowViewModel.SaveCommand, not the per-window
-                                         // SaveCommand that SetupViewModelActions assigns, so the
-                                         // test-case check and repository reload in that command
-                                         // do not run here.
-                                         EditorWindowViewModel.SaveCommand.Execute(null);
+                                         viewModel.SaveCommand.Execute(null);
                                      }
                                      else if (result == false)
                                      {
-                                         // Nothing. For safety we send an cancel to the save command, if the user forgot it.
-                                         EditorWindowViewModel.CancelCommand.Execute(null);
                                          // Clearing Changed and setting Saved before
-                                         // CloseWindowCommand makes the repeated Closing call skip
+                                         // CloseCommand makes the repeated Closing call skip
                                          // this prompt instead of asking again.
                                          viewModel.Changed = false;
                                          viewModel.Saved = true;
-                                         viewModel.CloseWindowCommand.Execute(null);
+                                         viewModel.CloseCommand.Execute(null);
                                      }
                                  });
             }
@@ -226,45 +217,33 @@ namespace JalneTro.UI.Components.TemplateEditor
                      viewModel.Template.PreviewImageAsByteFromChange = viewModel.Template.PreviewImageChange.GetAsByteArray();
                  }
 
-                 if (viewModel.DocumentFunctionConfiguration != null)
-                 {
-                     _moduleLoader.SetConfiguration(viewModel.DocumentFunctionConfiguration.GetConfiguration());
-                 }
-
-
                  var sharedTemplateSettings = JalneTroSettingsProvider<JalneTroSettings>.Settings.SharedTemplateSettings;
                  // When shared settings force test cases, a template with zero test cases is
                  // refused before anything is persisted. The user sees an error and nothing is
                  // saved.
                  if (sharedTemplateSettings != null && sharedTemplateSettings.IsTestCaseForced && viewModel.Template.TestCases.Count == 0)
                  {
-                     var presenter = ServiceLocator.Current.GetInstance<INotificationPresenter>();
-                     presenter.ShowMessageBox(new GenericMessageBoxContent(LocalResources.Dialog_DocumentCreator_CaptionError,
-                                                                           LocalResources.TemplateEditorWindow_Test_MissingTestCasesWhenTestCasesAreRequiredError,
-                                                                           iconKind: FontAwesomeIcon.QuestionCircle), window);
+                     window.ShowMessageAsync(LocalResources.Dialog_DocumentCreator_CaptionError,
+                                             LocalResources.TemplateEditorWindow_Test_MissingTestCasesWhenTestCasesAreRequiredError,
+                                             FontAwesomeIcon.QuestionCircle);
                      return;
                  }
 
-                 // The static save runs before the static cancel. This order is relied on by the
-                 // persist and reload steps that follow.
-                 EditorWindowViewModel.SaveCommand.Execute(null);
-                 EditorWindowViewModel.CancelCommand.Execute(null);
+                 SaveViewModelIntoTemplate(viewModel, template);
 
                  try
                  {
-                     // The draft flag is captured before the persist and reload, because the
-                     // reload may reset it. It is restored further down.
-                     var isDraft = viewModel.Template.IsDraftVersion;
-                     // Persist runs with the fixed culture "en-us". The template is then read back
-                     // from the repository, so the identity and version fields below reflect what
-                     // the server stored.
-                     _moduleLoader.Persist(viewModel.Template.TemplateId.Value, "en-us");
-                     template = _repository.GetTemplate(viewModel.Template.TemplateId.Value);
+                     // The draft flag is captured before the reload, because the reload may reset
+                     // it. It is restored further down.
+                     var isDraft = viewModel.Template.IsDraft;
+                     // The template is read back from the repository, so the identity and version
+                     // fields below reflect what was stored.
+                     template = _repository.GetTemplate(viewModel.Template.CombinedIds, JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
                      viewModel.Template.Id = template.Id;
                      viewModel.Template.TemplateId = template.TemplateId;
                      viewModel.Template.Version = template.Version;
                      viewModel.Template.Revision = template.Revision;
-                     viewModel.Template.Published = template.Published;
+                     viewModel.Template.IsPublished = template.IsPublished;
                      viewModel.Template.XlfId = template.XlfId;
                      // The stored preview is resized with a limit of 1024. The pending change
                      // fields are then cleared, so the next save does not send the same image
@@ -272,7 +251,6 @@ namespace JalneTro.UI.Components.TemplateEditor
                      viewModel.Template.PreviewImage = viewModel.Template.PreviewImageAsByte != null ? Utilities.Resize(viewModel.Template.PreviewImageAsByte, 1024) : null;
                      viewModel.Template.PreviewImageChange = null;
                      viewModel.Template.PreviewImageAsByteFromChange = null;
-                     viewModel.Template.LoadDocumentFunctions(JalneTroEnvironment.Setting.AllowInternal);
                      viewModel.Template.Changed = false;
                      viewModel.Saved = true;
                      // Setting Tag marks the window as saved, so Window_Closing closes it without
@@ -281,7 +259,7 @@ namespace JalneTro.UI.Components.TemplateEditor
 
                      if (isDraft)
                      {
-                         viewModel.Template.IsDraftVersion = true;
+                         viewModel.Template.IsDraft = true;
                      }
 
 
@@ -289,7 +267,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                      // and this one through TemplateUpdated, react to it. Because Saving is
                      // expected to be set, a DataChanged event for this same template would not
                      // trigger a reload.
-                     _eventAggregator.RaiseTemplateUpdate(template.Id, viewModel.Template.TemplateId.Value, TemplateUpdateEventArgs.EventType.InsertedOrUpdated);
+                     _eventAggregator.RaiseTemplateUpdate(template.Id, viewModel.Template.TemplateId, TemplateUpdateEventArgs.EventType.InsertedOrUpdated);
                  }
                  catch (Exception ex)
                  {
@@ -309,16 +287,15 @@ namespace JalneTro.UI.Components.TemplateEditor
                          .ContinueWith(r => {}, TaskScheduler.FromCurrentSynchronizationContext());
                  }
              }
-                ,d => viewModel.Changed && viewModel.Template.IsEditOrChangePermitted && viewModel.IsValid);
+                ,d => viewModel.Changed && viewModel.IsEditOrChangePermitted && viewModel.IsValid);
 
             viewModel.CancelCommand = new DelegateCommand<object>(d =>
                                                                     {
-                                                                        EditorWindowViewModel.CancelCommand.Execute(null);
                                                                         window.Close();
                                                                     }
                                                                  , d => true);
 
-            viewModel.AuthorizationCommand = new DelegateCommand<object>(d => window.ShowMessageAsync(LocalResources.Template_Authorization_Helpdesk, FontAwesomeIcon.QuestionCircle),
+            viewModel.AuthorizationCommand = new DelegateCommand<object>(d => window.ShowMessageAsync(Core.Resources.MainViewTitle, LocalResources.Template_Authorization_Helpdesk, FontAwesomeIcon.QuestionCircle),
                                                                          d => true);
 
             viewModel.EditTemplateCommand = new DelegateCommand<EditorTabDependenciesViewModel.Dependency>(d =>
@@ -326,7 +303,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                                               // The dependency id is resolved against the
                                               // repository. An unknown id shows a not-found
                                               // message instead of opening an editor.
-                                              var result = GetDependencyTemplate(d.DependencyId, new List<EditorTabDependenciesViewModel.Dependency>(), _repository);
+                                              var result = GetDependencyTemplate(d.Id, new List<EditorTabDependenciesViewModel.Dependency>(), _repository);
                                               if (result != null)
                                               {
                                                   OpenTemplateEditor(result.Id, null);
@@ -343,12 +320,9 @@ namespace JalneTro.UI.Components.TemplateEditor
                                           {
                                               try
                                               {
-                                                  viewModel.Template.LoadDocumentFunctions(JalneTroEnvironment.Setting.AllowInternal);
-                                                  // The document functions are reloaded before the
-                                                  // mock opens, so the test uses the current function
-                                                  // set. The call blocks the UI thread until OpenMock
+                                                  // The call blocks the UI thread until OpenMock
                                                   // completes.
-                                                  _documentHandler.OpenMock(d.DependencyId).GetAwaiter().GetResult();
+                                                  _documentHandler.OpenMock(d.Id).GetAwaiter().GetResult();
                                               }
                                               catch (Exception ex)
                                               {
@@ -367,17 +341,9 @@ namespace JalneTro.UI.Components.TemplateEditor
             viewModel.CreateTestCaseCommand = new DelegateCommand<object>((arg) =>
             {
                 var testCase = viewModel.Template.CurrentTestCase as EditorTabTestCaseViewModel<BrowserDocumentFunctionViewModel>;
-                var templateId = viewModel.Template.CurrentSimpleTemplate.TemplateId;
-
-
-                // Modules are reconfigured with the editor's current configuration before the test
-                // case is set up, so the mock runs against unsaved settings.
-                _moduleLoader.ReconfigureModules(viewModel.DocumentFunctionConfiguration.GetConfiguration());
-
-                _moduleLoader.ReconfigureTestCase(testCase.Guid.ToString(), templateId, testCase.Name);
                 // OpenMock is not awaited, so the command returns right away and failures in the
                 // mock are not reported here.
-                _documentHandler.OpenMock(viewModel.Template.CurrentSimpleTemplate.TemplateId.ToString()).ConfigureAwait(false);
+                _documentHandler.OpenMock(viewModel.Template.TemplateId.ToString()).ConfigureAwait(false);
             }, arg => arg is EditorTabTestCaseViewModel<BrowserDocumentFunctionViewModel>);
 
             viewModel.ExecuteTestCaseCommand = new DelegateCommand<object>((arg) => { }, (arg) => true);
@@ -393,7 +359,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                         var bytes = System.IO.File.ReadAllBytes(openFileDialog.FileName);
                         // Imported bytes replace the blob of the type chosen above: Content, or
                         // Template for Outlook meta templates.
-                        viewModel.Template.SetTemplateData(relevantDocumentBlobType, bytes);
+                        viewModel.Template.DocumentDataFromChange = Tuple.Create(openFileDialog.FileName, bytes, relevantDocumentBlobType);
                     }
                     catch (Exception ex)
                     {
@@ -402,7 +368,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                                                 FontAwesomeIcon.ExclamationCircle);
                     }
                 }
-            }, arg => viewModel.Template.IsEditOrChangePermitted);
+            }, arg => viewModel.IsEditOrChangePermitted);
 
             viewModel.LoadPreviewImageCommand = new DelegateCommand<object>(arg =>
             {
@@ -424,7 +390,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                                                 FontAwesomeIcon.ExclamationCircle);
                     }
                 }
-            }, arg => viewModel.Template.IsEditOrChangePermitted);
+            }, arg => viewModel.IsEditOrChangePermitted);
 
             viewModel.CloseCommand = new DelegateCommand<object>(o => window.Close(), o => true);
 
@@ -455,41 +421,40 @@ namespace JalneTro.UI.Components.TemplateEditor
                 {
                     // Without a base template, or with an empty base id, the command does nothing,
                     // and CanExecute returns false in the same cases.
-                    if (viewModel.Template.BaseTemplate == null || viewModel.Template.BaseTemplate.Id == Guid.Empty)
+                    if (viewModel.Template.SelectedBaseTemplate == null || viewModel.Template.SelectedBaseTemplate.Id == Guid.Empty)
                     {
                         return;
                     }
 
-                    OpenTemplateEditor(viewModel.Template.BaseTemplate.Id, window);
+                    OpenTemplateEditor(viewModel.Template.SelectedBaseTemplate.Id, window);
                 },
                 o =>
                 {
-                    if (viewModel.Template.BaseTemplate == null || viewModel.Template.BaseTemplate.Id == Guid.Empty)
+                    if (viewModel.Template.SelectedBaseTemplate == null || viewModel.Template.SelectedBaseTemplate.Id == Guid.Empty)
                     {
                         return false;
                     }
 
                     // Each CanExecute evaluation asks the repository for the base template's
                     // group, and the command is enabled only when that group is authorized.
-                    var tempCheck = _repository.GetTemplateGroup(viewModel.Template.BaseTemplate.TemplateGroup_Id);
+                    var tempCheck = _repository.GetTemplateGroup(viewModel.Template.SelectedBaseTemplate.TemplateGroup_Id);
 
                     return tempCheck != null && tempCheck.IsTemplateAuthorized();
                 });
 
             viewModel.Dependencies.RefreshCommand = new DelegateCommand<object>((o) =>
                                                                             {
-                                                                                // GatheringRunning is set before gathering starts,
-                                                                                // which disables this command until the gathering is
+                                                                                // IsLoading is set before gathering starts, which
+                                                                                // disables this command until the gathering is
                                                                                 // finished.
-                                                                                viewModel.Dependencies.GatheringRunning = true;
-                                                                                viewModel.Template.LoadDocumentFunctions(JalneTroEnvironment.Setting.AllowInternal);
+                                                                                viewModel.Dependencies.IsLoading = true;
                                                                                 GatherDependenciesAsync(viewModel, window.Dispatcher);
                                                                             },
-                                                                          (o) => !viewModel.Dependencies.GatheringRunning);
+                                                                          (o) => !viewModel.Dependencies.IsLoading);
 
             viewModel.Dependencies.OpenDependency = new DelegateCommand<EditorTabDependenciesViewModel.Dependency>(d =>
                                           {
-                                              var result = GetDependencyTemplate(d.DependencyId, new List<EditorTabDependenciesViewModel.Dependency>(), _repository);
+                                              var result = GetDependencyTemplate(d.Id, new List<EditorTabDependenciesViewModel.Dependency>(), _repository);
                                               if (result != null)
                                               {
                                                   OpenTemplateEditor(result.Id, null);
@@ -500,7 +465,7 @@ namespace JalneTro.UI.Components.TemplateEditor
             {
                 // The branch viewmodel id is turned into an internal identifier before the lookup.
                 // A branch that is not found opens nothing.
-                var openTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(st.Id));
+                var openTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(st.Id), JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
                 if (openTemplate != null)
                 {
                     OpenTemplateEditor(openTemplate.Id, null);
@@ -509,17 +474,16 @@ namespace JalneTro.UI.Components.TemplateEditor
 
             viewModel.Versioning.DeleteBranch = new DelegateCommand<SimpleTemplateViewModel>(st =>
             {
-                var openTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(st.Id));
+                var openTemplate = _repository.GetTemplate(JalneTroEnvironment.TemplateRepository.CreateInternalIdentifier(st.Id), JalneTro.Shared.Document.Pipeline.CreationMode.Specific);
 
                 if (openTemplate != null)
                 {
-                    // The branch is deleted by TemplateId first and then the template by internal
-                    // Id. The branch list is reloaded afterwards, even if nothing was found.
-                    _repository.DeleteBranch(openTemplate.TemplateId);
-                    _repository.DeleteTemplate(openTemplate.Id);
+                    // The version is deleted by its internal Id. The branch list is reloaded
+                    // afterwards, even if nothing was found.
+                    _repository.DeleteTemplateInternal(openTemplate.Id);
                 }
 
-                ReloadBranches(viewModel.Template.TemplateId.Value, viewModel);
+                ReloadBranches(viewModel.Template.TemplateId, viewModel);
 
             }, st => viewModel.IsEditOrChangePermitted && st != null && st.CurrentVersion && !st.IsSubDocument);
 
@@ -541,7 +505,7 @@ namespace JalneTro.UI.Components.TemplateEditor
             }, st =>
                 viewModel.IsEditOrChangePermitted
                 && st != null
-                && (!viewModel.Template.IsDraftVersion
+                && (!viewModel.Template.IsDraft
                    || viewModel.Template.TemplateId != st.TemplateId)
                 && st.CurrentVersion);
 
@@ -560,9 +524,9 @@ namespace JalneTro.UI.Components.TemplateEditor
             }, st =>
                 viewModel.IsEditOrChangePermitted
                 && st != null
-                && (!viewModel.Template.IsDraftVersion
+                && (!viewModel.Template.IsDraft
                    || viewModel.Template.TemplateId != st.TemplateId
-                   || !st.Published));
+                   || !st.IsPublished));
 
             viewModel.CreateBranchCommand = new DelegateCommand<object>(o => CreateBranch(viewModel, window, template), o => viewModel.IsEditOrChangePermitted);
 
@@ -573,17 +537,17 @@ namespace JalneTro.UI.Components.TemplateEditor
                 o =>
                 viewModel.IsEditOrChangePermitted
                 && viewModel.CurrentVersion
-                && (!viewModel.Template.IsDraftVersion
-                   || viewModel.Template.TemplateId != viewModel.Versioning.SelectedBranch?.TemplateId
-                   || !viewModel.Versioning.SelectedBranch.Published));
+                && (!viewModel.Template.IsDraft
+                   || viewModel.Template.TemplateId != viewModel.Versioning.SelectedBranch?.Item.TemplateId
+                   || !viewModel.Versioning.SelectedBranch.Item.IsPublished));
 
             viewModel.DraftCommand = new DelegateCommand<object>(
                 o => DraftCommand(viewModel, window, template),
                 o =>
                 viewModel.IsEditOrChangePermitted
                 && viewModel.CurrentVersion
-                && (!viewModel.Template.IsDraftVersion
-                   || viewModel.Template.TemplateId != viewModel.Versioning.SelectedBranch?.TemplateId));
+                && (!viewModel.Template.IsDraft
+                   || viewModel.Template.TemplateId != viewModel.Versioning.SelectedBranch?.Item.TemplateId));
 
 
 
@@ -616,7 +580,7 @@ namespace JalneTro.UI.Components.TemplateEditor
 
             viewModel.Relations.OpenRelation = new DelegateCommand<SimpleTemplateViewModel>(st =>
             {
-                var openTemplate = _repository.GetTemplate(st.TemplateId);
+                var openTemplate = _repository.GetTemplate(TemplateIds.Published(st.TemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published);
                 if (openTemplate != null)
                 {
                     OpenTemplateEditor(openTemplate.Id, null);
@@ -633,9 +597,9 @@ namespace JalneTro.UI.Components.TemplateEditor
             {
                 // This event is broadcast to every editor, and only the editor whose window
                 // matches opens the dialog.
-                if (eventArgs.TemplateWindow == window)
+                if (eventArgs.TargetWindowHandle == new System.Windows.Interop.WindowInteropHelper(window).Handle)
                 {
-                    eventArgs.OpenDialogAsync();
+                    window.ShowMessageAsync(eventArgs.Title, eventArgs.Message, eventArgs.Icon);
                 }
             }, ThreadOption.UIThread, false);
 
@@ -643,50 +607,16 @@ namespace JalneTro.UI.Components.TemplateEditor
             {
                 Application.Current.Dispatcher.InvokeAsync((() =>
                 {
-                    var viewTags = UiClientSettings.Instance.SelectedPersonalWorkspace.ViewTags;
-
-                    var tags = ViewTagManagerTemplateEditor.GetTagsForTemplate(template);
-
-                    // Tags with fewer parents are handled first, so parents get added before the
-                    // children that refer to them.
-                    var orderedByParents = tags.OrderBy(t => t.Parents == null ? 0 : t.Parents.Count);
-
-                    orderedByParents.ForEach(t =>
+                    // The changed tag replaces its entry in the editor's tag list; a deleted one
+                    // leaves it.
+                    if (o.Event == TagUpdateEventArgs.EventType.Deleted)
                     {
-                        // Tags count as already present when Personal, Complex, Name and ParentId
-                        // all match. The cast assumes every tag is a ViewTag.
-                        var exists = viewTags.FirstOrDefault(vt => vt.Personal == t.Personal && vt.Complex == ((ViewTag)t).Complex && vt.Name == t.Name && vt.ParentId == ((ViewTag)t).ParentId) != null;
-                        if (!exists)
-                        {
-                            if (t.Parents != null)
-                            {
-                                // mark all parents as a new created tag also as added
-                                t.Parents.ForEach(p =>
-                                {
-                                    // The parents of a new tag are added too, without checking
-                                    // whether they are already present. This can add a parent more
-                                    // than once.
-                                    viewTags.Add(p);
-                                    p.AddedDate = DateTime.Now;
-                                    var parentWorkspaceView = viewModel.Versioning.WorkspaceViews.FirstOrDefault(wv => wv.Workspace.Id == UiClientSettings.Instance.SelectedPersonalWorkspace.Id);
-                                    if (parentWorkspaceView != null)
-                                    {
-                                        p.PropertyChanged += viewModel.Versioning.ViewTagPropertyChanged;
-                                        parentWorkspaceView.Workspace.AvailableTags.Add(new TemplateEditorViewTag { ViewTag = p });
-                                    }
-                                });
-                            }
-
-                            viewTags.Add(t);
-                            t.AddedDate = DateTime.Now;
-                            var selectedWorkspaceView = viewModel.Versioning.WorkspaceViews.FirstOrDefault(wv => wv.Workspace.Id == UiClientSettings.Instance.SelectedPersonalWorkspace.Id);
-                            if (selectedWorkspaceView != null)
-                            {
-                                t.PropertyChanged += viewModel.Versioning.ViewTagPropertyChanged;
-                                selectedWorkspaceView.Workspace.AvailableTags.Add(new TemplateEditorViewTag { ViewTag = t });
-                            }
-                        }
-                    });
+                        DeleteTagFromList(viewModel, (TagItem)o.Tag);
+                    }
+                    else
+                    {
+                        UpdateTagList(viewModel, (TagItem)o.Tag);
+                    }
                 }));
             });
         }
@@ -793,11 +723,9 @@ namespace JalneTro.UI.Components.TemplateEditor
                        {
                            if (result)
                            {
-                               // On "delete mine", the category name is refreshed before the
-                               // static save. Both answers then reopen the editor from the
-                               // repository.
+                               // On "delete mine", the category name is refreshed. Both answers
+                               // then reopen the editor from the repository.
                                RefreshCategoryName(viewModel);
-                               EditorWindowViewModel.SaveCommand.Execute(null);
                                // Clearing Changed and setting Saved stops Window_Closing from
                                // asking again during the window.Close that follows.
                                viewModel.Changed = false;
@@ -995,11 +923,12 @@ namespace JalneTro.UI.Components.TemplateEditor
 
         private void CreateBranch(EditorWindowViewModel viewModel, EditorWindow window, Template template)
         {
-            var branchViewModel = new BranchWindowViewModel();
+            var branchViewModel = new BranchWindowViewModel { Label = viewModel.Template.Label, Information = viewModel.Template.Information };
             WpfModalDialogHelper.ShowModal(() =>
             {
-                var win = new BranchWindow(branchViewModel)
+                var win = new BranchWindow
                 {
+                    DataContext = branchViewModel,
                     ShowActivated = true,
                     ResizeMode = System.Windows.ResizeMode.NoResize
                 };
@@ -1011,9 +940,9 @@ namespace JalneTro.UI.Components.TemplateEditor
                {
                    if (r == true)
                    {
-                       // The new branch is looked up from the dialog's selected reference and the
-                       // content id of this template, and is then opened in its own editor.
-                       var branch = JalneTroEnvironment.TemplateRepository.GetTemplate(branchViewModel.SelectedTemplate as ITemplateReference, template.GetFullyQualifiedContentId(_repository));
+                       // The copy becomes another, unpublished version of this template, branched
+                       // from it, and is then opened in its own editor.
+                       var branch = new TemplateVersions(_repository, _eventAggregator).Branch(template, branchViewModel.Label, branchViewModel.Information, branchViewModel.IsDraft);
                        OpenTemplateEditor(branch.Id, null);
                    }
                }, false);

@@ -19,5 +19,18 @@ namespace JalneTro.Controls.Helper
 
             return parent as T ?? parent.TryFindParent<T>();
         }
+
+        /// <summary>
+        /// Applies the templates of the element and of everything beneath it, so that an element
+        /// that is never shown gets its whole visual tree (e.g. before it is rendered to a bitmap).
+        /// </summary>
+        public static void ForceTreeGeneration(this FrameworkElement element)
+        {
+            element.ApplyTemplate();
+            for (var i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                (VisualTreeHelper.GetChild(element, i) as FrameworkElement)?.ForceTreeGeneration();
+            }
+        }
     }
 }

@@ -5,9 +5,10 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using GongSolutions.Wpf.DragDrop;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
+using JalneTro.Core.Repository;
 using JalneTro.CoreDocumentFunctions.Forms.View;
-using JalneTro.CoreDocumentFunctions.Repository;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration;
 using JalneTro.Shared;
 using JalneTro.Shared.Helper;
@@ -30,6 +31,24 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
         private LanguageInfo _selectedPreviewUiLanguage;
         private LanguageInfo _selectedPreviewDocLanguage;
         private GroupViewModel _lastOrCurrentGroupWithSelection;
+
+        public EditorMainViewModel(FormsConfiguration configuration, IRepositoryProxy repositoryProxy, IEventAggregator eventAggregator, Dispatcher uiDispatcher)
+        {
+            this.UiDispatcher = uiDispatcher;
+            this.TranslationCompletionService = new TranslationCompletionService(repositoryProxy, eventAggregator);
+            this.Elements = this.TrackCollection(new ItemObservableCollection<BaseElementViewModel>());
+            this.AddElement = new UiCommand<Type>(this.AddElement_Execute);
+            this.ShowPreview = new UiCommand<(Window owner, LanguageInfo initialLanguage)>(this.ShowPreview_Execute, this.ShowPreview_CanExecute);
+            this.Save = new UiCommand<Window>(this.Save_Execute, this.Save_CanExecute);
+            this.React(nameof(this.IsValid), () =>
+            {
+                this.ShowPreview.RaiseCanExecuteChanged();
+                this.Save.RaiseCanExecuteChanged();
+            });
+            if (this.TranslationCompletionService.CurrentDocLang != null)
+                this.SelectedPreviewDocLanguage = this.TranslationCompletionService.CurrentDocLang;
+            this.CreateViewModelElements(configuration);
+        }
 
         private void Save_Execute(Window obj) {
             obj.DialogResult = true;
@@ -101,6 +120,11 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
             // Selects the new element so the editor jumps straight to it.
             this.SelectedIndex = this.Elements.Count - 1;
         }
+        /// <summary>
+        /// The configuration to store: translations stay keys.
+        /// </summary>
+        public FormsConfiguration CreateConfiguration() => this.CreateConfiguration(null, null);
+
         public FormsConfiguration CreateConfiguration(LanguageInfo uiLang, LanguageInfo docLang)
         {
             return new FormsConfiguration
@@ -201,7 +225,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
                     this.LastOrCurrentGroupWithSelection = this.Elements[this._selectedIndex] as GroupViewModel;
                     // Refreshing the id makes its validation show again for the newly selected
                     // item.
-                    this.Elements[value].Refresh(nameof(BaseElementViewModel.Id));
+                    this.Elements[value].Refresh(nameof(BaseFieldViewModel.Id));
                 }
             }
         }

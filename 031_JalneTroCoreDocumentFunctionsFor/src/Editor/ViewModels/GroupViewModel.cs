@@ -6,7 +6,6 @@ using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration;
 using JalneTro.Shared;
 using JalneTro.Shared.Helper;
 using JalneTro.UI.Components.Infrastructure;
-using JalneTro.UI.Components.Infrastructure.Validation;
 
 namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 {
@@ -59,7 +58,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 					// group, so any selection held by another group is cleared.
 					this.MainViewModel.SelectedIndex = -1;
 					this.MainViewModel.LastOrCurrentGroupWithSelection = this;
-					this.Children[value].Refresh(nameof(this.Id));
+					this.Children[value].Refresh(nameof(BaseFieldViewModel.Id));
 				}
 			}
 		}

@@ -1,11 +1,9 @@
 using System.Windows;
-using JalneTro.CoreDocumentFunctions.Extensions;
 using JalneTro.CoreDocumentFunctions.Resources;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.Fields;
 using JalneTro.Server.CoreDocumentFunctions.Forms.Configuration.StructuralElements;
 using JalneTro.UI.Components.Infrastructure;
-using JalneTro.UI.Components.Windows;
 
 namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 {

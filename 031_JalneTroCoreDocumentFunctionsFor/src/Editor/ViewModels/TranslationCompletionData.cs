@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using JalneTro.Shared.Collections;
 using JalneTro.UI.Components.Infrastructure;
 
 namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels

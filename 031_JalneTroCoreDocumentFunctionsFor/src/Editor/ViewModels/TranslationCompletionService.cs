@@ -164,7 +164,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 			{
 				// Stops at cancellation and after 100 hits to keep suggestions short; matches on
 				// the key or any translation, ignoring case.
-				foreach (var value in _translationCompletions?.Values ?? Array.Empty<TranslationCompletionData>())
+				foreach (var value in (IEnumerable<TranslationCompletionData>)_translationCompletions?.Values ?? Array.Empty<TranslationCompletionData>())
 				{
 					if (query.CancellationToken.IsCancellationRequested)
 						return;

@@ -140,6 +140,8 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
 
             public bool IsDraftSubTemplateParent { get; set; }
 
+            public string Category { get; set; }
+
             public List<Version> Versions { get; set; } = new List<Version>();
         }
 
@@ -155,5 +157,10 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
 
             public bool IsDependent { get; set; }
         }
+    }
+
+    public enum DependencyCategory
+    {
+        Indicated
     }
 }

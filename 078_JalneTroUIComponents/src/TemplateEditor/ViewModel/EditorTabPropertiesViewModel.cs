@@ -61,6 +61,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
     private ChangeInfo changeInfo = new ChangeInfo();
     private Tuple<string, byte[], BlobTypeEnum> documentDataFromChange;
     private string contentType;
+    private System.Windows.Media.Imaging.BitmapSource previewImageChange;
 
     public EditorTabPropertiesViewModel()
     {
@@ -645,6 +646,47 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
     }
 
     public byte[] PreviewImageAsByteFromChange { get; set; }
+
+    /// <summary>
+    /// A new preview that is not saved yet.
+    /// </summary>
+    public System.Windows.Media.Imaging.BitmapSource PreviewImageChange
+    {
+      get
+      {
+        return this.previewImageChange;
+      }
+      set
+      {
+        this.RaisePropertyChanged<System.Windows.Media.Imaging.BitmapSource>(ref this.previewImageChange, value, "PreviewImageChange", (Func<System.Windows.Media.Imaging.BitmapSource, string>) null);
+      }
+    }
+
+    /// <summary>
+    /// The preview as PNG bytes; setting image file bytes shows them as the preview and keeps them
+    /// as a change to save.
+    /// </summary>
+    public byte[] PreviewImageAsByte
+    {
+      get
+      {
+        return this.PreviewImage?.GetAsByteArray();
+      }
+      set
+      {
+        this.PreviewImageChange = this.PreviewImage = System.Windows.Media.Imaging.BitmapFrame.Create(new System.IO.MemoryStream(value));
+      }
+    }
+
+    public System.Collections.ObjectModel.ObservableCollection<EditorTabTestCaseViewModel<BrowserDocumentFunctionViewModel>> TestCases { get; } = new System.Collections.ObjectModel.ObservableCollection<EditorTabTestCaseViewModel<BrowserDocumentFunctionViewModel>>();
+
+    public object CurrentTestCase { get; set; }
+
+    public int Version { get; set; }
+
+    public int Revision { get; set; }
+
+    public Guid? XlfId { get; set; }
 
     public Tuple<string, byte[], BlobTypeEnum> DocumentDataFromChange
     {

@@ -167,6 +167,21 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         /// </summary>
         public bool Saving { get; set; }
 
+        /// <summary>
+        /// Set once the template was saved or its changes were dropped.
+        /// </summary>
+        public bool Saved { get; set; }
+
+        /// <summary>
+        /// The edited version is one no other version was branched from.
+        /// </summary>
+        public bool CurrentVersion => Versioning.SelectedBranch?.Item.CurrentVersion == true;
+
+        /// <summary>
+        /// Mock documents can be created from templates of this kind.
+        /// </summary>
+        public bool IsTestPermitted => Template.MetaTemplate?.CanBeTested == true;
+
         public bool IsBackgroundChangeQuestionVisible { get; internal set; }
         #endregion Properties
     }

@@ -28,6 +28,8 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         private bool isDraft;
         private DateTime? isDraftChangedOn;
         private string isDraftChangedBy;
+        private bool isSubDocument;
+        private bool currentVersion;
 
         public string FullName
         {
@@ -131,6 +133,23 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             set => RaisePropertyChanged(ref isDraftChangedBy, value);
         }
 
+        public bool IsSubDocument
+        {
+            get => isSubDocument;
+            set => RaisePropertyChanged(ref isSubDocument, value);
+        }
+
+        /// <summary>
+        /// No other version was branched from this one.
+        /// </summary>
+        public bool CurrentVersion
+        {
+            get => currentVersion;
+            set => RaisePropertyChanged(ref currentVersion, value);
+        }
+
+        public Guid TemplateGroup_Id { get; set; }
+
         /// <summary>
         /// Builds a new instance from the template, using the given directory to resolve the
         /// meta-template name. Get's result is dereferenced without a null check.
@@ -156,6 +175,9 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
                 IsDraft = template.IsDraft,
                 IsDraftChangedOn = template.IsDraftChangedOn,
                 IsDraftChangedBy = template.IsDraftChangedBy,
+                IsSubDocument = template.IsSubDocument,
+                CurrentVersion = template.IsCurrent,
+                TemplateGroup_Id = template.TemplateGroup_Id,
                 ChangeInfo = new ChangeInfo
                 {
                     Created = template.CreatedOn,
@@ -190,6 +212,9 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             IsDraft = template.IsDraft;
             IsDraftChangedOn = template.IsDraftChangedOn;
             IsDraftChangedBy = template.IsDraftChangedBy;
+            IsSubDocument = template.IsSubDocument;
+            CurrentVersion = template.IsCurrent;
+            TemplateGroup_Id = template.TemplateGroup_Id;
             ChangeInfo = new ChangeInfo
             {
                 Created = template.CreatedOn,

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using JalneTro.DocumentEngine.Pipeline;
+using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 
 namespace JalneTro.UI.Components.TemplateEditor.ViewModel.MetaTemplateConfiguration
 {
