@@ -92,7 +92,7 @@ namespace JalneTro
         WindowsEnvironment.EnforceIEEdgeRenderingMode();
 #pragma warning restore CA1416
 
-        if (ConnectivityManager.UsedAuthenticator == Authenticator.OAuth)
+        if (ConnectivityManager.UsedAuthenticator == Authenticator.Oidc)
         {
           // The OIDC protocol handler points at this executable so the identity provider's
           // redirect starts the client, and its arguments are forwarded to the running instance.

@@ -7,14 +7,12 @@ using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
 using JalneTro.Core;
 using JalneTro.Core.Classes;
-using JalneTro.Core.Constants;
 using JalneTro.Core.Extensions;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.Network;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Security.ViewModels;
 using JalneTro.Core.Settings;
-using JalneTro.Core.Update;
 using JalneTro.CoreDocumentFunctions.GenericDMS;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Helpers;
@@ -44,6 +42,7 @@ using JalneTro.Shared.Enum;
 using BookmarkEnd = DocumentFormat.OpenXml.Wordprocessing.BookmarkEnd;
 using BookmarkStart = DocumentFormat.OpenXml.Wordprocessing.BookmarkStart;
 using Paragraph = DocumentFormat.OpenXml.Wordprocessing.Paragraph;
+using Snippet = JalneTro.Core.JalneTroService.Snippet;
 
 namespace JalneTro
 {
@@ -174,9 +173,7 @@ namespace JalneTro
             var profile = new JalneTro.Shared.DocumentFunction.Profile(repositoryProxy.GetDefaultMailProfileId());
 
             // Creating the email must be in its own STA thread
-            var strategyThread = new Thread(() => template.CreateDocument(
-                languageId, windowHandle, null, false, null, null,
-                false, false, profile, null, JalneTro.Shared.Document.Pipeline.CreationMode.Published, false));
+            var strategyThread = new Thread(() => template.CreateDocument(languageId, windowHandle, null, profile));
 
             // The document is created on a background STA thread. This call returns without
             // waiting, and errors on that thread are not reported to the caller.
@@ -214,7 +211,7 @@ namespace JalneTro
 
                 var assignedSubTemplates = new Dictionary<Guid, string>();
 
-                foreach (var item in templateTree.All<JalneTro.DocumentEngine.Pipeline.TemplatePipeline.SubTemplate>())
+                foreach (var item in templateTree.All<JalneTro.DocumentEngine.Pipeline.TemplatePipeline.SubTemplate>(false))
                 {
                     if (item.RelationType == "AdditionalContent")
                     {
@@ -255,7 +252,7 @@ namespace JalneTro
                 {
                     // The document context is only produced when the template actually has the
                     // document parameter function.
-                    if (!docFuncsMetaData.Any(func => func.Name == KnownDocumentFunctions.DocumentParameterModuleName))
+                    if (!docFuncsMetaData.Any(func => func.Name == DocumentFunctionCommands.DocumentParameterFunctionName))
                     {
                         emitDocContext = false;
                     }
@@ -268,7 +265,7 @@ namespace JalneTro
 
                     // client side
                     ProfileList = GetProfileList(args.TemplateId.TemplateId),
-                    ProtectionSettings = docFuncsMetaData.Any(func => func.Name == KnownDocumentFunctions.DocumentProtectionModuleName) ?
+                    ProtectionSettings = docFuncsMetaData.Any(func => func.Name == DocumentFunctionCommands.DocumentProtectionFunctionName) ?
                         GetDocumentProtectionSettings(RetrieveDocumentProtection(args) /* ->  Define an additional pipeline run, first*/) : null,
                     Context = emitDocContext ? RetrieveDocumentContext(args) /* -> doesn't impact GetDocumentBasicData */ : null,
 
@@ -419,7 +416,7 @@ namespace JalneTro
                 try
                 {
                     Trace.TraceInformation("AddSubTemplate - try to create TemplateTree for SubTemplate");
-                    td = repPipe.CreateTreeFromTemplate(TemplateIds.Published(targetId), JalneTro.Shared.Document.Pipeline.CreationModeEx.GetModeForDependencies(createMode));  // 0.x pipeline  version
+                    td = repPipe.CreateTreeFromTemplate(TemplateIds.Published(targetId), JalneTro.Shared.Document.Pipeline.CreationModeEx.GetModeForDependencies(createMode), PipelineVersion.V2);  // 0.x pipeline  version
                 }
                 catch (Exception e)
                 {
@@ -429,11 +426,11 @@ namespace JalneTro
                 var uiLanguageId = repositoryProxy.GetUILanguage().LCID;
 
                 Trace.TraceInformation("AddSubTemplate - try to create Chain for SubTemplate");
-                var chSub = repPipe.CreateChain(td, ooProfile, ooDoc.LCID, uiLanguageId);
+                var chSub = repPipe.CreateChain(td, ooProfile, ooDoc.LCID, uiLanguageId, null);
 
                 Trace.TraceInformation($"AddSubTemplate - try to create Tree & Chain for Main-Template '{ooDoc.TemplateId}'");
-                var tdCmp = repPipe.CreateTreeFromTemplate(TemplateIds.Published(ooDoc.TemplateId), JalneTro.Shared.Document.Pipeline.CreationModeEx.GetModeForDependencies(createMode));
-                var chCmp = repPipe.CreateChain(tdCmp, ooProfile, ooDoc.LCID, uiLanguageId, null, false, removeUnusedContentControls: true, callArgs: new List<string> { KnownDocumentFunctionCommands.InitialData });
+                var tdCmp = repPipe.CreateTreeFromTemplate(TemplateIds.Published(ooDoc.TemplateId), JalneTro.Shared.Document.Pipeline.CreationModeEx.GetModeForDependencies(createMode), PipelineVersion.V2);
+                var chCmp = repPipe.CreateChain(tdCmp, ooProfile, ooDoc.LCID, uiLanguageId, null, false, commands: DocumentFunctionCommands.InitialDataCommand);
                 // Legacy image binding is removed from the main template's chain, because images
                 // are updated only on the sub-template's content further down.
                 chCmp.Steps.RemoveAll(s => s is JalneTro.DocumentEngine.PipelineComponents.LegacyImageBindingStep); // was not relevant in Main-Template - only needed on level of the SubTemplate
@@ -449,7 +446,7 @@ namespace JalneTro
                 Trace.TraceInformation("AddSubTemplate - run through chain for Main-Template.");
                 // The main chain is given services built from the sub-template tree td, not from
                 // tdCmp.
-                var cntCmp = chCmp.Execute(repPipe.GetLegacyServices(td, chCmp));
+                var cntCmp = chCmp.Execute(repPipe.GetLegacyServices(td, chCmp, null, IntPtr.Zero, ooProfile, ooDoc.LCID, uiLanguageId, new Dictionary<string, bool>(), DocumentFunctionCommands.InitialDataCommand));
 
                 JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml.WordProcessingDocContainer wordDocForCleanup = null;
                 var resultData = cntCmp.ResultData.Data;
@@ -457,11 +454,11 @@ namespace JalneTro
                 // the sub-template is inserted with its own parts.
                 if (resultData != null)
                 {
-                    wordDocForCleanup = resultData as JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml.WordProcessingDocContainer;
+                    wordDocForCleanup = resultData.GetCurrentTemplateData<JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml.WordProcessingDocContainer>(false);
                 }
 
                 Trace.TraceInformation("AddSubTemplate - run through chain for Sub-Template.");
-                var contentForAddedDoc = chSub.Execute(repPipe.GetLegacyServices(td, chSub));
+                var contentForAddedDoc = chSub.Execute(repPipe.GetLegacyServices(td, chSub, null, repPipe.GetDocumentFunctionArgs(td, IntPtr.Zero, ooProfile, ooDoc.LCID, uiLanguageId, chSub.SourceTemplate.Data.ContentType, new Dictionary<string, bool>())));
 
                 if (resultData != null)
                 {
@@ -477,7 +474,7 @@ namespace JalneTro
 
                     // Images are force-overwritten after the part swap, so they reflect the merged
                     // data.
-                    contentForAddedDoc.ResultData.Data.UpdateImages(forceOverwrite: true);
+                    TemplateHelper.UpdateImages(contentForAddedDoc.ResultData.Data);
                     // When the main result is not a WordProcessingDocContainer, wordDocForCleanup
                     // is null here.
                     JalneTro.DocumentEngine.Helpers.TemplateHelper.MergeCustomXmlParts(wordDocForCleanup, currentSubCxcs);
@@ -645,7 +642,7 @@ namespace JalneTro
                     JalneTro.Shared.Document.Pipeline.CreationMode.Published);
                 if (template != null)
                 {
-                    possibleOuIds = template.GetAllOrganizationUnitsThatCanSee(repositoryProxy);
+                    possibleOuIds = template.GetAllOrganizationUnitsThatCanSee(repositoryProxy.GetAllOrganizationUnits());
                 }
             }
 
@@ -934,7 +931,7 @@ namespace JalneTro
                     var content = new ContentContainer(args.DocumentData, contentType);
                     // This is the first pass, with the caller's commands. Its output becomes the
                     // input of the second pass.
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
 
                     success = true;
 
@@ -943,14 +940,14 @@ namespace JalneTro
                         args.DocumentData = args.DocumentData;
                         // The second pass runs with SilentInitialData over a document whose custom
                         // XML parts have been rebuilt from the template.
-                        args.Commands = new[] { KnownDocumentFunctionCommands.SilentInitialData };
+                        args.Commands = new[] { DocumentFunctionCommands.SilentInitialDataCommand };
 
                         //Step Two create the CustomXml, Merge it and plug the metaTemplate - this time with full Data
                         legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                         content = new ContentContainer(args.DocumentData, contentType);
                         CreateCustomXmlPartsAndMerge(args, legacyPipeline, content, uiLanguageId);
 
-                        args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                        args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
 
 
                         success = true;
@@ -960,7 +957,7 @@ namespace JalneTro
                             DocumentEngine.Helpers.SnippetsHelper.ReplaceBookmarks(args, new JalneTro.Core.Repository.DataRepositoryRegistration(repositoryProxy));
 
                             var data = args.DocumentData;
-                            TemplateHelper.UpdateImages(ref data, args.Sender, forceOverwrite: true);
+                            TemplateHelper.UpdateImages(ref data, args.Sender);
                             args.DocumentData = data;
 
                             // The document is opened read-only over a fixed buffer, which is
@@ -1004,11 +1001,11 @@ namespace JalneTro
         private static void CreateCustomXmlPartsAndMerge(IDocumentFunctionArgs args, JalneTro.Core.Repository.ClientSideJalneTroPipeline pipeline, ContentContainer target, int currentUiLanguage)
         {
             // cut away all document functions because we need a document without functions.
-            var td = pipeline.CreateTreeFromTemplate(args.TemplateId, JalneTro.Shared.Document.Pipeline.CreationMode.Published);
+            var td = pipeline.CreateTreeFromTemplate(args.TemplateId, JalneTro.Shared.Document.Pipeline.CreationMode.Published, PipelineVersion.V2);
             // This removes every document function below the root of the tree.
             td.RemoveAll<JalneTro.DocumentEngine.Pipeline.TemplatePipeline.DocumentFunction>(td.Root);
 
-            var ch = pipeline.CreateChain(td, args.Profile, args.DocumentLanguageId, currentUiLanguage, removeUnusedContentControls: false);
+            var ch = pipeline.CreateChain(td, args.Profile, args.DocumentLanguageId, currentUiLanguage, null);
             var cnt = ch.Execute(pipeline.GetLegacyServices(td, ch, null, args));
             JalneTro.DocumentEngine.Helpers.TemplateHelper.MergeCustomXmlParts(target, cnt.ResultData.Data);
         }
@@ -1034,7 +1031,7 @@ namespace JalneTro
                 {
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                 }
                 catch (Exception exception)
                 {
@@ -1065,7 +1062,7 @@ namespace JalneTro
                 {
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                     success = true;
                 }
                 catch (Exception exception)
@@ -1100,7 +1097,7 @@ namespace JalneTro
                 {
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                     success = true;
                 }
                 catch (Exception exception)
@@ -1151,7 +1148,7 @@ namespace JalneTro
                 {
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                     success = true;
                 }
                 catch (Exception exception)
@@ -1196,7 +1193,7 @@ namespace JalneTro
 
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                     success = true;
                 }
                 catch (Exception exception)
@@ -1244,7 +1241,7 @@ namespace JalneTro
                 {
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                     success = true;
                 }
                 catch (Exception exception)
@@ -1399,22 +1396,22 @@ namespace JalneTro
             Trace.TraceInformation("Command delegate for:");
             args.Commands.ToList().ForEach(t => Trace.TraceInformation("  {0}", t));
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.ChangeRecipientAddress, "NextRecipientAddressAction", "PreviousRecipientAddressAction"))
+            if (ContainsCommand(args, DocumentFunctionCommands.ChangeRecipientAddressCommand, "NextRecipientAddressAction", "PreviousRecipientAddressAction"))
             {
                 GetAddressAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.SaveAsMultiLetter))
+            if (ContainsCommand(args, DocumentFunctionCommands.SaveAsMultiLetterCommand))
             {
                 SaveAsMultiLetter(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.Print))
+            if (ContainsCommand(args, DocumentFunctionCommands.PrintCommand))
             {
                 GetPrintAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.SendEmail))
+            if (ContainsCommand(args, DocumentFunctionCommands.SendEmailCommand))
             {
                 GetSendEmailAction(args);
             }
@@ -1424,22 +1421,22 @@ namespace JalneTro
                 GetThemeAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.ChangeDocumentParameter))
+            if (ContainsCommand(args, DocumentFunctionCommands.ChangeDocumentParameterCommand))
             {
                 GetDocumentParameterAction(args);
             }
 
-            if (ContainsCommand(args, "ProfileData") || ContainsCommand(args, KnownDocumentFunctionCommands.ChangeSigner))
+            if (ContainsCommand(args, "ProfileData") || ContainsCommand(args, DocumentFunctionCommands.ChangeSignerCommand))
             {
                 GetChangeProfileDataAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.DefaultData))
+            if (ContainsCommand(args, DocumentFunctionCommands.GetDefaultDataCommand))
             {
                 GetDefaultDataAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.ChangeProfileData))
+            if (ContainsCommand(args, DocumentFunctionCommands.ChangeProfileDataCommand))
             {
                 // Commands is replaced here. Every check after this one, and the generic loop,
                 // sees only ProfileData.
@@ -1447,42 +1444,42 @@ namespace JalneTro
                 GetChangeProfileDataAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.GenerateDocument))
+            if (ContainsCommand(args, DocumentFunctionCommands.GenerateDocumentCommand))
             {
                 GetCobraTemplateAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.EditLabels))
+            if (ContainsCommand(args, DocumentFunctionCommands.EditLabelsCommand))
             {
                 GetLabelAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.EditAddressCover))
+            if (ContainsCommand(args, DocumentFunctionCommands.EditAddressCoverCommand))
             {
                 GetAddressCoverAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.ChangeEMailSignature))
+            if (ContainsCommand(args, DocumentFunctionCommands.ChangeEMailSignature))
             {
                 ChangeEMailSignatureDataAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.DefaultEMailSignature))
+            if (ContainsCommand(args, DocumentFunctionCommands.SetDefaultEMailSignature))
             {
                 SetDefaultEMailSignatureDataAction();
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.EditLawConfiguration))
+            if (ContainsCommand(args, DocumentFunctionCommands.EditLawConfigurationCommand))
             {
                 GetLawSettingsDialogAction(args);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.Finalize))
+            if (ContainsCommand(args, DocumentFunctionCommands.Finalize))
             {
                 ExecuteOnCustomXmlPartChanged(args, finalizer: true);
             }
 
-            if (ContainsCommand(args, KnownDocumentFunctionCommands.DeFinalize))
+            if (ContainsCommand(args, DocumentFunctionCommands.DeFinalize))
             {
                 ExecuteOnCustomXmlPartChanged(args, finalizer: false);
             }
@@ -1548,7 +1545,7 @@ namespace JalneTro
             // set default profile
             args.Profile.ProfileId = repositoryProxy.DefaultProfileId;
 
-            args.Commands = new[] { KnownDocumentFunctionCommands.SilentInitialData };
+            args.Commands = new[] { DocumentFunctionCommands.SilentInitialDataCommand };
 
             var success = false;
 
@@ -1573,7 +1570,7 @@ namespace JalneTro
 
                     var legacyPipeline = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
                     var content = new ContentContainer(args.DocumentData, legacyPipeline.GetMetaTemplate(args.MetaTemplateId).ContentType);
-                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>();
+                    args.DocumentData = legacyPipeline.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>();
                     success = true;
                 }
                 catch (Exception exception)
@@ -1600,7 +1597,7 @@ namespace JalneTro
             }, callback =>
             {
                 // This action does not do anything in the Word, therefor empty parameters
-                callback.OnCustomDocumentXmlPartChanged(Array.Empty<string>(), new[] { KnownDocumentFunctionCommands.DefaultEMailSignature }, null, false);
+                callback.OnCustomDocumentXmlPartChanged(Array.Empty<string>(), new[] { DocumentFunctionCommands.SetDefaultEMailSignature }, null, false);
             });
         }
 
@@ -1642,7 +1639,7 @@ namespace JalneTro
                     var result = JalneTro.Core.Classes.OutlookSignatureDistributor.BuildAndPublishFor(repositoryProxy, localeId, args.Profile,
                             GetSettingValues(args.Settings, "domains", "*"),
                             GetSettingValues(args.Settings, "newMail", true), preferredCampaign,
-                            ignoreCampaigns: !couldUsePreferred
+                            suppressCampaign: !couldUsePreferred
                         );
 
                     if (result != null)
@@ -1658,7 +1655,7 @@ namespace JalneTro
                         };
                         // A callback is sent only when a signature was found. If none was found,
                         // or an error occurred, the client gets no callback at all.
-                        callback.OnCustomDocumentXmlPartChanged(documentFunctionsOutputXml, new[] { KnownDocumentFunctionCommands.ChangeEMailSignature }, null, false);
+                        callback.OnCustomDocumentXmlPartChanged(documentFunctionsOutputXml, new[] { DocumentFunctionCommands.ChangeEMailSignature }, null, false);
                     }
                     else
                     {
@@ -1701,10 +1698,10 @@ namespace JalneTro
         /// </summary>
         private IDictionary<string, string> RetrieveDocumentProtection(IDocumentFunctionArgs args)
         {
-            args.Commands = new[] { KnownDocumentFunctionCommands.RetrieveDocumentProtectionSettings };
+            args.Commands = new[] { DocumentFunctionCommands.RetrieveDocumentProtectionSettings };
             var repPipe = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
             var content = new ContentContainer(args.DocumentData, repPipe.GetMetaTemplate(args.MetaTemplateId).ContentType);
-            args.DocumentData = repPipe.ExecuteDocumentFunctions(content, args).ResultData.Data.GetCurrentTemplateData<byte[]>(true);
+            args.DocumentData = repPipe.ExecuteDocumentFunctions(content, args, null).ResultData.Data.GetCurrentTemplateData<byte[]>(true);
             return args.Settings; // protection settings are stored in args.Settings["protection"]
         }
 
@@ -1714,7 +1711,7 @@ namespace JalneTro
 
             // This replaces args.Commands. It runs after RetrieveDocumentProtection in the
             // initializer above, so both passes modify the same args.
-            args.Commands = new[] { KnownDocumentFunctionCommands.DocumentContext };
+            args.Commands = new[] { DocumentFunctionCommands.DocumentContextCommand };
             (new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy)).ExecuteDocumentFunctions(args); // args.DocumentData would be overwitten without addtional wordDocContainer
             
             if ((args.Settings == null) || (!args.Settings.ContainsKey("DocumentContext")))
@@ -1727,7 +1724,7 @@ namespace JalneTro
         private void GetCobraTemplateAction(IDocumentFunctionArgs args)
         {
             args.Profile = new JalneTro.Shared.DocumentFunction.Profile(repositoryProxy.DefaultProfileId);
-            args.Commands = new[] { KnownDocumentFunctionCommands.GenerateDocument };
+            args.Commands = new[] { DocumentFunctionCommands.GenerateDocumentCommand };
             ExecuteOnGenerateDocument(args);
         }
 
@@ -1774,9 +1771,9 @@ namespace JalneTro
             if (profile != null)
             {
                 var repPipe = new JalneTro.Core.Repository.ClientSideJalneTroPipeline(repositoryProxy);
-                var templateTree = repPipe.CreateTreeFromTemplate(templateId, mode);
+                var templateTree = repPipe.CreateTreeFromTemplate(templateId, mode, PipelineVersion.V2);
 
-                var themesModuleStep = repPipe.CreateChain(templateTree, null, 0, 0, null, true, removeUnusedContentControls: false, removeRestrictedEditingPart: true, callArgs: new List<string> { KnownDocumentFunctionCommands.InitialData })
+                var themesModuleStep = repPipe.CreateChain(templateTree, null, 0, 0, null, true, commands: DocumentFunctionCommands.InitialDataCommand)
                     .Steps.OfType<JalneTro.DocumentEngine.Pipeline.TemplatePipeline.DocumentFunctionStep>()
                     .FirstOrDefault(dfs => dfs.DocumentFunction.Id.ToLower() == KnownDocumentFunctions.ThemesModuleId.ToString().ToLower());
                 if (themesModuleStep != null && themesModuleStep.Configuration != null)

@@ -492,7 +492,7 @@ namespace JalneTro
 
 		private void Ribbon_OnIsMinimizedChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			var ribbon = (Ribbon)sender;
+			var ribbon = (Fluent.Ribbon)sender;
 			DataContext = ribbon.SelectedTabItem.DataContext;
 		}
 

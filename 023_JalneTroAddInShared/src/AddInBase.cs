@@ -2,9 +2,7 @@ using Microsoft.Win32;
 using NetOffice;
 using NetOffice.OfficeApi;
 using JalneTro.AddIn.Shared.Helper;
-using JalneTro.AddIn.Shared.License;
 using JalneTro.AddIn.Shared.RibbonFactory;
-using JalneTro.AddIn.Wrapper.Model;
 using JalneTro.Core;
 using JalneTro.Core.Classes;
 using JalneTro.Core.Diagnostics;
@@ -13,7 +11,6 @@ using JalneTro.Core.Helper;
 using JalneTro.Core.IPC;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.Settings;
-using JalneTro.Shared.Classes.IPC.Client;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.Help;
 using System;
@@ -35,12 +32,9 @@ using System.Xml;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
-using JalneTro.Shared.Classes.IPC.Client.Interfaces;
-using JalneTro.Views.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using Path = System.IO.Path;
-using Resources = JalneTro.AddIn.Shared.Properties.Resources;
 
 namespace JalneTro.AddIn.Shared
 {

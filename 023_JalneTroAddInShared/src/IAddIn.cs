@@ -5,6 +5,21 @@ using NetOffice;
 namespace JalneTro.AddIn.Shared
 {
     /// <summary>
+    /// Describe how the host connected the add-in.
+    /// </summary>
+    [Guid("289E9AF1-4973-11D1-AE81-00A0C90F26F4")]
+    [ComVisible(true)]
+    public enum ext_ConnectMode
+    {
+        ext_cm_AfterStartup = 0,
+        ext_cm_Startup,
+        ext_cm_External,
+        ext_cm_CommandLine,
+        ext_cm_Solution,
+        ext_cm_UISetup
+    }
+
+    /// <summary>
     /// Describe the state of a host disconnect.
     /// </summary>
     [Guid("289E9AF2-4973-11D1-AE81-00A0C90F26F4")]

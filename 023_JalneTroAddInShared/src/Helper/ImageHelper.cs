@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml;
-using AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
 using NetOffice.OfficeApi.Enums;

@@ -1,5 +1,4 @@
 using System;
-using JalneTro.Shared.Logging;
 using NetOffice;
 using NetOffice.OfficeApi;
 using NetOffice.OfficeApi.Enums;

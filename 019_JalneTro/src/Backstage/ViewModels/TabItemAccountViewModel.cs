@@ -7,8 +7,6 @@ using System.Windows.Threading;
 using IdentityModel.OidcClient;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using JalneTro.Backstage.ViewModels.Interfaces;
-using JalneTro.Controls.WPF.Warnings;
 using JalneTro.Core;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Network;
@@ -252,12 +250,12 @@ namespace JalneTro.Backstage.ViewModels
             CurrentServiceAddress = ConnectivityManager.ServiceUrl;
             switch (ConnectivityManager.UsedAuthenticator)
             {
-                case Authenticator.Windows:
+                case Authenticator.None:
                     CurrentAuthAddress = Resources.AuthenticatorWindows;
                     break;
 
-                case Authenticator.IdmAzureAD:
-                case Authenticator.IdmGeneral:
+                case Authenticator.Oidc:
+                case Authenticator.ClientCredentials:
                     CurrentAuthAddress = Resources.AuthenticatorOidc;
                     break;
             }
@@ -339,7 +337,7 @@ namespace JalneTro.Backstage.ViewModels
             {
                 dialog
                     .WithButton(Resources.DatabaseSyncAndRestart, true,
-                        iconKind: FontAwesome.WPF.FontAwesomeIcon.Refresh)
+                        icon: FontAwesome.WPF.FontAwesomeIcon.Refresh)
                     .WithButton(Resources.ButtonCancel, false, isCancel: true)
                     .Show((result) =>
                     {
@@ -355,7 +353,7 @@ namespace JalneTro.Backstage.ViewModels
                                 {
                                     // The wait dialog is closed before the null check, so it never
                                     // stays open on the error path either.
-                                    WaitDialogController.Stop(SyncedProperly: true, setCacheStatus: true);
+                                    WaitDialogController.Stop(true, true);
 
                                     if ((SelectedDatasource == null) || (repositoryProxy == null))
                                     {
@@ -388,7 +386,7 @@ namespace JalneTro.Backstage.ViewModels
             {
                 dialog
                     .WithButton(Resources.DatabaseDontSyncAndRestart, true,
-                        iconKind: FontAwesome.WPF.FontAwesomeIcon.Ban)
+                        icon: FontAwesome.WPF.FontAwesomeIcon.Ban)
                     .WithButton(Resources.ButtonCancel, false, isCancel: true)
                     .Show((result) =>
                     {

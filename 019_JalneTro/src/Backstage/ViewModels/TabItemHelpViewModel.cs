@@ -5,7 +5,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
-using JalneTro.Backstage.ViewModels.Interfaces;
 using JalneTro.Backstage.Views;
 using JalneTro.Core;
 using JalneTro.Core.Diagnostics.Reporting;
@@ -14,7 +13,7 @@ using JalneTro.Core.Repository;
 using JalneTro.Core.Repository.Events;
 using JalneTro.Shared.Help;
 using JalneTro.Shared.Helper;
-using User = JalneTro.Core.User;
+using User = JalneTro.Core.JalneTroService.User;
 using JalneTro.UI.Components.HealthCheck;
 
 namespace JalneTro.Backstage.ViewModels

@@ -13,13 +13,11 @@ using Microsoft.Practices.ServiceLocation;
 using Microsoft.Win32;
 using JalneTro.Controls.Helper;
 using JalneTro.Core.Classes;
-using JalneTro.Core.Classes.Extensions;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.Network;
 using JalneTro.Core.Repository;
 using JalneTro.Core.Settings;
-using JalneTro.Dashboard.ViewModels;
 
 namespace JalneTro.Backstage.ViewModels
 {
@@ -210,7 +208,7 @@ namespace JalneTro.Backstage.ViewModels
         protected bool CanChangeLanguage()
         {
             return SelectedUiLanguage != null && 
-                   JalneTroSettings.Settings.CurrentUiLanguageId != ((System.Globalization.CultureInfo)SelectedUiLanguage.Culture).LCID;
+                   JalneTroSettingsProvider.Settings.CurrentUiLanguageId != ((System.Globalization.CultureInfo)SelectedUiLanguage.Culture).LCID;
         }
 
         /// <summary>
@@ -218,7 +216,7 @@ namespace JalneTro.Backstage.ViewModels
         /// </summary>
         protected void ChangeLanguageInternal()
         {
-            JalneTroSettings.Settings.CurrentUiLanguageId = ((System.Globalization.CultureInfo)SelectedUiLanguage.Culture).LCID;
+            JalneTroSettingsProvider.Settings.CurrentUiLanguageId = ((System.Globalization.CultureInfo)SelectedUiLanguage.Culture).LCID;
             ApplicationHelper.RestartJalneTro();
         }
 
@@ -296,9 +294,9 @@ namespace JalneTro.Backstage.ViewModels
                     RenderOptions.ProcessRenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;
                 }
 
-                JalneTroSettings.Settings.HardwareRendering = value;
+                JalneTroSettingsProvider.Settings.HardwareRendering = value;
                 // Saved at once, so each toggle writes the settings file.
-                JalneTroSettings.SaveSettings();
+                JalneTroSettingsProvider.SaveSettings();
                 RaisePropertyChanged(() => this.HardwareRendering);
                 // Raised after every set, even an unchanged value, so the UI can show a restart
                 // hint.
@@ -322,7 +320,7 @@ namespace JalneTro.Backstage.ViewModels
             if (AllSkinEntries == null || AllSkinEntries.Count == 0)
             {
                 AllSkinEntries = SkinColorDefintions.SkinColors;
-                var activeSkin = JalneTroSettings.Settings.ActiveSkin;
+                var activeSkin = JalneTroSettingsProvider.Settings.ActiveSkin;
                 if (!string.IsNullOrWhiteSpace(activeSkin))
                 {
                     // A stored skin name that no longer exists yields null and falls through to

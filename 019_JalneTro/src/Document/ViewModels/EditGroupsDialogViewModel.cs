@@ -8,7 +8,7 @@ using JalneTro.Core.DialogService;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.Repository;
 using JalneTro.Core.Settings;
-using JalneTro.Document.Views.EditGroupsDialog;
+using static JalneTro.Document.Views.EditGroupsDialog;
 
 namespace JalneTro.Document.ViewModels
 {

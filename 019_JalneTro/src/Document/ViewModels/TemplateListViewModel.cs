@@ -20,6 +20,7 @@ namespace JalneTro.Document.ViewModels
     using JalneTro.Controls.Commanding;
     using JalneTro.Controls.Helper;
     using JalneTro.Core;
+    using Resources = JalneTro.Core.Resources;
     using JalneTro.Core.Classes;
     using JalneTro.Core.Extensions;
     using JalneTro.Core.Helper;
@@ -31,6 +32,7 @@ namespace JalneTro.Document.ViewModels
     using JalneTro.Document.Views;
     using JalneTro.DocumentEngine.Pipeline;
     using JalneTro.DocumentEngine.Pipeline.Infrastructure;
+    using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
     using JalneTro.Ribbon;
     using JalneTro.Shared.Connect;
     using JalneTro.Shared.Document.Pipeline;
@@ -683,19 +685,13 @@ namespace JalneTro.Document.ViewModels
                 else
                 {
                     var commands = CommonCommands.UiDefaultCommands();
-                    var profile = new Profile(this.repository.DefaultProfileId, null);
+                    var profile = new Shared.DocumentFunction.Profile(this.repository.DefaultProfileId, null);
 
                     var executionResult = templateWrapper.Template.CreateDocument(
                         languageLcid,
                         MainView.HWnd,
                         new JalneTroConnect { Commands = commands },
-                        demandProfileSelectionIfPossible: false,
-                        templateToExtendFromInGroup: null,
-                        previousSearchResultXMLData: null,
-                        createAsPrototype: false,
-                        alwaysShowNewDocumentDialog: false,
-                        profile: profile,
-                        creationMode: CreationMode.Published
+                        profile: profile
                     );
 
                     // A cancelled creation is not treated as a failure. Only a completed,

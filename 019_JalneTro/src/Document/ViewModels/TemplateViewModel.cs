@@ -4,7 +4,7 @@ namespace JalneTro.Document.ViewModels
     using Core.JalneTroService;
     using Core.Repository;
     using DocumentEngine.Documents;
-    using JalneTro.Controls.Helper.CultureInfoNamed;
+    using static JalneTro.Controls.Helper.CultureInfoNamed;
     using Shared.Enum;
     using System;
     using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using FontAwesome.WPF;
 using Microsoft.Practices.Prism.Commands;
 using JalneTro.Core.Interfaces;
-using JalneTro.Core.Model.Profiles;
 using JalneTro.Organization.ViewModels;
 using System;
 using System.ComponentModel.Composition;
@@ -14,7 +13,6 @@ using System.Windows.Input;
 using JalneTro.Controls;
 using JalneTro.Core.Repository;
 using JalneTro.Organization.ViewModels.Fields;
-using JalneTro.Organization.ViewModels.Parts;
 using JalneTro.Ribbon;
 using JalneTro.UI.Components.Shared.MessageBox;
 
@@ -35,11 +33,9 @@ namespace JalneTro.Organization.Controller
     using Microsoft.Practices.Prism.Commands;
     using JalneTro.Controls;
     using JalneTro.Core.Interfaces;
-    using JalneTro.Core.Model.Profiles;
     using JalneTro.Core.Repository;
     using JalneTro.Organization.ViewModels;
     using JalneTro.Organization.ViewModels.Fields;
-    using JalneTro.Organization.ViewModels.Parts;
     using JalneTro.Ribbon;
     using JalneTro.Ribbon.Interface;
     using JalneTro.UI.Components.Shared.MessageBox;

@@ -10,7 +10,6 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using JalneTro.Core.Classes;
 using JalneTro.Core.DialogService;
-using JalneTro.Core.Extension;
 using JalneTro.Core.Interfaces;
 using JalneTro.Core.Repository;
 using Resources = JalneTro.Core.Resources;
@@ -453,7 +452,7 @@ namespace JalneTro.Organization.Controller
             {
                 GenericMessageBox.ShowDialog<bool?>(Application.Current.MainWindow, Resources.ButtonDiscardChangesTitle, Resources.ButtonDiscardChangesText, FontAwesomeIcon.None)
                     .WithButton(Resources.ButtonDiscard, true)
-                    .WithButton(Resources.ButtonCancel, false, isCancelButton: true)
+                    .WithButton(Resources.ButtonCancel, false, isCancel: true)
                     .Show(result =>
                     {
                         // The edit is dropped only when Discard was chosen. Closing the box keeps

@@ -17,7 +17,6 @@ using JalneTro.Core.Security;
 using JalneTro.Core.Security.ViewModels;
 using JalneTro.Core.Settings;
 using JalneTro.Core.Utilities;
-using JalneTro.Core.Utilities.ObjectExtensions;
 using JalneTro.Organization.ViewModels;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
@@ -172,7 +171,7 @@ namespace JalneTro.Organization.Controller
             var maxCount = JalneTroSettingsProvider<JalneTroSettings>.Settings.MaxUserListCount;
             Task.Factory.StartNew(() =>
             {
-                using (var proxy = ServiceAdapter.WcfProxyFactory.CreateInstance<OrganizationWebServiceClient>())
+                using (var proxy = Core.Repository.ServiceAdapter.WcfProxyFactory.CreateInstance<OrganizationWebServiceClient>())
                 {
                     return proxy.FindUser(SearchText,maxCount);
                 }
@@ -575,7 +574,7 @@ namespace JalneTro.Organization.Controller
         /// </summary>
         private void SyncDirectoryPropertiesWithUser(DirectoryEntry directoryEntry, UserContainer userContainer)
         {
-            using (var proxy = ServiceAdapter.WcfProxyFactory.CreateInstance<SettingWebServiceClient>())
+            using (var proxy = Core.Repository.ServiceAdapter.WcfProxyFactory.CreateInstance<SettingWebServiceClient>())
             {
                 var claimsUser = new List<Claim>();
                 // The account name is read from sAMAccountName. Reading index 0 throws outside the

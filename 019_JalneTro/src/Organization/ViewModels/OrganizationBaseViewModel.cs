@@ -95,6 +95,11 @@ namespace JalneTro.Organization.ViewModels
         #region IDataErrorInfo
 
         /// <summary>
+        /// The recorded errors, one per line; empty when there is none.
+        /// </summary>
+        public string Error => string.Join(Environment.NewLine, Errors.Values);
+
+        /// <summary>
         /// The setter is not part of IDataErrorInfo; it lets derived models record an error, which
         /// replaces any earlier message for that property.
         /// </summary>

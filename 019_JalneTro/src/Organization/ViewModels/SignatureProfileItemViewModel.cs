@@ -1,5 +1,6 @@
 using Microsoft.Practices.Prism.ViewModel;
 using JalneTro.Core.JalneTroService;
+using JalneTro.Shared.Enum;
 using System;
 using System.Collections.Generic;
 
@@ -77,7 +78,7 @@ namespace JalneTro.Organization.ViewModels
             }
         }
 
-        public List<string> Permissions
+        public List<PermissionsEnum> Permissions
         {
             get
             {
@@ -86,11 +87,11 @@ namespace JalneTro.Organization.ViewModels
                     // Returns the source list itself, so changes to it affect the
                     // PermittedProfile; a new empty list is returned when none is set.
                     return PermittedProfile.Permissions == null
-                        ? new List<string>()
+                        ? new List<PermissionsEnum>()
                         : PermittedProfile.Permissions;
                 }
 
-                return new List<string>();
+                return new List<PermissionsEnum>();
             }
         }
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using JalneTro.Core.DialogService;
-using JalneTro.Core.Dimensions;
 using JalneTro.Core.Interfaces;
 using JalneTro.Organization.ViewModels;
 

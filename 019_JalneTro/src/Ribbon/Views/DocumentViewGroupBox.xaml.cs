@@ -10,7 +10,7 @@ namespace JalneTro.Ribbon.Views
     /// <summary>
     /// Interaction logic for DocumentViewGroupBox.xaml
     /// </summary>
-    public partial class DocumentViewGroupBox : RibbonGroupBox
+    public partial class DocumentViewGroupBox : Fluent.RibbonGroupBox
     {
         /// <summary>
         /// The search box subscribes to a global event so a focus request from anywhere in the app

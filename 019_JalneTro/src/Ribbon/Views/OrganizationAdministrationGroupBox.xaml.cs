@@ -5,7 +5,7 @@ namespace JalneTro.Ribbon.Views
     /// <summary>
     /// Interaction logic for OrganizationAdministrationGroupBox.xaml
     /// </summary>
-    public partial class OrganizationAdministrationGroupBox : RibbonGroupBox
+    public partial class OrganizationAdministrationGroupBox : Fluent.RibbonGroupBox
     {
         /// <summary>
         /// Code-behind for the user administration buttons; it holds no logic.

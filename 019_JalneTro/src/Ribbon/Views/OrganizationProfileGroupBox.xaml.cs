@@ -5,7 +5,7 @@ namespace JalneTro.Ribbon.Views
     /// <summary>
     /// Interaction logic for OrganizationProfileGroupBox.xaml
     /// </summary>
-    public partial class OrganizationProfileGroupBox : RibbonGroupBox
+    public partial class OrganizationProfileGroupBox : Fluent.RibbonGroupBox
     {
         /// <summary>
         /// Code-behind for the profile editing buttons; it holds no logic.

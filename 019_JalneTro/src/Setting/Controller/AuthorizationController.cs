@@ -24,7 +24,6 @@ namespace JalneTro.Setting.Controller
     using JalneTro.Core.Security;
     using JalneTro.Core.Security.ViewModels;
     using JalneTro.Core.Security.Views;
-    using JalneTro.Core.SessionManagement;
     using JalneTro.Core.WaitDialog;
     using JalneTro.Organization.Controller;
     using JalneTro.Ribbon;

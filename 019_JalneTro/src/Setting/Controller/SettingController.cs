@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.Regions;
-using JalneTro.Controls.Events;
 using JalneTro.Core;
 using JalneTro.Core.Classes;
 using JalneTro.Core.Network;

@@ -230,7 +230,7 @@ namespace JalneTro.Setting.Functions
             // The unprotected key is disposed right after the selection is replaced.
             using (PinnedArray unprotectedKey = KeyContainerEx.SymmetricKey.GetUnprotected())
             {
-                editor.SelectedText = unprotectedKey.EncryptSecretString(editor.SelectedText).Value;
+                editor.SelectedText = Secure.EncryptSecretString(unprotectedKey, editor.SelectedText).Value;
             }
         }
 

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using FontAwesome.WPF;
 using Microsoft.Practices.Prism.Commands;
+using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
@@ -379,7 +380,7 @@ namespace JalneTro.Setting.ViewModels
           .GetInstance<IEventAggregator>()
           .GetEvent<DocumentFunctionChangedEvent>()
           .Unsubscribe(viewModel.ConfigUpdatedSubscriptionToken);
-      }, showCloseButton: false);
+      });
     }
 
     private ServiceContainer GetServices(Window window)

@@ -6,7 +6,6 @@ using JalneTro.Core;
 using JalneTro.Core.Network;
 using JalneTro.Core.Repository;
 using JalneTro.Core.Repository.Events;
-using JalneTro.Core.Repository.Extensions;
 
 namespace JalneTro.Setting.ViewModels
 {

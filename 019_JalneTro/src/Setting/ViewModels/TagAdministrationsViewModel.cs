@@ -5,6 +5,7 @@ using System.Windows.Media;
 using JalneTro.Controls.ColorControls;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core;
+using Resources = JalneTro.Core.Resources;
 using JalneTro.Core.Repository;
 using JalneTro.Ribbon;
 using JalneTro.Ribbon.Interface;

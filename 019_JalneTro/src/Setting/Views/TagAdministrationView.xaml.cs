@@ -10,6 +10,7 @@ using JalneTro.Controls.Wpf.Util;
 using JalneTro.Setting.ViewModels;
 using Xceed.Wpf.Toolkit;
 using TextBlock = System.Windows.Controls.TextBlock;
+using ColorPicker = JalneTro.Controls.ColorControls.ColorPicker;
 
 namespace JalneTro.Setting.Views
 {

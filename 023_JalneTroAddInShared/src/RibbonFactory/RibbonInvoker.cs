@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using NetOffice;
+
+namespace JalneTro.AddIn.Shared.RibbonFactory
+{
+    /// <summary>
+    /// The ribbon callbacks of one view model, keyed by control id and method name.
+    /// </summary>
+    internal class RibbonInvoker : IRibbonInvoker
+    {
+        private readonly Dictionary<Tuple<string, string>, Func<RibbonFactoryActionArgs, object>> callbacks =
+            new Dictionary<Tuple<string, string>, Func<RibbonFactoryActionArgs, object>>();
+        private readonly IRibbonViewModel viewModel;
+
+        public RibbonInvoker(IRibbonViewModel viewModel, COMObject view)
+        {
+            this.viewModel = viewModel;
+            View = view;
+        }
+
+        public COMObject View { get; }
+
+        public CultureInfo UICulture => viewModel.UICulture;
+
+        public void AddCallback(string id, string method, Func<RibbonFactoryActionArgs, object> callback)
+        {
+            callbacks[Tuple.Create(id, method)] = callback;
+        }
+
+        public bool TryInvoke(string id, string method, string tag, object parameter, out object result)
+        {
+            Func<RibbonFactoryActionArgs, object> callback;
+            if (!callbacks.TryGetValue(Tuple.Create(id, method), out callback))
+            {
+                result = null;
+                return false;
+            }
+
+            result = callback(new RibbonFactoryActionArgs { Id = id, Method = method, Tag = tag, Parameter = parameter });
+            return true;
+        }
+
+        public bool CanInvoke(string id, string method)
+        {
+            return callbacks.ContainsKey(Tuple.Create(id, method));
+        }
+    }
+}
