@@ -350,6 +350,12 @@ namespace JalneTro.Core
         public static string TagAdministrationNoUsage => ResourceManager.GetString("TagAdministrationNoUsage", Culture);
         public static string TagAdministrationUsageDetailFormat => ResourceManager.GetString("TagAdministrationUsageDetailFormat", Culture);
         public static string TagAdministrationUsageFormat => ResourceManager.GetString("TagAdministrationUsageFormat", Culture);
+        public static string TestManagerWindow_StatusNotStarted => ResourceManager.GetString("TestManagerWindow_StatusNotStarted", Culture);
+        public static string TestManagerWindow_StatusResultsNoDiffButFault => ResourceManager.GetString("TestManagerWindow_StatusResultsNoDiffButFault", Culture);
+        public static string TestManagerWindow_StatusResultsSuccess => ResourceManager.GetString("TestManagerWindow_StatusResultsSuccess", Culture);
+        public static string TestManagerWindow_StatusResultsWithDiff => ResourceManager.GetString("TestManagerWindow_StatusResultsWithDiff", Culture);
+        public static string TestManagerWindow_StatusRunAll => ResourceManager.GetString("TestManagerWindow_StatusRunAll", Culture);
+        public static string TestManagerWindow_StatusSingleTestCase => ResourceManager.GetString("TestManagerWindow_StatusSingleTestCase", Culture);
         public static string TemplateDetailViewModelQuestionTemplateDelete => ResourceManager.GetString("TemplateDetailViewModelQuestionTemplateDelete", Culture);
         public static string TemplateDetailViewModelTemplateDelete => ResourceManager.GetString("TemplateDetailViewModelTemplateDelete", Culture);
         public static string TemplateInvisibleOutsideOfAdminMode => ResourceManager.GetString("TemplateInvisibleOutsideOfAdminMode", Culture);
