@@ -5,7 +5,6 @@ using JalneTro.DocumentParameter.Designer.Providers;
 using JalneTro.DocumentParameter.Designer.Views;
 using JalneTro.DocumentParameter.View;
 using JalneTro.DocumentParameter.ViewComponents;
-using JalneTro.DocumentPipeline;
 using JalneTro.DocumentEngine.Pipeline.Infrastructure;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Server.DocumentParameter.DataSourceComponents;
@@ -29,13 +28,15 @@ using System.Xml.XPath;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.ServiceLocation;
 using JalneTro.Shared.NetStandard.Infrastructure;
-using JalneTro.Shared.Document.DesignStatus;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using Xceed.Wpf.Toolkit;
 using System.Windows.Controls;
 using JalneTro.Core.Settings;
 using ComboBox = System.Windows.Controls.ComboBox;
 using CheckBox = System.Windows.Controls.CheckBox;
+using Configuration = JalneTro.DocumentParameter.Designer.Models.Configuration;
+using CustomContentSection = JalneTro.Shared.Document.CustomContentSection;
+using Resources = JalneTro.Server.DocumentParameter.Resources;
 using JalneTro.Security.Cryptography;
 using JalneTro.Server.GlobalConfigurationProvider;
 using JalneTro.DocumentEngine;
@@ -82,9 +83,11 @@ namespace JalneTro.DocumentParameter
                 var errorContent = string.IsNullOrEmpty(ex.Message)
                     ? Resources.Resources.Designer_Error_Text
                     : string.Format(Resources.Resources.Designer_Error_Message, ex.Message);
+#if TMP078 //TMP078
                 UI.Components.Shared.MessageBox.GenericMessageBox.ShowDialog<bool>(null, Resources.Resources.Designer_Error_Title, errorContent)
                     .WithButton(Core.Resources.ButtonOK, true)
                     .Show();
+#endif //TMP078
 
                 // The flags are reset on failure too; otherwise the designer could never be opened
                 // again in this process.
@@ -466,7 +469,7 @@ namespace JalneTro.DocumentParameter
                     {
                         using (PerformanceStatistics.MeasureTime("DocumentEngine.Execution.Step", $"{Name}_UI"))
                         {
-                            var dialogResult = documentParameterDialog.ShowDialog(arguments.WindowHandle, isActionDialog: true);
+                            var dialogResult = DialogHelper.ShowDialog(documentParameterDialog, arguments.WindowHandle, true);
                             if (!dialogResult.HasValue || !dialogResult.Value)
                             {
                                 return true;
@@ -514,7 +517,7 @@ namespace JalneTro.DocumentParameter
                     {
                         using (PerformanceStatistics.MeasureTime("DocumentEngine.Execution.Step", $"{Name}_UI"))
                         {
-                            var dialogResult = documentParameterViewContainer.ShowDialog(arguments.WindowHandle, isActionDialog: true);
+                            var dialogResult = DialogHelper.ShowDialog(documentParameterViewContainer, arguments.WindowHandle, true);
                             if (!dialogResult.HasValue || !dialogResult.Value)
                             {
                                 return true;

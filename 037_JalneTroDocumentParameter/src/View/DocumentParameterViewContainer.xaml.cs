@@ -193,7 +193,7 @@ namespace JalneTro.DocumentParameter.View
                 if (!isFirst)
                 {
                     this.NavigationHost.Children.Add(
-                        new TextBlock
+                        new System.Windows.Controls.TextBlock
                         {
                             Text = "/"
                         });
@@ -201,7 +201,7 @@ namespace JalneTro.DocumentParameter.View
                 else
                 {
                     this.NavigationHost.Children.Add(
-                        new TextBlock
+                        new System.Windows.Controls.TextBlock
                         {
                             Text = "//"
                         });

@@ -1,6 +1,5 @@
 using JalneTro.DocumentParameter.ViewComponents.Controls;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.Document.Elements;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Collections;
 using System.Collections.Generic;

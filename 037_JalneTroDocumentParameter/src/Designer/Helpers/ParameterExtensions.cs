@@ -17,7 +17,7 @@ namespace JalneTro.DocumentParameter.Designer.Helpers
     /// <summary>
     /// Returns the created tab; a null view is passed when no view is given.
     /// </summary>
-    public delegate Views.DesignerViewTabItem AddTabHandler(View view = null);
+    public delegate Views.DesignerViewTabItem AddTabHandler(ViewComponents.View view = null);
     public delegate void ClearTabItemsHandler();
     public delegate void DeleteViewHandler(Views.DesignerViewTabItem view);
     /// <summary>

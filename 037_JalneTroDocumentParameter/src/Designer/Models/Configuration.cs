@@ -32,7 +32,7 @@ namespace JalneTro.DocumentParameter.Designer.Models
         /// Get Views
         /// </summary>
         [XmlIgnore]
-        public List<View> AllViews => Views.Views.Concat(CustomContentSection.Views?.Views ?? new List<View>()).ToList();
+        public List<ViewComponents.View> AllViews => Views.Views.Concat(CustomContentSection.Views?.Views ?? new List<ViewComponents.View>()).ToList();
 
         /// <summary>
         /// Get all DocumentParameterElements generated in the designer.
@@ -53,7 +53,7 @@ namespace JalneTro.DocumentParameter.Designer.Models
 
         public Configuration()
         {
-            Views = new ViewContainer { Views = new List<View>() };
+            Views = new ViewContainer { Views = new List<ViewComponents.View>() };
         }
 
         public override string ToString()

@@ -56,7 +56,7 @@ namespace JalneTro.DocumentParameter.Designer.Models
             DataNodes = new List<DesignerCustomDataNode>();
             // The views container starts empty, and the getter still reports it as null until
             // views are added.
-            Views = new ViewContainer { Views = new List<View>() };
+            Views = new ViewContainer { Views = new List<ViewComponents.View>() };
         }
     }
 }

@@ -228,11 +228,11 @@ namespace JalneTro.DocumentParameter.Designer.Providers
 
             foreach (DesignerViewTabItem item in items)
             {
-                var view = new View
+                var view = new ViewComponents.View
                 {
                     Label = item.ViewModel.ViewName,
                     Id = item.ViewModel.ViewId,
-                    Columns = (View.ColumnsCount) System.Enum.Parse(typeof(View.ColumnsCount), item.DesignerGrid.ColumnDefinitions.Count.ToString()),
+                    Columns = (ViewComponents.View.ColumnsCount) System.Enum.Parse(typeof(ViewComponents.View.ColumnsCount), item.DesignerGrid.ColumnDefinitions.Count.ToString()),
                     Rows = new List<Row>(),
                     Buttons = new List<Button>()
                 };

@@ -12,7 +12,7 @@ using JalneTro.DocumentParameter.Designer.Models;
 using JalneTro.DocumentParameter.Designer.Providers;
 using JalneTro.DocumentParameter.Designer.ViewModels;
 using JalneTro.DocumentParameter.ViewComponents;
-using JalneTro.UI.Components.Shared.MessageBox;
+//TMP078 using JalneTro.UI.Components.Shared.MessageBox;
 using FontAwesome.WPF;
 using ServerResources = JalneTro.Server.DocumentParameter.Resources.Resources;
 
@@ -95,9 +95,11 @@ namespace JalneTro.DocumentParameter.Designer.Views
 				? ServerResources.Designer_Error_Text
 				: string.Format(ServerResources.Designer_Error_Message, message);
 
+#if TMP078 //TMP078
 			GenericMessageBox.ShowDialog<bool>(this, ServerResources.Designer_Error_Title, message)
 				.WithButton(ServerResources.ButtonOK, true)
 				.Show();
+#endif //TMP078
 		}
 
 		public string GetXmlConfiguration()
@@ -219,7 +221,7 @@ namespace JalneTro.DocumentParameter.Designer.Views
 		/// <summary>
 		/// Create the based Views or an empty TabItem for adding more views
 		/// </summary>
-		private DesignerViewTabItem OnAddTab(View view = null)
+		private DesignerViewTabItem OnAddTab(ViewComponents.View view = null)
 		{
 			// Main is true only for the first view, when the tab control holds nothing but the two
 			// special tabs.
@@ -366,6 +368,7 @@ namespace JalneTro.DocumentParameter.Designer.Views
 				var discard = ServerResources.DesignerButtonDiscard;
 				var cancel = ServerResources.DesignerButtonCancel;
 
+#if TMP078 //TMP078
 				GenericMessageBox.ShowDialog<bool?>(this, title, message)
 					.WithButton(save, true, false, false, FontAwesomeIcon.FloppyOutline)
 					.WithButton(discard, false, false, false, FontAwesomeIcon.Trash)
@@ -380,6 +383,7 @@ namespace JalneTro.DocumentParameter.Designer.Views
 							DialogResult = result;
 						}
 					});
+#endif //TMP078
 
 				e.Cancel = true;
 			}

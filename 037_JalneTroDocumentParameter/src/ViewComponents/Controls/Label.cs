@@ -40,7 +40,7 @@ namespace JalneTro.DocumentParameter.ViewComponents.Controls
         /// <returns>The desktop button element.</returns>
         public override UIElement BuildDesktopUIElement(CustomDataNode definedDataNode, IEnumerable<CustomDataNode> allNodes, Action<ObserveCallback> observeCallback)
         {
-            var text = new TextBlock();
+            var text = new System.Windows.Controls.TextBlock();
             text.Text = Content;
             return DecorateBuildedDesktopUIElement(text);
         }
@@ -55,7 +55,7 @@ namespace JalneTro.DocumentParameter.ViewComponents.Controls
         {
             // Built without a node or callback, so no handlers are attached and the cast always
             // holds.
-            var result = (TextBlock) BuildDesktopUIElement(null, null, null);
+            var result = (System.Windows.Controls.TextBlock) BuildDesktopUIElement(null, null, null);
             // An empty label would be invisible in the designer, so grey placeholder text is shown
             // there only.
             if (string.IsNullOrEmpty(Content))

@@ -1,0 +1,10 @@
+namespace JalneTro.DocumentParameter.Designer.Icons
+{
+    public partial class TextBoxIcon : IconBase
+    {
+        public TextBoxIcon()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace JalneTro.DocumentParameter.Designer.Icons
+{
+    public partial class UndoIcon : IconBase
+    {
+        public UndoIcon()
+        {
+            InitializeComponent();
+        }
+    }
+}
