@@ -83,11 +83,9 @@ namespace JalneTro.DocumentParameter
                 var errorContent = string.IsNullOrEmpty(ex.Message)
                     ? Resources.Resources.Designer_Error_Text
                     : string.Format(Resources.Resources.Designer_Error_Message, ex.Message);
-#if TMP078 //TMP078
-                UI.Components.Shared.MessageBox.GenericMessageBox.ShowDialog<bool>(null, Resources.Resources.Designer_Error_Title, errorContent)
+                UI.Components.Shared.MessageBox.GenericMessageBox.ShowDialog<bool>((System.Windows.Window)null, Resources.Resources.Designer_Error_Title, errorContent)
                     .WithButton(Core.Resources.ButtonOK, true)
                     .Show();
-#endif //TMP078
 
                 // The flags are reset on failure too; otherwise the designer could never be opened
                 // again in this process.

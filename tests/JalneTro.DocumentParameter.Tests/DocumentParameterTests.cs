@@ -10,6 +10,7 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.DocumentEngine.PipelineComponents;
 using JalneTro.DocumentParameter.Designer.Helpers;
 using JalneTro.DocumentParameter.Designer.Models;
+using JalneTro.DocumentParameter.Designer.Providers;
 using JalneTro.DocumentParameter.Designer.ViewModels;
 using JalneTro.DocumentParameter.ViewComponents;
 using JalneTro.DocumentParameter.ViewComponents.Controls;
@@ -24,7 +25,7 @@ namespace JalneTro.DocumentParameter.Tests
     public class DocumentParameterTests
     {
         private const string Configuration =
-            "<Configuration><CustomContentSection><DataNodes><Text Id='Customer' Label='Customer' /><Text Id='Amount' Label='Amount' />" +
+            "<Configuration><CustomContentSection><DataNodes><Text Id='Customer' Label='Customer' /><XPath Id='Reference' XPath='' />" +
             "</DataNodes></CustomContentSection></Configuration>";
 
         static DocumentParameterTests()
@@ -82,20 +83,20 @@ namespace JalneTro.DocumentParameter.Tests
                 settings["ShowDialog"] = showDialog;
 
             var content = Run(new ContentContainer(Docx(), "Word Template"), command, settings,
-                XElement.Parse("<Arguments><Value key='Customer'>Muster AG</Value><Value key='Amount'>120</Value></Arguments>"));
+                XElement.Parse("<Arguments><Value key='Customer'>Muster AG</Value><Value key='Reference'>R-17</Value></Arguments>"));
 
             var nodes = Part(content).Sections.Single(s => s.Name == "Parameter").DataNodes;
-            Assert.Equal(new[] { "Muster AG", "120" }, nodes.Select(n => n.GetValue()));
+            Assert.Equal(new[] { "Muster AG", "R-17" }, nodes.Select(n => n.GetValue()));
             Assert.Null(settings["DocumentContext"]);
 
-            // A new document made from the template hands its parameters on as its context.
+            // A new document made from the template hands its XPath parameters on as its context.
             var store = content.GetCurrentTemplateData<ICustomXmlStore>();
             var part = store.GetCustomXmlPart<JalneTroDocumentPart>();
             part.BindingMode = JalneTroDocumentModeEnum.NewDocument;
             store.UpdateOrCreateCustomXmlPart(part);
             content.SetCurrentTemplateData(store);
             Run(content, "DocumentContext", settings);
-            Assert.Equal("Customer=Muster AG;Amount=120", settings["DocumentContext"]);
+            Assert.Equal("Reference=R-17", settings["DocumentContext"]);
         }
 
         [Theory]
@@ -175,6 +176,8 @@ namespace JalneTro.DocumentParameter.Tests
             Assert.Equal(new[] { "Customer", "Urgent" }, designer.ViewCustomDataNodes.Select(n => n.Id));
             var urgent = Assert.IsType<DesignerCheckBoxNode>(designer.ViewCustomDataNodes[1]);
             Assert.Equal("False", urgent.Value);
+            // The definition is written with the node elements the module reads.
+            Assert.Contains("<Text Id=\"Customer\" Label=\"Customer\" />", ConfigurationProvider.CurrentConfiguration.ToString());
 
             // A control's node takes its value, and a change of either in the designer sets the other.
             var textBox = new TextBox { Id = "Subject", InitialValue = "Offer" };

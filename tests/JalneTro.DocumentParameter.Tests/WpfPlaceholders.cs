@@ -37,43 +37,33 @@ namespace JalneTro.DocumentParameter.Tests
 
         private static readonly Dictionary<string, Assembly> Assemblies = new Dictionary<string, Assembly>();
 
+        /// <summary>
+        /// Both assemblies are made before any is asked for, so that resolving needs no lock.
+        /// </summary>
         static WpfPlaceholders()
         {
-            AppDomain.CurrentDomain.AssemblyResolve += Resolve;
+            foreach (var assemblyName in new[] { "PresentationCore", "PresentationFramework" })
+            {
+                var name = new AssemblyName(assemblyName + ", Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
+                var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
+                var module = builder.DefineDynamicModule(assemblyName);
+                foreach (var type in Names(Classes, assemblyName))
+                    module.DefineType(type, TypeAttributes.Public).CreateType();
+                foreach (var type in Names(Interfaces, assemblyName))
+                    module.DefineType(type, TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
+                foreach (var type in Names(Structs, assemblyName))
+                    module.DefineType(type, TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType)).CreateType();
+                foreach (var type in Names(Enums, assemblyName))
+                    module.DefineEnum(type, TypeAttributes.Public, typeof(int)).CreateType();
+                Assemblies[assemblyName] = builder;
+            }
+
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) => Assemblies.TryGetValue(new AssemblyName(e.Name).Name, out var assembly) ? assembly : null;
         }
 
         /// <summary>Call before the first WPF-naming class is loaded.</summary>
         public static void Register()
         {
-        }
-
-        private static Assembly Resolve(object sender, ResolveEventArgs e)
-        {
-            var name = new AssemblyName(e.Name);
-            if (name.Name != "PresentationCore" && name.Name != "PresentationFramework")
-            {
-                return null;
-            }
-
-            lock (Assemblies)
-            {
-                if (!Assemblies.TryGetValue(name.Name, out var assembly))
-                {
-                    var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
-                    var module = builder.DefineDynamicModule(name.Name);
-                    foreach (var type in Names(Classes, name.Name))
-                        module.DefineType(type, TypeAttributes.Public).CreateType();
-                    foreach (var type in Names(Interfaces, name.Name))
-                        module.DefineType(type, TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
-                    foreach (var type in Names(Structs, name.Name))
-                        module.DefineType(type, TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType)).CreateType();
-                    foreach (var type in Names(Enums, name.Name))
-                        module.DefineEnum(type, TypeAttributes.Public, typeof(int)).CreateType();
-                    Assemblies[name.Name] = assembly = builder;
-                }
-
-                return assembly;
-            }
         }
 
         private static IEnumerable<string> Names(Dictionary<string, string> types, string assembly)

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using JalneTro.DocumentParameter.Designer.Helpers;
 using JalneTro.DocumentParameter.Designer.Providers;
 using JalneTro.Shared.NetStandard.Collections.Extensions;
-//TMP078 using JalneTro.UI.Components.Infrastructure;
+using JalneTro.UI.Components.Infrastructure;
 
 namespace JalneTro.DocumentParameter.Designer.Controls
 {
@@ -31,9 +31,7 @@ namespace JalneTro.DocumentParameter.Designer.Controls
         public AutoCompleteTextBox()
         {
             InitializeComponent();
-#if TMP078 //TMP078
             new JalneTroThemeHelper(Resources).ApplyActiveTheme();
-#endif //TMP078
         }
 
         private Popup Popup => Template.FindName("PART_Popup", this) as Popup;

@@ -12,7 +12,7 @@ using JalneTro.DocumentParameter.Designer.Models;
 using JalneTro.DocumentParameter.Designer.Providers;
 using JalneTro.DocumentParameter.Designer.ViewModels;
 using JalneTro.DocumentParameter.ViewComponents;
-//TMP078 using JalneTro.UI.Components.Shared.MessageBox;
+using JalneTro.UI.Components.Shared.MessageBox;
 using FontAwesome.WPF;
 using ServerResources = JalneTro.Server.DocumentParameter.Resources.Resources;
 
@@ -95,11 +95,9 @@ namespace JalneTro.DocumentParameter.Designer.Views
 				? ServerResources.Designer_Error_Text
 				: string.Format(ServerResources.Designer_Error_Message, message);
 
-#if TMP078 //TMP078
 			GenericMessageBox.ShowDialog<bool>(this, ServerResources.Designer_Error_Title, message)
 				.WithButton(ServerResources.ButtonOK, true)
 				.Show();
-#endif //TMP078
 		}
 
 		public string GetXmlConfiguration()
@@ -368,7 +366,6 @@ namespace JalneTro.DocumentParameter.Designer.Views
 				var discard = ServerResources.DesignerButtonDiscard;
 				var cancel = ServerResources.DesignerButtonCancel;
 
-#if TMP078 //TMP078
 				GenericMessageBox.ShowDialog<bool?>(this, title, message)
 					.WithButton(save, true, false, false, FontAwesomeIcon.FloppyOutline)
 					.WithButton(discard, false, false, false, FontAwesomeIcon.Trash)
@@ -383,7 +380,6 @@ namespace JalneTro.DocumentParameter.Designer.Views
 							DialogResult = result;
 						}
 					});
-#endif //TMP078
 
 				e.Cancel = true;
 			}
