@@ -58,8 +58,8 @@ namespace JalneTro.AddIn.Shared.AddInCommunication
 		{
 			// Both names come from the same helper and scope so every instance maps the same
 			// memory and mutex.
-			var globalMutexId = AddInCommunicationPrimitives.GetIdForScope(SharedAddInMemoryMutexId, SynchronizationScope.Process, 0);
-			var globalMemoryId = AddInCommunicationPrimitives.GetIdForScope(SharedAddInMemoryFileId, SynchronizationScope.Process, 0);
+			var globalMutexId = AddInCommunicationPrimitives.GetIdForScope(SharedAddInMemoryMutexId, SynchronizationScope.Process, IntPtr.Zero);
+			var globalMemoryId = AddInCommunicationPrimitives.GetIdForScope(SharedAddInMemoryFileId, SynchronizationScope.Process, IntPtr.Zero);
 
 			this.underlyingFile = MemoryMappedFile.CreateOrOpen(globalMemoryId, SharedMemorySize, MemoryMappedFileAccess.ReadWrite);
 			this.sharedMemory = this.underlyingFile.CreateViewAccessor();

@@ -468,7 +468,7 @@ namespace JalneTro.AddIn.Shared.Binding
 
 				CustomXMLNode selectedValue;
 				string xPathToValue;
-				ContentControl cc;
+				NetOffice.WordApi.ContentControl cc;
 				if (this.presentation != null)
 				{
 					if (node.NodeType == "Combobox")

@@ -30,6 +30,14 @@ namespace JalneTro.AddIn.Shared.Binding
 			get { return this.wordDocument; }
 		}
 
+		/// <summary>
+		/// Path and name of the file the document was opened from or saved to.
+		/// </summary>
+		public string ServerFilename
+		{
+			get { return this.wordDocument.FullName; }
+		}
+
 		public Document(NetOffice.WordApi.Document wordDocument)
 		{
 			this.ShowBuiltInXmlParts = false;
@@ -99,7 +107,7 @@ namespace JalneTro.AddIn.Shared.Binding
 			this.wordDocument.CustomXMLParts.Add(xmlPart);
 		}
 
-		public ContentControl InsertControl(WdContentControlType wdContentControlType)
+		public NetOffice.WordApi.ContentControl InsertControl(WdContentControlType wdContentControlType)
 		{
 			Range range = wordDocument.Application.Selection.Range;
 			// Refuses to wrap a selection that already contains content controls.
@@ -231,7 +239,7 @@ namespace JalneTro.AddIn.Shared.Binding
 			}
 		}
 
-		public ContentControl FindControlByTag(string tag)
+		public NetOffice.WordApi.ContentControl FindControlByTag(string tag)
 		{
 			// Returns the first control with a matching tag, or null when none matches.
 			return this.wordDocument.ContentControls.FirstOrDefault(contentControl => contentControl.Tag == tag);
@@ -290,17 +298,17 @@ namespace JalneTro.AddIn.Shared.Binding
 			}
 		}
 
-		public ContentControl InsertEmail()
+		public NetOffice.WordApi.ContentControl InsertEmail()
 		{
 			return this.InsertHyperlink("mailto:placeholder@company.example");
 		}
 
-		public ContentControl InsertHyperlink()
+		public NetOffice.WordApi.ContentControl InsertHyperlink()
 		{
 			return this.InsertHyperlink("http://www.company.example");
 		}
 
-		private ContentControl InsertHyperlink(string address)
+		private NetOffice.WordApi.ContentControl InsertHyperlink(string address)
 		{
 			var range = (Range)wordDocument.Application.Selection.Range;
 

@@ -1,8 +1,6 @@
 using NetOffice.WordApi.Enums;
 using NLog;
-using JalneTro.Core.ComRef;
 using JalneTro.Core.Extensions;
-using JalneTro.Shared.Model.Document;
 using System.Windows.Data;
 
 

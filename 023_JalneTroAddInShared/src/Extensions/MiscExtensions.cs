@@ -1,5 +1,4 @@
 using System;
-using JalneTro.Properties;
 
 namespace JalneTro.AddIn.Shared.Extensions
 {

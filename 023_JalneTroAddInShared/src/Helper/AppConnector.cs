@@ -69,6 +69,38 @@ namespace JalneTro.AddIn.Shared.Helper
         {
         }
 
+        public virtual void UpdatePanes()
+        {
+        }
+
+        public virtual void OnProfileListChanged(ProfileListChangeArgs profileListChangeArgs)
+        {
+        }
+
+        /// <summary>
+        /// Whether the application redraws the document; without a document it stays on.
+        /// </summary>
+        public virtual bool ScreenUpdating
+        {
+            get => GetActiveDocument()?.WordDocument.Application.ScreenUpdating ?? true;
+            set
+            {
+                var document = GetActiveDocument();
+                if (document != null)
+                {
+                    document.WordDocument.Application.ScreenUpdating = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True where the item takes plain text only, e.g. a plain-text mail.
+        /// </summary>
+        public virtual bool IsPlainTextContentRequired()
+        {
+            return false;
+        }
+
         public virtual object GetSelectedLanguage(RibbonFactoryActionArgs arg)
         {
             return null;

@@ -86,7 +86,7 @@ namespace JalneTro.AddIn.Shared.Helper
             var leftDown = new INPUT
             {
                 Type = (UInt32)INPUTTYPE.MOUSE,
-                Data = new INPUTUNION
+                Data = new MOUSEKEYBDHARDWAREINPUT
                 {
                     Mouse = new MOUSEINPUT
                     {
@@ -98,7 +98,7 @@ namespace JalneTro.AddIn.Shared.Helper
             var leftUp = new INPUT
             {
                 Type = (UInt32)INPUTTYPE.MOUSE,
-                Data = new INPUTUNION
+                Data = new MOUSEKEYBDHARDWAREINPUT
                 {
                     Mouse = new MOUSEINPUT
                     {
@@ -129,7 +129,7 @@ namespace JalneTro.AddIn.Shared.Helper
             var leftDown = new INPUT
             {
                 Type = (UInt32)INPUTTYPE.MOUSE,
-                Data = new INPUTUNION
+                Data = new MOUSEKEYBDHARDWAREINPUT
                 {
                     Mouse = new MOUSEINPUT
                     {
@@ -141,7 +141,7 @@ namespace JalneTro.AddIn.Shared.Helper
             var leftUp = new INPUT
             {
                 Type = (UInt32)INPUTTYPE.MOUSE,
-                Data = new INPUTUNION
+                Data = new MOUSEKEYBDHARDWAREINPUT
                 {
                     Mouse = new MOUSEINPUT
                     {

@@ -87,6 +87,23 @@ namespace JalneTro.AddIn.Shared.Helper
         }
 
         /// <summary>
+        /// Reports the extended bindings of the document that no content control carries the tag of.
+        /// </summary>
+        public static void ValidateAllScriptingControls(Document document)
+        {
+            var extendedBindingPart = document.GetJalneTroCustomXmlPart<JalneTroExtendedBindingPart>();
+            if (extendedBindingPart == null)
+            {
+                return;
+            }
+
+            foreach (var binding in extendedBindingPart.ExtendedBindings.Where(binding => document.FindControlByTag(binding.Tag) == null))
+            {
+                Trace.TraceWarning("Extended binding '{0}' has no content control in the document", binding.Tag);
+            }
+        }
+
+        /// <summary>
         /// Transform the xml from the given document part into the html-zone body
         /// </summary>
         private static XElement TransformBody(string wordMl, XElement body,

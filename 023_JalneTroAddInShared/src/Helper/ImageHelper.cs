@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml;
-using static JalneTro.AddIn.Shared.AddInBase;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
 using NetOffice.OfficeApi.Enums;
@@ -15,6 +14,7 @@ using JalneTro.AddIn.Shared.Extensions;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Helper;
+using ContentControl = NetOffice.WordApi.ContentControl;
 using Document = NetOffice.WordApi.Document;
 
 namespace JalneTro.AddIn.Shared.Helper
@@ -234,7 +234,7 @@ namespace JalneTro.AddIn.Shared.Helper
 
                                         addPageBreak = true;
                                     }
-                                    else if (OfficeVersion.IsOffice2007)
+                                    else if (AddInBase.OfficeVersion.IsOffice2007)
                                     {
                                         wDoc.Sections.First.Range.Select();
                                         wDoc.ActiveWindow.Selection.Collapse(WdCollapseDirection.wdCollapseEnd);
@@ -339,7 +339,7 @@ namespace JalneTro.AddIn.Shared.Helper
                             }
 
                             // Set manually to InlineShape maybe resize is not allowed
-                            if (!OfficeVersion.IsOffice2010)
+                            if (!AddInBase.OfficeVersion.IsOffice2010)
                             {
                                 ReplaceInlineShapeUsingShape(tuple.Item2, tuple.Item1, filename, newWidth, wDoc);
                             }

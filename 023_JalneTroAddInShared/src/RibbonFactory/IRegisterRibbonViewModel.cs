@@ -41,7 +41,7 @@ namespace JalneTro.AddIn.Shared.RibbonFactory
         /// Callbacks are keyed by control id and method name. TryInvoke returns false when no
         /// callback matches that pair.
         /// </summary>
-        void AddCallback(string id, string method, Func<RibbonFactoryActionArgs, object> callback);
+        IRibbonInvoker AddCallback(string id, string method, Func<RibbonFactoryActionArgs, object> callback);
 
         /// <summary>
         /// The result is valid only when the method returns true.

@@ -24,9 +24,10 @@ namespace JalneTro.AddIn.Shared.RibbonFactory
 
         public CultureInfo UICulture => viewModel.UICulture;
 
-        public void AddCallback(string id, string method, Func<RibbonFactoryActionArgs, object> callback)
+        public IRibbonInvoker AddCallback(string id, string method, Func<RibbonFactoryActionArgs, object> callback)
         {
             callbacks[Tuple.Create(id, method)] = callback;
+            return this;
         }
 
         public bool TryInvoke(string id, string method, string tag, object parameter, out object result)

@@ -41,7 +41,7 @@ namespace JalneTro.AddIn.Shared.Snippets {
         /// Acts only when the current range holds exactly the snippet marker text. Each snippet
         /// lands at a freshly fetched range, so a list of several is inserted one after another.
         /// </summary>
-        public void PostProcess(List<(SnippetData, byte[] rawData)> snippetDataList) {
+        public void PostProcess(List<(SnippetData SnippetData, byte[] Data)> snippetDataList) {
             Range range = _appConnector.GetRange();
 
             if (!ValidateRange(range, false)) {
@@ -375,7 +375,7 @@ namespace JalneTro.AddIn.Shared.Snippets {
                 // The flat OPC becomes a package in memory. Flush must run before the package is
                 // turned back into flat XML, or the changes are lost.
                 using (var package = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(opcStream, true)) {
-                    package.UpdateImages(newImagePart, currentImages);
+                    JalneTro.DocumentEngine.Helpers.ImageHelper.UpdateImages(package, newImagePart, currentImages);
 
                     package.MainDocumentPart.Document.Save();
                     package.Package.Flush();
@@ -492,7 +492,7 @@ namespace JalneTro.AddIn.Shared.Snippets {
         /// The flag is true when nothing was selected and the text was taken from up to max
         /// characters before the cursor.
         /// </summary>
-        public (bool originalOrModified, string text) GetSelectedOrBehindCurosrText(int max) {
+        public (bool success, string) GetSelectedOrBehindCurosrText(int max) {
             var (originalOrModified, range) = GetRangeBehindCursor(max);
 
             return (originalOrModified, range.Text);

@@ -27,12 +27,12 @@ namespace JalneTro.AddIn.Shared.Snippets {
             var highlightedLanguageHasDataInTemplateLanguage = (bool)values[2];
 
             if (isSameLanguageAsHightlighted) {
-                return snippetLanguageViewModel.DataExists ? SnippetOverwriteLanguageAction.OverwriteExplicitelySelectedExists : SnippetOverwriteLanguageAction.OverwriteExplicitelySelectedDoesNotExist;
+                return snippetLanguageViewModel.DataExists ? SnippetOverwriteLanguageAction.Overwrite : SnippetOverwriteLanguageAction.Create;
             } else {
                 // For a different language whose data exists, the action depends on whether the
                 // highlighted language has data in the template language.
                 if (snippetLanguageViewModel.DataExists) {
-                    return highlightedLanguageHasDataInTemplateLanguage ? SnippetOverwriteLanguageAction.OverwriteOtherLanguageExists : SnippetOverwriteLanguageAction.None;
+                    return highlightedLanguageHasDataInTemplateLanguage ? SnippetOverwriteLanguageAction.Delete : SnippetOverwriteLanguageAction.NoneExists;
                 } else {
                     return SnippetOverwriteLanguageAction.NoneDoesNotExist;
                 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using JalneTro.AddIn.Shared.Snippets.ViewModel;
-using JalneTro.DocumentEngine.Services.Content.Properties.Data;
 using JalneTro.UI.Components.Infrastructure;
 
 namespace JalneTro.AddIn.Shared.Snippets {

@@ -1,11 +1,11 @@
 namespace JalneTro.AddIn.Shared.Word {
-    using MSOfficeAddInBase.Framework.Core.Helper;
 
     using NetOffice.OfficeApi.Enums;
     using NetOffice.WordApi;
     using NetOffice.WordApi.Enums;
+    using Application = NetOffice.WordApi.Application;
+    using Style = NetOffice.WordApi.Style;
 
-    using JalneTro.AddIn.Shared.FormulaCalculation;
     using JalneTro.Core.WaitDialog;
     using JalneTro.DocumentEngine.Helpers;
     using JalneTro.Shared.Helper;

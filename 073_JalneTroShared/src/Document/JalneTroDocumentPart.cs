@@ -307,6 +307,18 @@ namespace JalneTro.Shared.Document
         public List<CustomContentSection>? Sections { get; set; }
 
         /// <summary>
+        /// The "Parameter" section with the document parameters; null when the content has none.
+        /// </summary>
+        public CustomContentSection? DocumentParameters
+        {
+            get
+            {
+                this.CreateSections();
+                return this.Sections!.FirstOrDefault(s => s.Name == "Parameter");
+            }
+        }
+
+        /// <summary>
         /// Indicates if the output should be without all meta data and all empty nodes!
         /// </summary>
         public bool IsFinalized

@@ -1,4 +1,4 @@
-// Stand-in for NetOffice ExcelApi.dll: Excel's Application and workbooks. The application holds the workbooks
+// Stand-in for NetOffice ExcelApi.dll: Excel's Application, workbooks and the active cell. The application holds the workbooks
 // opened through it and keeps what is set; no Excel runs, export does nothing.
 using System.IO;
 using NetOffice.OfficeApi;
@@ -35,6 +35,8 @@ namespace NetOffice.ExcelApi
         public Workbooks Workbooks { get; }
 
         public Workbook ActiveWorkbook { get; set; }
+
+        public Range ActiveCell { get; set; } = new Range();
 
         public FileDialog FileDialog(NetOffice.OfficeApi.Enums.MsoFileDialogType fileDialogType)
         {
@@ -128,6 +130,12 @@ namespace NetOffice.ExcelApi
         public Workbook(_Application application) : base(application)
         {
         }
+    }
+
+    /// <summary>A cell; keeps the formula set.</summary>
+    public class Range : COMObject
+    {
+        public object Formula { get; set; }
     }
 
     public class Windows : StandInCollection<Window>

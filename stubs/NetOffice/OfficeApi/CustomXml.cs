@@ -1,5 +1,6 @@
 // Stand-in for NetOffice OfficeApi.dll: custom XML parts of a document. A part keeps the XML it was given
 // (in an XmlDocument); its nodes are views of that XML. Prefixes ns0, ns1, ... map the part's namespaces as in Office.
+// Add and Delete raise the collection's events, as Office does.
 using System;
 using System.Linq;
 using System.Xml;
@@ -30,7 +31,14 @@ namespace NetOffice.OfficeApi
             }
 
             InnerList.Add(part);
+            PartAfterAddEvent?.Invoke(part);
             return part;
+        }
+
+        internal void Remove(CustomXMLPart part)
+        {
+            PartBeforeDeleteEvent?.Invoke(part);
+            InnerList.Remove(part);
         }
 
         public CustomXMLParts SelectByNamespace(string NamespaceURI)
@@ -76,7 +84,7 @@ namespace NetOffice.OfficeApi
 
         public void Delete()
         {
-            parts?.InnerList.Remove(this);
+            parts?.Remove(this);
         }
     }
 

@@ -41,6 +41,7 @@ namespace NetOffice.OfficeApi.Enums
 
     public enum MsoShapeType
     {
+        msoGroup = 6,
         msoPicture = 13
     }
 

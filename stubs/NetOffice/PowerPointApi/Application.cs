@@ -1,5 +1,6 @@
-// Stand-in for NetOffice PowerPointApi.dll: PowerPoint's Application, presentations and their windows. The application
-// holds the presentations opened through it and keeps what is set; no PowerPoint runs, saving does no conversion.
+// Stand-in for NetOffice PowerPointApi.dll: PowerPoint's Application, presentations, their windows and the shapes of
+// a slide. The application holds the presentations opened through it and keeps what is set; no PowerPoint runs,
+// saving does no conversion.
 using System.IO;
 using NetOffice.OfficeApi;
 using NetOffice.OfficeApi.Enums;
@@ -167,6 +168,55 @@ namespace NetOffice.PowerPointApi
         public PpViewType ViewType { get; set; } = PpViewType.ppViewSlide;
 
         public Pane ActivePane { get; } = new Pane();
+
+        public View View { get; } = new View();
+    }
+
+    /// <summary>The view of a window; its slide is the one shapes are added to.</summary>
+    public class View : COMObject
+    {
+        /// <summary>The <see cref="PowerPointApi.Slide"/> shown, typed object as in PowerPoint.</summary>
+        public object Slide { get; set; } = new Slide();
+    }
+
+    public class Slide : COMObject
+    {
+        public Shapes Shapes { get; } = new Shapes();
+    }
+
+    /// <summary>Holds the shapes added; pictures are not read.</summary>
+    public class Shapes : StandInCollection<Shape>
+    {
+        public Shape AddTextbox(MsoTextOrientation Orientation, float Left, float Top, float Width, float Height)
+        {
+            var shape = new Shape();
+            InnerList.Add(shape);
+            return shape;
+        }
+
+        public Shape AddPicture(string FileName, MsoTriState LinkToFile, MsoTriState SaveWithDocument, float Left, float Top, float Width = -1, float Height = -1)
+        {
+            var shape = new Shape();
+            InnerList.Add(shape);
+            return shape;
+        }
+    }
+
+    public class Shape : COMObject
+    {
+        public string Name { get; set; }
+
+        public TextFrame TextFrame { get; } = new TextFrame();
+    }
+
+    public class TextFrame : COMObject
+    {
+        public TextRange TextRange { get; } = new TextRange();
+    }
+
+    public class TextRange : COMObject
+    {
+        public string Text { get; set; }
     }
 
     public class Pane : COMObject

@@ -8,6 +8,22 @@ namespace NetOffice.WordApi
 {
     public delegate void Application_WindowSelectionChangeEventHandler(Selection Sel);
 
+    public delegate void Application_DocumentOpenEventHandler(Document Doc);
+
+    public delegate void Application_NewDocumentEventHandler(Document Doc);
+
+    public delegate void Application_DocumentChangeEventHandler();
+
+    public delegate void Application_DocumentBeforeSaveEventHandler(Document Doc, ref bool SaveAsUI, ref bool Cancel);
+
+    public delegate void Application_DocumentBeforeCloseEventHandler(Document Doc, ref bool Cancel);
+
+    public delegate void Application_DocumentBeforePrintEventHandler(Document Doc, ref bool Cancel);
+
+    public delegate void Application_MailMergeBeforeMergeEventHandler(Document Doc, int StartRecord, int EndRecord, ref bool Cancel);
+
+    public delegate void Application_MailMergeAfterMergeEventHandler(Document Doc, Document DocResult);
+
     public class _Application : COMObject
     {
         public _Application()
@@ -100,6 +116,27 @@ namespace NetOffice.WordApi
         }
 
         public event Application_WindowSelectionChangeEventHandler WindowSelectionChangeEvent;
+
+        /// <summary>Raised by Documents.Open.</summary>
+        public event Application_DocumentOpenEventHandler DocumentOpenEvent;
+
+        /// <summary>Raised by Documents.Add.</summary>
+        public event Application_NewDocumentEventHandler NewDocumentEvent;
+
+        /// <summary>Raised when a document is opened, made or closed.</summary>
+        public event Application_DocumentChangeEventHandler DocumentChangeEvent;
+
+        /// <summary>Raised by Save; a handler that cancels keeps the document unsaved.</summary>
+        public event Application_DocumentBeforeSaveEventHandler DocumentBeforeSaveEvent;
+
+        /// <summary>Raised by Close; a handler that cancels keeps the document open.</summary>
+        public event Application_DocumentBeforeCloseEventHandler DocumentBeforeCloseEvent;
+
+        public event Application_DocumentBeforePrintEventHandler DocumentBeforePrintEvent;
+
+        public event Application_MailMergeBeforeMergeEventHandler MailMergeBeforeMergeEvent;
+
+        public event Application_MailMergeAfterMergeEventHandler MailMergeAfterMergeEvent;
     }
 
     /// <summary>The e-mail side of a document (Outlook's Word editor).</summary>
@@ -140,6 +177,8 @@ namespace NetOffice.WordApi
     public class Options : COMObject
     {
         public bool UpdateLinksAtOpen { get; set; }
+
+        public int SaveInterval { get; set; } = 10;
 
         public bool UpdateLinksAtPrint { get; set; }
 
@@ -203,6 +242,8 @@ namespace NetOffice.WordApi
 
         public View View { get; } = new View();
 
+        public Pane ActivePane { get; } = new Pane();
+
         public int UsableWidth { get; set; }
 
         public int UsableHeight { get; set; }
@@ -218,6 +259,20 @@ namespace NetOffice.WordApi
         public void ScrollIntoView(object Obj, object Start = null)
         {
         }
+    }
+
+    /// <summary>Pages need Word's layout: a pane shows none.</summary>
+    public class Pane : COMObject
+    {
+        public Pages Pages { get; } = new Pages();
+    }
+
+    public class Pages : StandInCollection<Page>
+    {
+    }
+
+    public class Page : COMObject
+    {
     }
 
     public class View : COMObject

@@ -340,6 +340,8 @@ namespace NetOffice.WordApi
 
         public WdRevisionType Type { get; set; }
 
+        public System.DateTime Date { get; set; }
+
         /// <summary>The revision is gone afterwards (its text change is Word's to undo).</summary>
         public void Reject()
         {
@@ -472,12 +474,16 @@ namespace NetOffice.WordApi
     /// <summary>Word's undo stack: nothing is recorded here.</summary>
     public class UndoRecord : COMObject
     {
+        public bool IsRecordingCustomRecord { get; private set; }
+
         public void StartCustomRecord(string Name = null)
         {
+            IsRecordingCustomRecord = true;
         }
 
         public void EndCustomRecord()
         {
+            IsRecordingCustomRecord = false;
         }
     }
 

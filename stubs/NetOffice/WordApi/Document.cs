@@ -57,6 +57,19 @@ namespace NetOffice.WordApi
             var document = new Document(application) { FullName = path, Saved = true };
             InnerList.Add(document);
             application.ActiveDocument = document;
+            application.RaiseEvent("DocumentOpenEvent", document);
+            application.RaiseEvent("DocumentChangeEvent");
+            return document;
+        }
+
+        /// <summary>A new empty document, named as Word numbers them.</summary>
+        public Document Add(object Template = null, object NewTemplate = null, object DocumentType = null, object Visible = null)
+        {
+            var document = new Document(application) { FullName = "Document" + (Count + 1), Saved = true };
+            InnerList.Add(document);
+            application.ActiveDocument = document;
+            application.RaiseEvent("NewDocumentEvent", document);
+            application.RaiseEvent("DocumentChangeEvent");
             return document;
         }
     }
@@ -156,7 +169,11 @@ namespace NetOffice.WordApi
 
         public void Save()
         {
-            Saved = true;
+            var args = Application.RaiseEvent("DocumentBeforeSaveEvent", this, false, false);
+            if (!(bool)args[2])
+            {
+                Saved = true;
+            }
         }
 
         /// <summary>Takes the new name; the file it was opened from is copied there (no conversion).</summary>
@@ -177,11 +194,18 @@ namespace NetOffice.WordApi
         /// <summary>Leaves the application.</summary>
         public void Close(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null)
         {
+            if ((bool)Application.RaiseEvent("DocumentBeforeCloseEvent", this, false)[1])
+            {
+                return;
+            }
+
             Application.Documents.InnerList.Remove((Document)this);
             if (Application.ActiveDocument == this)
             {
                 Application.ActiveDocument = null;
             }
+
+            Application.RaiseEvent("DocumentChangeEvent");
         }
 
         public void Protect(WdProtectionType Type, object NoReset = null, object Password = null, object UseIRM = null, object EnforceStyleLock = null)
@@ -230,6 +254,11 @@ namespace NetOffice.WordApi
         }
 
         public void Repaginate()
+        {
+        }
+
+        /// <summary>No undo history is kept without Word.</summary>
+        public void UndoClear()
         {
         }
 

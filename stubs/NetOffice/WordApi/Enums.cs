@@ -31,7 +31,7 @@ namespace NetOffice.WordApi.Enums
 
     public enum WdContentControlDateStorageFormat { wdContentControlDateStorageDate = 1 }
 
-    public enum WdContentControlType { wdContentControlText = 1, wdContentControlPicture = 2 }
+    public enum WdContentControlType { wdContentControlRichText = 0, wdContentControlText = 1, wdContentControlPicture = 2, wdContentControlComboBox = 3, wdContentControlDropdownList = 4, wdContentControlDate = 6 }
 
     public enum WdContinue { wdContinueDisabled = 0 }
 

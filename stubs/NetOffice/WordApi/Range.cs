@@ -35,6 +35,8 @@ namespace NetOffice.WordApi
 
         public ListFormat ListFormat { get; } = new ListFormat();
 
+        public ParagraphFormat ParagraphFormat { get; } = new ParagraphFormat();
+
         public Font Font { get; } = new Font();
 
         public TextRetrievalMode TextRetrievalMode { get; } = new TextRetrievalMode();
@@ -214,9 +216,26 @@ namespace NetOffice.WordApi
             }
         }
 
-        public Font Font { get; } = new Font();
+        public Font Font { get; private set; } = new Font();
 
         public Find Find { get; } = new Find();
+
+        public WdLanguageID LanguageID { get; set; }
+
+        /// <summary>A <see cref="WordApi.Style"/> or a style name, as set.</summary>
+        public object Style { get; set; }
+
+        /// <summary>Breaks need Word's text engine: nothing is inserted.</summary>
+        public void InsertBreak(object Type = null)
+        {
+        }
+
+        /// <summary>Resets the character formatting it keeps: font and language.</summary>
+        public void ClearFormatting()
+        {
+            Font = new Font();
+            LanguageID = default;
+        }
 
         public void SetRange(int Start, int End)
         {
@@ -449,6 +468,8 @@ namespace NetOffice.WordApi
 
     public class Font : COMObject
     {
+        public string Name { get; set; }
+
         public float Size { get; set; }
 
         public int Bold { get; set; }

@@ -34,6 +34,10 @@ namespace NetOffice.WordApi
         }
     }
 
+    public class GroupShapes : StandInCollection<Shape>
+    {
+    }
+
     public class ShapeRange : StandInCollection<Shape>
     {
     }
@@ -58,6 +62,8 @@ namespace NetOffice.WordApi
         public MsoShapeType Type { get; set; }
 
         public string Name { get; set; }
+
+        public GroupShapes GroupItems { get; } = new GroupShapes();
 
         public string AlternativeText { get; set; }
 

@@ -1,7 +1,6 @@
 using JalneTro.AddIn.Shared.Helper;
 using JalneTro.AddIn.Shared.Snippets.Model;
 using JalneTro.Shared;
-using JalneTro.Shared.BusinessRules;
 using JalneTro.Shared.Enum;
 using JalneTro.UI.Components.Infrastructure;
 using System;

@@ -18,9 +18,9 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
         /// does not convert the resource bitmaps again for every row.
         /// </summary>
         private static readonly Lazy<BitmapImage> s_jalneTroUserGroupImage =
-            new Lazy<BitmapImage>(() => Resources.JalneTroGroupSmall.ToBitmapImage());
+            new Lazy<BitmapImage>(() => new BitmapImage(new Uri(StaticResources.AccountTypeIconJalneTroUserGroupSmall, UriKind.Relative)));
         private static readonly Lazy<BitmapImage> s_userImage =
-            new Lazy<BitmapImage>(() => Resources.UserSmall.ToBitmapImage());
+            new Lazy<BitmapImage>(() => new BitmapImage(new Uri(StaticResources.AccountTypeIconUserSmall, UriKind.Relative)));
 
         private string _sID;
         private bool _hasModifyPermission;

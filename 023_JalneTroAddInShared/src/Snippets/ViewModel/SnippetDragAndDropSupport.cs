@@ -260,8 +260,8 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
                                                                Resource.SnippetMoveBetweenUsageGroupsCaption,
                                                                string.Format(Resource.SnippetMoveBetweenUsageGroupsPrompt,
                                                                              GetUsageString(itemToMove.Parent.Usage), GetUsageString(targetGroup.Usage)))
-                                .WithButton(Resource.ButtonOK, returnValue: true)
-                                .WithButton(Resource.ButtonCancel, returnValue: false, isDefault: true, isCancelButton: true)
+                                .WithButton(Resource.ButtonOK, resultObject: true)
+                                .WithButton(Resource.ButtonCancel, resultObject: false, isDefault: true, isCancel: true)
                                 .Show(b =>
                                 {
                                     if (b)

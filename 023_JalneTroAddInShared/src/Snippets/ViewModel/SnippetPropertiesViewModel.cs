@@ -107,7 +107,7 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
         {
             using (DirectoryObjectPickerDialog dlg = WindowsPeoplePickerBuilder.MultiUserAndGroupPicker())
             {
-                if (dlg.ShowDialog(new JalneTro.UI.Components.Infrastructure.WpfWin32Window(window)) == System.Windows.Forms.DialogResult.OK)
+                if (dlg.ShowDialog(new JalneTro.Core.Helper.WindowWrapper(new System.Windows.Interop.WindowInteropHelper(window).Handle)) == System.Windows.Forms.DialogResult.OK)
                 {
                     foreach (DirectoryObject directoryObject in dlg.SelectedObjects)
                     {

@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.Commands;
-using JalneTro.AddIn.Shared.Security;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Shared.Enum;
 using System;
