@@ -22,6 +22,7 @@ namespace JalneTro.Core.Repository
     /// State, events and the user, profile and organization unit data of the repository.
     /// </summary>
     [Export(typeof(IRepositoryProxy))]
+    [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
     public partial class RepositoryProxy
     {
