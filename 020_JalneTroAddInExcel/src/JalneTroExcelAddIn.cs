@@ -14,6 +14,7 @@ using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
 using Application = NetOffice.ExcelApi.Application;
 using CustomXMLPart = NetOffice.OfficeApi.CustomXMLPart;
+using Resource = JalneTro.AddIn.Excel.RibbonFactory.Resource;
 
 namespace JalneTro.AddIn.Excel
 {

@@ -22,6 +22,7 @@ using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
 using Workbook = NetOffice.ExcelApi.Workbook;
 using CustomXMLPart = NetOffice.OfficeApi.CustomXMLPart;
+using Resource = JalneTro.AddIn.Excel.RibbonFactory.Resource;
 
 namespace JalneTro.AddIn.Excel
 {

@@ -13,6 +13,7 @@ using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
 
 using NetOffice.OfficeApi;
+using Resource = JalneTro.AddIn.PowerPoint.RibbonFactory.Resource;
 
 namespace JalneTro.AddIn.PowerPoint
 {

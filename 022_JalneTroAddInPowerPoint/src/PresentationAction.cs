@@ -20,6 +20,7 @@ using JalneTro.Core.Interfaces;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Helper;
+using Resource = JalneTro.AddIn.PowerPoint.RibbonFactory.Resource;
 
 namespace JalneTro.AddIn.PowerPoint
 {

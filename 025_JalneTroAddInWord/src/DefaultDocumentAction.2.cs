@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using NetOffice.OfficeApi;
 using NetOffice.OfficeApi.Enums;
-using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Shared.Binding;
 using JalneTro.AddIn.Shared.ExtendedBinding.View;
 using JalneTro.AddIn.Shared.ExtendedBinding.ViewModel;
@@ -19,7 +18,7 @@ using JalneTro.Core.Helper;
 using JalneTro.Core.IPC;
 using JalneTro.Core.Settings;
 using JalneTro.Shared.Document;
-using OfficeVersion = JalneTro.AddIn.Shared.AddInBase.OfficeVersion;
+using static JalneTro.AddIn.Shared.AddInBase;
 
 namespace JalneTro.AddIn.Word
 {

@@ -16,7 +16,6 @@ namespace JalneTro.AddIn.Word
     using JalneTro.Core.Extensions;
     using JalneTro.Core.Helper;
     using JalneTro.Core.Interfaces;
-    using JalneTro.Core.Interfaces.ProfileListChangeArgs;
     using JalneTro.Core.IPC;
     using JalneTro.Core.Settings;
     using JalneTro.DocumentEngine.Documents;
@@ -31,8 +30,6 @@ namespace JalneTro.AddIn.Word
     using System.Linq;
     using System.Threading;
     using System.Windows;
-    using TemplateId = JalneTro.DocumentEngine.Web.Models.MetaTemplateFile.TemplateId;
-    using View = JalneTro.AddIn.Shared.Word.View;
     
     public partial class DefaultDocumentAction : DocumentWrapper, IRibbonViewModel, IRegisterRibbonViewModel
     {

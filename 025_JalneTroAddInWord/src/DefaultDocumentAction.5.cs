@@ -85,7 +85,7 @@ namespace JalneTro.AddIn.Word
 		private object NumberingStyleItemImage(RibbonFactoryActionArgs arg) {
 			// With no configuration the numeric image is the default.
 			if (formatCtrl.Config == null) {
-				return ImageConverter.Convert(Resource.NumberingStyleNumericImage);
+				return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingStyleNumericImage);
 			}
 			var styles = formatCtrl.Config.GetNumberingStyles();
 			var index = (int)arg.Parameter.Index;
@@ -98,15 +98,15 @@ namespace JalneTro.AddIn.Word
 
 			switch (style) {
 				case "Numeric":
-					return ImageConverter.Convert(Resource.NumberingStyleNumericImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingStyleNumericImage);
 				case "Alphabetic":
-					return ImageConverter.Convert(Resource.NumberingStyleAlphabeticImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingStyleAlphabeticImage);
 				case "Bullet":
-					return ImageConverter.Convert(Resource.NumberingStyleBulletImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingStyleBulletImage);
 				case "Line":
-					return ImageConverter.Convert(Resource.NumberingStyleLineImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingStyleLineImage);
 				default:
-					return ImageConverter.Convert(Resource.NumberingStyleNumericImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingStyleNumericImage);
 			}
 		}
 
@@ -169,7 +169,7 @@ namespace JalneTro.AddIn.Word
 
 		private object NumberingBehaviorItemImage(RibbonFactoryActionArgs arg) {
 			if (formatCtrl.Config == null) {
-				return ImageConverter.Convert(Resource.NumberingBehaviorIncrementImage);
+				return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorIncrementImage);
 			}
 			var list = formatCtrl.Config.GetNumberingBehaviors().ToList();
 
@@ -177,17 +177,17 @@ namespace JalneTro.AddIn.Word
 			// NumberingBehaviorItemCount reports for the same configuration.
 			switch (list[(int)arg.Parameter.Index]) {
 				case NumberingBehaviors.Increment:
-					return ImageConverter.Convert(Resource.NumberingBehaviorIncrementImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorIncrementImage);
 				case NumberingBehaviors.Decrement:
-					return ImageConverter.Convert(Resource.NumberingBehaviorDecrementImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorDecrementImage);
 				case NumberingBehaviors.RestartMain:
-					return ImageConverter.Convert(Resource.NumberingBehaviorRestartMainImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorRestartMainImage);
 				case NumberingBehaviors.RestartSub:
-					return ImageConverter.Convert(Resource.NumberingBehaviorRestartSubImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorRestartSubImage);
 				case NumberingBehaviors.ResetChapter:
-					return ImageConverter.Convert(Resource.NumberingBehaviorResetChapterImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorResetChapterImage);
 				case NumberingBehaviors.ResetList:
-					return ImageConverter.Convert(Resource.NumberingBehaviorResetListImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorResetListImage);
 				default:
 					return null;
 			}
@@ -195,24 +195,24 @@ namespace JalneTro.AddIn.Word
 
 		private object NumberingBehaviorItemLabel(RibbonFactoryActionArgs arg) {
 			if (formatCtrl.Config == null) {
-				return ImageConverter.Convert(Resource.NumberingBehaviorIncrementImage);
+				return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorIncrementImage);
 			}
 
 			var list = formatCtrl.Config.GetNumberingBehaviors().ToList();
 
 			switch (list[(int)arg.Parameter.Index]) {
 				case NumberingBehaviors.Increment:
-					return Resource.NumberingBehaviorsIncrement;
+					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorsIncrement;
 				case NumberingBehaviors.Decrement:
-					return Resource.NumberingBehaviorDecrement;
+					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorDecrement;
 				case NumberingBehaviors.RestartMain:
-					return Resource.NumberingBehaviorRestartMain;
+					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorRestartMain;
 				case NumberingBehaviors.RestartSub:
-					return Resource.NumberingBehaviorRestartSub;
+					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorRestartSub;
 				case NumberingBehaviors.ResetChapter:
-					return Resource.NumberingBehaviorResetChapter;
+					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorResetChapter;
 				case NumberingBehaviors.ResetList:
-					return Resource.NumberingBehaviorResetList;
+					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorResetList;
 				default:
 					return string.Empty;
 			}

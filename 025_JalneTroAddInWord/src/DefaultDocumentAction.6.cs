@@ -16,16 +16,11 @@ using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Shared.Binding;
 using JalneTro.AddIn.Shared.Helper;
 using JalneTro.AddIn.Shared.RibbonFactory;
-using JalneTro.AddIn.Shared.Utils;
 using JalneTro.AddIn.Shared.Word;
-using JalneTro.AddIn.Word.Helper;
 using JalneTro.Core;
-using JalneTro.Core.Enums;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Interfaces;
-using JalneTro.Core.Interfaces.ProfileListChangeArgs;
 using JalneTro.Core.IPC;
-using JalneTro.Core.ProfileService;
 using JalneTro.Core.Settings;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Helper;
@@ -33,11 +28,6 @@ using JalneTro.Shared;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.DocumentSync;
-using JalneTro.Shared.Tracking;
-using JalneTro.Shared.Tracking.Sync;
-using JalneTro.Shared.Utility;
-using JalneTro.UI.Components.Word;
 
 namespace JalneTro.AddIn.Word
 {
@@ -133,17 +123,17 @@ namespace JalneTro.AddIn.Word
 			switch (type)
 			{
 				case WdStyleType.wdStyleTypeParagraph:
-					return ImageConverter.Convert(Resource.StyleTypeParagraphImage);	
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.StyleTypeParagraphImage);	
 				case WdStyleType.wdStyleTypeCharacter:
-					return ImageConverter.Convert(Resource.StyleTypeCharacterImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.StyleTypeCharacterImage);
 				case WdStyleType.wdStyleTypeTable:
-					return ImageConverter.Convert(Resource.StyleTypeTableImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.StyleTypeTableImage);
 				case WdStyleType.wdStyleTypeList:
-					return ImageConverter.Convert(Resource.StyleTypeListImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.StyleTypeListImage);
 				case WdStyleType.wdStyleTypeParagraphOnly:
-					return ImageConverter.Convert(Resource.StyleTypeListImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.StyleTypeListImage);
 				case WdStyleType.wdStyleTypeLinked:
-					return ImageConverter.Convert(Resource.StyleTypeListImage);
+					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.StyleTypeListImage);
 				// Unknown style types show no image.
 				default:
 					return null;
@@ -306,11 +296,11 @@ namespace JalneTro.AddIn.Word
 			switch (colorMode)
 			{
 				case DocumentColorMode.GrayScale:
-					return Resource.ColorModeGrayScale;
+					return JalneTro.AddIn.Shared.Resource.ColorModeGrayScale;
 				case DocumentColorMode.BlackWhite:
-					return Resource.ColorModeBlackWhite;
+					return JalneTro.AddIn.Shared.Resource.ColorModeBlackWhite;
 				default:
-					return Resource.ColorModeColor;
+					return JalneTro.AddIn.Shared.Resource.ColorModeColor;
 			}
 		}
 

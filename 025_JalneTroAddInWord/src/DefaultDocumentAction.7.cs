@@ -2,35 +2,21 @@ namespace JalneTro.AddIn.Word
 {
     using JalneTro.AddIn.Shared;
     using JalneTro.AddIn.Shared.Binding;
-    using JalneTro.AddIn.Shared.FormFactory;
     using JalneTro.AddIn.Shared.Helper;
-    using JalneTro.AddIn.Shared.MessageBox;
     using JalneTro.AddIn.Shared.RibbonFactory;
     using JalneTro.AddIn.Shared.Word;
-    using JalneTro.Core.Base;
-    using JalneTro.Core.Documents;
     using JalneTro.Core.Interfaces;
     using JalneTro.Core.IPC;
     using JalneTro.Core.Print;
     using JalneTro.Core.WaitDialog;
-    using JalneTro.Core.Web;
-    using JalneTro.Core.Web.New;
     using JalneTro.DocumentEngine.Documents;
     using JalneTro.Shared;
-    using JalneTro.Shared.Configuration;
     using JalneTro.Shared.Contact;
     using JalneTro.Shared.Document;
-    using JalneTro.Shared.DocumentEnvironment;
     using JalneTro.Shared.DocumentFunction;
-    using JalneTro.Shared.ExtendedBinding.Control;
-    using JalneTro.Shared.FileType;
     using JalneTro.Shared.Helper;
-    using JalneTro.Shared.Mail;
-    using JalneTro.Shared.Profiles;
     using ImageConverter = JalneTro.AddIn.Shared.ImageConverter;
-    using MessageBox = JalneTro.AddIn.Shared.MessageBox.MessageBox;
     using MessageFilter = JalneTro.AddIn.Shared.MessageFilter;
-    using Resource = JalneTro.AddIn.Shared.Resource;
     using WordApi = NetOffice.WordApi;
     using System;
     using System.Collections.Generic;
@@ -340,7 +326,7 @@ namespace JalneTro.AddIn.Word
 
                 new MessageFilter().RegisterFilter();
 
-                WaitDialogController.Start(Resource.WaitDialogMessageRefreshDocument, GetActiveOfficeWindow(), false);
+                WaitDialogController.Start(JalneTro.AddIn.Shared.Resource.WaitDialogMessageRefreshDocument, GetActiveOfficeWindow(), false);
 
                 foreach (var part in cxmPart)
                 {
@@ -578,7 +564,7 @@ namespace JalneTro.AddIn.Word
 
                 // Assign the updated custom properties to the document.
                 var jalneTroDocument = ((OfficeBase)Document).GetJalneTroCustomXmlPart<JalneTroDocumentPart>() ?? new JalneTroDocumentPart();
-                Document.SetCustomProperties(Document.BuildCustomProperties(jalneTroDocument));
+                Document.UpdateCustomProperties(Document.BuildCustomProperties(jalneTroDocument));
 
                 if (isInvokedByDeFinalizeAction == false)
                 {
@@ -591,12 +577,11 @@ namespace JalneTro.AddIn.Word
                         {
                             ThisApplication.CleanupUndoStack();
 
-                            if (IsProtected)
+                            if (IsProtected())
                             {
                                 //The document is signed, remove temporary protection
                                 Document.RemoveDocumentProtection();
                                 ClearUndoRedo();
-                                IsProtected = false;
                             }
 
                             // (re-)apply document settings
@@ -610,7 +595,7 @@ namespace JalneTro.AddIn.Word
                     Document.SetDocumentSettings(false);
                 }
 
-                if (trackingRevisions && (IsProtected == false || ((WordApi._Document)Document.WordDocument).ProtectionType == WordApi.Enums.WdProtectionType.wdTrackedOnly))
+                if (trackingRevisions && (IsProtected() == false || ((WordApi._Document)Document.WordDocument).ProtectionType == WordApi.Enums.WdProtectionType.wdTrackedOnly))
                 {
                     ((WordApi._Document)Document.WordDocument).TrackRevisions = true;
                 }

@@ -15,49 +15,29 @@ using System.Windows;
 using System.Windows.Threading;
 using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Shared.Binding;
-using JalneTro.AddIn.Shared.Binding.Contentcontrols;
 using JalneTro.AddIn.Shared.Extensions;
 using JalneTro.AddIn.Shared.Helper;
-using JalneTro.AddIn.Shared.Protection.View;
-using JalneTro.AddIn.Shared.Protection.ViewModel;
 using JalneTro.AddIn.Shared.RibbonFactory;
 using JalneTro.AddIn.Shared.Settings;
 using JalneTro.AddIn.Shared.Snippets;
 using JalneTro.AddIn.Shared.Snippets.ViewModel;
-using JalneTro.AddIn.Shared.Snippets.View;
 using JalneTro.AddIn.Shared.SubDocuments.View;
 using JalneTro.AddIn.Shared.Word;
 using JalneTro.AddIn.Word;
-using JalneTro.AddIn.Word.Protection;
 using JalneTro.AddIn.Word.Protection.View;
 using JalneTro.AddIn.Word.Protection.ViewModel;
-using JalneTro.AddIn.Word.Snippets.ViewModel;
-using JalneTro.AddIn.Word.Snippets.ViewModel.SnippetActionController;
 using JalneTro.Core;
-using JalneTro.Core.Enumeration;
-using JalneTro.Core.FunctionControl;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Interfaces;
-using JalneTro.Core.Interfaces.ProfileListChangeArgs;
-using JalneTro.Core.Interfaces.Ribbon;
-using JalneTro.Core.Resource.Digest;
 using JalneTro.Core.Settings;
-using JalneTro.Core.Taskpane.Helper;
 using JalneTro.Core.WaitDialog;
 using JalneTro.DocumentEngine;
 using JalneTro.Shared;
 using JalneTro.Shared.Contact;
-using JalneTro.Shared.Contact.Xml;
-using JalneTro.Shared.Contact.XmlGroup;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.Document.Groups;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.Extensions;
 using JalneTro.Shared.Helper;
-using JalneTro.Shared.OfficeEnum;
-using JalneTro.UI.Components.Interfaces;
 using DocumentProperty = NetOffice.OfficeApi.DocumentProperty;
-using DocumentRendering = JalneTro.DocumentEngine.DocumentRendering;
 using WdExportFormat = NetOffice.WordApi.Enums.WdExportFormat;
 using WdProtectionType = NetOffice.WordApi.Enums.WdProtectionType;
 using WdRevisionsView = NetOffice.WordApi.Enums.WdRevisionsView;
@@ -65,8 +45,6 @@ using WdRevisionsMarkup = NetOffice.WordApi.Enums.WdRevisionsMarkup;
 using WdRevisionType = NetOffice.WordApi.Enums.WdRevisionType;
 using WordApi = NetOffice.WordApi;
 using JalneTro.Extensions.AddressProvider;
-using JalneTro.Core.Taskpane.Interface;
-using JalneTro.Core.Hyperlink;
 
 namespace JalneTro.AddIn.Word
 {
@@ -145,7 +123,7 @@ namespace JalneTro.AddIn.Word
                 if (cancel)
                 {
                     // Inform the wait dialog that the document generation process was canceled and let it finish
-                    WaitDialogController.Stop(success: true, informAction: true);
+                    WaitDialogController.Stop(true, true);
                     return;
                 }
 
@@ -183,7 +161,7 @@ namespace JalneTro.AddIn.Word
 
                         shapeStateHolder?.Init();
 
-                        WaitDialogController.Stop(success: true, informAction: true);
+                        WaitDialogController.Stop(true, true);
                         SaveWordFile();
                         ScreenUpdating = true;
 #if TRACE

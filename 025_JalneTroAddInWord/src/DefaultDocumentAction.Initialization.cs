@@ -4,12 +4,16 @@ using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Shared.Extensions;
 using JalneTro.AddIn.Shared.Helper;
 using JalneTro.AddIn.Shared.RibbonFactory;
+using JalneTro.AddIn.Shared.Snippets;
 using JalneTro.AddIn.Shared.Word;
 using JalneTro.AddIn.Word.DocumentActions;
+using JalneTro.Core.Helper;
+using JalneTro.Core.Interfaces;
 using JalneTro.Core.IPC;
 using JalneTro.Core.Settings;
 using JalneTro.Core.Utilities;
 using JalneTro.DocumentEngine.Documents;
+using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using System;
 using System.Drawing;
@@ -38,11 +42,24 @@ namespace JalneTro.AddIn.Word
             if (!_snippets.ExpandSelectionToSnippet())
             {
                 // Failure is reported only on the status bar; no exception is thrown.
-                Document.WordDocument.Application.StatusBar = Resource.ExpandSelectionToSnippetFailed;
+                Document.WordDocument.Application.StatusBar = JalneTro.AddIn.Shared.Resource.ExpandSelectionToSnippetFailed;
             }
         }
 
         #region C: Initialization
+
+        public DefaultDocumentAction(NetOffice.WordApi.Document doc, NetOffice.WordApi.Window view)
+            : base(doc, JalneTroWordAddIn.Singleton.UiDispatcher)
+        {
+            this.view = view;
+            _snippetAppConnector = new SnippetAppConnector(this);
+            shapeStateHolder = new ShapeStateHolder(doc, SenderType.Word, GetLcid);
+            formatCtrl = new FormattingController(Document.GetJalneTroCustomXmlPart<JalneTroFormattingPart>());
+
+            // Registering the panes also hands the ribbon callbacks of this document to the add-in.
+            JalneTroWordAddIn.Singleton.RegisterCustomTaskPanes(this, view);
+        }
+
         #region M: -
 
         #region ThemeColorMenu
@@ -226,21 +243,21 @@ namespace JalneTro.AddIn.Word
             //Autoformat
             if (formatCtrl.HotkeysEnabled)
             {
-                if (formatCtrl.StandardIsConfigured()) HotkeyBindings.Add(Key.N, ModifierKeys.Control | ModifierKeys.Shift, StandardAction);    // Strg + Shift + N
-                if (formatCtrl.BoldIsConfigured()) HotkeyBindings.Add(Key.F, ModifierKeys.Control | ModifierKeys.Shift, BoldTextAction);     // Strg + Shift + F
-                if (formatCtrl.ItalicIsConfigured()) HotkeyBindings.Add(Key.K, ModifierKeys.Control | ModifierKeys.Shift, ItalicTextAction);     // Strg + Shift + K
+                if (formatCtrl.StandardIsConfigured()) HotkeyBindings.Add(Key.N, ModifierKeys.Control | ModifierKeys.Shift, () => StandardAction());    // Strg + Shift + N
+                if (formatCtrl.BoldIsConfigured()) HotkeyBindings.Add(Key.F, ModifierKeys.Control | ModifierKeys.Shift, () => BoldTextAction());     // Strg + Shift + F
+                if (formatCtrl.ItalicIsConfigured()) HotkeyBindings.Add(Key.K, ModifierKeys.Control | ModifierKeys.Shift, () => ItalicTextAction());     // Strg + Shift + K
                 if (formatCtrl.UnderlineIsConfigured())
                 {
-                    HotkeyBindings.Add(Key.U, ModifierKeys.Control | ModifierKeys.Shift, UnderlineTextAction);      // Strg + Shift + U
-                    HotkeyBindings.Add(Key.W, ModifierKeys.Control | ModifierKeys.Shift, UnderlineTextAction);      // Strg + Shift + W
+                    HotkeyBindings.Add(Key.U, ModifierKeys.Control | ModifierKeys.Shift, () => UnderlineTextAction());      // Strg + Shift + U
+                    HotkeyBindings.Add(Key.W, ModifierKeys.Control | ModifierKeys.Shift, () => UnderlineTextAction());      // Strg + Shift + W
                 }
-                if (formatCtrl.IsHeadingConfigured(1)) HotkeyBindings.Add(Key.D1, ModifierKeys.Alt, Headline1Action);                     // Alt + 1
-                if (formatCtrl.IsHeadingConfigured(2)) HotkeyBindings.Add(Key.D2, ModifierKeys.Alt, Headline2Action);                     // Alt + 2
-                if (formatCtrl.IsHeadingConfigured(3)) HotkeyBindings.Add(Key.D3, ModifierKeys.Alt, Headline3Action);                     // Alt + 3
-                if (formatCtrl.IsHeadingConfigured(4)) HotkeyBindings.Add(Key.D4, ModifierKeys.Alt, Headline4Action);                     // Alt + 4
-                if (formatCtrl.IsIndentConfigured()) HotkeyBindings.Add(Key.M, ModifierKeys.Control, IndentAction);                     // Strg + M
+                if (formatCtrl.IsHeadingConfigured(1)) HotkeyBindings.Add(Key.D1, ModifierKeys.Alt, () => Headline1Action());                     // Alt + 1
+                if (formatCtrl.IsHeadingConfigured(2)) HotkeyBindings.Add(Key.D2, ModifierKeys.Alt, () => Headline2Action());                     // Alt + 2
+                if (formatCtrl.IsHeadingConfigured(3)) HotkeyBindings.Add(Key.D3, ModifierKeys.Alt, () => Headline3Action());                     // Alt + 3
+                if (formatCtrl.IsHeadingConfigured(4)) HotkeyBindings.Add(Key.D4, ModifierKeys.Alt, () => Headline4Action());                     // Alt + 4
+                if (formatCtrl.IsIndentConfigured()) HotkeyBindings.Add(Key.M, ModifierKeys.Control, () => IndentAction());                     // Strg + M
                 // Ctrl+M indents and Ctrl+Shift+M outdents; the two bindings differ only by Shift.
-                if (formatCtrl.IsOutdentConfigured()) HotkeyBindings.Add(Key.M, ModifierKeys.Control | ModifierKeys.Shift, OutdentAction);     // Strg + Shift + M
+                if (formatCtrl.IsOutdentConfigured()) HotkeyBindings.Add(Key.M, ModifierKeys.Control | ModifierKeys.Shift, () => OutdentAction());     // Strg + Shift + M
             }
 
             //Snippet-Trigger

@@ -8,45 +8,36 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
-using JalneTro.AddIn.Shared.AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using JalneTro.AddIn.Shared.Binding;
 using JalneTro.AddIn.Shared.ExtendedBinding.View;
 using JalneTro.AddIn.Shared.Extensions;
 using JalneTro.AddIn.Shared.Helper;
-using JalneTro.AddIn.Shared.InputFields.ViewModel;
 using JalneTro.AddIn.Shared.RibbonFactory;
-using JalneTro.AddIn.Shared.SettingManager;
 using JalneTro.AddIn.Shared.SubDocuments.View;
 using JalneTro.AddIn.Shared.SubDocuments.ViewModel;
 using JalneTro.AddIn.Shared.Word;
-using JalneTro.AddIn.Shared.Configuration;
 using JalneTro.AddIn.Word.DocumentActions;
-using JalneTro.AddIn.Word.Helper;
 using JalneTro.Core.Helper;
 using JalneTro.Shared.Document;
-using JalneTro.Shared.Ribbon;
 
 using JalneTro.Core.IPC;
 using JalneTro.Core.WaitDialog;
-using JalneTro.Core.Interfaces.ProfileListChangeArgs;
-using JalneTro.ResourceSupport;
 using NetOffice.OfficeApi;
 using NetOffice.OfficeApi.Enums;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
-using JalneTro.AddIn.Shared.InputFields.Model;
-using JalneTro.AddIn.Shared.SubDocuments.Model;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.AddIn.Shared.Snippets;
 using JalneTro.AddIn.Shared.Snippets.ViewModel;
 using JalneTro.Core.Interfaces;
 using JalneTro.Shared.DocumentFunction;
-using JalneTro.Shared.FileIo;
 using JalneTro.Shared.Helper;
+using static JalneTro.Core.Interfaces.ProfileListChangeArgs;
+using Document = NetOffice.WordApi.Document;
 using Window = NetOffice.WordApi.Window;
 using static JalneTro.AddIn.Shared.Resource;
 using DataBindingPane = JalneTro.AddIn.Shared.Binding.DataBindingPane;
-using JalneTro.Shared.Helper.Style.Theme;
 
 namespace JalneTro.AddIn.Word
 {
@@ -98,7 +89,7 @@ namespace JalneTro.AddIn.Word
         private bool documentClosing;
         private bool updateInputFieldsPaneSettings;
 
-        private readonly AddInThemeHelper _addinColorHelper = new AddInThemeHelper(JalneTroWordAddIn.Singleton.CustomTaskPanes, "Body1");
+        private readonly AddInThemeHelper _addinColorHelper = new AddInThemeHelper();
         private int selectedNumberingStyleIndex;
         private int selectedNumberingBehaviorIndex;
         private int selectedProfileIndex;

@@ -6,17 +6,10 @@ using NetOffice.WordApi;
 using NetOffice.WordApi.Events;
 using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Shared.Binding;
-using JalneTro.AddIn.Shared.Ipc;
-using JalneTro.AddIn.Shared.Languages;
-using JalneTro.AddIn.Shared.LanguageSupport;
 using JalneTro.AddIn.Shared.Settings;
-using JalneTro.AddIn.Shared.ViewAdapter;
 using JalneTro.AddIn.Shared.Word;
 using JalneTro.Core;
-using JalneTro.Core.Logging;
-using JalneTro.Core.MessageBox;
 using JalneTro.Core.Settings;
-using JalneTro.Core.Settings.Validation;
 using Document = NetOffice.WordApi.Document;
 using Window = NetOffice.WordApi.Window;
 

@@ -23,7 +23,7 @@ namespace JalneTro.AddIn.Word
         public WordPanelHost()
         {
             DoubleBuffered = true;
-            this.InitalizeWpfHost();
+            WpfPanelHostHelper.InitalizeWpfHost(this);
         }
 
         public UIElement Child

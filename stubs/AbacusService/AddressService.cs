@@ -13,6 +13,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
+using Stubs;
 
 namespace AbacusService
 {
@@ -50,31 +51,18 @@ namespace AbacusService
         };
 
         private readonly ConcurrentDictionary<string, bool> sessions = new ConcurrentDictionary<string, bool>();
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>Starts answering at the given http prefix, e.g. http://127.0.0.1:8080/abacus/.</summary>
         public AddressService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             // A content type without boundary (as Mono's WCF client sends it) leaves the MIME headers in the body.
             var contentType = context.Request.ContentType;
             XElement body;

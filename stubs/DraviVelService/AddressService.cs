@@ -13,6 +13,7 @@ using JalneTro.Extensions.AddressProvider;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared.Contact;
 using Newtonsoft.Json;
+using Stubs;
 
 namespace DraviVelService
 {
@@ -33,7 +34,7 @@ namespace DraviVelService
             Entry("Weber Bau AG", null, "Industriestrasse 20", "9000", "St. Gallen", "info@weber-bau.example")
         };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
         private readonly PinnedArray key;
         private readonly string basePath;
 
@@ -41,29 +42,16 @@ namespace DraviVelService
         {
             this.key = key;
             basePath = new Uri(baseUrl).AbsolutePath.TrimEnd('/');
-            listener.Prefixes.Add(baseUrl.TrimEnd('/') + "/");
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(baseUrl.TrimEnd('/') + "/", OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
         private static Dictionary<string, string> Entry(string name, string firstName, string street, string zipCode, string city, string email) =>
             new Dictionary<string, string> { { "Name", name }, { "FirstName", firstName }, { "Street", street }, { "ZipCode", zipCode }, { "City", city }, { "Email", email } };
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             var request = context.Request;
             var route = request.Url.AbsolutePath.TrimEnd('/').Substring(basePath.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             string body;

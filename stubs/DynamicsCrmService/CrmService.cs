@@ -14,10 +14,10 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Stubs;
 
 namespace DynamicsCrmService
 {
@@ -45,7 +45,7 @@ namespace DynamicsCrmService
             })
         };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>The annotations posted to the AnnotationSet, in their order.</summary>
         public ConcurrentQueue<JObject> Annotations { get; } = new ConcurrentQueue<JObject>();
@@ -53,12 +53,10 @@ namespace DynamicsCrmService
         /// <summary>Starts answering under the given prefix, e.g. http://127.0.0.1:5555/Contoso/.</summary>
         public CrmService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            Task.Run(Serve);
+            server = new HttpServer(prefix, Answer);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
         private static JObject Contact(string id, string firstName, string lastName, string jobTitle, string street, string zip, string city, string country, string email, string phone, string mobile) =>
             new JObject
@@ -74,24 +72,6 @@ namespace DynamicsCrmService
                 ["@odata.etag"] = $"W/\"{2000 + id.Last()}\"", ["accountid"] = id, ["name"] = name, ["address1_line1"] = street, ["address1_postalcode"] = zip,
                 ["address1_city"] = city, ["address1_country"] = country, ["telephone1"] = phone, ["emailaddress1"] = email
             };
-
-        private async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception) when (!listener.IsListening)
-                {
-                    return;
-                }
-
-                Answer(context);
-            }
-        }
 
         private void Answer(HttpListenerContext context)
         {

@@ -24,7 +24,7 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class FolderSchema
     {
-        public static readonly PropertyDefinition TotalCount = new PropertyDefinition("TotalCount", o => ((Folder)o).TotalCount);
+        public static readonly PropertyDefinition TotalCount = new PropertyDefinition(o => ((Folder)o).TotalCount);
     }
 
     public class Folder

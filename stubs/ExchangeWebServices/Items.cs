@@ -31,8 +31,6 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class EmailAddress
     {
-        public string Name { get; set; }
-
         public string Address { get; set; }
     }
 
@@ -81,9 +79,9 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class ExtendedProperty
     {
-        public ExtendedPropertyDefinition PropertyDefinition { get; internal set; }
+        public ExtendedPropertyDefinition PropertyDefinition { get; }
 
-        public object Value { get; internal set; }
+        public object Value { get; }
     }
 
     public sealed class ExtendedPropertyCollection : IEnumerable<ExtendedProperty>
@@ -106,12 +104,6 @@ namespace Microsoft.Exchange.WebServices.Data
         internal FolderId ParentFolderId { get; private set; }
 
         public ExtendedPropertyCollection ExtendedProperties { get; } = new ExtendedPropertyCollection();
-
-        public void SetExtendedProperty(ExtendedPropertyDefinition extendedPropertyDefinition, object value)
-        {
-            ExtendedProperties.Properties.RemoveAll(p => p.PropertyDefinition.Matches(extendedPropertyDefinition));
-            ExtendedProperties.Properties.Add(new ExtendedProperty { PropertyDefinition = extendedPropertyDefinition, Value = value });
-        }
 
         /// <summary>Puts the item into the service's store, in the given folder.</summary>
         public void Save(FolderId parentFolderId)
@@ -159,20 +151,20 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public class ContactSchema
     {
-        public static readonly PropertyDefinition CompanyName = new PropertyDefinition("CompanyName", o => ((Contact)o).CompanyName);
-        public static readonly PropertyDefinition GivenName = new PropertyDefinition("GivenName", o => ((Contact)o).GivenName);
-        public static readonly PropertyDefinition Surname = new PropertyDefinition("Surname", o => ((Contact)o).Surname);
-        public static readonly PropertyDefinition HomeAddressStreet = Address("HomeAddressStreet", PhysicalAddressKey.Home, a => a.Street);
-        public static readonly PropertyDefinition HomeAddressPostalCode = Address("HomeAddressPostalCode", PhysicalAddressKey.Home, a => a.PostalCode);
-        public static readonly PropertyDefinition HomeAddressCity = Address("HomeAddressCity", PhysicalAddressKey.Home, a => a.City);
-        public static readonly PropertyDefinition HomeAddressCountryOrRegion = Address("HomeAddressCountryOrRegion", PhysicalAddressKey.Home, a => a.CountryOrRegion);
-        public static readonly PropertyDefinition BusinessAddressStreet = Address("BusinessAddressStreet", PhysicalAddressKey.Business, a => a.Street);
-        public static readonly PropertyDefinition BusinessAddressPostalCode = Address("BusinessAddressPostalCode", PhysicalAddressKey.Business, a => a.PostalCode);
-        public static readonly PropertyDefinition BusinessAddressCity = Address("BusinessAddressCity", PhysicalAddressKey.Business, a => a.City);
-        public static readonly PropertyDefinition BusinessAddressCountryOrRegion = Address("BusinessAddressCountryOrRegion", PhysicalAddressKey.Business, a => a.CountryOrRegion);
+        public static readonly PropertyDefinition CompanyName = new PropertyDefinition(o => ((Contact)o).CompanyName);
+        public static readonly PropertyDefinition GivenName = new PropertyDefinition(o => ((Contact)o).GivenName);
+        public static readonly PropertyDefinition Surname = new PropertyDefinition(o => ((Contact)o).Surname);
+        public static readonly PropertyDefinition HomeAddressStreet = Address(PhysicalAddressKey.Home, a => a.Street);
+        public static readonly PropertyDefinition HomeAddressPostalCode = Address(PhysicalAddressKey.Home, a => a.PostalCode);
+        public static readonly PropertyDefinition HomeAddressCity = Address(PhysicalAddressKey.Home, a => a.City);
+        public static readonly PropertyDefinition HomeAddressCountryOrRegion = Address(PhysicalAddressKey.Home, a => a.CountryOrRegion);
+        public static readonly PropertyDefinition BusinessAddressStreet = Address(PhysicalAddressKey.Business, a => a.Street);
+        public static readonly PropertyDefinition BusinessAddressPostalCode = Address(PhysicalAddressKey.Business, a => a.PostalCode);
+        public static readonly PropertyDefinition BusinessAddressCity = Address(PhysicalAddressKey.Business, a => a.City);
+        public static readonly PropertyDefinition BusinessAddressCountryOrRegion = Address(PhysicalAddressKey.Business, a => a.CountryOrRegion);
 
-        private static PropertyDefinition Address(string name, PhysicalAddressKey key, Func<PhysicalAddressEntry, string> part) =>
-            new PropertyDefinition(name, o => ((Contact)o).PhysicalAddresses.TryGetValue(key, out var entry) ? part(entry) : null);
+        private static PropertyDefinition Address(PhysicalAddressKey key, Func<PhysicalAddressEntry, string> part) =>
+            new PropertyDefinition(o => ((Contact)o).PhysicalAddresses.TryGetValue(key, out var entry) ? part(entry) : null);
     }
 
     public class FindItemsResults<TItem> : IEnumerable<TItem>

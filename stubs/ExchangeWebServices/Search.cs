@@ -27,13 +27,10 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         private readonly Func<object, object> getter;
 
-        internal PropertyDefinition(string name, Func<object, object> getter)
+        internal PropertyDefinition(Func<object, object> getter)
         {
-            Name = name;
             this.getter = getter;
         }
-
-        public string Name { get; }
 
         internal override object GetValue(object owner) => getter(owner);
     }

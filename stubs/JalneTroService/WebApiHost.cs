@@ -17,12 +17,13 @@ using JalneTro.Core.Repository.DataTable;
 using JalneTro.Core.Repository.ServiceAdapter.WebApi;
 using JalneTro.Shared.WebApi.v1;
 using Newtonsoft.Json;
+using Stubs;
 
 namespace JalneTroService
 {
     public class WebApiHost : IDisposable
     {
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
         private readonly ServiceStore store;
         private readonly BearerTokenValidator tokenValidator;
         private readonly string basePath;
@@ -37,26 +38,13 @@ namespace JalneTroService
             // The client lowercases its ServiceUrl before it puts api/ in place of jalnetroservice.svc.
             var prefix = serviceUrl.ToLowerInvariant().Replace("jalnetroservice.svc", "api/");
             basePath = new Uri(prefix).AbsolutePath;
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             try
             {
                 Handle(context.Request, context.Response);

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Data.Edm 5: the model type and the EDMX reader that generated service contexts call
-// (NAV.cs of the Dynamics NAV address provider); the model keeps the EDMX it was read from.
+// (NAV.cs of the Dynamics NAV address provider).
 using System.Xml;
 using System.Xml.Linq;
 
@@ -11,12 +11,6 @@ namespace Microsoft.Data.Edm
 
     internal sealed class EdmModel : IEdmModel
     {
-        internal EdmModel(XElement edmx)
-        {
-            Edmx = edmx;
-        }
-
-        internal XElement Edmx { get; }
     }
 }
 
@@ -27,7 +21,8 @@ namespace Microsoft.Data.Edm.Csdl
         /// <summary>Reads an EDMX document; malformed XML throws as it does in the library.</summary>
         public static IEdmModel Parse(XmlReader reader)
         {
-            return new EdmModel(XElement.Load(reader));
+            XElement.Load(reader);
+            return new EdmModel();
         }
     }
 }

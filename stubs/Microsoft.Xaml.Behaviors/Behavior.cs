@@ -1,23 +1,11 @@
-// Stand-in for Microsoft.Xaml.Behaviors.Wpf, which no registry serves: Behavior<T>, attached to and detached from one object.
+// Stand-in for Microsoft.Xaml.Behaviors.Wpf, which no registry serves: the Behavior<T> base that behaviours derive from.
 using System.Windows;
 
 namespace Microsoft.Xaml.Behaviors
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
-        protected T AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = (T)dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
+        protected T AssociatedObject { get; }
 
         protected virtual void OnAttached()
         {

@@ -6,8 +6,8 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
+using Stubs;
 
 namespace NavisionService
 {
@@ -30,35 +30,15 @@ namespace NavisionService
             new[] { "CRONUS GmbH", "KT000030", "Person", "Keller", "", "SABINE KELLER", "Sabine", "", "Keller", "Seeweg 3", "", "6003", "Luzern", "CH", "041 333 33 33", "", "", "", "" }
         };
 
-        private readonly HttpListener listener = new HttpListener { AuthenticationSchemes = AuthenticationSchemes.Basic };
+        private readonly HttpServer server;
 
         /// <summary>Starts answering under the given prefix, e.g. http://127.0.0.1:7048/DynamicsNAV/OData/.</summary>
         public NavisionService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            Task.Run(Serve);
+            server = new HttpServer(prefix, Answer, AuthenticationSchemes.Basic);
         }
 
-        public void Dispose() => listener.Close();
-
-        private async Task Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception) when (!listener.IsListening)
-                {
-                    return;
-                }
-
-                Answer(context);
-            }
-        }
+        public void Dispose() => server.Dispose();
 
         private static void Answer(HttpListenerContext context)
         {

@@ -10,6 +10,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
+using Stubs;
 
 namespace OidcProvider
 {
@@ -21,7 +22,7 @@ namespace OidcProvider
     {
         public const int TokenLifetimeSeconds = 3600;
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
         private readonly RSACryptoServiceProvider key = new RSACryptoServiceProvider(2048);
         private readonly string authority;
         private readonly string clientId;
@@ -31,29 +32,16 @@ namespace OidcProvider
             this.authority = authority.TrimEnd('/');
             this.clientId = clientId;
             ClientSecret = clientSecret;
-            listener.Prefixes.Add(this.authority + "/");
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(this.authority + "/", OnRequest);
         }
 
         /// <summary>The client's secret; an administrator may change it.</summary>
         public string ClientSecret { get; set; }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             var request = context.Request;
             var path = request.Url.AbsolutePath.Substring(new Uri(authority + "/").AbsolutePath.Length - 1).TrimEnd('/');
             object reply;

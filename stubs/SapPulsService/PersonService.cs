@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml.Linq;
+using Stubs;
 
 namespace SapPulsService
 {
@@ -37,31 +38,18 @@ namespace SapPulsService
         private static readonly string[] Fields = { "PERNR", "ANRED", "ATEXT", "TITEL", "NACHN", "VORNA", "NAME2", "STRAS", "PSTLZ", "ORT01", "LAND1", "LANDX", "SPRSL" };
 
         private readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>Starts answering at the given http prefix, e.g. http://127.0.0.1:8080/sappuls/.</summary>
         public PersonService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             var response = context.Response;
             var credentials = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(UserName + ":" + Password));
             if (context.Request.Headers["Authorization"] != credentials)

@@ -9,6 +9,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Stubs;
 
 namespace SharePointService
 {
@@ -34,31 +35,18 @@ namespace SharePointService
             new[] { "Meier", "Peter", null, "Hauptgasse 7", "8002", "Zürich", "peter.meier@example.ch", null }
         };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>Starts answering at the given http prefix, e.g. http://127.0.0.1:8080/.</summary>
         public ListService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             var response = context.Response;
             string body;
             var match = Path.Match(Uri.UnescapeDataString(context.Request.Url.AbsolutePath));

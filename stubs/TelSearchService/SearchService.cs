@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml.Linq;
+using Stubs;
 
 namespace TelSearchService
 {
@@ -28,31 +29,18 @@ namespace TelSearchService
             new Listing("e5b4a7", "Organisation", "Bäckerei Keller", null, "Bäckerei", "Marktgasse", "2", "3011", "Bern", "BE", "+41314444444", null, null, null)
         };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>Starts answering at the given http prefix, e.g. http://127.0.0.1:8080/api/.</summary>
         public SearchService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             var query = context.Request.QueryString;
             var response = context.Response;
             string body;

@@ -9,6 +9,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Stubs;
 
 namespace VertecService
 {
@@ -33,31 +34,18 @@ namespace VertecService
         private static readonly Regex Condition = new Regex(@"^\s*(\w+)\s+like\s+'((?:[^']|'')*)'\s*$", RegexOptions.IgnoreCase);
 
         private readonly ConcurrentDictionary<string, bool> tokens = new ConcurrentDictionary<string, bool>();
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>Starts answering below the given http prefix, e.g. http://127.0.0.1:8090/.</summary>
         public VertecServer(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             string body;
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 body = reader.ReadToEnd();

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Xml.Linq;
+using Stubs;
 
 namespace ZefixService
 {
@@ -31,31 +32,18 @@ namespace ZefixService
             new Company("CH-626.3.234.567-8", "Alpenblick Hotel AG", "Hôtel Alpenblick SA", "Dorfstrasse", "1", 3920, "Zermatt", true, "1998-05-05", "2013-08-22")
         };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly HttpServer server;
 
         /// <summary>Starts answering at the given http prefix, e.g. http://127.0.0.1:8080/zefix/.</summary>
         public RegisterService(string prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            listener.BeginGetContext(OnRequest, null);
+            server = new HttpServer(prefix, OnRequest);
         }
 
-        public void Dispose() => listener.Close();
+        public void Dispose() => server.Dispose();
 
-        private void OnRequest(IAsyncResult result)
+        private void OnRequest(HttpListenerContext context)
         {
-            HttpListenerContext context;
-            try
-            {
-                context = listener.EndGetContext(result);
-                listener.BeginGetContext(OnRequest, null);
-            }
-            catch (Exception) when (!listener.IsListening)
-            {
-                return;
-            }
-
             var response = context.Response;
             var credentials = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(UserName + ":" + Password));
             if (context.Request.Headers["Authorization"] != credentials)

@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using AbacusService;
 using AddressProvider.AbacusAddressProvider.AbacusService_2014;
 using AddressProvider.AbacusAddressProvider.Models;
 using JalneTro.Shared.Contact;
 using Microsoft.Practices.Prism.Logging;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.AbacusAddressProvider.Tests
 {
@@ -26,15 +25,6 @@ namespace AddressProvider.AbacusAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static SearchParamModel[] Key(string name, string type, object value) =>
             new[] { new SearchParamModel { Name = name, Type = type, Value = value } };

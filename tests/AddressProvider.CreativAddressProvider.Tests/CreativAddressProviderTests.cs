@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Xml.Linq;
 using AddressProvider.CreativAddressProvider.Client;
@@ -11,6 +9,7 @@ using CreativDataService = CreativService.CreativDataService;
 using JalneTro.Security.Cryptography;
 using JalneTro.Shared.Contact;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.CreativAddressProvider.Tests
 {
@@ -36,15 +35,6 @@ namespace AddressProvider.CreativAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         /// <summary>The search of the default view by firm or family name, with the configured (encrypted) account.</summary>
         private static CreativTable Search(string uri, string password, string firmFamilie)

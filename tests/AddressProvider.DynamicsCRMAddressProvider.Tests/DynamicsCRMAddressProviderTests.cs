@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Web;
 using System.Xml;
 using System.Xml.Linq;
@@ -13,6 +11,7 @@ using JalneTro.Shared.Contact;
 using JalneTro.Shared.Converter;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.DynamicsCRMAddressProvider.Tests
 {
@@ -40,15 +39,6 @@ namespace AddressProvider.DynamicsCRMAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static WebApiClient Client(string password) => new WebApiClient(XElement.Parse($@"
             <AddressProvider id=""121CE113-143E-4125-980A-20B6341F9FC9"">

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using AddressProvider.DynamicsNavisionAddressProvider.NavisionODataContactsService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.DynamicsNavisionAddressProvider.Tests
 {
@@ -24,15 +24,6 @@ namespace AddressProvider.DynamicsNavisionAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static List<ContactsJalneTro> Query(string uri, string password, string companyName)
         {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Text;
 using System.Xml;
@@ -16,6 +14,7 @@ using JalneTro.Shared.Contact;
 using JalneTro.Shared.Helper;
 using IfaceService = EgdvService.IfaceService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.EGDVAddressProvider.Tests
 {
@@ -36,15 +35,6 @@ namespace AddressProvider.EGDVAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static EgdvSearchResult Search(string tenant, string uri, Dictionary<string, string> input, out List<PropertyViewModel> fields)
         {

@@ -5,8 +5,6 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
 using JalneTro.Extensions.AddressProvider;
@@ -16,6 +14,7 @@ using JalneTro.Shared.Converter;
 using JalneTro.Shared.Helper;
 using Npgsql;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.GenericSqlAddressProvider.Tests
 {
@@ -32,7 +31,7 @@ namespace AddressProvider.GenericSqlAddressProvider.Tests
         private readonly string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => int.Parse(Path.GetFileName(d))).Last() + "/bin/";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "jalnetro-pg-" + Guid.NewGuid().ToString("N"));
 
-        public int Port { get; } = GenericSqlAddressProviderTests.FreePort();
+        public int Port { get; } = FreePort();
 
         public PostgresServer()
         {
@@ -111,15 +110,6 @@ namespace AddressProvider.GenericSqlAddressProvider.Tests
         public GenericSqlAddressProviderTests(PostgresServer server)
         {
             this.server = server;
-        }
-
-        internal static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>The default search parameters of Init, with the values of the search.</summary>

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.DirectoryServices;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -14,6 +13,7 @@ using AddressProvider.LDAPAddressProvider.ViewModels;
 using JalneTro.Shared.Contact;
 using JalneTro.Shared.Converter;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.LDAPAddressProvider.Tests
 {
@@ -110,15 +110,6 @@ memberOf: " + Zurich + @"
         }
 
         public int Port { get; }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static bool Listens(int port)
         {
@@ -225,7 +216,7 @@ memberOf: " + Zurich + @"
         [InlineData(true)]
         public void AWrongPasswordOrAnUnreachableServerFailsTheSearch(bool unreachable)
         {
-            Assert.ThrowsAny<Exception>(() => unreachable ? Search("*", port: Slapd.FreePort()) : Search("*", password: "wrong"));
+            Assert.ThrowsAny<Exception>(() => unreachable ? Search("*", port: FreePort()) : Search("*", password: "wrong"));
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using AddressProvider.NestAddressProvider.BasisService2018;
 using AddressProvider.NestAddressProvider.Client;
@@ -12,6 +10,7 @@ using JalneTro.Scripting.Mapping.Sources;
 using JalneTro.Shared.Contact;
 using BasisService = NestService.BasisService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.NestAddressProvider.Tests
 {
@@ -31,15 +30,6 @@ namespace AddressProvider.NestAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static List<ContactItem> Search(string uri, string password, FindSubjektKontaktpersonRequest request)
         {

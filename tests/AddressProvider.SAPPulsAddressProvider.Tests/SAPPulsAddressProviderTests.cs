@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using AddressProvider.SAPPulsAddressProvider.SAPPulsService;
 using JalneTro.Shared.Contact;
@@ -11,6 +9,7 @@ using JalneTro.Shared.Converter;
 using JalneTro.Shared.Helper;
 using SapPulsService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.SAPPulsAddressProvider.Tests
 {
@@ -31,15 +30,6 @@ namespace AddressProvider.SAPPulsAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static _WELVANEX_HEHR_IF_ONEOFFIX_S[] SearchPerson(SAPPulsClient client, string token, string lastName, string city = null) =>
             client.searchPerson(null, null, lastName, null, city, null, null, null, token, null);

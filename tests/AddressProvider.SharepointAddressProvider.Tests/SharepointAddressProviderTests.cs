@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -11,6 +9,7 @@ using JalneTro.Shared.Contact;
 using JalneTro.Shared.Converter;
 using SharePointService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.SharepointAddressProvider.Tests
 {
@@ -31,15 +30,6 @@ namespace AddressProvider.SharepointAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static XElement Configuration(string uri, string listTitle) => XElement.Parse($@"
             <AddressProvider id=""96078EBE-4A8F-4D53-883E-9E9D0F07BC2A"" active=""true"">

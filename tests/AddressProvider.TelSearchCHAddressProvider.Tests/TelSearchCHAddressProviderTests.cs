@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -13,6 +12,7 @@ using JalneTro.Shared.Contact;
 using JalneTro.Shared.Helper;
 using TelSearchService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.TelSearchCHAddressProvider.Tests
 {
@@ -33,15 +33,6 @@ namespace AddressProvider.TelSearchCHAddressProvider.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static List<ContactItem> Search(string uri, string key, string what, string where)
         {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Security;
 using System.Text;
 using System.Xml.Linq;
@@ -13,6 +11,7 @@ using JalneTro.Shared.Contact;
 using JalneTro.Shared.Converter;
 using VertecService;
 using Xunit;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.VertecAddressProvider.Tests
 {
@@ -33,15 +32,6 @@ namespace AddressProvider.VertecAddressProvider.Tests
         }
 
         public void Dispose() => server.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private static XElement Configuration(string uri, bool token) => XElement.Parse($@"
 <AddressProvider id='0861976E-318F-41A1-AE45-6D894A7E7292' active='true'>

@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using AddressProvider.ZefixAddressProvider.ZefixService;
 using JalneTro.Shared.Contact;
 using Xunit;
 using ZefixService;
+using static JalneTro.Loopback;
 
 namespace AddressProvider.ZefixAddressProvider.Tests
 {
@@ -99,14 +98,5 @@ namespace AddressProvider.ZefixAddressProvider.Tests
         }
 
         private static T Call<T>(string method, object argument) => (T)ViewModel.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { argument });
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
     }
 }

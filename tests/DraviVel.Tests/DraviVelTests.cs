@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Windows.Input;
 using System.Xml.Linq;
 using DraviVelService;
+using JalneTro;
 using JalneTro.Core.AddressProviders;
 using JalneTro.Core.Interfaces;
 using JalneTro.Security.Cryptography;
@@ -21,7 +19,6 @@ namespace DraviVel.Tests
     public class DraviVelTests : IDisposable
     {
         private static readonly PinnedArray Key = new PinnedArray(Secure.GetStrongRandom(32));
-        private static readonly Dictionary<string, Assembly> WpfPlaceholders = new Dictionary<string, Assembly>();
         private readonly string url = ServiceUrl();
         private readonly AddressService service;
 
@@ -29,7 +26,7 @@ namespace DraviVel.Tests
         {
             // The installation's symmetric key, which the client and the service share.
             KeyContainer.UnprotectedKeyContainer("SymmetricEncryptionKey", (byte[])Key.Array.Clone());
-            AppDomain.CurrentDomain.AssemblyResolve += WpfPlaceholder;
+            WpfPlaceholders.Register();
         }
 
         public DraviVelTests()
@@ -39,46 +36,7 @@ namespace DraviVel.Tests
 
         public void Dispose() => service.Dispose();
 
-        /// <summary>
-        /// Mono has no WPF. The provider's contract names BitmapSource and Control, and the settings it reads hold a
-        /// WindowState, so empty types of those names let its classes load; nothing of WPF runs.
-        /// </summary>
-        private static Assembly WpfPlaceholder(object sender, ResolveEventArgs e)
-        {
-            var name = new AssemblyName(e.Name);
-            if (name.Name != "PresentationCore" && name.Name != "PresentationFramework")
-                return null;
-            lock (WpfPlaceholders)
-            {
-                if (!WpfPlaceholders.TryGetValue(name.Name, out var assembly))
-                {
-                    var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
-                    var module = builder.DefineDynamicModule(name.Name);
-                    if (name.Name == "PresentationCore")
-                    {
-                        module.DefineType("System.Windows.Media.Imaging.BitmapSource", TypeAttributes.Public).CreateType();
-                    }
-                    else
-                    {
-                        module.DefineType("System.Windows.Controls.Control", TypeAttributes.Public).CreateType();
-                        module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int)).CreateType();
-                    }
-
-                    WpfPlaceholders[name.Name] = assembly = builder;
-                }
-
-                return assembly;
-            }
-        }
-
-        private static string ServiceUrl()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return $"http://127.0.0.1:{port}/app/addressservice/api/v1/Address";
-        }
+        private static string ServiceUrl() => $"http://127.0.0.1:{Loopback.FreePort()}/app/addressservice/api/v1/Address";
 
         /// <summary>The service locator over the MEF container, as the bootstrapper sets it.</summary>
         private class Locator : ServiceLocatorImplBase

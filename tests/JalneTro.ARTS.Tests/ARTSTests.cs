@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -55,10 +54,7 @@ namespace JalneTro.ARTS.Tests
             File.WriteAllText(program, "#!/bin/sh\nfor a in \"$@\"; do echo \"$a\"; done > \"$(dirname \"$0\")/args.txt\"\n");
             Process.Start("chmod", "+x " + program).WaitForExit();
 
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var pumUrl = $"http://127.0.0.1:{((IPEndPoint)socket.LocalEndpoint).Port}/pum/";
-            socket.Stop();
+            var pumUrl = $"http://127.0.0.1:{Loopback.FreePort()}/pum/";
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add(pumUrl);

@@ -36,7 +36,7 @@ namespace JalneTro.AddressCover.Tests
     /// </summary>
     public class AddressCoverTests
     {
-        static AddressCoverTests() => WpfPlaceholder.Install();
+        static AddressCoverTests() => WpfPlaceholders.Register();
 
         private static readonly Guid ModuleId = Guid.Parse("084DD611-7B3C-41C3-BE57-67F2EE5FE495");
 

@@ -1,8 +1,5 @@
-using System;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Xml.Linq;
 using JalneTro.CoreDocumentFunctions.Forms.View;
 using JalneTro.DocumentEngine.Documents;
@@ -32,28 +29,7 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Tests
                                     "<Choice Id=\"Size\" Label=\"Size\" Required=\"true\"><ValidationMessage>Pick a size</ValidationMessage><Option Label=\"Small\" Value=\"S\" /><Option Label=\"Medium\" Value=\"M\" /></Choice></Group>" +
                                     "</Elements></FormsConfiguration>";
 
-        static FormsTests() => AppDomain.CurrentDomain.AssemblyResolve += WpfPlaceholder;
-
-        /// <summary>
-        /// Mono has no WPF. The module's editor and preview name Window and ImageSource in their signatures, so
-        /// empty types of those names let it load; nothing of WPF runs.
-        /// </summary>
-        private static Assembly WpfPlaceholder(object sender, ResolveEventArgs e)
-        {
-            var name = new AssemblyName(e.Name);
-            var type = name.Name == "PresentationFramework" ? "System.Windows.Window" : name.Name == "PresentationCore" ? "System.Windows.Media.ImageSource" : null;
-            if (type == null)
-                return null;
-            lock (typeof(FormsTests))
-            {
-                var loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name.Name);
-                if (loaded != null)
-                    return loaded;
-                var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run);
-                builder.DefineDynamicModule(name.Name).DefineType(type, TypeAttributes.Public | TypeAttributes.Abstract).CreateType();
-                return builder;
-            }
-        }
+        static FormsTests() => WpfPlaceholders.Register();
 
         /// <summary>The window the OK command closes.</summary>
         private class Window : IWindowWithDialogResult

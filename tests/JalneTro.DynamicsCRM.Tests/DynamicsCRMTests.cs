@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Xml.Linq;
@@ -15,6 +14,7 @@ using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using Xunit;
 using Configuration = JalneTro.Shared.DocumentFunction.Configuration;
+using static JalneTro.Loopback;
 
 namespace JalneTro.DynamicsCRM.Tests
 {
@@ -42,15 +42,6 @@ namespace JalneTro.DynamicsCRM.Tests
         }
 
         public void Dispose() => service.Dispose();
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         private string Config(string annotation, string organization = "<OrganizationName>Contoso</OrganizationName>") =>
             $"<Configuration><BaseUrl>http://127.0.0.1:{port}/</BaseUrl>{organization}<Annotation>{annotation}</Annotation></Configuration>";

@@ -30,7 +30,7 @@ namespace JalneTro.LabelData.Tests
     /// </summary>
     public class LabelDataTests
     {
-        static LabelDataTests() => WpfPlaceholder.Install();
+        static LabelDataTests() => WpfPlaceholders.Register();
 
         private const string Sheet = "<LabelDataConfiguration><LabelTemplate><Columns>2</Columns><Rows>3</Rows></LabelTemplate></LabelDataConfiguration>";
 

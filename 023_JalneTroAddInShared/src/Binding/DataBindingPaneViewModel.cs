@@ -359,7 +359,7 @@ namespace JalneTro.AddIn.Shared.Binding
 
 						// Strips the parent's name and the separator after it. For example,
 						// "Address.Street" under "Address" becomes "Street".
-						var displayText = innerDataNode.DisplayText.StartsWith(dataNode.DisplayText) ? innerDataNode.DisplayText.Substring(dataNode.DisplayText.Length + 1) : innerDataNode.DisplayText;
+						var displayText = innerDataNode.DisplayText.StartsWith(dataNode.DisplayText + ".") ? innerDataNode.DisplayText.Substring(dataNode.DisplayText.Length + 1) : innerDataNode.DisplayText;
 
 						// Entries of a combobox show their displayText attribute when present.
 						if (dataNode.ProposedType != null && dataNode.ProposedType.Title == ControlTypes.Combobox.Title)

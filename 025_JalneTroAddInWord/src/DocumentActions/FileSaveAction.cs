@@ -16,9 +16,10 @@ using JalneTro.Core.Helper;
 using JalneTro.Core.Interfaces;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Helper;
-using JalneTro.UI.Components.Infrastructure.Misc;
 using JalneTro.UI.Components.Shared.MessageBox;
+using JalneTro.Controls.Helper;
 using ImageConverter = JalneTro.AddIn.Shared.ImageConverter;
+using RibbonFactory = JalneTro.AddIn.Shared.RibbonFactory;
 
 namespace JalneTro.AddIn.Word.DocumentActions
 {
@@ -143,7 +144,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
             FileDialog fileDialog = Application.FileDialog(MsoFileDialogType.msoFileDialogSaveAs);
             fileDialog.AllowMultiSelect = false;
             var config = _saveConfigurations[index];
-            var document = Document.CustomXMLParts.First(x => x.NamespaceURI == JalneTroDocumentPart.JalneTroDocumentPartNamespace).XML;
+            var document = Document.CustomXMLParts.First(x => x.NamespaceURI == JalneTroDocumentPart.Namespace).XML;
             var part = XmlHelper.DeserializeNotStrict<JalneTroDocumentPart>(document);
             part.CreateSections();
 
@@ -350,7 +351,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
             else
             {
                 var messageBox = GenericMessageBox
-                .ShowDialog<int>(Document.GetWindowHandle(), Resource.GenericDMS_SaveChooserTitle, Resource.GenericDMS_SaveChooserText, FontAwesome.WPF.FontAwesomeIcon.None)
+                .ShowDialog<int>(WindowHandleHelper.GetWindowHandle(Document), Resource.GenericDMS_SaveChooserTitle, Resource.GenericDMS_SaveChooserText, FontAwesome.WPF.FontAwesomeIcon.None)
                 .ArrangeAsChooser()
                 .DefaultResult(-1);
 
@@ -363,7 +364,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
                 int i = 0;
                 foreach (var saveConfiguration in _saveConfigurations)
                 {
-                    messageBox = messageBox.WithButton(saveConfiguration.DisplayName, i, false, false, FontAwesome.WPF.FontAwesomeIcon.None, null, saveConfiguration.Description,true, _cachedImages[i].BitmapToBitmapSource(true) );
+                    messageBox = messageBox.WithButton(saveConfiguration.DisplayName, i, false, false, FontAwesome.WPF.FontAwesomeIcon.None, null, saveConfiguration.Description,true, _cachedImages[i].ConvertGdiToWpf() );
                     i++;
                 }
 

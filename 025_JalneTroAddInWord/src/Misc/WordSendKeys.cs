@@ -29,7 +29,7 @@ namespace JalneTro.AddIn.Word.Misc
         }
 
 
-        public static (bool canBeConverted, bool alt, bool ctrl, bool shift, Keys keycode) GetKeysFromBinding(KeysBoundTo keyBinding)
+        public static (bool canBeConverted, bool alt, bool ctrl, bool shift, Keys keycode) GetKeysFromBinding(this KeysBoundTo keyBinding)
         {
             if (keyBinding != null)
             {
@@ -53,7 +53,7 @@ namespace JalneTro.AddIn.Word.Misc
             return (false, false, false, false, Keys.None);
         }
 
-        public static (bool canBeConverted, ModifierKeys modifiers, Key key) ToWpfKeys((bool canBeConverted, bool alt, bool ctrl, bool shift, Keys keyCode) keys)
+        public static (bool canBeConverted, ModifierKeys modifiers, Key key) ToWpfKeys(this (bool canBeConverted, bool alt, bool ctrl, bool shift, Keys keyCode) keys)
         {
             if (keys.canBeConverted)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace JalneTro.Core.Interfaces
@@ -42,6 +43,11 @@ namespace JalneTro.Core.Interfaces
 
             [DataMember]
             public string OrganisationUnitName { get; set; }
+
+            /// <summary>
+            /// Whose profile it is and its organisation unit, as the profile menu shows them.
+            /// </summary>
+            public string Tooltip => string.Join(", ", new[] { UserName, OrganisationUnitName }.Where(x => !string.IsNullOrEmpty(x)));
         }
     }
 }

@@ -90,6 +90,7 @@ namespace NetOffice.ExcelApi
             var workbook = new Workbook(application);
             InnerList.Add(workbook);
             application.ActiveWorkbook = workbook;
+            application.RaiseEvent("WorkbookActivateEvent", workbook);
             return workbook;
         }
     }

@@ -98,6 +98,22 @@ namespace NetOffice.PowerPointApi
         {
             this.application = application;
         }
+
+        /// <summary>Makes it the active presentation and raises PresentationOpen, as PowerPoint does.</summary>
+        public Presentation Open(string FileName, MsoTriState ReadOnly = MsoTriState.msoFalse, MsoTriState Untitled = MsoTriState.msoFalse, MsoTriState WithWindow = MsoTriState.msoTrue)
+        {
+            var path = Path.GetFullPath(FileName);
+            if (!File.Exists(path))
+            {
+                throw new FileNotFoundException("PowerPoint cannot find the file.", path);
+            }
+
+            var presentation = new Presentation(application) { FullName = path };
+            InnerList.Add(presentation);
+            application.ActivePresentation = presentation;
+            application.RaiseEvent("PresentationOpenEvent", presentation);
+            return presentation;
+        }
     }
 
     public class _Presentation : COMObject

@@ -3,6 +3,5 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
 {
 	public class XshdSyntaxDefinition
 	{
-		public string Name { get; set; }
 	}
 }
