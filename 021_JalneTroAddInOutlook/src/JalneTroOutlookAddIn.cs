@@ -26,6 +26,7 @@ using JalneTro.Core.IPC;
 using JalneTro.Core;
 using System.ServiceModel;
 using JalneTro.Core.Interfaces;
+using Application = NetOffice.OutlookApi.Application;
 
 namespace JalneTro.AddIn.Outlook
 {

@@ -18,7 +18,7 @@ namespace JalneTro.AddIn.Outlook
 		{
 			DoubleBuffered = true;
 
-			this.InitalizeWpfHost();
+			WpfPanelHostHelper.InitalizeWpfHost(this);
 		}
 
 

@@ -1,14 +1,15 @@
 // Office is the host of the add-ins and can't be had: this example does Office's part and no more. It creates the
-// add-in class named by the argument (word, excel or powerpoint) as Office would, hands it the NetOffice stand-in's
-// application through OnConnection, asks GetCustomUI and prints the ribbon's tab ids, calls RibbonLoad and
-// CTPFactoryAvailable (which run the add-in's Initialize), then opens a document in the application the add-in holds
-// and prints what the add-in did with it. Under Mono the run stops in Initialize, where WPF's Application is made:
-// the example says so and goes on as Office would.
+// add-in class named by the argument (word, excel, powerpoint or outlook) as Office would, hands it the NetOffice
+// stand-in's application through OnConnection, asks GetCustomUI (Outlook: for its explorer and its mail window) and
+// prints the ribbon's tab ids, calls RibbonLoad and CTPFactoryAvailable (which run the add-in's Initialize), then opens a
+// document in the application the add-in holds and prints what the add-in did with it. Under Mono the run stops in
+// Initialize, where WPF's Application is made: the example says so and goes on as Office would.
 using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using JalneTro.AddIn.Excel;
+using JalneTro.AddIn.Outlook;
 using JalneTro.AddIn.PowerPoint;
 using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Word;
@@ -21,13 +22,14 @@ namespace JalneTro.Examples.OfficeHost
         public static int Main(string[] args)
         {
             var program = args.FirstOrDefault();
-            var (addInType, ribbonId) = program == "word" ? (typeof(JalneTroWordAddIn), "Microsoft.Word.Document")
+            var (addInType, ribbonIds) = program == "word" ? (typeof(JalneTroWordAddIn), "Microsoft.Word.Document")
                 : program == "excel" ? (typeof(JalneTroExcelAddIn), "Microsoft.Excel.Workbook")
                 : program == "powerpoint" ? (typeof(DrabeVanAddIn), "Microsoft.PowerPoint.Presentation")
+                : program == "outlook" ? (typeof(JalneTroOutlookAddIn), "Microsoft.Outlook.Explorer Microsoft.Outlook.Mail.Compose")
                 : (null, null);
             if (addInType == null)
             {
-                Console.Error.WriteLine("Usage: JalneTro.Examples.OfficeHost.exe word|excel|powerpoint");
+                Console.Error.WriteLine("Usage: JalneTro.Examples.OfficeHost.exe word|excel|powerpoint|outlook");
                 return 2;
             }
 
@@ -35,20 +37,24 @@ namespace JalneTro.Examples.OfficeHost
             var addIn = (AddInBase)Activator.CreateInstance(addInType);
             Console.WriteLine($"Created {addIn.Name} ({addInType.FullName})");
             object application = program == "word" ? new NetOffice.WordApi.Application()
-                : program == "excel" ? (object)new NetOffice.ExcelApi.Application() : new NetOffice.PowerPointApi.Application();
+                : program == "excel" ? (object)new NetOffice.ExcelApi.Application()
+                : program == "outlook" ? (object)new NetOffice.OutlookApi.Application() : new NetOffice.PowerPointApi.Application();
             Array custom = new object[] { 1 };
             addIn.OnConnection(application, ext_ConnectMode.ext_cm_Startup, null, ref custom);
 
-            var ribbonXml = addIn.GetCustomUI(ribbonId);
-            if (ribbonXml == null)
+            foreach (var ribbonId in ribbonIds.Split(' '))
             {
-                Console.WriteLine($"GetCustomUI(\"{ribbonId}\"): no ribbon; the installation lacks the feature (README \"Installed features\")");
-                return 1;
-            }
+                var ribbonXml = addIn.GetCustomUI(ribbonId);
+                if (ribbonXml == null)
+                {
+                    Console.WriteLine($"GetCustomUI(\"{ribbonId}\"): no ribbon; the installation lacks the feature (README \"Installed features\")");
+                    return 1;
+                }
 
-            var customUi = XDocument.Parse(ribbonXml);
-            Console.WriteLine($"GetCustomUI(\"{ribbonId}\"): <{customUi.Root.Name.LocalName}> with tabs " +
-                string.Join(", ", customUi.Descendants().Where(e => e.Name.LocalName == "tab").Select(e => (string)e.Attribute("id") ?? (string)e.Attribute("idMso"))));
+                var customUi = XDocument.Parse(ribbonXml);
+                Console.WriteLine($"GetCustomUI(\"{ribbonId}\"): <{customUi.Root.Name.LocalName}> with tabs " +
+                    string.Join(", ", customUi.Descendants().Where(e => e.Name.LocalName == "tab").Select(e => (string)e.Attribute("id") ?? (string)e.Attribute("idMso"))));
+            }
 
             addIn.RibbonLoad(new Ribbon());
             Console.WriteLine("RibbonLoad: done");
@@ -63,7 +69,8 @@ namespace JalneTro.Examples.OfficeHost
                 Console.WriteLine($"CTPFactoryAvailable: the run stops at AddInBase.Initialize ({e.GetType().Name}: {e.Message})");
             }
 
-            Console.WriteLine(Open(program, addIn));
+            Console.WriteLine(program == "outlook" ? "Outlook: no mail is opened here; the add-in wraps explorers and mail windows from OnInitializationComplete on (InitialWrap)"
+                : Open(program, addIn));
             return 0;
         }
 

@@ -4,7 +4,7 @@ using Microsoft.Win32;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using JalneTro.AddIn.Outlook.Wrapper;
-using JalneTro.AddIn.Shared.AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using JalneTro.Core.Classes;
 using JalneTro.Shared.Helper;
 using System.Diagnostics;

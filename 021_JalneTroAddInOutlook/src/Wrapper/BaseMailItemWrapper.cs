@@ -33,7 +33,7 @@ using JalneTro.Core.Classes;
 using JalneTro.Core.Extensions;
 using JalneTro.Core.Helper;
 using JalneTro.Core.Interfaces;
-using JalneTro.Core.Interfaces.ProfileListChangeArgs;
+using static JalneTro.Core.Interfaces.ProfileListChangeArgs;
 using JalneTro.Core.IPC;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Settings;
@@ -51,6 +51,7 @@ using CustomXmlPart = NetOffice.OfficeApi.CustomXMLPart;
 using Document = NetOffice.WordApi.Document;
 using DocumentSpace = JalneTro.AddIn.Shared.Binding.Document;
 using Language = JalneTro.Core.JalneTroService.Language;
+using Profile = JalneTro.Shared.DocumentFunction.Profile;
 using Selection = NetOffice.WordApi.Selection;
 using UserControl = System.Windows.Forms.UserControl;
 using Window = System.Windows.Window;
@@ -463,13 +464,13 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                     }
                 }
 
-                var contentControls = Document.WordDocument.GetContentControlsInternal(null).ToList();
+                var contentControls = Document.WordDocument.GetContentControls().ToList();
                 for (var i = contentControls.Count - 1; i >= 0; i--)
                 {
                     try
                     {
                         var cc = contentControls[i];
-                        cc.Delete();
+                        cc.WordContentControl.Delete();
                         cc.Dispose();
                     }
                     catch (Exception cce)
@@ -793,7 +794,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             {
                 var (modifierKeys, key) = sc.Value;
 
-                HotkeyBindings = new HotkeyBindings(GetUiDispatcher());
+                HotkeyBindings = new HotkeyBindings(GetUiDispatcher(), null);
 
                 HotkeyBindings.Add(key, modifierKeys, () =>
                 {
@@ -1579,7 +1580,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
         /// The keys are always domains, lcid, orgId and newMail. showCampaign and preferredCampaign
         /// are added only when they are given. The Domains value may be null.
         /// </summary>
-        protected Dictionary<string, string> CreateMsgSettings(Guid? preferredCampaignTemplateId, bool? showCampaign = null)
+        protected Dictionary<string, string> CreateMsgSettings(Guid? preferredCampaignTemplateId = null, bool? showCampaign = null)
         {
             var mailSettings = new Dictionary<string, string>
             {

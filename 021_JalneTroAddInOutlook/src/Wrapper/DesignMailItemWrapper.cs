@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
+using NetOffice.OfficeApi;
 using NetOffice.OfficeApi.Enums;
 using NetOffice.WordApi.Enums;
 using JalneTro.AddIn.Shared.Binding;

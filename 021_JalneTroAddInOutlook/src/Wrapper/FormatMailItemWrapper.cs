@@ -10,17 +10,11 @@ using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
-using JalneTro.AddIn.Outlook.View;
 using JalneTro.AddIn.Shared;
-using JalneTro.AddIn.Shared.Exception;
 using JalneTro.AddIn.Shared.Extensions;
 using JalneTro.AddIn.Shared.Helper;
-using JalneTro.AddIn.Shared.Logging;
 using JalneTro.AddIn.Shared.RibbonFactory;
-using JalneTro.AddIn.Shared.Service;
 using JalneTro.AddIn.Shared.Word;
-using JalneTro.Core.Document;
-using JalneTro.Shared.DataContract;
 using JalneTro.Shared.Document;
 
 namespace JalneTro.AddIn.Outlook.Wrapper

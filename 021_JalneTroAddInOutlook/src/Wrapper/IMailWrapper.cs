@@ -3,7 +3,7 @@ using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using NetOffice.WordApi;
 using JalneTro.AddIn.Outlook.Class;
-using JalneTro.AddIn.Shared.AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using JalneTro.AddIn.Shared.Helper;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Helper;

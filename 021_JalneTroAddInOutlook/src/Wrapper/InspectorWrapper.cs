@@ -1,5 +1,4 @@
 using NetOffice.OutlookApi;
-using JalneTro.AddIn.Outlook.Extensions;
 using JalneTro.AddIn.Shared;
 using JalneTro.Core.Extensions;
 using JalneTro.Core.Helper;

@@ -8,7 +8,7 @@ using NetOffice.OfficeApi;
 using NetOffice;
 using JalneTro.AddIn.Shared.RibbonFactory;
 using RibbonFactoryActionArgs = JalneTro.AddIn.Shared.RibbonFactory.RibbonFactoryActionArgs;
-using JalneTro.AddIn.Shared.AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using JalneTro.Core.IPC;
 using JalneTro.Core.Helper;
 
@@ -150,7 +150,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             {
                 // The getter is used to set the thread UI language; returning null leaves the
                 // culture choice to the caller.
-                AddInBase.SetThreadUILanguage();
+                SetThreadUILanguage();
                 return null;
             }
         }

@@ -6,7 +6,6 @@ using NetOffice.OutlookApi.Enums;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
 using JalneTro.AddIn.Outlook.Class;
-using JalneTro.AddIn.Outlook.DocumentLocking;
 using JalneTro.AddIn.Shared.Binding;
 using JalneTro.AddIn.Shared.RibbonFactory;
 using JalneTro.Core.Classes;
@@ -17,7 +16,6 @@ using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Enum;
 using JalneTro.Shared.Helper;
-using JalneTro.Shared.ObjectModel.Enum;
 using JalneTro.Shared.Utilities;
 using System;
 using System.Collections.Generic;
@@ -27,6 +25,7 @@ using System.Security;
 using System.Text;
 using System.Windows.Threading;
 using System.Xml.Linq;
+using Document = NetOffice.WordApi.Document;
 
 namespace JalneTro.AddIn.Outlook.Wrapper
 {

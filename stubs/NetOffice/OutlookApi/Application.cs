@@ -28,6 +28,8 @@ namespace NetOffice.OutlookApi
 
         public string Name => "Outlook";
 
+        public string Version { get; set; } = "16.0";
+
         public _NameSpace Session { get; }
 
         public Explorers Explorers { get; } = new Explorers();

@@ -34,6 +34,9 @@ namespace NetOffice.OutlookApi
 
         public DateTime CreationTime { get; } = DateTime.Now;
 
+        /// <summary>Hex; a new thread has a 22-byte header, each answer appends a block (as set).</summary>
+        public string ConversationIndex { get; set; } = string.Empty;
+
         public string Subject { get; set; }
 
         public string To { get; set; }
