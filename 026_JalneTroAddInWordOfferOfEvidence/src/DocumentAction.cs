@@ -22,6 +22,7 @@ using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.Core.IPC;
 using JalneTro.Core.Settings;
+using Settings = JalneTro.Core.Settings;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Document;
 
@@ -56,7 +57,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
         #endregion private const
 
         #region private fields
-        ICustomTaskPane lawyerModuleTaskPanel;
+        NetOffice.OfficeApi.ICustomTaskPane lawyerModuleTaskPanel;
         LawyerModulePane lawyerModulePane;
 
         Controller controller;

@@ -189,7 +189,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
 
                 // A part written by a newer data version gets its own message, which shows the
                 // stored version and the current one.
-                if (e is MigrationException && ((MigrationException)e).Detail == MigrationExcetptionDetail.FromVersionIsGreaterThanCurrent)
+                if (e is MigrationException && ((MigrationException)e).Detail == MigrationExcetptionDetail.VersionToNew)
                     System.Windows.MessageBox.Show(Resources.DataRootLoadDataException, string.Format(Resources.DataRootLoadDataExceptionNewerVersion, ((MigrationException)e).From, DataContainer.CurrentDataVersion));
                 else
                     System.Windows.MessageBox.Show(Resources.DataRootLoadDataException, Resources.DataRootLoadDataExceptionDetail);
@@ -595,8 +595,8 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
 
                             synchronizer.SynchronizeElements(GetNearbyBookmarks(bookmark.Range), new Business.Synchronizer.SynchronizationContext(0), "");
                         }
-                        else if (controller.Data.InsertionBehaviour == Data.InsertionBehaviour.AsOccurrence ||
-                            (evidence.Occurrences.Count == 0 && controller.Data.InsertionBehaviour == Data.InsertionBehaviour.ContextualAuto))
+                        else if (controller.Data.InsertionBehaviour == Data.InsertionBehaviour.InsertAlwaysCompletly ||
+                            (evidence.Occurrences.Count == 0 && controller.Data.InsertionBehaviour == Data.InsertionBehaviour.InsertOneCompletlyThenCREF))
                         {
                             evidence.Occurrences.Add(identifier);
                         }
@@ -1284,7 +1284,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             for (int i = 0; i < UL; i++)
             {
                 category = data.Categories[RandomEx.R.Next(data.Categories.Count)];
-                type = data.Types[RandomEx.R.Next(data.Types.Count)];
+                type = data.Types[RandomEx.R.Next(data.Types.Count)].Name;
 
                 Data.Evidence evidence = new Data.Evidence()
                 {

@@ -14,7 +14,7 @@ namespace JalneTro
     {
         private static readonly Dictionary<string, string> Classes = new Dictionary<string, string>
         {
-            ["PresentationCore"] = "System.Windows.UIElement System.Windows.Media.ImageSource System.Windows.Media.Imaging.BitmapSource",
+            ["PresentationCore"] = "System.Windows.UIElement System.Windows.Media.ImageSource System.Windows.Media.Imaging.BitmapSource System.Windows.Media.Imaging.BitmapImage",
             ["PresentationFramework"] = "System.Windows.Window System.Windows.ResourceDictionary System.Windows.Controls.TabItem System.Windows.Controls.UserControl " +
                 "System.Windows.Controls.Button System.Windows.Controls.Grid System.Windows.Controls.StackPanel System.Windows.Controls.DockPanel " +
                 "System.Windows.Controls.ListBox System.Windows.Controls.ScrollViewer System.Windows.Controls.TextBox System.Windows.Controls.Control",

@@ -11,9 +11,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
 using JalneTro.AddIn.Shared.OfferOfEvidence.Localization;
-using JalneTro.AddIn.Shared.OfferOfEvidence.Utils;
 using JalneTro.AddIn.Word.OfferOfEvidence.FileRepository;
-using JalneTro.AddIn.Shared.OfferOfEvidence.LogService;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace JalneTro.AddIn.Word.OfferOfEvidence.Data

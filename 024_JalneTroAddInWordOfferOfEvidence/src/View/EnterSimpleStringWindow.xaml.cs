@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using JalneTro.AddIn.Word.OfferOfEvidence.Business;
 using JalneTro.AddIn.Word.OfferOfEvidence.ViewModel;
-using JalneTro.Shared.Definition.Localization;
 
 namespace JalneTro.AddIn.Word.OfferOfEvidence.View {
     /// <summary>

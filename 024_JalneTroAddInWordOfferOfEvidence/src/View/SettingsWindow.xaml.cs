@@ -19,6 +19,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
     using Xceed.Wpf.Toolkit;
     using System.Windows.Forms;
     using MessageBox = System.Windows.MessageBox;
+    using Localization = JalneTro.AddIn.Shared.OfferOfEvidence.Localization;
 
     public partial class SettingsWindow
     {
@@ -78,13 +79,13 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
                 // safety check.
                 if (viewModel.Types.ActualList.Count() == 1)
                 {
-                    MessageBox.Show(Resources.LastTypeCanNotBeDeleted, Resources.SettingsWindowTitle, MessageBoxButton.OK);
+                    MessageBox.Show(Localization.Resources.LastTypeCanNotBeDeleted, Localization.Resources.SettingsWindowTitle, MessageBoxButton.OK);
                     return;
                 }
 
                 // The confirmation box is shown only when the type is not safe to delete, because
                 // || short-circuits. Removal goes ahead on OK.
-                if (viewModel.Types.IsSafeToDelete || MessageBox.Show(Resources.TypeNotSafeToDelete, Resources.SettingsWindowTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                if (viewModel.Types.IsSafeToDelete || MessageBox.Show(Localization.Resources.TypeNotSafeToDelete, Localization.Resources.SettingsWindowTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     viewModel.Types.RemoveItem(viewModel.Types.SelectedItem);
                 }
@@ -109,11 +110,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
                 // At least one category must always remain, the same rule as for types.
                 if (viewModel.Categories.ActualList.Count() == 1)
                 {
-                    MessageBox.Show(Resources.LastCategoryCanNotBeDeleted, Resources.SettingsWindowTitle, MessageBoxButton.OK);
+                    MessageBox.Show(Localization.Resources.LastCategoryCanNotBeDeleted, Localization.Resources.SettingsWindowTitle, MessageBoxButton.OK);
                     return;
                 }
 
-                if (viewModel.Categories.IsSafeToDelete || MessageBox.Show(Resources.CategoryNotSafeToDelete, Resources.SettingsWindowTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                if (viewModel.Categories.IsSafeToDelete || MessageBox.Show(Localization.Resources.CategoryNotSafeToDelete, Localization.Resources.SettingsWindowTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     viewModel.Categories.RemoveItem(viewModel.Categories.SelectedItem);
                 }
@@ -139,7 +140,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
             {
                 // Tables have no last-item rule. The list may be emptied, and it asks only when a
                 // table is not safe to delete.
-                if (viewModel.Tables.IsSafeToDelete || MessageBox.Show(Resources.TableNotSafeToDelete, Resources.SettingsWindowTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                if (viewModel.Tables.IsSafeToDelete || MessageBox.Show(Localization.Resources.TableNotSafeToDelete, Localization.Resources.SettingsWindowTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     viewModel.Tables.RemoveItem(viewModel.Tables.SelectedItem);
                 }
@@ -227,7 +228,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
                 // list joined by ';'.
                 if (itemsSource.Count == allChecked.Count())
                 {
-                    comboBox.Text = Resources.AllCategoriesFilterText;
+                    comboBox.Text = Localization.Resources.AllCategoriesFilterText;
                 }
                 else
                 {

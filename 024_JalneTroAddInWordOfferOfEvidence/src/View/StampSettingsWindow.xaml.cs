@@ -382,7 +382,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
         {
             // The stamp image type decides where the image is picked from; the path box runs this
             // on focus as well as on a button click.
-            if (this.ViewModel.StampImageType==Word.OfferOfEvidence.StampImageType.Embedded)
+            if (this.ViewModel.StampImageType==Word.OfferOfEvidence.Data.StampImageType.Embedded)
             {
                 this.ViewModel.ChooseEmbeddedImage();
             }

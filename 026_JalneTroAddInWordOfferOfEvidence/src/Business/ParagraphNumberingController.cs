@@ -16,7 +16,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
         private int nextNumber = 1;
 
         public ParagraphNumberingController(Controller controller, Document document, string marginStyleName, string marginShapeNamePrefix, string marginShapeBookmarkPrefix)
-            : base(document, MarginPosition.Outside, marginStyleName, marginStyleName, marginShapeNamePrefix, marginShapeBookmarkPrefix)
+            : base(document, MarginPosition.RightLeftPageAlternate, marginStyleName, marginStyleName, marginShapeNamePrefix, marginShapeBookmarkPrefix)
         {
             this.controller = controller;
         }

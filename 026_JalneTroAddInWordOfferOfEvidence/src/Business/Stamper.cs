@@ -51,7 +51,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                 tmpFilename = Path.GetTempFileName();
                 switch (type)
                 {
-                    case StampFileType.PDF:
+                    case StampFileType.Pdf:
                         using (var inputStream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
                             // Only the parse matters; the parsed document is discarded.
@@ -120,12 +120,12 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             // With zero pages the loop never runs and an empty document overwrites the file.
             var pageCount = form.PageCount;
 
-            Font font = new Font(info.FontFamily, info.FontSize, (XFontStyle)info.FontStyle);
+            Font font = new Font(info.FontFamily, info.FontSize, (XFontStyleEx)info.FontStyle);
             XBrush fontColor = new XSolidBrush(XColor.FromArgb(info.FontColor));
             XImage imageAsXImage = null;
             if (image != null)
             {
-                imageAsXImage = XImage.FromBitmapSource(image);
+                imageAsXImage = StampingUtilities.ToXImage(image);
             }
 
             String innerText = Utilities.GetString(e, info.TextPattern, root, false);
@@ -153,7 +153,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                     StampingUtilities.FromWPFToPoint(info.TopSideSpacing));
                 graphics.ScaleTransform(StampingUtilities.GetXScale(info, page.Width), StampingUtilities.GetYScale(info, page.Height));
 
-                graphics.DrawImage(form, new System.Windows.Point(0, 0));
+                graphics.DrawImage(form, new XPoint(0, 0));
 
                 graphics.Restore();
 
@@ -162,7 +162,10 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                 if (!info.StampFirstPageOnly || i == 0)
                 {
                     if (imageAsXImage != null)
-                        graphics.DrawImage(imageAsXImage, StampingUtilities.GetRect(info.PositionOrigin, info.ImageRectangle, size));
+                    {
+                        var imageRect = StampingUtilities.GetRect(info.PositionOrigin, info.ImageRectangle, size);
+                        graphics.DrawImage(imageAsXImage, new XRect(imageRect.X, imageRect.Y, imageRect.Width, imageRect.Height));
+                    }
 
                     if (!string.IsNullOrWhiteSpace(innerText))
                     {
@@ -294,9 +297,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
 
                 switch (type)
                 {
-                    case StampFileType.Unknown:
+                    case StampFileType.None:
                         break;
-                    case StampFileType.PDF:
+                    case StampFileType.Pdf:
                         // Files that PdfReader does not accept are left as they are and keep their
                         // name.
                         if (PdfReader.TestPdfFile(file) > 0)

@@ -1,7 +1,7 @@
 using Microsoft.Practices.Prism.Commands;
 using JalneTro.AddIn.Shared.Binding;
 using JalneTro.AddIn.Word.OfferOfEvidence.Business;
-using JalneTro.AddIn.Word.OfferOfEvidence.Business.Synchronizer;
+using static JalneTro.AddIn.Word.OfferOfEvidence.Business.Synchronizer;
 using JalneTro.AddIn.Word.OfferOfEvidence.Data;
 using JalneTro.AddIn.Word.OfferOfEvidence.FileSources;
 using JalneTro.AddIn.Word.OfferOfEvidence.ViewModel;
@@ -17,7 +17,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using NetOffice.WordApi.Enums;
-using JalneTro.AddIn.Shared.AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using JalneTro.AddIn.Shared.OfferOfEvidence.Localization;
 using JalneTro.Core;
 using JalneTro.Shared.Helper;
@@ -120,8 +120,8 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View {
                 bool inserted = false;
                 docController.StopScreenUpdating();
                 try {
-                    controller.Synchronizer.SynchronizeEvidence(item, new SynchronizationContext(SynchronizationScope.Evidence), false);
-                    if (controller.Data.InsertionBehaviour == InsertionBehaviour.Complete || (item.Occurrences.Count == 0 && controller.Data.InsertionBehaviour == InsertionBehaviour.CompleteIfFirstCrossReference)) {
+                    controller.Synchronizer.SynchronizeEvidence(item, new SynchronizationContext(0), false);
+                    if (controller.Data.InsertionBehaviour == InsertionBehaviour.InsertAlwaysCompletly || (item.Occurrences.Count == 0 && controller.Data.InsertionBehaviour == InsertionBehaviour.InsertOneCompletlyThenCREF)) {
                         inserted = controller.InsertIntoDocument(item);
                     } else {
                         inserted = controller.InsertCrossReference(item);
@@ -324,7 +324,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View {
 
         private void ConfigureSplitButton_SplitMenuOpen(object sender, EventArgs e) {
             if(viewModel.CurrentTab.SelectedEvidence != null) {
-                controller.Synchronizer.SynchronizeEvidence(viewModel.CurrentTab.SelectedEvidence, new SynchronizationContext(SynchronizationScope.Evidence), false);
+                controller.Synchronizer.SynchronizeEvidence(viewModel.CurrentTab.SelectedEvidence, new SynchronizationContext(0), false);
             }
         }
 

@@ -19,7 +19,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
         private bool stamp = false;
         private BitmapSource stateIcon = SingletonProvider.InfoIcon;
         private string stateString = Resources.PublishStateString;
-        private OutputFormat outputFormat = OutputFormat.Pdf;
+        private OutputFormat outputFormat = OutputFormat.PDF;
         private bool isWorking;
         private bool includeLinks = true;
         private bool createSinglePdf;
@@ -116,7 +116,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
                 outputFormat = value;
                 // A single combined PDF only makes sense for PDF output, so choosing any other
                 // format clears CreateSinglePdf.
-                if (createSinglePdf && outputFormat != OutputFormat.Pdf)
+                if (createSinglePdf && outputFormat != OutputFormat.PDF)
                 {
                     // Set through the property so CreateSinglePdf raises its own notification.
                     CreateSinglePdf = false;
@@ -176,7 +176,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
                 {
                     // The format setter does not reset this flag here, because the format becomes
                     // Pdf.
-                    OutputFormat = OutputFormat.Pdf;
+                    OutputFormat = OutputFormat.PDF;
                 }
 
                 RaisePropertyChanged(() => CreateSinglePdf);

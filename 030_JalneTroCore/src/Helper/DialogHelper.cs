@@ -50,6 +50,15 @@ namespace JalneTro.Core.Helper
         }
 
         /// <summary>
+        /// Shows the window modally, owned by another WPF window.
+        /// </summary>
+        public static bool? ShowDialog(Window window, Window owner)
+        {
+            window.Owner = owner;
+            return window.ShowDialog();
+        }
+
+        /// <summary>
         /// The active window of the application, the owner of the dialogs it opens; null when none is active.
         /// </summary>
         public static Window GetActiveUiWindow()

@@ -189,6 +189,8 @@ namespace NetOffice.WordApi
 
         public int End { get; set; }
 
+        public string Text { get; set; }
+
         public Range Range => new Range(Document, Start, End);
 
         public WdStoryType StoryType { get; set; } = WdStoryType.wdMainTextStory;

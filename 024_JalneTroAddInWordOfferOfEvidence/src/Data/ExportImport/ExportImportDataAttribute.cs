@@ -22,7 +22,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.ExportImport
 		/// </summary>
 		/// <param name="identifier">The identifier used for exporting/importing this primitive. Can not be null, empty, whitespace only or not ASCII</param>
 		/// <param name="defaultValue">The default value used as default value in from sources (like choice lists)</param>
-		public ExportImportDataAttribute(string identifier, object defaultValue)
+		public ExportImportDataAttribute(string identifier, object defaultValue = null)
 		{
 			// Both fields are assigned before validation, but a failed check still throws out of
 			// the attribute's construction.

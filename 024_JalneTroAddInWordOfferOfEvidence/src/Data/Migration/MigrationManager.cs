@@ -227,7 +227,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration
 			// found, the dialog is skipped.
 			if (windowHandle == IntPtr.Zero && doc != null)
 			{
-				windowHandle = WindowHandleHelper.GetWindowHandle(doc);
+				windowHandle = WindowHandleHelper.GetWindowHandle((NetOffice.COMObject)doc);
 			}
 
 			if (windowHandle != IntPtr.Zero)

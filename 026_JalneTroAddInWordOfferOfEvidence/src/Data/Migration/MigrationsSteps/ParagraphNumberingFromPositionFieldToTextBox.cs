@@ -2,7 +2,7 @@ using NetOffice.OfficeApi.Enums;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
 using JalneTro.AddIn.Word.OfferOfEvidence.Business;
-using JalneTro.AddIn.Shared.AddInBase;
+using static JalneTro.AddIn.Shared.AddInBase;
 using JalneTro.Shared.Document;
 using JalneTro.Core.Helper;
 using System;

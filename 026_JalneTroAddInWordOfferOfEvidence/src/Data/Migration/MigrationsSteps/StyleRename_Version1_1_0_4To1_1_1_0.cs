@@ -11,7 +11,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration.MigrationsSteps
         {
         }
 
-        public override void Transform(Shared.Document.DataContainer container, object wordDoc)
+        public override void Transform(JalneTro.Shared.Document.DataContainer container, object wordDoc)
         {
             // The steps below need a Word document; any other object becomes null and every rename
             // then fails into the warning path.

@@ -22,7 +22,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration.MigrationsSteps
         /// Runs only when the document has no margin version property. It renames each margin
         /// shape's bookmarks to one new unique name, then repoints REF fields at the new names.
         /// </summary>
-        public override void Transform(Shared.Document.DataContainer container, object doc)
+        public override void Transform(JalneTro.Shared.Document.DataContainer container, object doc)
         {
             var document = (Document)doc;
             var numberingShapeConversionPerformed = false;

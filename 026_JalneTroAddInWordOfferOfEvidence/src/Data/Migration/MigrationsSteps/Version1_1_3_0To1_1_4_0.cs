@@ -25,7 +25,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration.MigrationsSteps
         /// Rewrites container.Data in place. Every style node must already exist in the XML,
         /// because ConvertStyle reads InnerText without a null check.
         /// </summary>
-        public override void Transform(Shared.Document.DataContainer container, object wordDoc)
+        public override void Transform(JalneTro.Shared.Document.DataContainer container, object wordDoc)
         {
             // Build XmlContainer
             var xmlString = Utilities.CheckForCDATA(container.Data);
