@@ -1,7 +1,7 @@
 namespace JalneTro.OfferOfEvidence
 {
     using Microsoft.Practices.Prism.MefExtensions.Modularity;
-    using JalneTro.AddIn.Pipeline;
+    using TemplatePipeline = JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
     using JalneTro.AddIn.Word.OfferOfEvidence;
     using JalneTro.AddIn.Word.OfferOfEvidence.Business;
     using JalneTro.AddIn.Word.OfferOfEvidence.Data;
@@ -86,7 +86,7 @@ namespace JalneTro.OfferOfEvidence
         {
             get
             {
-                return GetDefaultConfigurationFromResource($"{GetType().Namespace}.Configuration.defaultconfig.xml", replaceEmbeddedFiles: true);
+                return GetDefaultConfigurationFromResource($"{GetType().Namespace}.Configuration.defaultconfig.xml", encodeLineBreak: true);
             }
         }
 
@@ -103,7 +103,7 @@ namespace JalneTro.OfferOfEvidence
                 return ExecutionResult.OK();
             }
 
-            var templateData = content.GetCurrentTemplateData<ICustomXmlStore>(createIfMissing: true);
+            var templateData = content.GetCurrentTemplateData<ICustomXmlStore>(throwOnConversionError: true);
 
             switch (command)
             {
@@ -122,7 +122,7 @@ namespace JalneTro.OfferOfEvidence
                     var dataCont = templateData.GetCustomXmlPart<DataContainer>();
                     var customData = Utilities.LoadFromDataContainer(dataCont, null, IntPtr.Zero);
 
-                    var ok = DialogHelper.ShowDialog(new SettingsWindow(ViewModelController.Singleton, customData), windowHandle: args.WindowHandle);
+                    var ok = DialogHelper.ShowDialog(new SettingsWindow(ViewModelController.Singleton, customData), owner: args.WindowHandle);
                     // A dialog closed without a result (null) is treated the same as cancel, and
                     // the stored data stays unchanged.
                     if (!ok.HasValue || !ok.Value)
@@ -140,8 +140,7 @@ namespace JalneTro.OfferOfEvidence
                     break;
             }
 
-            // Written back for every handled or unhandled command, so a part created by
-            // createIfMissing is also stored.
+            // Written back for every handled or unhandled command.
             content.SetCurrentTemplateData<ICustomXmlStore>(templateData);
 
             return ExecutionResult.OK();
@@ -283,10 +282,10 @@ namespace JalneTro.OfferOfEvidence
             dcvMatch = StampImageTypeRegex.Match(config);
 
             if (replaceImage)
-                if (dcvMatch.Success && dcvMatch.Groups["type"].Value == StampImageType.URI.ToString())
+                if (dcvMatch.Success && dcvMatch.Groups["type"].Value == StampImageType.Profile.ToString())
                 {
                     var bytesMatch = StampImageBytesRegex.IsMatch(config);
-                    var typeString = $"<StampImageType>{StampImageType.Bytes.ToString()}</StampImageType>";
+                    var typeString = $"<StampImageType>{StampImageType.Embedded.ToString()}</StampImageType>";
                     // An unknown field, or a field with no image, yields an empty StampImageBytes
                     // element.
                     var bytesString = $"<StampImageBytes>{GetProfileImage(StampImagePathRegex.Match(config).Groups["path"].Value)}</StampImageBytes>";

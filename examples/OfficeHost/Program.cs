@@ -1,5 +1,5 @@
 // Office is the host of the add-ins and can't be had: this example does Office's part and no more. It creates the
-// add-in class named by the argument (word, excel, powerpoint or outlook) as Office would, hands it the NetOffice
+// add-in class named by the argument (word, excel, powerpoint, outlook or law) as Office would, hands it the NetOffice
 // stand-in's application through OnConnection, asks GetCustomUI (Outlook: for its explorer and its mail window) and
 // prints the ribbon's tab ids, calls RibbonLoad and CTPFactoryAvailable (which run the add-in's Initialize), then opens a
 // document in the application the add-in holds and prints what the add-in did with it. Under Mono the run stops in
@@ -13,6 +13,7 @@ using JalneTro.AddIn.Outlook;
 using JalneTro.AddIn.PowerPoint;
 using JalneTro.AddIn.Shared;
 using JalneTro.AddIn.Word;
+using JalneTro.AddIn.Word.OfferOfEvidence;
 using NetOffice.OfficeApi;
 
 namespace JalneTro.Examples.OfficeHost
@@ -26,17 +27,18 @@ namespace JalneTro.Examples.OfficeHost
                 : program == "excel" ? (typeof(JalneTroExcelAddIn), "Microsoft.Excel.Workbook")
                 : program == "powerpoint" ? (typeof(DrabeVanAddIn), "Microsoft.PowerPoint.Presentation")
                 : program == "outlook" ? (typeof(JalneTroOutlookAddIn), "Microsoft.Outlook.Explorer Microsoft.Outlook.Mail.Compose")
+                : program == "law" ? (typeof(OfferOfEvidenceAddIn), "Microsoft.Word.Document")
                 : (null, null);
             if (addInType == null)
             {
-                Console.Error.WriteLine("Usage: JalneTro.Examples.OfficeHost.exe word|excel|powerpoint|outlook");
+                Console.Error.WriteLine("Usage: JalneTro.Examples.OfficeHost.exe word|excel|powerpoint|outlook|law");
                 return 2;
             }
 
             // Office creates the COM-visible class by its ProgId and connects it to its running application.
             var addIn = (AddInBase)Activator.CreateInstance(addInType);
             Console.WriteLine($"Created {addIn.Name} ({addInType.FullName})");
-            object application = program == "word" ? new NetOffice.WordApi.Application()
+            object application = program == "word" || program == "law" ? new NetOffice.WordApi.Application()
                 : program == "excel" ? (object)new NetOffice.ExcelApi.Application()
                 : program == "outlook" ? (object)new NetOffice.OutlookApi.Application() : new NetOffice.PowerPointApi.Application();
             Array custom = new object[] { 1 };
@@ -80,7 +82,7 @@ namespace JalneTro.Examples.OfficeHost
         /// </summary>
         private static string Open(string program, AddInBase addIn)
         {
-            var path = Path.Combine(Path.GetTempPath(), "OfficeHost." + (program == "word" ? "docx" : program == "excel" ? "xlsx" : "pptx"));
+            var path = Path.Combine(Path.GetTempPath(), "OfficeHost." + (program == "word" || program == "law" ? "docx" : program == "excel" ? "xlsx" : "pptx"));
             File.WriteAllBytes(path, new byte[0]);
             object viewProvider;
             switch (program)
@@ -88,6 +90,10 @@ namespace JalneTro.Examples.OfficeHost
                 case "word":
                     ((JalneTroWordAddIn)addIn).WordApplication.Documents.Open(path);
                     viewProvider = JalneTroWordAddIn.WordViewProvider;
+                    break;
+                case "law":
+                    ((OfferOfEvidenceAddIn)addIn).WordApplication.Documents.Open(path);
+                    viewProvider = OfferOfEvidenceAddIn.WordViewProvider;
                     break;
                 case "excel":
                     ((JalneTroExcelAddIn)addIn).ExcelApplication.Workbooks.Open(path);
