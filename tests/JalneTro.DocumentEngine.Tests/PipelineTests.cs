@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.Shared.DocumentFunction;
@@ -35,12 +36,15 @@ namespace JalneTro.DocumentEngine.Tests
                 DocumentLanguageId = 1031,
                 UILanguageId = 1031,
                 Commands = new[] { "Refresh" },
+                Settings = new Dictionary<string, string>(),
             };
 
             var context = pipeline.ExecuteDocumentFunctions(new ContentContainer(Docs.Word("Existing"), "Word Template"), args, null);
 
             Assert.True(context.Result.GetResultType(false) == ExecutionResultType.OK, context.Result.ToString());
             Assert.Equal("Existing|Again", Docs.Text(context.ResultData.Data.GetCurrentTemplateData<byte[]>()));
+            // What a function sets is handed back in the caller's settings (the client returns them to the add-ins).
+            Assert.Equal("Again", args.Settings["Appended"]);
         }
 
         [Fact]

@@ -86,6 +86,7 @@ namespace JalneTro.DocumentEngine.Tests
             doc.Document.MainDocumentPart.Document.Body.AppendChild(new Paragraph(new Run(new Text(System.Xml.Linq.XElement.Parse(configuration).Value))));
             doc.Document.MainDocumentPart.Document.Save();
             content.SetCurrentTemplateData(doc);
+            context.GetService<DocumentFunctionSettings>()?.GetViewFor(this).Add("Appended", System.Xml.Linq.XElement.Parse(configuration).Value);
             return ExecutionResult.OK();
         }
     }

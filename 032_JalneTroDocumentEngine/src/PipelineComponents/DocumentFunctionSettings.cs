@@ -13,6 +13,12 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         private readonly Dictionary<string, Dictionary<string, string>> dfSettings;
         private readonly Dictionary<string, string> globalSettings;
 
+        /// <summary>
+        /// The caller's settings (IDocumentFunctionArgs.Settings) added as the global layer; global writes reach
+        /// them too, so the caller reads what the document functions set.
+        /// </summary>
+        private IDictionary<string, string> callerSettings;
+
         public DocumentFunctionSettings()
         {
             this.dfSettings = new Dictionary<string, Dictionary<string, string>>();
@@ -176,6 +182,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         {
             if (documentFunctionKey == null)
             {
+                this.callerSettings?.Remove(key);
                 return this.globalSettings.Remove(key);
             }
 
@@ -214,6 +221,11 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             if (documentFunctionKey == null)
             {
                 this.globalSettings[key] = value;
+                if (this.callerSettings != null)
+                {
+                    this.callerSettings[key] = value;
+                }
+
                 return;
             }
 
@@ -244,6 +256,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             if (documentFunctionKey == null)
             {
                 dict = this.globalSettings;
+                this.callerSettings = dictionary;
             }
             else
             {
