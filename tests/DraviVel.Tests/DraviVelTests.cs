@@ -39,19 +39,6 @@ namespace DraviVel.Tests
         private static string ServiceUrl() => $"http://127.0.0.1:{Loopback.FreePort()}/app/addressservice/api/v1/Address";
 
         /// <summary>The service locator over the MEF container, as the bootstrapper sets it.</summary>
-        private class Locator : ServiceLocatorImplBase
-        {
-            private readonly CompositionContainer container;
-
-            public Locator(CompositionContainer container)
-            {
-                this.container = container;
-            }
-
-            protected override object DoGetInstance(Type serviceType, string key) => container.GetExports(serviceType, null, key).Single().Value;
-
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => container.GetExports(serviceType, null, null).Select(x => x.Value);
-        }
 
         /// <summary>
         /// The provider as the recipient dialog gets it: composed from its assembly, picked by id and initialized with a
@@ -61,7 +48,7 @@ namespace DraviVel.Tests
         {
             var container = new CompositionContainer(new AssemblyCatalog(typeof(DraviVel).Assembly));
             container.ComposeExportedValue<ICompositionService>(container);
-            ServiceLocator.SetLocatorProvider(() => new Locator(container));
+            ServiceLocator.SetLocatorProvider(() => new MefLocator(container));
             var provider = container.GetExports<IAddressSearchProvider, IAddressSearchProviderMetadata>()
                 .Single(p => p.Metadata.Id.Equals(DraviVel.ID, StringComparison.InvariantCultureIgnoreCase)).Value;
             provider.Init(XElement.Parse($@"<AddressProvider id='{DraviVel.ID}' active='true' ServiceUrl='{serviceUrl}'>

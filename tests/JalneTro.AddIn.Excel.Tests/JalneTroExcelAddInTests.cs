@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using JalneTro.AddIn.Shared;
@@ -19,27 +18,8 @@ namespace JalneTro.AddIn.Excel.Tests
     /// </summary>
     public class JalneTroExcelAddInTests
     {
-        private static readonly Lazy<JalneTroExcelAddIn> Loaded = new Lazy<JalneTroExcelAddIn>(() =>
-        {
-            // Mono keeps HKEY_LOCAL_MACHINE in files; a folder of this run's own leaves the machine's as it is.
-            var root = Path.Combine(Path.GetTempPath(), "JalneTro.AddIn.Excel.Tests", Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
-                key.SetValue("Features", "Excel");
+        private static readonly Lazy<JalneTroExcelAddIn> Loaded = new Lazy<JalneTroExcelAddIn>(() => OfficeAddIn.Connect(() => new JalneTroExcelAddIn(), new Application(), "Excel"));
 
-            var addIn = new JalneTroExcelAddIn();
-            Array custom = new object[] { 1 };
-            addIn.OnConnection(new Application(), ext_ConnectMode.ext_cm_Startup, addIn, ref custom);
-            return addIn;
-        });
-
-        private class RibbonUi : IRibbonUI
-        {
-            public void Invalidate() { }
-            public void InvalidateControl(string ControlID) { }
-            public void ActivateTab(string ControlID) { }
-        }
 
         [Fact]
         public void OfficeGetsTheRibbonOfItsVersionAndLoadsIt()
@@ -60,7 +40,7 @@ namespace JalneTro.AddIn.Excel.Tests
             Assert.Equal("http://schemas.microsoft.com/office/2006/01/customui", XDocument.Parse(addIn.GetCustomUI("Microsoft.Excel.Workbook")).Root.Name.NamespaceName);
             addIn.ExcelApplication.Version = "16.0";
 
-            var ribbonUi = new RibbonUi();
+            var ribbonUi = new OfficeAddIn.Ribbon();
             addIn.RibbonLoad(ribbonUi);
             Assert.Same(ribbonUi, addIn.Ribbon);
         }

@@ -35,27 +35,12 @@ namespace JalneTro.AddIn.Outlook.Tests
 
         static OutlookAddInTests()
         {
-            // Mono keeps the registry and AppData in files; folders of this run's own leave the machine's as they are.
-            var root = Path.Combine(Path.GetTempPath(), "JalneTro.AddIn.Outlook.Tests", Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
-                key.SetValue("Features", "Outlook");
-
-            AddIn = new JalneTroOutlookAddIn();
-            Array custom = new object[] { 1 };
-            AddIn.OnConnection(new Application(), ext_ConnectMode.ext_cm_Startup, AddIn, ref custom);
+            AddIn = OfficeAddIn.Connect(() => new JalneTroOutlookAddIn(), new Application(), "Outlook");
             // Outlook asks for the explorer's ribbon first, which hands the add-in its application.
             AddIn.GetCustomUI("Microsoft.Outlook.Explorer");
             Outlook = AddIn.OutlookApplication;
         }
 
-        private class RibbonUi : IRibbonUI
-        {
-            public void Invalidate() { }
-            public void InvalidateControl(string ControlID) { }
-            public void ActivateTab(string ControlID) { }
-        }
 
         private class Control : IRibbonControl
         {
@@ -73,7 +58,7 @@ namespace JalneTro.AddIn.Outlook.Tests
         {
             Outlook.Version = version;
             var xml = AddIn.GetCustomUI(ribbonId);
-            AddIn.RibbonLoad(new RibbonUi());
+            AddIn.RibbonLoad(new OfficeAddIn.Ribbon());
             Outlook.Version = "16.0";
 
             Assert.NotNull(AddIn.Ribbon);

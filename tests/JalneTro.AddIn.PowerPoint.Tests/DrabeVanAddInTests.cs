@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using JalneTro.AddIn.Shared;
@@ -17,27 +16,8 @@ namespace JalneTro.AddIn.PowerPoint.Tests
     /// </summary>
     public class DrabeVanAddInTests
     {
-        private static readonly Lazy<DrabeVanAddIn> Loaded = new Lazy<DrabeVanAddIn>(() =>
-        {
-            // Mono keeps HKEY_LOCAL_MACHINE in files; a folder of this run's own leaves the machine's as it is.
-            var root = Path.Combine(Path.GetTempPath(), "JalneTro.AddIn.PowerPoint.Tests", Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
-                key.SetValue("Features", "PowerPoint");
+        private static readonly Lazy<DrabeVanAddIn> Loaded = new Lazy<DrabeVanAddIn>(() => OfficeAddIn.Connect(() => new DrabeVanAddIn(), new Application(), "PowerPoint"));
 
-            var addIn = new DrabeVanAddIn();
-            Array custom = new object[] { 1 };
-            addIn.OnConnection(new Application(), ext_ConnectMode.ext_cm_Startup, addIn, ref custom);
-            return addIn;
-        });
-
-        private class RibbonUi : IRibbonUI
-        {
-            public void Invalidate() { }
-            public void InvalidateControl(string ControlID) { }
-            public void ActivateTab(string ControlID) { }
-        }
 
         /// <summary>
         /// The add-in's own PresentationAction builds the WPF binding pane (and needs the Office version
@@ -69,7 +49,7 @@ namespace JalneTro.AddIn.PowerPoint.Tests
             Assert.Equal("http://schemas.microsoft.com/office/2006/01/customui", XDocument.Parse(addIn.GetCustomUI("Microsoft.PowerPoint.Presentation")).Root.Name.NamespaceName);
             addIn.PowerPointApplication.Version = "16.0";
 
-            var ribbonUi = new RibbonUi();
+            var ribbonUi = new OfficeAddIn.Ribbon();
             addIn.RibbonLoad(ribbonUi);
             Assert.Same(ribbonUi, addIn.Ribbon);
         }
@@ -79,7 +59,7 @@ namespace JalneTro.AddIn.PowerPoint.Tests
         {
             var addIn = Loaded.Value;
             addIn.GetCustomUI("Microsoft.PowerPoint.Presentation");
-            addIn.RibbonLoad(new RibbonUi());
+            addIn.RibbonLoad(new OfficeAddIn.Ribbon());
             var application = addIn.PowerPointApplication;
             var wrappers = new List<Wrapper>();
             var provider = new PowerPointViewProvider(application, null, (presentation, window) =>

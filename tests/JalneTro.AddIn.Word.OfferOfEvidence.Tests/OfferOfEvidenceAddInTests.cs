@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using JalneTro.AddIn.Shared;
@@ -11,12 +10,6 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Tests
 {
     public class OfferOfEvidenceAddInTests
     {
-        private class Ribbon : IRibbonUI
-        {
-            public void Invalidate() { }
-            public void InvalidateControl(string controlId) { }
-            public void ActivateTab(string controlId) { }
-        }
 
         private class Control : IRibbonControl
         {
@@ -29,20 +22,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Tests
         public void StartsThroughAddInBaseUpToTheRibbon()
         {
             WpfPlaceholders.Register();
-            // A registry of this run's own with the Law feature installed.
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "JalneTro.AddIn.Word.OfferOfEvidence.Tests-" + Guid.NewGuid().ToString("N")));
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
-            {
-                key.SetValue("Features", "Law");
-            }
-
             // Office creates the add-in once per process.
-            var addIn = OfferOfEvidenceAddIn.Singleton ?? new OfferOfEvidenceAddIn();
-            Array custom = new object[] { 1 };
-            addIn.OnConnection(new Application(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
+            var addIn = OfficeAddIn.Connect(() => OfferOfEvidenceAddIn.Singleton ?? new OfferOfEvidenceAddIn(), new Application(), "Law");
 
             var xml = addIn.GetCustomUI("Microsoft.Word.Document");
-            addIn.RibbonLoad(new Ribbon());
+            addIn.RibbonLoad(new OfficeAddIn.Ribbon());
 
             var customUi = XDocument.Parse(xml);
             Assert.Equal("http://schemas.microsoft.com/office/2009/07/customui", customUi.Root.Name.NamespaceName);

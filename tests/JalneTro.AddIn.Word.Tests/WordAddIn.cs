@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using JalneTro.AddIn.Shared;
 using NetOffice.WordApi;
 
@@ -10,20 +9,7 @@ namespace JalneTro.AddIn.Word.Tests
     /// </summary>
     internal static class WordAddIn
     {
-        private static readonly Lazy<JalneTroWordAddIn> Instance = new Lazy<JalneTroWordAddIn>(() =>
-        {
-            // A registry of this run's own, so that other test runs' installed features don't mix in.
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "JalneTro.AddIn.Word.Tests-" + Guid.NewGuid().ToString("N")));
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\JalneTro"))
-            {
-                key.SetValue("Features", "Word");
-            }
-
-            var addIn = new JalneTroWordAddIn();
-            Array custom = new object[] { 1 };
-            addIn.OnConnection(new Application(), ext_ConnectMode.ext_cm_Startup, null, ref custom);
-            return addIn;
-        });
+        private static readonly Lazy<JalneTroWordAddIn> Instance = new Lazy<JalneTroWordAddIn>(() => OfficeAddIn.Connect(() => new JalneTroWordAddIn(), new Application(), "Word"));
 
         public static JalneTroWordAddIn Connected
         {

@@ -14,12 +14,6 @@ namespace JalneTro.AddIn.Word.Tests
 {
     public class WordAddInTests
     {
-        private class Ribbon : IRibbonUI
-        {
-            public void Invalidate() { }
-            public void InvalidateControl(string controlId) { }
-            public void ActivateTab(string controlId) { }
-        }
 
         private class Control : IRibbonControl
         {
@@ -54,7 +48,7 @@ namespace JalneTro.AddIn.Word.Tests
             var addIn = WordAddIn.Connected;
 
             var xml = addIn.GetCustomUI("Microsoft.Word.Document");
-            addIn.RibbonLoad(new Ribbon());
+            addIn.RibbonLoad(new OfficeAddIn.Ribbon());
 
             var customUi = XDocument.Parse(xml);
             var tabs = customUi.Descendants().Where(e => e.Name.LocalName == "tab").ToList();

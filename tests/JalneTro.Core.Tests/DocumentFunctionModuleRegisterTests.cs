@@ -76,19 +76,6 @@ namespace JalneTro.Core.Tests
         }
 
         /// <summary>The service locator over the MEF container, as the bootstrapper sets it.</summary>
-        private class Locator : ServiceLocatorImplBase
-        {
-            private readonly CompositionContainer _container;
-
-            public Locator(CompositionContainer container)
-            {
-                _container = container;
-            }
-
-            protected override object DoGetInstance(Type serviceType, string key) => _container.GetExports(serviceType, null, key).Single().Value;
-
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => _container.GetExports(serviceType, null, null).Select(x => x.Value);
-        }
 
         private static byte[] Docx()
         {
@@ -112,7 +99,7 @@ namespace JalneTro.Core.Tests
             // The client module from its assembly and the register from 030, composed as the bootstrapper does.
             var container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(ToolboxDataModule).Assembly), new TypeCatalog(typeof(DocumentFunctionModuleRegister))));
             container.ComposeExportedValue(repository);
-            ServiceLocator.SetLocatorProvider(() => new Locator(container));
+            ServiceLocator.SetLocatorProvider(() => new MefLocator(container));
 
             var args = new DocumentFunctionArgs { Commands = new[] { "InitialData" }, TemplateId = TemplateIds.Published(Guid.NewGuid()), MetaTemplateId = WordTemplate.ID };
             var context = new ClientSideJalneTroPipeline(repository).ExecuteDocumentFunctions(new ContentContainer(Docx(), "Word Template"), args, null);

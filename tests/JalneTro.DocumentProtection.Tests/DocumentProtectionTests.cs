@@ -69,19 +69,6 @@ namespace JalneTro.DocumentProtection.Tests
             }
         }
 
-        private class Locator : ServiceLocatorImplBase
-        {
-            private readonly CompositionContainer _container;
-
-            public Locator(CompositionContainer container)
-            {
-                _container = container;
-            }
-
-            protected override object DoGetInstance(Type serviceType, string key) => _container.GetExports(serviceType, null, key).Single().Value;
-
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => _container.GetExports(serviceType, null, null).Select(x => x.Value);
-        }
 
         private const string Configured = "<DocumentProtectionSettings><ProtectionType>wdAllowOnlyFormFields</ProtectionType><NoReset>true</NoReset><Password>secret</Password><RevisionsMarkup>wdRevisionsMarkupSimple</RevisionsMarkup><EnforceStyleLock>true</EnforceStyleLock></DocumentProtectionSettings>";
 
@@ -99,7 +86,7 @@ namespace JalneTro.DocumentProtection.Tests
             var repository = (IRepositoryProxy)new RepositoryProxy(ClientPipeline.Module.Id, configuration).GetTransparentProxy();
             var container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(typeof(DocumentProtectionModule).Assembly), new TypeCatalog(typeof(DocumentFunctionModuleRegister))));
             container.ComposeExportedValue(repository);
-            ServiceLocator.SetLocatorProvider(() => new Locator(container));
+            ServiceLocator.SetLocatorProvider(() => new MefLocator(container));
 
             var args = new DocumentFunctionArgs { DocumentData = ClientPipeline.Docx(), TemplateId = TemplateIds.Published(Guid.NewGuid()), MetaTemplateId = WordTemplate.ID };
             args.Commands = new[] { DocumentFunctionCommands.RetrieveDocumentProtectionSettings };

@@ -23,19 +23,6 @@ namespace JalneTro.Tests
     public class DocumentOpeningTests
     {
         /// <summary>The service locator over the MEF container, as the bootstrapper sets it.</summary>
-        private class Locator : ServiceLocatorImplBase
-        {
-            private readonly CompositionContainer container;
-
-            public Locator(CompositionContainer container)
-            {
-                this.container = container;
-            }
-
-            protected override object DoGetInstance(Type serviceType, string key) => container.GetExports(serviceType, null, key).Single().Value;
-
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => container.GetExports(serviceType, null, null).Select(x => x.Value);
-        }
 
         /// <summary>
         /// A Word template created from a template ends in the commands the client runs for the list and the
@@ -46,7 +33,7 @@ namespace JalneTro.Tests
         [Fact]
         public void ACreatedDocumentIsWrittenToTheTemporaryFolderAndOpenedByTheShell()
         {
-            ServiceLocator.SetLocatorProvider(() => new Locator(new CompositionContainer(new TypeCatalog(typeof(DocumentHandler)))));
+            ServiceLocator.SetLocatorProvider(() => new MefLocator(new CompositionContainer(new TypeCatalog(typeof(DocumentHandler)))));
             byte[] data;
             using (var ms = new MemoryStream())
             {
