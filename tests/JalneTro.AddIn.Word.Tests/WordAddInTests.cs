@@ -1,14 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using DocumentFormat.OpenXml.Packaging;
 using JalneTro.AddIn.Shared.Helper;
 using JalneTro.AddIn.Shared.InputFields.ViewModel;
 using JalneTro.AddIn.Shared.Word;
 using JalneTro.AddIn.Word.Misc;
+using JalneTro.Core.Extensions;
+using JalneTro.DocumentEngine.Documents;
+using JalneTro.DocumentEngine.Helpers;
+using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
+using JalneTro.Shared.Contact;
+using JalneTro.Shared.Document;
 using NetOffice.OfficeApi;
 using NetOffice.WordApi;
 using Xunit;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace JalneTro.AddIn.Word.Tests
 {
@@ -161,6 +170,33 @@ namespace JalneTro.AddIn.Word.Tests
             fields.RefreshNodes();
             Assert.True(fields.HasFields);
             Assert.False(fields.HasMissingFields);
+        }
+
+        /// <summary>
+        /// The arguments as the Word add-in makes them for the client (DefaultDocumentAction: Sender Client, the document
+        /// as Word gives it), over a document with a data part and a contact: the client reads the parts through them.
+        /// </summary>
+        [Fact]
+        public void TheArgumentsOfTheAddInGiveTheDocumentsParts()
+        {
+            var documentPart = new JalneTroDocumentPart { Id = Guid.NewGuid() };
+            var contacts = new JalneTroContactsPart();
+            contacts.Contacts.Add(new ContactItem { Id = "1" });
+            var wordDocument = new Document(new Application());
+            using (var docx = new MemoryStream())
+            {
+                using (var document = WordprocessingDocument.Create(docx, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+                    document.AddMainDocumentPart().Document = new W.Document(new W.Body());
+                var container = new WordProcessingDocContainer(docx.ToArray());
+                container.UpdateOrCreateCustomXmlPart(documentPart);
+                container.UpdateOrCreateCustomXmlPart(contacts);
+                wordDocument.WordOpenXML = container.Package.OpcToFlatOpc().ToString();
+            }
+
+            var args = new DocumentFunctionArgs { Sender = SenderType.Client, DocumentData = wordDocument.WordOpenXMLAsByteArray() };
+
+            Assert.Equal(documentPart.Id, args.GetCxml<JalneTroDocumentPart>().Id);
+            Assert.Equal("1", args.GetCxml<JalneTroContactsPart>().Contacts.Single().Id);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using JalneTro.Core.JalneTroService;
+using JalneTro.DocumentEngine.Documents;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Enum;
@@ -12,9 +13,11 @@ namespace JalneTro.Core.Interfaces
     /// <summary>
     /// The service the running client offers the Office add-ins over a named pipe (see
     /// JalneTroClientServiceProxy). Long running commands answer through
-    /// <see cref="IJalneTroClientServiceCallback"/>.
+    /// <see cref="IJalneTroClientServiceCallback"/>. The add-ins send their document arguments as
+    /// <see cref="DocumentFunctionArgs"/>.
     /// </summary>
     [ServiceContract(CallbackContract = typeof(IJalneTroClientServiceCallback))]
+    [ServiceKnownType(typeof(DocumentFunctionArgs))]
     public interface IJalneTroClientService
     {
         [OperationContract]

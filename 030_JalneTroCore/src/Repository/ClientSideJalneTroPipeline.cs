@@ -1,7 +1,9 @@
 using System;
 using Microsoft.Practices.ServiceLocation;
 using JalneTro.DocumentEngine.Documents;
+using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
 using JalneTro.DocumentEngine.PipelineComponents;
+using JalneTro.Shared.Connect;
 using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Enum;
@@ -54,6 +56,16 @@ namespace JalneTro.Core.Repository
         public override ITemplate LoadTemplate(TemplateIds templateId, CreationMode mode)
         {
             return _repository.GetTemplate(templateId, mode);
+        }
+
+        /// <summary>
+        /// The chain's services get the local repository too, which the legacy steps read.
+        /// </summary>
+        public override CreationContext GetLegacyServices(TemplateTree templateTree, CreationChain chain, JalneTroConnect connect, IDocumentFunctionArgs documentFunctionArgs)
+        {
+            var services = base.GetLegacyServices(templateTree, chain, connect, documentFunctionArgs);
+            services.AddService<IDataRepositoryRegistration>(_repository);
+            return services;
         }
     }
 }

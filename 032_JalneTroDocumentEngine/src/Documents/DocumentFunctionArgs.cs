@@ -177,9 +177,11 @@ namespace JalneTro.DocumentEngine.Documents
             {
                 switch (this.Sender)
                 {
-                    // Outlook shares the Word store.
+                    // Outlook shares the Word store, and so does the Word add-in, which sends
+                    // its documents to the client as Client.
                     case SenderType.Word:
                     case SenderType.Outlook:
+                    case SenderType.Client:
                         _partHandler = new WordCxmlPartStore(this);
                         break;
                     case SenderType.Excel:
