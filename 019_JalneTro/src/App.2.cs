@@ -572,10 +572,11 @@ namespace JalneTro
       }
       
       // Called when a batch entry needs the user to choose a template; opens the picker preset
-      // with the entry's language, profile and tag filters.
+      // with the entry's language, profile and tag filters. The batch runs on a pool thread, so the
+      // picker is shown on the UI thread, which WPF windows need.
       void Callback(JalneTroConnectAnalyser.ConnectAnalysis analysis, ConnectExecuter.CreateDocumentDelegate callbackWithTemplateId)
       {
-        WpfModalDialogHelper.ShowModal(
+        Current.Dispatcher.Invoke(() => WpfModalDialogHelper.ShowModal(
           () =>
           {
             var arguments = analysis.Connect.Arguments;
@@ -671,7 +672,7 @@ namespace JalneTro
           },
           (Window)null,
           null,
-          false);
+          false));
       }
     }
 

@@ -147,6 +147,25 @@ namespace AddressProvider.UserDefinedAddressProvider.Tests
         }
 
         /// <summary>
+        /// The settings dialog maps a column whose header has a space by its XML-encoded name, which the contact
+        /// mapping reads; searching by that field filters the rows by the column itself.
+        /// </summary>
+        [Fact]
+        public void AColumnWithASpaceInItsHeaderCanBeSearched()
+        {
+            var file = WriteCsv();
+            File.WriteAllText(file, File.ReadAllText(file).Replace("Typ;Firma;", "Typ;Firmen Name;"), Encoding.UTF8);
+            var configuration = Configuration(file, "CSV");
+            configuration.Mapping.ContactMapping.Single(c => c.Id == "Company_Name").Path = "Firmen_x0020_Name";
+            var viewModel = ViewModel(configuration);
+
+            viewModel.Company = "beispiel";
+            var contacts = Search(viewModel);
+
+            Assert.Equal("Beispiel GmbH", contacts.Single().Company.CompanyName.Lines.Single());
+        }
+
+        /// <summary>
         /// A file that is missing or not readable as its type leaves the data source not ready, so nothing can be
         /// searched in it.
         /// </summary>

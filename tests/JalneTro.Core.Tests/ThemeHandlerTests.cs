@@ -34,10 +34,15 @@ namespace JalneTro.Core.Tests
             Assert.Equal("Corbel", XElement.Parse(File.ReadAllText(fonts)).Descendants().Single(e => e.Name.LocalName == "latin").Attribute("typeface").Value);
             var register = XDocument.Parse(File.ReadAllText(FindFile(appData, "ThemesRegister.xml", "Document Themes")));
             Assert.Contains(register.Root.Elements("Theme"), e => (string)e.Attribute("id") == templateId.ToString() && (string)e.Attribute("name") == "Sales-Blue");
+            // the theme file is the shipped Office theme carrying the template's theme, renamed
+            var theme = FindFile(appData, "Sales-Blue.thmx", "Document Themes");
+            var themeXml = XDocument.Parse(new ThemeHandler().GetTheme(templateId)).Root;
+            Assert.Equal("Sales-Blue", (string)themeXml.Attribute("name"));
+            Assert.Equal("Corbel", themeXml.Descendants().Single(e => e.Name.LocalName == "latin").Attribute("typeface").Value);
 
             ThemeHandler.RemoveJalneTroThemes();
 
-            Assert.False(File.Exists(colors) || File.Exists(fonts));
+            Assert.False(File.Exists(colors) || File.Exists(fonts) || File.Exists(theme));
             Assert.Empty(XDocument.Parse(File.ReadAllText(FindFile(appData, "ThemesRegister.xml", "Document Themes"))).Root.Elements());
         }
 

@@ -27,5 +27,20 @@ namespace JalneTro.Tests
             Assert.Equal(expected, found.Trim());
             Assert.False(cmds.Help || cmds.Clean || cmds.New.HasValue);
         }
+
+        /// <summary>
+        /// InvokeViaUriArgs starts the client with /uri and the protocol form as the next argument; the form sets the
+        /// switches it carries.
+        /// </summary>
+        [Fact]
+        public void TheUriSwitchCarriesTheProtocolForm()
+        {
+            var template = Guid.NewGuid();
+
+            var cmds = ProgramArgs.Commands(new[] { "/uri", $"jalnetro:new={template}&dlcid=1031" });
+
+            Assert.Equal(template, cmds.New);
+            Assert.Equal(1031, cmds.DLCID);
+        }
     }
 }

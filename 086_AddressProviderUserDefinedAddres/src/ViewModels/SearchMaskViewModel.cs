@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 using Microsoft.Practices.Prism.Commands;
 using JalneTro.Controls;
@@ -578,15 +579,18 @@ namespace AddressProvider.UserDefinedAddressProvider.ViewModels
                     continue;
                 }
                 fieldSearchString = EscapeLikeValue(fieldSearchString);
+                // Path is the XML-encoded column name the contact mapping reads
+                // ("Firmen_x0020_Name"); the filter names the column itself ("Firmen Name").
+                var column = XmlConvert.DecodeName(contact.Path);
                 if (string.IsNullOrEmpty(newFilter))
                 {
-                    // Path is placed inside [] without escaping. CONVERT makes the LIKE comparison
-                    // work on numeric columns too.
-                    newFilter += string.Format("CONVERT([{0}], System.String) LIKE '%{1}%'", contact.Path, fieldSearchString);
+                    // The column is placed inside [] without escaping. CONVERT makes the LIKE
+                    // comparison work on numeric columns too.
+                    newFilter += string.Format("CONVERT([{0}], System.String) LIKE '%{1}%'", column, fieldSearchString);
                 }
                 else
                 {
-                    newFilter += string.Format(" AND CONVERT([{0}], System.String) LIKE '%{1}%'", contact.Path, fieldSearchString);
+                    newFilter += string.Format(" AND CONVERT([{0}], System.String) LIKE '%{1}%'", column, fieldSearchString);
                 }
             }
             this.InputData.DefaultView.RowFilter = newFilter;

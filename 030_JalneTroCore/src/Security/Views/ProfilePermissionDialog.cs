@@ -7,7 +7,8 @@ namespace JalneTro.Core.Security.Views
     /// <summary>
     /// The sharing dialog of a profile. Its DataContext lists the accounts in ProfileItems, each
     /// with its rights on the shared profile; an item that is not Changable stays read-only. The
-    /// profile's name is ObjectName. OK closes it with true.
+    /// profile's name is ObjectName; AddAccountCommand and RemoveAccountCommand add and remove
+    /// accounts. OK closes it with true.
     /// </summary>
     public class ProfilePermissionDialog : Window
     {
@@ -29,6 +30,16 @@ namespace JalneTro.Core.Security.Views
             buttons.Margin = new Thickness(0, 6, 0, 0);
             DockPanel.SetDock(buttons, Dock.Bottom);
             dock.Children.Add(buttons);
+
+            var accountButtons = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(0, 6, 0, 0) };
+            var add = new Button { Content = Core.Resources.PermissionDialogAddAccount, Margin = new Thickness(0, 0, 6, 0), Padding = new Thickness(8, 2, 8, 2) };
+            add.SetBinding(Button.CommandProperty, new Binding("AddAccountCommand"));
+            var remove = new Button { Content = Core.Resources.PermissionDialogRemoveAccount, Padding = new Thickness(8, 2, 8, 2) };
+            remove.SetBinding(Button.CommandProperty, new Binding("RemoveAccountCommand"));
+            accountButtons.Children.Add(add);
+            accountButtons.Children.Add(remove);
+            DockPanel.SetDock(accountButtons, Dock.Bottom);
+            dock.Children.Add(accountButtons);
 
             var items = new DataGrid { AutoGenerateColumns = false, CanUserAddRows = false, CanUserDeleteRows = false, HeadersVisibility = DataGridHeadersVisibility.Column };
             items.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ProfileItems"));
