@@ -1,4 +1,4 @@
-// Stand-in for Fluent.Ribbon, which no registry serves: Button, ToggleButton, DropDownButton, GalleryItem, MenuItem, ContextMenu.
+// Stand-in for Fluent.Ribbon, which no registry serves: Button, ToggleButton, DropDownButton, SplitButton, GalleryItem, MenuItem, ContextMenu.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -16,6 +16,28 @@ namespace Fluent
     /// <summary>A titled button whose items drop down below it.</summary>
     public class DropDownButton : HeaderedItemsControl
     {
+    }
+
+    /// <summary>A drop-down button whose own part runs its command; its items drop down below it.</summary>
+    public class SplitButton : DropDownButton
+    {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(SplitButton));
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (!e.Handled && Command != null && Command.CanExecute(null))
+            {
+                Command.Execute(null);
+                e.Handled = true;
+            }
+        }
     }
 
     /// <summary>An item of a gallery: a click runs its command and selects it.</summary>

@@ -59,6 +59,17 @@ namespace JalneTro.Organization.Views
 			}
 		}
 
+		/// <summary>
+		/// Hands the multi-selection to the view model, which adds those profiles to the signer list.
+		/// </summary>
+		private void ProfileDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (DataContext is SignatureProfileSearchDialogViewModel viewModel)
+			{
+				((ICommand)viewModel.ProfileListSelectionChangedCommand).Execute(ProfileDataGrid.SelectedItems);
+			}
+		}
+
 		private void SignaturesDataGrid_KeyDown(object sender, KeyEventArgs e)
 		{
 			// Each row item in the signature grid is expected to be a

@@ -24,6 +24,28 @@ namespace JalneTro.Setting.Functions
         {
             InitializeComponent();
             XmlEditor.TextEntered += XmlEditor_OnTextEntered;
+            DataContextChanged += OnDataContextChanged;
+        }
+
+        /// <summary>
+        /// The editor's text is no binding target: it is loaded from the view model and follows its
+        /// configuration when that changes (default turned on, a command, a change made elsewhere).
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (ViewModel == null)
+            {
+                return;
+            }
+
+            XmlEditor.Text = ViewModel.Configuration;
+            ViewModel.PropertyChanged += (o, args) =>
+            {
+                if ((args.PropertyName == nameof(ViewModel.Configuration) || args.PropertyName == nameof(ViewModel.Config)) && XmlEditor.Text != ViewModel.Configuration)
+                {
+                    XmlEditor.Text = ViewModel.Configuration;
+                }
+            };
         }
 
         private void ButtonOk_OnClick(object sender, RoutedEventArgs e)
@@ -66,6 +88,9 @@ namespace JalneTro.Setting.Functions
 
         private void XmlEditor_PreviewKeyUp(object sender, KeyEventArgs e)
         {
+            // The view model holds what is typed, so the commands act on it.
+            ViewModel.Configuration = XmlEditor.Text;
+
             // Any key release in the editor, even arrow keys, marks the selected tab as edited by
             // adding "*" once.
             if (!ViewModel.TabNameSelected.EndsWith("*"))

@@ -11,5 +11,7 @@ namespace JalneTro.Controls.Wpf.Util
             DependencyProperty.RegisterAttached("PropertyName", typeof(string), typeof(GridViewSort), new PropertyMetadata(null));
 
         public static string GetPropertyName(DependencyObject obj) => (string)obj.GetValue(PropertyNameProperty);
+
+        public static void SetPropertyName(DependencyObject obj, string value) => obj.SetValue(PropertyNameProperty, value);
     }
 }
