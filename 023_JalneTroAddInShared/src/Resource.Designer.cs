@@ -175,6 +175,12 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static string BoldTextLabel {
+            get {
+                return ResourceManager.GetString("BoldTextLabel", resourceCulture);
+            }
+        }
+        
         public static string BoldTextScreentip {
             get {
                 return ResourceManager.GetString("BoldTextScreentip", resourceCulture);
@@ -472,6 +478,12 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static string CustomStylesMenuLabel {
+            get {
+                return ResourceManager.GetString("CustomStylesMenuLabel", resourceCulture);
+            }
+        }
+        
         public static string CustomStylesMenuScreentip {
             get {
                 return ResourceManager.GetString("CustomStylesMenuScreentip", resourceCulture);
@@ -488,6 +500,12 @@ namespace JalneTro.AddIn.Shared {
             get {
                 object obj = ResourceManager.GetObject("DecrementIndentationImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string DecrementIndentationLabel {
+            get {
+                return ResourceManager.GetString("DecrementIndentationLabel", resourceCulture);
             }
         }
         
@@ -601,6 +619,13 @@ namespace JalneTro.AddIn.Shared {
         public static string DocumentFunctionMissing {
             get {
                 return ResourceManager.GetString("DocumentFunctionMissing", resourceCulture);
+            }
+        }
+        
+        public static System.Drawing.Bitmap DocumentFunctionsGalleryImage {
+            get {
+                object obj = ResourceManager.GetObject("DocumentFunctionsGalleryImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
@@ -897,6 +922,12 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static string FileSaveOptionsLabel {
+            get {
+                return ResourceManager.GetString("FileSaveOptionsLabel", resourceCulture);
+            }
+        }
+        
         public static string FileSaveSupertip {
             get {
                 return ResourceManager.GetString("FileSaveSupertip", resourceCulture);
@@ -1077,6 +1108,13 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static System.Drawing.Bitmap GoGotoAtImage {
+            get {
+                object obj = ResourceManager.GetObject("GoGotoAtImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
         public static string GoGotoAtLabel {
             get {
                 return ResourceManager.GetString("GoGotoAtLabel", resourceCulture);
@@ -1225,6 +1263,13 @@ namespace JalneTro.AddIn.Shared {
         public static string groupRegulationsLabel {
             get {
                 return ResourceManager.GetString("groupRegulationsLabel", resourceCulture);
+            }
+        }
+        
+        public static System.Drawing.Bitmap HasGotoAtImage {
+            get {
+                object obj = ResourceManager.GetObject("HasGotoAtImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
@@ -1425,6 +1470,12 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static string IncrementIndentationLabel {
+            get {
+                return ResourceManager.GetString("IncrementIndentationLabel", resourceCulture);
+            }
+        }
+        
         public static string IncrementIndentationScreentip {
             get {
                 return ResourceManager.GetString("IncrementIndentationScreentip", resourceCulture);
@@ -1483,6 +1534,13 @@ namespace JalneTro.AddIn.Shared {
         public static string InputFieldsNothingConfigured {
             get {
                 return ResourceManager.GetString("InputFieldsNothingConfigured", resourceCulture);
+            }
+        }
+        
+        public static System.Drawing.Bitmap InputFieldsPaneImage {
+            get {
+                object obj = ResourceManager.GetObject("InputFieldsPaneImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
         
@@ -1566,6 +1624,12 @@ namespace JalneTro.AddIn.Shared {
             get {
                 object obj = ResourceManager.GetObject("ItalicTextImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string ItalicTextLabel {
+            get {
+                return ResourceManager.GetString("ItalicTextLabel", resourceCulture);
             }
         }
         
@@ -2052,6 +2116,12 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static string NextRecipientAddressLabel {
+            get {
+                return ResourceManager.GetString("NextRecipientAddressLabel", resourceCulture);
+            }
+        }
+        
         public static string NextRecipientAddressScreentip {
             get {
                 return ResourceManager.GetString("NextRecipientAddressScreentip", resourceCulture);
@@ -2095,6 +2165,19 @@ namespace JalneTro.AddIn.Shared {
             get {
                 object obj = ResourceManager.GetObject("NumberingBehaviorIncrementImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static System.Drawing.Bitmap NumberingBehaviorImage {
+            get {
+                object obj = ResourceManager.GetObject("NumberingBehaviorImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string NumberingBehaviorLabel {
+            get {
+                return ResourceManager.GetString("NumberingBehaviorLabel", resourceCulture);
             }
         }
         
@@ -2227,6 +2310,19 @@ namespace JalneTro.AddIn.Shared {
             get {
                 object obj = ResourceManager.GetObject("NumberingStyleBulletImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static System.Drawing.Bitmap NumberingStyleImage {
+            get {
+                object obj = ResourceManager.GetObject("NumberingStyleImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string NumberingStyleLabel {
+            get {
+                return ResourceManager.GetString("NumberingStyleLabel", resourceCulture);
             }
         }
         
@@ -2398,6 +2494,12 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static string PreviousRecipientAddressLabel {
+            get {
+                return ResourceManager.GetString("PreviousRecipientAddressLabel", resourceCulture);
+            }
+        }
+        
         public static string PreviousRecipientAddressScreentip {
             get {
                 return ResourceManager.GetString("PreviousRecipientAddressScreentip", resourceCulture);
@@ -2524,6 +2626,13 @@ namespace JalneTro.AddIn.Shared {
         public static System.Drawing.Bitmap RenameSmall {
             get {
                 object obj = ResourceManager.GetObject("RenameSmall", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static System.Drawing.Bitmap RichTextDesignPaneImage {
+            get {
+                object obj = ResourceManager.GetObject("RichTextDesignPaneImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -2665,6 +2774,19 @@ namespace JalneTro.AddIn.Shared {
         public static string SendDocumentSupertip {
             get {
                 return ResourceManager.GetString("SendDocumentSupertip", resourceCulture);
+            }
+        }
+        
+        public static System.Drawing.Bitmap SetCampaignImage {
+            get {
+                object obj = ResourceManager.GetObject("SetCampaignImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string SetCampaignLabel {
+            get {
+                return ResourceManager.GetString("SetCampaignLabel", resourceCulture);
             }
         }
         
@@ -3741,6 +3863,13 @@ namespace JalneTro.AddIn.Shared {
             }
         }
         
+        public static System.Drawing.Bitmap TextOnlyDesignPaneImage {
+            get {
+                object obj = ResourceManager.GetObject("TextOnlyDesignPaneImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
         public static string TextOnlyDesignPaneLabel {
             get {
                 return ResourceManager.GetString("TextOnlyDesignPaneLabel", resourceCulture);
@@ -3758,6 +3887,12 @@ namespace JalneTro.AddIn.Shared {
             get {
                 object obj = ResourceManager.GetObject("ThemeColorMenuImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string ThemeColorMenuLabel {
+            get {
+                return ResourceManager.GetString("ThemeColorMenuLabel", resourceCulture);
             }
         }
         
@@ -3833,6 +3968,12 @@ namespace JalneTro.AddIn.Shared {
             get {
                 object obj = ResourceManager.GetObject("UnderlineTextImage", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        public static string UnderlineTextLabel {
+            get {
+                return ResourceManager.GetString("UnderlineTextLabel", resourceCulture);
             }
         }
         

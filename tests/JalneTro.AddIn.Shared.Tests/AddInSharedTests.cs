@@ -6,6 +6,7 @@ using System.Threading;
 using JalneTro.AddIn.Shared.AddInCommunication;
 using JalneTro.AddIn.Shared.Binding;
 using JalneTro.AddIn.Shared.Helper;
+using JalneTro.AddIn.Shared.InputFields.ViewModel;
 using JalneTro.AddIn.Shared.RibbonFactory;
 using JalneTro.AddIn.Shared.Snippets;
 using JalneTro.AddIn.Shared.Word;
@@ -114,6 +115,20 @@ namespace JalneTro.AddIn.Shared.Tests
             Assert.Equal(1, ribbon.Invalidated);
         }
 
+        [Fact]
+        public void EntryOfADynamicMenuReachesTheCallbackOfItsNameWithItsTag()
+        {
+            var (addIn, viewModel, view, _) = Connect();
+            var tags = new List<string>();
+            viewModel.Invoker().AddCallback("CustomStyles", "OnAction", a => { tags.Add(a.Tag); return null; });
+
+            // as the styles menu builds its entries: "CustomStyles-{n}"
+            addIn.OnAction(new TestControl("CustomStyles-12", view, "customStyle:Quote"));
+            addIn.OnAction(new TestControl("CustomStylesMenu", view, "menu"));
+
+            Assert.Equal(new[] { "customStyle:Quote" }, tags);
+        }
+
         [Theory]
         [InlineData("word")]
         [InlineData("excel")]
@@ -184,6 +199,33 @@ namespace JalneTro.AddIn.Shared.Tests
             else
                 Assert.Equal(inserted, snippets.Insert(type, null, "utf-8", Encoding.UTF8.GetBytes("Grüße")));
             Assert.Equal(text, connector.Range.Text);
+        }
+
+        /// <summary>
+        /// Next and previous select the mapped field after or before the selection, round from the last to the first.
+        /// </summary>
+        [Fact]
+        public void NextAndPreviousSelectTheNeighbouringInputField()
+        {
+            var word = new WordApplication().Documents.Add();
+            foreach (var start in new[] { 10, 30, 50, 70 })
+            {
+                var control = word.ContentControls.Add(Range: new NetOffice.WordApi.Range(word, start, start + 5));
+                if (start != 50)
+                    control.XMLMapping.SetMapping("/data/field" + start);
+            }
+            var viewModel = new InputFieldsViewModel { Document = new Document(word) };
+            var selection = word.Application.Selection;
+            selection.SetRange(20, 20);
+
+            var visited = new List<int>();
+            foreach (var command in new[] { viewModel.NextCommand, viewModel.NextCommand, viewModel.NextCommand, viewModel.PrevCommand, viewModel.PrevCommand })
+            {
+                command.Execute();
+                visited.Add(selection.Start);
+            }
+
+            Assert.Equal(new[] { 30, 70, 10, 70, 30 }, visited);
         }
 
         [Fact]

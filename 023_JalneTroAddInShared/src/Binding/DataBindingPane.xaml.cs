@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Input;
 using JalneTro.AddIn.Shared.Mail;
 
@@ -6,7 +7,9 @@ namespace JalneTro.AddIn.Shared.Binding
 {
 	/// <summary>
 	/// Task pane of the data binding designer: lists the nodes of the document's JalneTro part
-	/// and inserts the node double-clicked. The view model is the DataContext.
+	/// and inserts the node double-clicked or selected into the document or, with the buttons
+	/// shown once Outlook hands them, into its rich-text and plain-text editors. The view model
+	/// is the DataContext.
 	/// </summary>
 	public partial class DataBindingPane
 	{
@@ -50,13 +53,21 @@ namespace JalneTro.AddIn.Shared.Binding
 		public RichTextEditorPane RichTextEditor
 		{
 			get { return viewModel.RichTextEditor; }
-			set { viewModel.RichTextEditor = value; }
+			set
+			{
+				viewModel.RichTextEditor = value;
+				InsertRtfButton.Visibility = value != null ? Visibility.Visible : Visibility.Collapsed;
+			}
 		}
 
 		public TextEditorPane TextEditor
 		{
 			get { return viewModel.TextEditor; }
-			set { viewModel.TextEditor = value; }
+			set
+			{
+				viewModel.TextEditor = value;
+				InsertTxtButton.Visibility = value != null ? Visibility.Visible : Visibility.Collapsed;
+			}
 		}
 
 		/// <summary>
@@ -64,10 +75,33 @@ namespace JalneTro.AddIn.Shared.Binding
 		/// </summary>
 		private void NodesTree_MouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
+			InsertButton_Click(sender, e);
+		}
+
+		private void InsertButton_Click(object sender, RoutedEventArgs e)
+		{
 			var node = NodesTree.SelectedItem as DataBindingNode;
 			if (node != null && node.ProposedType is ValueControl)
 			{
 				viewModel.InsertControl(node);
+			}
+		}
+
+		private void InsertRtfButton_Click(object sender, RoutedEventArgs e)
+		{
+			var node = NodesTree.SelectedItem as DataBindingNode;
+			if (node != null && node.ProposedType is ValueControl type)
+			{
+				viewModel.InsertControlRtf(type, node);
+			}
+		}
+
+		private void InsertTxtButton_Click(object sender, RoutedEventArgs e)
+		{
+			var node = NodesTree.SelectedItem as DataBindingNode;
+			if (node != null && node.ProposedType is ValueControl type)
+			{
+				viewModel.InsertControlTxt(type, node);
 			}
 		}
 	}

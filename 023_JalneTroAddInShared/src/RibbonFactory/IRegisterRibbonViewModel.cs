@@ -39,7 +39,8 @@ namespace JalneTro.AddIn.Shared.RibbonFactory
 
         /// <summary>
         /// Callbacks are keyed by control id and method name. TryInvoke returns false when no
-        /// callback matches that pair.
+        /// callback matches that pair, nor, for a numbered id such as "CustomStyles-3", the id
+        /// before its last '-'.
         /// </summary>
         IRibbonInvoker AddCallback(string id, string method, Func<RibbonFactoryActionArgs, object> callback);
 

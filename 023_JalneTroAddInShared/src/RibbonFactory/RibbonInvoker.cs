@@ -33,7 +33,11 @@ namespace JalneTro.AddIn.Shared.RibbonFactory
         public bool TryInvoke(string id, string method, string tag, object parameter, out object result)
         {
             Func<RibbonFactoryActionArgs, object> callback;
-            if (!callbacks.TryGetValue(Tuple.Create(id, method), out callback))
+            // Entries of dynamic menus carry a numbered id ("ProfileSelection-3") and reach the
+            // callback registered under the id before the last '-'.
+            if (!callbacks.TryGetValue(Tuple.Create(id, method), out callback)
+                && (id == null || id.LastIndexOf('-') < 0
+                    || !callbacks.TryGetValue(Tuple.Create(id.Substring(0, id.LastIndexOf('-')), method), out callback)))
             {
                 result = null;
                 return false;

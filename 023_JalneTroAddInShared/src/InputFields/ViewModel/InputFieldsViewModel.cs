@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JalneTro.AddIn.Shared.Binding;
+using JalneTro.Core.Helper;
+using JalneTro.Core.IPC;
 using JalneTro.UI.Components.Infrastructure;
 
 namespace JalneTro.AddIn.Shared.InputFields.ViewModel
@@ -17,6 +19,31 @@ namespace JalneTro.AddIn.Shared.InputFields.ViewModel
         private bool documentIsStale;
         private string documentStaleInformation;
         private Guid? templateId;
+
+        public InputFieldsViewModel()
+        {
+            NextCommand = new DelegateCommand(SelectNextField);
+            PrevCommand = new DelegateCommand(SelectPreviousField);
+            RefreshCommand = new DelegateCommand(RefreshNodes);
+            NewDocumentCommand = new DelegateCommand(CreateNewDocument);
+        }
+
+        /// <summary>
+        /// Selects the first field after the selection in the document, the first again after the last.
+        /// </summary>
+        public DelegateCommand NextCommand { get; }
+
+        /// <summary>
+        /// Selects the last field before the selection in the document, the last again before the first.
+        /// </summary>
+        public DelegateCommand PrevCommand { get; }
+
+        public DelegateCommand RefreshCommand { get; }
+
+        /// <summary>
+        /// Asks the client for a new document from the template of the stale one.
+        /// </summary>
+        public DelegateCommand NewDocumentCommand { get; }
 
         /// <summary>
         /// Setting the document reads its fields.
@@ -66,6 +93,34 @@ namespace JalneTro.AddIn.Shared.InputFields.ViewModel
                 : document.WordDocument.ContentControls.Where(control => !string.IsNullOrEmpty(control.XMLMapping.XPath)).ToList();
             RaisePropertyChanged(nameof(HasFields));
             RaisePropertyChanged(nameof(HasMissingFields));
+        }
+
+        private void SelectNextField()
+        {
+            if (document == null) return;
+
+            var selection = document.WordDocument.Application.Selection;
+            var field = Nodes.FirstOrDefault(node => node.Range.Start > selection.End) ?? Nodes.FirstOrDefault();
+            field?.Range.Select();
+        }
+
+        private void SelectPreviousField()
+        {
+            if (document == null) return;
+
+            var selection = document.WordDocument.Application.Selection;
+            var field = Nodes.LastOrDefault(node => node.Range.End < selection.Start) ?? Nodes.LastOrDefault();
+            field?.Range.Select();
+        }
+
+        private void CreateNewDocument()
+        {
+            // The client reads "jalnetro:new=<id>" as the /New switch, in a new instance that hands it
+            // to the running one.
+            using (var client = new JalneTroClientServiceProxy(new EmptyJalneTroClientServiceCallback()))
+            {
+                client.Service.InvokeViaUriArgs($"jalnetro:new={TemplateId}");
+            }
         }
     }
 }
