@@ -35,8 +35,13 @@ namespace JalneTro.Security.Cryptography.Tests
             using (var otherKey = NewKey())
             {
                 var encrypted = Secure.EncryptSecretString(key, "secret");
-                var ex = Assert.Throws<CryptographicException>(() => Secure.DecryptSecretString(otherKey, encrypted));
-                Assert.Equal("Invalid key?", ex.Message);
+                // A wrong key mostly breaks the padding; one time in 256 the padding still reads as valid.
+                string decrypted = null;
+                var ex = Record.Exception(() => decrypted = Secure.DecryptSecretString(otherKey, encrypted));
+                if (ex == null)
+                    Assert.NotEqual("secret", decrypted);
+                else
+                    Assert.Equal("Invalid key?", Assert.IsType<CryptographicException>(ex).Message);
             }
         }
 
