@@ -46,6 +46,7 @@ namespace JalneTro.Core
                 ["Hidden"] = (false, (a, v) => a.Hidden = true, "Starts without window."),
                 ["Silent"] = (false, (a, v) => a.Silent = true, "Starts without splash screen."),
                 ["Clean"] = (false, (a, v) => a.Clean = true, "Removes local data and ends."),
+                ["Uri"] = (true, (a, v) => a.ApplyProtocol(v.StartsWith(ProtocolScheme, StringComparison.OrdinalIgnoreCase) ? v.Substring(ProtocolScheme.Length) : v), "<jalnetro:...> The protocol form (as the client service starts a new instance)."),
             };
 
         public bool Help { get; private set; }
