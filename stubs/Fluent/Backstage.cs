@@ -9,7 +9,7 @@ namespace Fluent
     {
     }
 
-    /// <summary>The ribbon's file menu: a titled page that opens over the window.</summary>
+    /// <summary>The ribbon's file menu: a titled page that the ribbon shows in place of its tabs while it is open.</summary>
     public class Backstage : HeaderedContentControl
     {
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register(nameof(IsOpen), typeof(bool), typeof(Backstage),

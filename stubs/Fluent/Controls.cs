@@ -13,9 +13,13 @@ namespace Fluent
     {
     }
 
-    /// <summary>A titled button whose items drop down below it.</summary>
+    /// <summary>A titled button whose items drop down below it; the stand-in shows them below its header.</summary>
     public class DropDownButton : HeaderedItemsControl
     {
+        public DropDownButton()
+        {
+            Template = RibbonGroupBox.CreateHeaderedItemsTemplate();
+        }
     }
 
     /// <summary>A drop-down button whose own part runs its command; its items drop down below it.</summary>

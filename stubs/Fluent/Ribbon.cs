@@ -1,16 +1,19 @@
-// Stand-in for Fluent.Ribbon, which no registry serves: Ribbon, RibbonTabControl, RibbonTabItem, RibbonGroupBox.
+// Stand-in for Fluent.Ribbon, which no registry serves: Ribbon, RibbonTabControl, RibbonTabItem, RibbonGroupBox, drawn in their plainest form.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Markup;
+using System.Windows.Media;
 
 namespace Fluent
 {
     /// <summary>
     /// The ribbon: its tabs sit in a <see cref="RibbonTabControl"/> whose selection is the ribbon's selected tab;
-    /// the menu (backstage) and the toolbar items are its logical children.
+    /// the menu (backstage) and the toolbar items are its logical children. It draws a bar with a button that opens a
+    /// <see cref="Backstage"/> menu and the toolbar items, and below it the tabs, or the open backstage in their place.
     /// </summary>
     [ContentProperty(nameof(Tabs))]
     public class Ribbon : Control
@@ -33,10 +36,27 @@ namespace Fluent
                 var ribbon = (Ribbon)d;
                 ribbon.RemoveLogicalChild(e.OldValue);
                 ribbon.AddLogicalChild(e.NewValue);
+                if (e.OldValue is Backstage oldBackstage)
+                {
+                    oldBackstage.IsOpenChanged -= ribbon.OnBackstageIsOpenChanged;
+                }
+
+                if (e.NewValue is Backstage backstage)
+                {
+                    backstage.IsOpenChanged += ribbon.OnBackstageIsOpenChanged;
+                }
+
+                ribbon.menuButton.Visibility = e.NewValue is Backstage ? Visibility.Visible : Visibility.Collapsed;
+                ribbon.menuPresenter.Content = e.NewValue;
+                ribbon.OnBackstageIsOpenChanged(d, e);
             }));
 
         private readonly RibbonTabControl tabControl = new RibbonTabControl();
         private readonly StackPanel toolBar = new StackPanel { Orientation = Orientation.Horizontal };
+        private readonly System.Windows.Controls.Button menuButton = new System.Windows.Controls.Button { Visibility = Visibility.Collapsed };
+        private readonly ContentPresenter menuPresenter = new ContentPresenter { Visibility = Visibility.Collapsed };
+        private readonly ContentPresenter tabPresenter = new ContentPresenter();
+        private readonly StackPanel root = new StackPanel();
 
         public Ribbon()
         {
@@ -52,6 +72,25 @@ namespace Fluent
                     SelectedTabIndex = tabControl.SelectedIndex;
                 }
             };
+
+            // The elements are shown through presenters, which leave them the ribbon's logical children.
+            menuButton.SetBinding(ContentControl.ContentProperty, new Binding("Menu.Header") { Source = this });
+            menuButton.Click += (sender, e) =>
+            {
+                // Once open, the button is the backstage's back button, which its tab control can hide.
+                if (Menu is Backstage backstage && !(backstage.IsOpen && backstage.Content is BackstageTabControl tabs && !tabs.IsBackButtonVisible))
+                {
+                    backstage.IsOpen = !backstage.IsOpen;
+                }
+            };
+            tabPresenter.Content = tabControl;
+            var bar = new DockPanel();
+            bar.Children.Add(menuButton);
+            bar.Children.Add(new ContentPresenter { Content = toolBar, HorizontalAlignment = HorizontalAlignment.Right });
+            root.Children.Add(bar);
+            root.Children.Add(tabPresenter);
+            root.Children.Add(menuPresenter);
+            AddVisualChild(root);
         }
 
         /// <summary>Raised when <see cref="IsMinimized"/> changes.</summary>
@@ -93,6 +132,18 @@ namespace Fluent
         }
 
         protected override IEnumerator LogicalChildren => new object[] { tabControl, toolBar, Menu }.Where(c => c != null).GetEnumerator();
+
+        protected override int VisualChildrenCount => 1;
+
+        protected override Visual GetVisualChild(int index) => root;
+
+        /// <summary>An open backstage takes the place of the tabs.</summary>
+        private void OnBackstageIsOpenChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var isOpen = (Menu as Backstage)?.IsOpen == true;
+            menuPresenter.Visibility = isOpen ? Visibility.Visible : Visibility.Collapsed;
+            tabPresenter.Visibility = isOpen ? Visibility.Collapsed : Visibility.Visible;
+        }
     }
 
     /// <summary>The tab control inside a <see cref="Ribbon"/>; the logical parent of its tabs.</summary>
@@ -114,8 +165,23 @@ namespace Fluent
         public ObservableCollection<RibbonGroupBox> Groups { get; } = new ObservableCollection<RibbonGroupBox>();
     }
 
-    /// <summary>A titled group of ribbon controls.</summary>
+    /// <summary>A titled group of ribbon controls: its header above its items.</summary>
     public class RibbonGroupBox : HeaderedItemsControl
     {
+        public RibbonGroupBox()
+        {
+            Template = CreateHeaderedItemsTemplate();
+        }
+
+        /// <summary>The plain look of a header above its items.</summary>
+        internal static ControlTemplate CreateHeaderedItemsTemplate()
+        {
+            var header = new FrameworkElementFactory(typeof(ContentPresenter));
+            header.SetValue(ContentPresenter.ContentProperty, new TemplateBindingExtension(HeaderedItemsControl.HeaderProperty));
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.AppendChild(header);
+            panel.AppendChild(new FrameworkElementFactory(typeof(ItemsPresenter)));
+            return new ControlTemplate(typeof(HeaderedItemsControl)) { VisualTree = panel };
+        }
     }
 }
