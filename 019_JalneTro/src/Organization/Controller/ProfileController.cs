@@ -42,7 +42,6 @@ namespace JalneTro.Organization.Controller
         private const string UserImageResourcePath = "/JalneTro.Core;Component/Resources/AccountTypeIcons/UserSmall.png";
         private const string GroupImageResourcePath = "/JalneTro.Core;Component/Resources/AccountTypeIcons/GroupSmall.png";
         private const string JalneTroGroupImageResourcePath = "/JalneTro.Core;Component/Resources/AccountTypeIcons/JalneTroGroupSmall.png";
-        private const string ProfileMenuName = "Profile";
         #endregion
 
         #region Fields
@@ -320,7 +319,7 @@ namespace JalneTro.Organization.Controller
                 foreach (NavigationExpanderItem item in navigatorMenu.ViewViewModel.ExpanderControlList)
                 {
                     // Only the profile group stays expanded. Every other expander is collapsed.
-                    item.IsControlExpanded = item.Header == ProfileMenuName;
+                    item.IsControlExpanded = item.Header == Resources.OrangizationMenuProfileName;
                     if (item.IsControlExpanded)
                     {
                         if (item.Panel is MenuListViewPanel panel)
