@@ -9,6 +9,7 @@ using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Network;
 using JalneTro.Core.Repository;
 using JalneTro.Shared.Enum;
+using JalneTro.Shared.Events;
 using JalneTro.ToolboxData;
 using Microsoft.Practices.Prism.Events;
 using Xunit;
@@ -27,14 +28,17 @@ namespace JalneTro.Core.Tests
         private readonly ServiceFixture _fixture;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "jt-admin-" + Guid.NewGuid().ToString("N"));
         private readonly ObjectFileCache _cache;
+        private readonly EventAggregator _events = new EventAggregator();
         private readonly RepositoryProxy _repository;
+
+        static AdministrationTests() => WpfPlaceholders.Register();
 
         public AdministrationTests(ServiceFixture fixture)
         {
             _fixture = fixture;
             ConnectivityManager.IdentityServerLoginInfo = new IdentityServerAuthenticatorResult();
             _cache = new ObjectFileCache(_folder, false);
-            _repository = new RepositoryProxy(new EventAggregator(), null, _cache);
+            _repository = new RepositoryProxy(_events, null, _cache);
         }
 
         public void Dispose()
@@ -136,6 +140,25 @@ namespace JalneTro.Core.Tests
 
             var left = _repository.GetSnippetContainer(true);
             Assert.Equal(new[] { true, false, false, true, true }, new[] { mine, letters, closings, company, legal }.Select(g => left.GetSnippetGroup(g.Id) != null));
+        }
+
+        /// <summary>
+        /// The template list's "Delete template": each deleted version is announced with its Id and TemplateId, so the
+        /// list reloads and the version's open editor closes.
+        /// </summary>
+        [Fact]
+        public void DeletedTemplateVersionsAreAnnounced()
+        {
+            var templateId = Guid.NewGuid();
+            Template Version(bool published) => new Template { Id = Guid.NewGuid(), TemplateId = templateId, IsPublished = published, IsDraft = !published, LocalizedText = { new TemplateLocalize { Lcid = 2055, Name = "Letter" } } };
+            var versions = new[] { Version(true), Version(false) };
+            Array.ForEach(versions, _repository.Save);
+            var announced = new List<TemplateUpdateEventArgs>();
+            _events.GetEvent<TemplateUpdateEvent>().Subscribe(announced.Add);
+
+            _repository.DeleteTemplate(templateId);
+
+            Assert.Equal(versions.Select(v => "Deleted " + v.Id + " " + templateId).OrderBy(x => x), announced.Select(a => a.Event + " " + a.Id + " " + a.TemplateId).OrderBy(x => x));
         }
     }
 }

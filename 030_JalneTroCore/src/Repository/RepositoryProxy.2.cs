@@ -281,6 +281,7 @@ namespace JalneTro.Core.Repository
 				// The name was read before the delete because the row is gone by the time the log
 				// entry is written.
 				WriteLogEntry(LogActionType.Delete, LogObjectType.Template, id, templateName, null);
+				EventAggregator.RaiseTemplateUpdate(id, template.TemplateId, TemplateUpdateEventArgs.EventType.Deleted);
 			}
 		}
 
