@@ -172,5 +172,24 @@ namespace JalneTro.RecipientAddresses.Tests
 
             Assert.Equal((name, city, detail), (row.Name, row.City, row.Detail));
         }
+
+        [Fact]
+        public void ContactConflictsAreResolvedOnceEachHasItsResolution()
+        {
+            // As 081 proposes them: one contact to create, one matching two existing contacts still open.
+            var conflicts = new[] { ConflictResolutionEnum.CreateNew, ConflictResolutionEnum.None }
+                .Select(r => new ContactConflict(Contact("1", "Muster")) { Resolution = r, Items = { Contact("2", "Muster"), Contact("3", "Muster") } });
+            var viewModel = new ViewModel.ContactConflictResolveViewModel(conflicts);
+            var open = viewModel.ContactConflicts[1];
+
+            Assert.False(viewModel.ConflictsResolved);
+            open.Resolution = ConflictResolutionEnum.NeedsDecision;
+            Assert.False(viewModel.ConflictsResolved);
+
+            // What the view sets on "update existing" with one of the conflict's existing contacts.
+            open.SelectedItem = open.Items[1];
+            open.Resolution = ConflictResolutionEnum.UpdateExisting;
+            Assert.True(viewModel.ConflictsResolved);
+        }
     }
 }
