@@ -116,6 +116,13 @@ namespace AddressProvider.AbacusAddressProvider.ViewModels
             JalneTroSettingsProvider<AbacusAddressProviderSettings>.Settings.Client = resetLoginDlg.Client;
             JalneTroSettingsProvider<AbacusAddressProviderSettings>.SaveSettings();
 
+            if (!IsServiceUser)
+            {
+                User = JalneTroSettingsProvider<AbacusAddressProviderSettings>.Settings.User;
+                Password = JalneTroSettingsProvider<AbacusAddressProviderSettings>.Settings.Password;
+                Mandant = JalneTroSettingsProvider<AbacusAddressProviderSettings>.Settings.Client;
+            }
+
             return true;
         }
 
@@ -186,6 +193,10 @@ namespace AddressProvider.AbacusAddressProvider.ViewModels
                 {
                     provider.RaiseErrorResult(Resource.PingFailed);
                 }
+            }
+            catch (Exception ex)
+            {
+                provider.RaiseErrorResult(ex.Message);
             }
             finally
             {
