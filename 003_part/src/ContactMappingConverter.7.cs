@@ -42,10 +42,10 @@ public static partial class ContactMappingConverter
 
 		runtime.StartRtfConstruction("file:///c:/Users/jdoe/Dev/Source/Repos/JALNETRO/JalneTro.Shared/Converter/ContactMappingConverter.xsl", out output);
 		bool evaluateAttribute2 = false;
-		if (!XsltConvert.ToBoolean(attribute1content))
+		if (string.IsNullOrEmpty(attribute2content))
 		{
 			emptyContent2 = XmlQueryItemSequence.CreateOrReuse(emptyContent2, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-			evaluateAttribute2 = runtime.XsltFunctions.EqualityOperator(0d, attribute1content, emptyContent2);
+			evaluateAttribute2 = string.Equals(attribute2content, "");
 		}
 		if (evaluateAttribute2)
 		{
@@ -78,10 +78,10 @@ public static partial class ContactMappingConverter
 					output.WriteEndAttribute();
 				}
 			}
-			if (!string.Equals(attribute2value.Value, "") && XsltConvert.ToBoolean(attribute1name))
+			if (!string.Equals(attribute2value.Value, "") && !string.IsNullOrEmpty(attribute2name))
 			{
 				emptyName2 = XmlQueryItemSequence.CreateOrReuse(emptyName2, XmlILStorageConverter.StringToAtomicValue("", 1, runtime));
-				if (runtime.XsltFunctions.EqualityOperator(1d, attribute1name, emptyName2))
+				if (!string.Equals(attribute2name, ""))
 				{
 					output.WriteStartAttributeComputed(XsltFunctions.NormalizeSpace(attribute2name), 2);
 					output.WriteStringUnchecked(XsltFunctions.Translate(attribute2value.Value, "\"", ""));
