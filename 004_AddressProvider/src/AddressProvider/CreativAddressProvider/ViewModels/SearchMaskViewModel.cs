@@ -237,38 +237,45 @@ namespace AddressProvider.CreativAddressProvider.ViewModels
             Trace.TraceInformation("Creativ Search invoked - OM Service: '{0}'", provider.Properties.Uri);
             // The client receives the stored user and password still encrypted; it decrypts them
             // only when the request is sent.
-            using (var client = new CreativClient(SelectedView.Ident, provider.User, provider.Password, provider.Properties.Uri))
+            try
             {
-                // The proxy credentials are built from the channel's current Windows credential
-                // and written back, so the request goes out with the proxy identity.
-                var clientCredential =
-                    provider.Properties.ProxyCredentials(
-                        client.ChannelFactory.Credentials.Windows.ClientCredential) as System.Net.NetworkCredential;
-                client.ChannelFactory.Credentials.Windows.ClientCredential = clientCredential;
-                try
+                using (var client = new CreativClient(SelectedView.Ident, provider.User, provider.Password, provider.Properties.Uri))
                 {
-                    var res = client.Search(query);
-                    // Any code other than CreativState.Ok counts as failure, and the service text
-                    // is passed on as the error message.
-                    if (res.State.Code == CreativState.Ok)
+                    // The proxy credentials are built from the channel's current Windows credential
+                    // and written back, so the request goes out with the proxy identity.
+                    var clientCredential =
+                        provider.Properties.ProxyCredentials(
+                            client.ChannelFactory.Credentials.Windows.ClientCredential) as System.Net.NetworkCredential;
+                    client.ChannelFactory.Credentials.Windows.ClientCredential = clientCredential;
+                    try
                     {
-                        Trace.TraceInformation("Creativ Search result is OK - convert to ContactList.");
-                        provider.RaiseSearchResult(ConvertToContactList(res, provider.Properties.Debug));
+                        var res = client.Search(query);
+                        // Any code other than CreativState.Ok counts as failure, and the service text
+                        // is passed on as the error message.
+                        if (res.State.Code == CreativState.Ok)
+                        {
+                            Trace.TraceInformation("Creativ Search result is OK - convert to ContactList.");
+                            provider.RaiseSearchResult(ConvertToContactList(res, provider.Properties.Debug));
+                        }
+                        else
+                        {
+                            Trace.TraceError("Creativ Search result is not OK - StateText is: '{0}'", res.State.Text);
+                            provider.RaiseErrorResult(res.State.Text);
+                        }
                     }
-                    else
+                    catch (Exception e)
                     {
-                        Trace.TraceError("Creativ Search result is not OK - StateText is: '{0}'", res.State.Text);
-                        provider.RaiseErrorResult(res.State.Text);
+                        Trace.TraceError("Creativ Search Exception occured - Message is: '{0}'", e.Message);
+                        provider.RaiseErrorResult(e.Message);
                     }
-                }
-                catch (Exception e)
-                {
-                    Trace.TraceError("Creativ Search Exception occured - Message is: '{0}'", e.Message);
-                    provider.RaiseErrorResult(e.Message);
                 }
             }
-            // Runs after both success and handled failure, but an exception thrown before the try
-            // block skips it.
+            catch (Exception ex)
+            {
+                Trace.TraceError("Creativ Search Exception occured - Message is: '{0}'", ex.Message);
+                provider.RaiseErrorResult(ex.Message);
+            }
+            // Runs after both success and handled failure.
             provider.RaiseEndSearch();
         }
 
