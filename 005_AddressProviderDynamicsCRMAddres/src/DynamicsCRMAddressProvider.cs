@@ -249,7 +249,7 @@ namespace AddressProvider.DynamicsCRMAddressProvider
                             value = "%"+value+"%";
                         }
                     }
-                    att.Value = value;
+                    att.Value = value ?? string.Empty;
                 }
                 else
                 {
