@@ -25,10 +25,34 @@ namespace AddressProvider.ExchangeAddressProvider.EWS
 
             if (IgnoreSSLErrors)
             {
-                System.Net.ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => true;
+                lock (IgnoredSslHosts)
+                {
+                    IgnoredSslHosts.Add(service.Url.Host);
+                }
+                System.Net.ServicePointManager.ServerCertificateValidationCallback -= ValidateIgnoredHostCertificate;
+                System.Net.ServicePointManager.ServerCertificateValidationCallback += ValidateIgnoredHostCertificate;
             }
 
             return service;
+        }
+
+        private static readonly HashSet<string> IgnoredSslHosts = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        private static bool ValidateIgnoredHostCertificate(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        {
+            if (sslPolicyErrors == System.Net.Security.SslPolicyErrors.None)
+            {
+                return true;
+            }
+            var request = sender as System.Net.HttpWebRequest;
+            if (request == null)
+            {
+                return false;
+            }
+            lock (IgnoredSslHosts)
+            {
+                return IgnoredSslHosts.Contains(request.RequestUri.Host);
+            }
         }
 
         public List<Contact> FindContactsInSpecificFolder(ExchangeService service, _SFFilter.SearchFilterCollection searchFilter, ContactsFolder conFolder)
@@ -40,6 +64,11 @@ namespace AddressProvider.ExchangeAddressProvider.EWS
                         BasePropertySet.IdOnly,
                         FolderSchema.TotalCount))
                     .TotalCount;
+
+            if (fvSize < 1)
+            {
+                return new List<Contact>();
+            }
 
             var iv = new ItemView(fvSize < 1000 ? fvSize : 1000);
             var extPropNames = GetAllExtendedPropertyNames();
