@@ -107,6 +107,8 @@ namespace System.Xml.Xsl.CompiledQuery
             // code.
             if (digits.Length == 10 || digits.Length == 11)
             {
+                if (digits.Length == 11)
+                    phone = Regex.Replace(phone, "^[+]? ?41", "");
                 phone = "+41 " + phone;
             }
 
