@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Xml;
@@ -374,10 +375,7 @@ namespace AddressProvider.GenericSqlAddressProvider
             if (string.IsNullOrEmpty(QueryString))
                 return false;
 
-            return QueryString.IndexOf("update", StringComparison.OrdinalIgnoreCase) < 0 &&
-                   QueryString.IndexOf("insert", StringComparison.OrdinalIgnoreCase) < 0 &&
-                   QueryString.IndexOf("drop", StringComparison.OrdinalIgnoreCase) < 0 &&
-                   QueryString.IndexOf("delete", StringComparison.OrdinalIgnoreCase) < 0;
+            return !Regex.IsMatch(QueryString, @"\b(update|insert|drop|delete)\b", RegexOptions.IgnoreCase);
         }
 
         /// <summary> Returns SQL connection </summary>
