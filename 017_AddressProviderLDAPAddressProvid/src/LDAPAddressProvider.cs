@@ -303,7 +303,7 @@ namespace AddressProvider.LDAPAddressProvider
 
 		/// <summary>
 		/// Returns (id, display name) pairs, or null when no LDAP path is set. On directory errors
-		/// the error is traced and whatever was gathered is returned, possibly an empty list.
+		/// the error is traced and rethrown.
 		/// </summary>
 		private List<Tuple<string, string>> GetAddressbooks()
 		{
@@ -381,11 +381,13 @@ namespace AddressProvider.LDAPAddressProvider
 			catch (DirectoryServicesCOMException comException)
 			{
 				Trace.TraceError("{0}: Could not connect to '{1}' Error:{2}", DisplayName, LDAP, comException.ExtendedErrorMessage);
+				throw;
 
 			}
 			catch
 			{
 				Trace.TraceError("{0}: Could not connect to '{1}'", DisplayName, LDAP);
+				throw;
 
 			}
 			return addressbooks;
