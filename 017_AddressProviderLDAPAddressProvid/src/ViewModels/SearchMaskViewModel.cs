@@ -291,10 +291,13 @@ namespace AddressProvider.LDAPAddressProvider.ViewModels
 				return;
 	        }
 
+	        DirectoryEntry ldapConnection = null;
+	        DirectorySearcher searcher = null;
+	        SearchResultCollection searchResults = null;
 	        try
             {
 				provider.RaiseBeginSearch();
-				var ldapConnection = new DirectoryEntry(provider.LDAP);
+				ldapConnection = new DirectoryEntry(provider.LDAP);
 				ldapConnection.AuthenticationType = provider.AuthenticationType;
 				if (!string.IsNullOrWhiteSpace(provider.UserName)) {
 					provider.SetUserAndPw(ldapConnection);
@@ -302,7 +305,7 @@ namespace AddressProvider.LDAPAddressProvider.ViewModels
 
 				// Argument order must match placeholders {0} to {7}. A filter using a higher index
 				// makes string.Format throw, which ends in the error message.
-				var searcher = new DirectorySearcher(ldapConnection,
+				searcher = new DirectorySearcher(ldapConnection,
 					string.Format(provider.SearchFilter, 
 						EscapeFilterValue(selectedAddressbook != null ? selectedAddressbook.Item1 : "*"), 
 						EscapeFilterValue(company), EscapeFilterValue(firstName), EscapeFilterValue(lastName),
@@ -327,7 +330,7 @@ namespace AddressProvider.LDAPAddressProvider.ViewModels
 					searcher.PageSize = 1000;
 				}
 				
-				var searchResults = searcher.FindAll();
+				searchResults = searcher.FindAll();
 				// With no hits no result event is raised, and only EndSearch fires.
 				if (searchResults.Count > 0)
 				{
@@ -444,6 +447,9 @@ namespace AddressProvider.LDAPAddressProvider.ViewModels
             finally
             {
 				provider.RaiseEndSearch();
+				if (searchResults != null) searchResults.Dispose();
+				if (searcher != null) searcher.Dispose();
+				if (ldapConnection != null) ldapConnection.Dispose();
             }
         }
 
