@@ -349,7 +349,7 @@ namespace JalneTro.Backstage.ViewModels
                             {
                                 // The finish event can arrive off the UI thread; the wait dialog
                                 // and the restart run through the dispatcher.
-                                Dispatcher.CurrentDispatcher.Invoke(() =>
+                                Application.Current.Dispatcher.Invoke(() =>
                                 {
                                     // The wait dialog is closed before the null check, so it never
                                     // stays open on the error path either.
@@ -478,6 +478,7 @@ namespace JalneTro.Backstage.ViewModels
             // even while an earlier login still holds the semaphore.
             DisableLoginButton();
             var resetLoginButtonDoneWhenNotZero = 0;
+            var semaphoreAcquired = false;
             try
             {
                 // An open login window is cancelled first so that the earlier Login call returns
@@ -485,6 +486,7 @@ namespace JalneTro.Backstage.ViewModels
                 if (OidcWindowOpen)
                     ConnectivityManager.OidcLoginWindowCancel();
                 await _loginSemaphore.WaitAsync();
+                semaphoreAcquired = true;
                 OidcWindowOpen = true;
 
                 // After 8000 ms the button is re-enabled even if the login window is still open,
@@ -524,10 +526,11 @@ namespace JalneTro.Backstage.ViewModels
             {
                 // the same as in method return item (in finally) without named return type
                 ResetLoginButtonIfNotYetDone(ref resetLoginButtonDoneWhenNotZero);
+                // Release sits in the finally block, so an exception after the wait still frees the
+                // semaphore for later Login calls.
+                if (semaphoreAcquired)
+                    _loginSemaphore.Release();
             }
-            // Release sits after the finally block, so an exception before this point leaves the
-            // semaphore held and every later Login waits on it.
-            _loginSemaphore.Release();
         }
 
         /// <summary>
