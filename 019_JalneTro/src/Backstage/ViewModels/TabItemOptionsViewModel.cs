@@ -136,12 +136,12 @@ namespace JalneTro.Backstage.ViewModels
                         {
                             // Quotes the path so spaces survive; the switches make the autostarted
                             // client start hidden and silent.
-                            registryKeyAutoStartUser.SetValue("JalneTro Client", "\"" + Assembly.GetExecutingAssembly().Location + "\" /hidden /silent");
+                            registryKeyAutoStartUser?.SetValue("JalneTro Client", "\"" + Assembly.GetExecutingAssembly().Location + "\" /hidden /silent");
                         }
                         else
                         {
                             // Passing false avoids an exception when the value is already gone.
-                            registryKeyAutoStartUser.DeleteValue("JalneTro Client", false);
+                            registryKeyAutoStartUser?.DeleteValue("JalneTro Client", false);
                         }
                     }
                 }
@@ -191,8 +191,8 @@ namespace JalneTro.Backstage.ViewModels
             this.repositoryProxy = repositoryProxy;
             ChangeLanguage = new DelegateCommand(ChangeLanguageInternal, CanChangeLanguage);
             
-            // After synchronization the repository's languages are known; UiLanguages is only
-            // built once, later events just re-notify.
+            // After synchronization the repository's languages are known; UiLanguages is rebuilt
+            // while empty, later events just re-notify.
             repositoryProxy.SynchronizeFinishedEvent += (sender, args) =>
             {
                 FillUiLanguages();
@@ -222,7 +222,7 @@ namespace JalneTro.Backstage.ViewModels
 
         private void FillUiLanguages()
         {
-            if (UiLanguages == null)
+            if (UiLanguages == null || UiLanguages.Count == 0)
             {
                 // Only user languages, ordered by Sort; each is paired with its default-UI flag.
                 var lang = LanguageItem.CreateLanguageItems(
