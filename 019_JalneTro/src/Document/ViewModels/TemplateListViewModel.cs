@@ -871,13 +871,21 @@ namespace JalneTro.Document.ViewModels
                 return;
             }
 
+            // Before languages are loaded and a sync has succeeded there is no language to filter
+            // by, so the list stays as it is until a later reload.
+            CultureInfoNamed documentLanguage = this.SelectedDocumentLanguage;
+            if (documentLanguage == null)
+            {
+                return;
+            }
+
             List<TemplateViewModel> templateViewModels;
 
             using (PerformanceStatistics.MeasureTime(category: "UI", name: "Template List: Loading and Mapping View Models"))
             {
                 var templateFilter = new TemplateFilter(this.repository)
                 {
-                    SelectedDocumentLanguage = this.SelectedDocumentLanguage.LCID,
+                    SelectedDocumentLanguage = documentLanguage.LCID,
                     SelectedProfileId = this.repository.DefaultProfileId
                 };
 
