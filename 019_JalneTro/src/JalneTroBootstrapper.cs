@@ -199,6 +199,7 @@ namespace JalneTro
                                 repository.SynchronizeFinishedEvent -= RepositoryOnSynchronizeFinishedEvent;
                                 repository.SynchronizeProgressEvent -= RepositoryOnSynchronizeProgressEvent;
                                 repository.SynchronizeFailedEvent -= RepositoryOnSynchronizeFailedEvent;
+                                FinishStartup(true, false);
                             }
                         }
                         else
@@ -247,9 +248,12 @@ namespace JalneTro
                 {
                     // The icon is hidden before Dispose so it leaves the tray at once instead of
                     // staying until the mouse passes over it.
-                    notifyIcon.Visible = false;
-                    notifyIcon.Dispose();
-                    Application.Current.Shutdown();
+                    Application.Current.Dispatcher.InvokeWithCheckAccess(delegate
+                    {
+                        notifyIcon.Visible = false;
+                        notifyIcon.Dispose();
+                        Application.Current.Shutdown();
+                    });
                 }
             }
         }
