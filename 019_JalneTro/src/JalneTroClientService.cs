@@ -575,8 +575,7 @@ namespace JalneTro
                             }
                         }
                         // The first section is skipped here. End bookmarks are only moved from
-                        // later sections, and the same next-section lookup is used as for the
-                        // starts.
+                        // later sections, and they go into the preceding section.
                         if (section.Item2 > 0) // for every item in odd number 3, 5 ... > 0
                         {
                             foreach (var b in bookMarkEndWithIdFromMarker)
@@ -584,12 +583,11 @@ namespace JalneTro
                                 var id = b.GetAttribute("id", "http://schemas.openxmlformats.org/wordprocessingml/2006/main").Value;
                                 if (!bookMarkIdsFromMarker.Contains(id)) // if they are not removed copy them to the next page  - it should be from the added document
                                 {
-                                    // This also indexes Item2 + 1, so it relies on this section
-                                    // not being the last one whenever unmatched end bookmarks are
-                                    // present.
-                                    var nextPage = templateSectionSplit[section.Item2 + 1].Items.FirstOrDefault() ?? new Paragraph();// may use last page - but this is the one that will be is used
+                                    // This indexes Item2 - 1, which the guard above keeps in
+                                    // range.
+                                    var nextPage = templateSectionSplit[section.Item2 - 1].Items.LastOrDefault() ?? new Paragraph();// may use last page - but this is the one that will be is used
                                     // It is appended so the bookmark closes at the end of the
-                                    // following section's first item.
+                                    // preceding section's last item.
                                     nextPage.AppendChild(b); // at the end
                                 }
                             }
@@ -723,17 +721,15 @@ namespace JalneTro
             // thread-pool task, so callers learn the result only through the callback.
             Task.Factory.StartNew(() =>
             {
-                Trace.TraceInformation("ExecuteCallbackAsync: Starting action execution ({0})", name);
-                // Exceptions from the action are not caught here. If one escapes, the callback
-                // never runs and the channel is never closed or aborted. Most actions therefore
-                // catch their own errors.
-                method();
-                Trace.TraceInformation("ExecuteCallbackAsync: Action execution finished ({0})", name);
-
                 var channelClosed = false;
                 var serviceChannel = callbackChannel as IServiceChannel;
                 try
                 {
+                    Trace.TraceInformation("ExecuteCallbackAsync: Starting action execution ({0})", name);
+                    // If the action throws, the callback never runs and the channel is aborted
+                    // below. Most actions therefore catch their own errors.
+                    method();
+                    Trace.TraceInformation("ExecuteCallbackAsync: Action execution finished ({0})", name);
                     // The callback is sent only while the channel is still open. Otherwise it is
                     // skipped, but the channel is still closed or aborted below.
                     if (serviceChannel != null && serviceChannel.State == CommunicationState.Opened)
@@ -984,6 +980,7 @@ namespace JalneTro
                 }
                 catch (Exception exception)
                 {
+                    success = false;
                     System.Windows.MessageBox.Show(exception.ToString());
                 }
             }, callback =>
