@@ -237,6 +237,8 @@ namespace JalneTro.Organization.Controller
         private void Cancel()
         {
             State = StateEnum.None;
+            _newOrganization = null;
+            _newScheduledOrganization = null;
 
             // Without organisation admin rights, cancel only switches the ribbon back to the first
             // tab and reloads nothing.
