@@ -983,6 +983,7 @@ namespace JalneTro.Organization.Controller
 
                 if (result.HasValue && result.Value)
                 {
+                    var existingShares = fieldContainer.Profile.ProfileShares.ToList();
                     fieldContainer.Profile.ProfileShares.Clear();
                     foreach (var profileShare in profilePermissionDialogViewModel.ProfileItems)
                     {
@@ -997,14 +998,20 @@ namespace JalneTro.Organization.Controller
                             shareToProfile.ProfileId = fieldContainer.Profile.Id;
 
                             var text = profileShare.Text;
-                            // Splits the display text back at the first '(': "Ann (ann@x)" gives
-                            // the title "Ann" and the login "ann@x". A title that contains '('
-                            // will be split at the wrong place.
-                            var idx = text.IndexOf('(');
-                            if (idx > -1)
+                            // Existing shares keep their stored title and login. Other rows split the
+                            // display text at the last '(': "Ann (ann@x)" gives the title "Ann" and
+                            // the login "ann@x".
+                            var original = existingShares.FirstOrDefault(s => s.Id == profileShare.ProfileShareId);
+                            var idx = text.EndsWith(")") ? text.LastIndexOf('(') : -1;
+                            if (original != null)
+                            {
+                                shareToProfile.Title = original.Title;
+                                shareToProfile.LoginName = original.LoginName;
+                            }
+                            else if (idx > -1)
                             {
                                 shareToProfile.Title = text.Substring(0, idx).Trim();
-                                shareToProfile.LoginName = text.Substring(idx + 1).Replace(")", "").Trim();
+                                shareToProfile.LoginName = text.Substring(idx + 1, text.Length - idx - 2).Trim();
                             }
                             else
                             {
