@@ -59,7 +59,7 @@ namespace JalneTro.Organization.ViewModels.Fields
                 var fieldData = fieldContainers.Single(x => x.Field.FieldDefinitionId == fieldDef.Key);
                 // A second definition in the same row becomes the secondary field of the previous
                 // text row; for non-text rows it is dropped.
-                if (fieldDef.Value.Row == lastRow)
+                if (fieldDef.Value.Row == lastRow && lastGroupEntry.Rows.Count > 0)
                 {
                     var textRow = lastGroupEntry.Rows.Last() as FieldTextRowViewModel;
                     if (textRow != null)
