@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Controls;
 
 namespace JalneTro.Organization.ViewModels
@@ -141,7 +142,9 @@ namespace JalneTro.Organization.ViewModels
                                                select x).ToDictionary(x => x.Id, x => x);
 
             // The same bitmap goes to both columns.
-            var bitmap = System.Drawing.Image.FromHbitmap(Core.Resources.FieldDefinitionTypImage.GetHbitmap());
+            IntPtr hBitmap = Core.Resources.FieldDefinitionTypImage.GetHbitmap();
+            var bitmap = System.Drawing.Image.FromHbitmap(hBitmap);
+            DeleteObject(hBitmap);
             IFieldOptionsGroupBox fieldOptions = RibbonTab.FieldOptionsGroupBox;
 
             // Every edit made in a generated field calls Controller.RaiseChanged, which marks the
@@ -359,6 +362,9 @@ namespace JalneTro.Organization.ViewModels
         }
 
         #region Methods
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         private void Validate()
         {
