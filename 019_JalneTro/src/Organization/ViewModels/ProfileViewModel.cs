@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using JalneTro.Core.Classes;
@@ -225,6 +226,10 @@ namespace JalneTro.Organization.ViewModels
             return true;
         }
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         #endregion
 
         /// <summary>
@@ -369,7 +374,9 @@ namespace JalneTro.Organization.ViewModels
             var leftDefinitions = Repository.FieldDefinitions.Where(x => x.Column == 0 && x.PartOf == _partOf).ToDictionary(x => x.Id);
             var rightDefinitions = Repository.FieldDefinitions.Where(x => x.Column == 1 && x.PartOf == _partOf).ToDictionary(x => x.Id);
 
-            var globe = System.Drawing.Image.FromHbitmap(Core.Resources.FieldDefinitionTypImage.GetHbitmap());
+            var hBitmap = Core.Resources.FieldDefinitionTypImage.GetHbitmap();
+            var globe = System.Drawing.Image.FromHbitmap(hBitmap);
+            DeleteObject(hBitmap);
             var fieldOptionsGroupBox = RibbonTab.FieldOptionsGroupBox;
             //Funktion for rebuild Language uiFields;
             LeftGroups = FieldUIFactory.BuildGroupsForColumn(
