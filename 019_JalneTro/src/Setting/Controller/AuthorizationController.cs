@@ -155,6 +155,12 @@ namespace JalneTro.Setting.Controller
                     }
                 }
             }
+
+            this.Message = this.securityAccounts.Count == 0 ? Resources.MessageNoAccountsForRole : null;
+
+            this.RaisePropertyChanged(() => this.Message);
+            this.RaisePropertyChanged(() => this.MessageAvailable);
+            this.RaisePropertyChanged(() => this.AccountsAvailable);
         }
 
         /// <summary>
