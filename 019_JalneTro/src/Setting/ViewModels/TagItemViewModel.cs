@@ -186,7 +186,7 @@ namespace JalneTro.Setting.ViewModels
             set
             {
                 this.isNew = value;
-                this.RaisePropertyChanged();
+                this.RaisePropertyChanged(() => IsNew);
             }
         }
 
@@ -200,7 +200,7 @@ namespace JalneTro.Setting.ViewModels
             set
             {
                 this.isActive = value;
-                this.RaisePropertyChanged();
+                this.RaisePropertyChanged(() => IsActive);
             }
         }
 
