@@ -93,9 +93,9 @@ namespace JalneTro.Shell.Views
 
         public bool SelectItemByName(string name)
         {
-            var found = list.Items.Count > 0;
+            var found = false;
 
-            if (found)
+            if (list.Items.Count > 0)
             {
                 foreach (var item in list.Items)
                 {
@@ -104,6 +104,7 @@ namespace JalneTro.Shell.Views
                     if (listItem != null && Convert.ToString(listItem.Content) == name)
                     {
                         list.SelectedItem = item;
+                        found = true;
                         break;
                     }
                 }
