@@ -230,9 +230,11 @@ namespace JalneTro.TemplatePicker
                     }
                 }
 
-                // Throws a NullReferenceException when value is null, because the null check above
-                // covers only the image.
-                Filter.SelectedProfileId = _selectedProfile.Id;
+                // When value is null, the filter keeps its current profile id.
+                if (_selectedProfile != null)
+                {
+                    Filter.SelectedProfileId = _selectedProfile.Id;
+                }
 
                 UpdateResults();
 
@@ -390,8 +392,8 @@ namespace JalneTro.TemplatePicker
                 IsSelected = _repository.DefaultProfileId == x.Id
             }).ToList();
 
-            // Null when the default profile is not among the filtered profiles, and the
-            // SelectedProfile setter then throws.
+            // Null when the default profile is not among the filtered profiles; the setter then
+            // keeps the filter's profile id.
             SelectedProfile = _profiles.FirstOrDefault(pf => pf.Id == _repository.DefaultProfileId);
         }
 
