@@ -128,7 +128,7 @@ namespace JalneTro.AddIn.Excel
 
             // Re-reads the saved setting so that wrappers are created or removed to match the new
             // enabled state.
-            ExcelViewProvider.ObserveWorkbooks();
+            ExcelViewProvider?.ObserveWorkbooks();
 
             base.SetEnabled(flag);
         }
