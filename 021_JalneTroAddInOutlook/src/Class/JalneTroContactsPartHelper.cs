@@ -123,7 +123,7 @@ namespace JalneTro.AddIn.Outlook.Class
                         }
                         else
                         {
-                            recipient = (Regex.Replace(contact.Person.LastName, "\\(.*\\)", string.Empty) + " " + contact.Person.FirstName).Trim() + " <" + comm.Value + ">";
+                            recipient = (Regex.Replace(contact.Person.LastName ?? string.Empty, "\\(.*\\)", string.Empty) + " " + contact.Person.FirstName).Trim() + " <" + comm.Value + ">";
                         }
                     }
                 }
