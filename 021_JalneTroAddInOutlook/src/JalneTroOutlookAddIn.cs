@@ -170,11 +170,18 @@ namespace JalneTro.AddIn.Outlook
 			// once and Outlook's UI thread is not blocked.
 			Thread thread = new Thread(() =>
 			{
-				using (JalneTroClientServiceProxy osp = new JalneTroClientServiceProxy(new JalneTro.Core.Helper.EmptyJalneTroClientServiceCallback()))
+				try
 				{
-					// The Outlook main window handle is passed so the service can place its window
-					// relative to Outlook.
-					osp.Service.OpenMailTemplate(templateToStart, Process.GetCurrentProcess().MainWindowHandle);
+					using (JalneTroClientServiceProxy osp = new JalneTroClientServiceProxy(new JalneTro.Core.Helper.EmptyJalneTroClientServiceCallback()))
+					{
+						// The Outlook main window handle is passed so the service can place its window
+						// relative to Outlook.
+						osp.Service.OpenMailTemplate(templateToStart, Process.GetCurrentProcess().MainWindowHandle);
+					}
+				}
+				catch (Exception exc)
+				{
+					Trace.TraceError("JalneTroOutlookAddIn: OpenTemplate failed: {0}", exc.ToString());
 				}
 			});
 
@@ -213,11 +220,11 @@ namespace JalneTro.AddIn.Outlook
 					var favorite = tuple.isFavorite ? "StarRatedFull" : "NewMailMessage";
 
 					// Ids are numbered by position because ribbon ids must be unique; the Guid
-					// goes in the tag for OnAction. The database string is inserted without XML
-					// escaping, so quotes or angle brackets in it would break the menu XML.
+					// goes in the tag for OnAction. The database string is XML escaped before it
+					// is inserted into the label attribute.
 					builder.Append(string.Format("<button id=\"JalneTroMailTemplates_{0}\" label=\"{1}\" onAction=\"OnAction\" imageMso=\"{2}\" tag=\"{3}\" />",
 						i++,
-						database,
+						System.Security.SecurityElement.Escape(database),
 						favorite,
 						templateId
 						));
