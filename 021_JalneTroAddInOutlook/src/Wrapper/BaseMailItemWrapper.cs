@@ -258,16 +258,11 @@ namespace JalneTro.AddIn.Outlook.Wrapper
         }
 
         /// <summary>
-        /// The value is only stored when it carries no template id. A non-empty id is ignored here,
-        /// and the cache is left as it was.
+        /// The value is always stored in the cache, whether or not it carries a template id.
         /// </summary>
         protected void SetTemplateId(TemplateIds value)
         {
-            var tid = value.TemplateId ?? value.InternalTemplateId ?? Guid.Empty;
-            if (tid == Guid.Empty)
-            {
-                templateId = value;
-            }
+            templateId = value;
         }
 
         protected virtual void Initialize()
@@ -753,10 +748,10 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             invoker.Invoke().AddCallback("ProfileSelectionMenu", "GetContent", ProfileSelectionMenuContent);
             invoker.Invoke().AddCallback("ProfileSelectionMenu", "GetEnabled",
                 args => IsJalneTroDocument && (IsHtmlFormat() || IsRtfFormat()) && profiles != null && profiles.Count > 0);
-            // This callback reads profiles[selectedProfileIdx] directly, so it relies on a valid
-            // index whenever the menu asks for its label.
+            // An index outside the profile list, such as -1 while profiles are still loading,
+            // yields an empty label.
             invoker.Invoke().AddCallback("ProfileSelectionMenu", "GetItemLabel",
-                args => profiles[selectedProfileIdx].Name);
+                args => profiles?.ElementAtOrDefault(selectedProfileIdx)?.Name ?? string.Empty);
             // Besides returning the index, this ribbon query applies the theme quick style,
             // refreshes the campaign menu and marks the Word document as saved. Marking it saved
             // keeps those changes from appearing as unsaved edits.
