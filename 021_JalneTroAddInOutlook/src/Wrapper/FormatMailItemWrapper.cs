@@ -179,6 +179,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             RibbonUi.InvalidateControl("Headline1");
             RibbonUi.InvalidateControl("Headline2");
             RibbonUi.InvalidateControl("Headline3");
+            RibbonUi.InvalidateControl("Headline4");
 
             RibbonUi.InvalidateControl("IncrementIndentation");
             RibbonUi.InvalidateControl("DecrementIndentation");
@@ -567,14 +568,14 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             {
                 // Each configured category opens with a titled separator. Its style buttons follow
                 // in configuration order.
-                sb.AppendFormat("<menuSeparator id=\"{0}\" title=\"{1}\"/>", customStyleCategory.Id, customStyleCategory.Title);
+                sb.AppendFormat("<menuSeparator id=\"{0}\" title=\"{1}\"/>", customStyleCategory.Id, System.Security.SecurityElement.Escape(customStyleCategory.Title));
                 foreach (var customStyle in customStyleCategory.CustomStyleConfig)
                 {
                     // Every button shares the "CustomStyles" callbacks and is told apart only by
                     // its tag. "customStyle:" marks a configured style, while theme-font entries
-                    // carry "themeFont". The title is inserted into the XML unescaped, so it is
+                    // carry "themeFont". The title is escaped for the XML, so it is
                     // used as label, supertip and screentip exactly as configured.
-                    sb.AppendFormat("<button id=\"CustomStyles-{0}\" label=\"{1}\" onAction=\"OnAction\" getImage=\"GetControlImage\" supertip=\"{1}\" screentip=\"{1}\" tag=\"{2}\"/>", itemCount++, customStyle.Title, "customStyle:" + customStyle.Style);
+                    sb.AppendFormat("<button id=\"CustomStyles-{0}\" label=\"{1}\" onAction=\"OnAction\" getImage=\"GetControlImage\" supertip=\"{1}\" screentip=\"{1}\" tag=\"{2}\"/>", itemCount++, System.Security.SecurityElement.Escape(customStyle.Title), "customStyle:" + customStyle.Style);
                 }
             }
 
