@@ -227,7 +227,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             
 
             var proxy = new JalneTroClientServiceProxy(this);
-            var oofficeDocumentPart = Document.GetJalneTroDocumentPart();
+            var oofficeDocumentPart = Document?.GetJalneTroDocumentPart();
 
             if ((Document != null) && (Document.WordDocument != null))
             {
@@ -266,16 +266,16 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                         Document.WordDocument.Saved = true;
                     }
                 }
-            }
 
-            var templateId = oofficeDocumentPart.TemplateId;
-            // The editor's flat OPC XML is converted to a package stream and stored as a Word
-            // template blob, separate from the signature zip.
-            using (var stream1 = OpcHelper.FlatToOpc(XDocument.Parse(Document.WordDocument.WordOpenXMLSafe())))
-            {
-	            stream1.Position = 0;
-	            proxy.SaveTemplateData(templateId, BlobTypeEnum.Document,
-		            "application/vnd.openxmlformats-officedocument.wordprocessingml.template", stream1);
+                var templateId = oofficeDocumentPart.TemplateId;
+                // The editor's flat OPC XML is converted to a package stream and stored as a Word
+                // template blob, separate from the signature zip.
+                using (var stream1 = OpcHelper.FlatToOpc(XDocument.Parse(Document.WordDocument.WordOpenXMLSafe())))
+                {
+                    stream1.Position = 0;
+                    proxy.SaveTemplateData(templateId, BlobTypeEnum.Document,
+                        "application/vnd.openxmlformats-officedocument.wordprocessingml.template", stream1);
+                }
             }
 
 	        proxy.Close();
@@ -579,16 +579,16 @@ namespace JalneTro.AddIn.Outlook.Wrapper
                             new XElement("Root",
                                 new XElement(
                                     "Subject",
-                                    SecurityElement.Escape(Context.MailItem.Subject) ?? ""),
+                                    Context.MailItem.Subject ?? ""),
                                 new XElement(
                                     "To",
-                                    SecurityElement.Escape(Context.MailItem.To) ?? ""),
+                                    Context.MailItem.To ?? ""),
                                 new XElement(
                                     "Cc",
-                                    SecurityElement.Escape(Context.MailItem.CC) ?? ""),
+                                    Context.MailItem.CC ?? ""),
                                 new XElement(
                                     "Bcc",
-                                    SecurityElement.Escape(Context.MailItem.BCC) ?? "")));
+                                    Context.MailItem.BCC ?? "")));
 
                         doc.Save(sw);
                         // A UTF-8 string writer keeps the declaration's "utf-8" consistent with
