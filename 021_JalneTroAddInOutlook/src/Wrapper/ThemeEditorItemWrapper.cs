@@ -252,9 +252,9 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
     /// <summary>
     /// The order matters. Word writes the style set into QuickStyles, the file is moved into a
     /// fresh package folder with the registry export, the folder is zipped, and then the document
-    /// XML and the zip are uploaded. Any failure is only logged.
+    /// XML and the zip are uploaded. A failure is logged and returns false.
     /// </summary>
-    public void CreateAndSavePackage() {
+    public bool CreateAndSavePackage() {
       try {
         Document.WordDocument.SaveAsQuickStyleSet(TemplateId.ToString());
 
@@ -294,10 +294,12 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
 
           client.Close();
         }
+        return true;
       }
       catch (Exception e)
       {
         Trace.TraceError($"CreateAndSavePackage Error on TemplateId '{TemplateId}' with Error: {e.ToMessageStack()}");
+        return false;
       }
     }
 
@@ -343,7 +345,9 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
 
       invoker.Invoke().AddCallback("FileSaveDesign", "OnAction", args => {
 
-        CreateAndSavePackage();
+        if (!CreateAndSavePackage())
+          System.Windows.MessageBox.Show(Shared.Resource.SaveDocumentFailed, Shared.Resource.SaveDocumentFailedCaption,
+            System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
 
         return true;
       });
