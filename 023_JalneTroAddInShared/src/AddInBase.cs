@@ -264,7 +264,12 @@ namespace JalneTro.AddIn.Shared
                         // Resolving the view's pointer can throw once the view is gone. The
                         // failure is ignored because the reverse-index loop below removes the same
                         // keys.
-                        taskPaneInvokers.Remove(GetViewContext(args.Invoker.View));
+                        IntPtr ownKey = GetViewContext(args.Invoker.View);
+                        IRibbonInvoker mapped;
+                        if (taskPaneInvokers.TryGetValue(ownKey, out mapped) && mapped == args.Invoker)
+                        {
+                            taskPaneInvokers.Remove(ownKey);
+                        }
                     }
                     catch { }
 
@@ -272,7 +277,11 @@ namespace JalneTro.AddIn.Shared
                     // registered.
                     foreach (IntPtr key in taskPaneInvokersByInvoker[args.Invoker])
                     {
-                        taskPaneInvokers.Remove(key);
+                        IRibbonInvoker current;
+                        if (taskPaneInvokers.TryGetValue(key, out current) && current == args.Invoker)
+                        {
+                            taskPaneInvokers.Remove(key);
+                        }
                     }
                     taskPaneInvokersByInvoker.Remove(args.Invoker);
                 };
@@ -747,9 +756,9 @@ namespace JalneTro.AddIn.Shared
         public int GetSelectedIndex(IRibbonControl control)
         {
             dynamic parameter = new ExpandoObject();
-            // The cast throws when InvokeGet returns null, for example when nothing handles the
-            // event.
-            return (int)InvokeGet(control, "GetSelectedIndex", parameter);
+            // A missing or non-int answer, for example when nothing handles the event, gives 0.
+            object result = InvokeGet(control, "GetSelectedIndex", parameter);
+            return result is int ? (int)result : 0;
         }
 
         public string GetItemScreentip(IRibbonControl control, int index)
