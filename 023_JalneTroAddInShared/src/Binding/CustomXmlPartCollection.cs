@@ -94,9 +94,9 @@ namespace JalneTro.AddIn.Shared.Binding
             CustomXmlPart xmlPart = null;
             foreach (CustomXmlPart customXmlPart in this._xmlParts)
             {
-                // Matches on NamespaceURI rather than on object identity, so when several parts
-                // share a namespace only the first in the list is removed.
-                if (customXmlPart.OfficeCustomXmlPart.NamespaceURI == wordXmlPart.NamespaceURI)
+                // Matches on object identity, so only the wrapper of the deleted part is removed,
+                // even when several parts share a namespace.
+                if (ComObjectHelper.AreEqual(customXmlPart.OfficeCustomXmlPart, wordXmlPart))
                 {
                     xmlPart = customXmlPart;
                     break;
