@@ -179,7 +179,12 @@ namespace JalneTro.AddIn.Shared.Binding
 			{
 				// The image is stored as base64 text in the first text child of the XPath node; a
 				// missing or empty value inserts nothing.
-				var imageNode = GetJalneTroCustomXmlPart().OfficeCustomXmlPart.SelectSingleNode(xPath).ChildNodes.FirstOrDefault(x => x.NodeType == NetOffice.OfficeApi.Enums.MsoCustomXMLNodeType.msoCustomXMLNodeText);
+				var node = GetJalneTroCustomXmlPart().OfficeCustomXmlPart.SelectSingleNode(xPath);
+				if (node == null)
+				{
+					return;
+				}
+				var imageNode = node.ChildNodes.FirstOrDefault(x => x.NodeType == NetOffice.OfficeApi.Enums.MsoCustomXMLNodeType.msoCustomXMLNodeText);
 				if (imageNode == null || string.IsNullOrEmpty(imageNode.NodeValue))
 				{
 					return;
