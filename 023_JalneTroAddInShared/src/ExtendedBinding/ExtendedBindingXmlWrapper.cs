@@ -37,7 +37,7 @@ namespace JalneTro.AddIn.Shared.ExtendedBinding
                     XElement dataBinding = contentControl.XPathSelectElement("./w:sdtPr/w:dataBinding", nsManager);
                     // Replacing "//" with "./" makes the binding path relative to the current
                     // for-each node, for example "//Name" becomes "./Name".
-                    string attXPath = dataBinding.FirstAttribute.Value.Replace("//", "./");
+                    string attXPath = dataBinding.Attribute(XName.Get("xpath", nsManager.LookupNamespace("w"))).Value.Replace("//", "./");
                     dataBinding.Remove();
 
                     // Only the first text run receives the value-of; each control must have a
