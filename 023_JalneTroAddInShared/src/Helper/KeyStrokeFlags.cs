@@ -33,7 +33,7 @@ namespace JalneTro.AddIn.Shared.Helper
         /// </summary>
         public bool IsKeyPress()
         {
-            return this.PreviousState != this.TransitionState;
+            return this.PreviousState == this.TransitionState;
         }
     }
 }
