@@ -34,7 +34,7 @@ namespace JalneTro.AddIn.Shared
             uint dwCallType, IntPtr htaskCaller, uint dwTickCount, Interfaceinfo[] lpInterfaceInfo)
         {
             // Accepts every incoming call.
-            return 1;
+            return 0;
         }
 
         /// <summary>
@@ -45,7 +45,8 @@ namespace JalneTro.AddIn.Shared
             IntPtr htaskCallee, uint dwTickCount, uint dwRejectType)
         {
             // Retry the thread call immediately if return >= 0.
-            return 1;
+            // -1 cancels the call unless it was rejected with SERVERCALL_RETRYLATER (2).
+            return dwRejectType == 2 ? 1 : -1;
         }
 
         public int MessagePending(IntPtr htaskCallee, uint dwTickCount, uint dwPendingType)
