@@ -60,13 +60,13 @@ namespace JalneTro.AddIn.Shared.Snippets {
                 treeViewItem.Focus();
                 e.Handled = true;
             } else if (e.Source is TreeView tv && tv.ContextMenu != null) {
-                if (tv.ContextMenu.DataContext == null) {
+                if (tv.ContextMenu.DataContext == null && tv.Items.Count > 0) {
                     // In case we right click treeview itself - sent the latest item as a fallback
                     tv.ContextMenu.DataContext = tv.Items[tv.Items.Count - 1] as SnippetGroupViewModel;
                 }
 
                 // Style reference is set before opening so the context menu shows.
-                SetResourceReference(StyleProperty, typeof(ContextMenu)); // HACK - workaround to for issue with contextmenu not showing
+                tv.ContextMenu.SetResourceReference(StyleProperty, typeof(ContextMenu)); // HACK - workaround to for issue with contextmenu not showing
                 tv.ContextMenu.IsOpen = true;
             }
         }
