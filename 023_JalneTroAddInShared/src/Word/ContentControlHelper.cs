@@ -42,9 +42,10 @@ namespace JalneTro.AddIn.Shared.Word
                 {
                     var format = image.RawFormat;
                     var srcRect = image.Size;
-                    // The canvas takes the placeholder size and the source pixel format, so the
-                    // fitted picture is centred on nothing and padded on the right or bottom.
-                    using (var bitmap = new Bitmap(newWidth, newHeight, image.PixelFormat))
+                    // The canvas takes the placeholder size and the source pixel format (32bpp ARGB
+                    // for indexed formats), so the fitted picture is centred on nothing and padded
+                    // on the right or bottom.
+                    using (var bitmap = new Bitmap(newWidth, newHeight, (image.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : image.PixelFormat))
                     {
                         using (var graphics = Graphics.FromImage(bitmap))
                         {
