@@ -17,6 +17,8 @@ namespace JalneTro.AddIn.Shared.Word
 	{
 		private DispatcherTimer contentControlUpdateEventTimer = new DispatcherTimer();
 
+		private NetOffice.WordApi.Application selectionChangeApplication;
+
 		public abstract bool SupportJalneTroSave();
 
 		public DocumentWrapper(Document document, Dispatcher uiThread)
@@ -34,9 +36,10 @@ namespace JalneTro.AddIn.Shared.Word
 			document.SyncEvent += SyncDoc;
 			document.XMLAfterInsertEvent += XMLAfterInsert;
 			document.XMLBeforeDeleteEvent += XMLBeforeDelete;
-			// This application-level handler is not removed in Dispose, so it keeps firing after
-			// the document is released.
-			document.Application.WindowSelectionChangeEvent += ApplicationOnWindowSelectionChange;
+			// This application-level handler is removed in Dispose through the same application
+			// reference.
+			selectionChangeApplication = document.Application;
+			selectionChangeApplication.WindowSelectionChangeEvent += ApplicationOnWindowSelectionChange;
 
 			// Content updates within 250 ms of each other collapse into one ContentControlsUpdated
 			// call.
@@ -255,6 +258,7 @@ namespace JalneTro.AddIn.Shared.Word
 			cleanUpDocument.SyncEvent -= SyncDoc;
 			cleanUpDocument.XMLAfterInsertEvent -= XMLAfterInsert;
 			cleanUpDocument.XMLBeforeDeleteEvent -= XMLBeforeDelete;
+			selectionChangeApplication.WindowSelectionChangeEvent -= ApplicationOnWindowSelectionChange;
 
 			Document = null;
 		}
