@@ -17,6 +17,7 @@ namespace JalneTro.AddIn.Shared.Word
         /// </summary>
         private const int WdToggle = 9999998;
         readonly FormatConfiguration configuration;
+        private bool listNumberRetried;
 
         public FormatConfiguration Config
         {
@@ -594,6 +595,7 @@ namespace JalneTro.AddIn.Shared.Word
                                 // Goes back down to the original paragraph, because the continue
                                 // branch works on it instead of on the one above.
                                 select.MoveDown(WdUnits.wdParagraph);
+                                listFormat = select.Range.ListFormat;
                                 select.Paragraphs[1].ResetAdvanceTo();
                                 listFormat.ApplyListTemplateWithLevel(template, true, WdListApplyTo.wdListApplyToSelection, WdDefaultListBehavior.wdWord10ListBehavior);
 
@@ -604,10 +606,20 @@ namespace JalneTro.AddIn.Shared.Word
                                 if(tempList.Count > 0)
                                 {
                                     // If every parent counter came out as 0 after continuing, the
-                                    // numbering is run again with the same flag. Each call reads
+                                    // numbering is run once more with the same flag. Each call reads
                                     // the document afresh.
-                                    if(tempList.All(x => x == 0))
-                                        SetListNumber(document, first);
+                                    if(tempList.All(x => x == 0) && !listNumberRetried)
+                                    {
+                                        listNumberRetried = true;
+                                        try
+                                        {
+                                            SetListNumber(document, first);
+                                        }
+                                        finally
+                                        {
+                                            listNumberRetried = false;
+                                        }
+                                    }
                                 }
                             }
                         }
