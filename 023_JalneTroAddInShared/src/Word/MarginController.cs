@@ -343,7 +343,7 @@ namespace JalneTro.AddIn.Shared.Word {
                             deletedRevisonRanges.Add(i);
 
                             if (wRev) {
-                                deletedRangesWithRevisionId.Add(i, r);
+                                deletedRangesWithRevisionId[i] = r;
                             }
                         }
 
@@ -1141,6 +1141,7 @@ namespace JalneTro.AddIn.Shared.Word {
                         isUnformattable = this.styleBlacklist.Contains(marginStyle.NameLocal);
                     }
 
+                    bool previous = result;
                     result = IsParagraphFormattedWithMargin(p);
                     if (result) {
                         // A margin that lies inside a deleted revision does not count as
@@ -1152,6 +1153,7 @@ namespace JalneTro.AddIn.Shared.Word {
                     // other paragraph without a margin stops the loop with false. An empty
                     // selection returns false.
                     if (isUnformattable && !result) {
+                        result = previous;
                         continue;
                     }
 
