@@ -289,7 +289,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                     // Opening and closing the file checks that it can be accessed. fileIsOpen then
                     // lets the catch block tell an access failure apart from a failure while
                     // reading the content.
-                    var file = System.IO.File.Open(dlg.FileName, FileMode.Open);
+                    var file = System.IO.File.Open(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     file.Close();
                     fileIsOpen = true;
                     if (Path.GetExtension(dlg.FileName) == ".xml")
@@ -445,7 +445,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             OfferOfEvidenceDataRoot importedData;
             IEnumerable<Evidence> importedEvidence;
             string fileToImport;
-            ImportData(data, true, out importedData, out importedEvidence, out fileToImport);
+            ImportData(data, importSettings, out importedData, out importedEvidence, out fileToImport);
         }
 
         public void CommitToData(SettingsWindowViewModel viewModel, OfferOfEvidenceDataRoot data, FileRepository.FileRepository fileRepository, Func<string, StyleRef> nameToStyleRef, Action<Evidence, bool> evidenceDeleter, Action<BookmarkIdentifier> bookmarkDeleter)
