@@ -40,10 +40,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration
 			var sw = new System.IO.StringWriter(sb);
 			XmlTextWriter xmlWriter = new XmlTextWriter(sw);
 
-			// Steps constructed with arguments add the parameter to that same shared list.
+			// Steps constructed with arguments set the parameter in that same shared list.
 			var arg = xsltArgs ?? new XsltArgumentList();
 
 			// Passes the current culture's LCID to the stylesheet as the parameter "CurrentLCID".
+			arg.RemoveParam("CurrentLCID", "");
 			arg.AddParam("CurrentLCID", "", System.Globalization.CultureInfo.CurrentCulture.LCID);
 
 
