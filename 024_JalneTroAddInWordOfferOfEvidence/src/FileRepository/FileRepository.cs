@@ -171,7 +171,8 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.FileRepository
             }
             // A folder with no files and no subfolders is removed again, so an empty repository
             // leaves nothing on disk.
-            if (Directory.GetFiles(repositoryPath).Length == 0 &&
+            if (Directory.Exists(repositoryPath) &&
+                Directory.GetFiles(repositoryPath).Length == 0 &&
                 Directory.GetDirectories(repositoryPath).Length == 0)
             {
                 Directory.Delete(repositoryPath);
