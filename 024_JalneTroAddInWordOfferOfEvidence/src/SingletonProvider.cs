@@ -184,12 +184,16 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence {
 
         /// <summary>
         /// Entry names and descriptions are read from Resources at call time, so calling this again
-        /// rebuilds both maps with the values Resources returns then. The instances stay the same,
+        /// rebuilds any map already built with the values Resources returns then. The instances stay the same,
         /// so existing references see the new entries.
         /// </summary>
         public static void RecreateSingletons() {
-            RecreateEvidencePatternMap();
-            RecreateStampedFilesPatternMap();
+            if (evidencePatternMap != null) {
+                RecreateEvidencePatternMap();
+            }
+            if (stampedFilesPatternMap != null) {
+                RecreateStampedFilesPatternMap();
+            }
         }
 
         public static void RegisterThread() {
