@@ -55,7 +55,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
                 return;
             }
             // A new stamp image makes the old handles out of date, so every adorner on StampImage
-            // is dropped; currentAdorner still points at the removed one.
+            // is dropped, and currentAdorner no longer points at a removed one.
             Adorner[] adorners = adLayer.GetAdorners(StampImage);
             if (adorners != null)
             {
@@ -63,6 +63,10 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
                 {
                     adLayer.Remove(adorner);
                 }
+            }
+            if (currentAdorner != null && currentAdorner.AdornedElement == StampImage)
+            {
+                currentAdorner = null;
             }
         }
         private void AdornerDecorator_PreviewMouseDown(object sender, MouseButtonEventArgs e)
