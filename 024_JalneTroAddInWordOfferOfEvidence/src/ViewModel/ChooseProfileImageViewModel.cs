@@ -49,7 +49,17 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             // background task later uses it to marshal results back, since the bound collection
             // and property notifications must be touched on that thread.
             uiThread = Dispatcher.CurrentDispatcher;
-            Task.Factory.StartNew(LoadCurrentProfileAsyncMethod);
+            Task.Factory.StartNew(LoadCurrentProfileAsyncMethod).ContinueWith(t =>
+            {
+                SingletonProvider.Logger.Error("Loading the profile images failed: " + t.Exception);
+                uiThread.Invoke(new Action(() =>
+                {
+                    lock (syncRoot)
+                    {
+                        IsLoading = false;
+                    }
+                }));
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private object syncRoot = new object();
@@ -95,23 +105,23 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
                     }
                 }
             }
-            lock (syncRoot)
+            // Invoke is synchronous, so this returns once the UI thread has swapped in
+            // the new collection and cleared IsLoading.
+            uiThread.Invoke(delegate
             {
-                // Invoke is synchronous, so the lock is held until the UI thread has swapped in
-                // the new collection and cleared IsLoading.
-                uiThread.Invoke(delegate
+                this.profileImages = new ObservableCollection<ProfileImage>(profileImages);
+                // The first image becomes the selection, or null when none were found, which
+                // leaves IsProfileSelected false.
+                selectedProfileImage = profileImages.FirstOrDefault();
+                RaisePropertyChanged(() => ProfileImages);
+                RaisePropertyChanged(() => SelectedProfileImage);
+                // IsLoading is cleared last; its setter raises HasElements and
+                // IsProfileSelected, so they are recomputed against the new collection.
+                lock (syncRoot)
                 {
-                    this.profileImages = new ObservableCollection<ProfileImage>(profileImages);
-                    // The first image becomes the selection, or null when none were found, which
-                    // leaves IsProfileSelected false.
-                    selectedProfileImage = profileImages.FirstOrDefault();
-                    RaisePropertyChanged(() => ProfileImages);
-                    RaisePropertyChanged(() => SelectedProfileImage);
-                    // IsLoading is cleared last; its setter raises HasElements and
-                    // IsProfileSelected, so they are recomputed against the new collection.
                     IsLoading = false;
-                });
-            }
+                }
+            });
         }
 
 
