@@ -472,24 +472,24 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
                     {
                         deletedItems.Add(item);
                     }
-                    // The replacement maps are kept as mirror images; both entries must go
-                    // together or ActualList and Perform would disagree.
-                    if (replacedItemsNewToOld.ContainsKey(item) || replacedItemsOldToNew.ContainsKey(item))
+                }
+                // The replacement maps are kept as mirror images; both entries must go
+                // together or ActualList and Perform would disagree.
+                if (replacedItemsNewToOld.ContainsKey(item) || replacedItemsOldToNew.ContainsKey(item))
+                {
+                    T tempOld, tempNew;
+                    if (replacedItemsNewToOld.ContainsKey(item))
                     {
-                        T tempOld, tempNew;
-                        if (replacedItemsNewToOld.ContainsKey(item))
-                        {
-                            tempNew = item;
-                            tempOld = replacedItemsNewToOld[item];
-                        }
-                        else
-                        {
-                            tempOld = item;
-                            tempNew = replacedItemsOldToNew[item];
-                        }
-                        replacedItemsNewToOld.Remove(tempNew);
-                        replacedItemsOldToNew.Remove(tempOld);
+                        tempNew = item;
+                        tempOld = replacedItemsNewToOld[item];
                     }
+                    else
+                    {
+                        tempOld = item;
+                        tempNew = replacedItemsOldToNew[item];
+                    }
+                    replacedItemsNewToOld.Remove(tempNew);
+                    replacedItemsOldToNew.Remove(tempOld);
                 }
                 addedItems.Remove(item);
                 RaisePropertyChanged(() => ActualList);
@@ -501,10 +501,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             /// </summary>
             public void AddItem(T item)
             {
+                deletedItems.Remove(item);
                 if (!mainCollection.Contains(item))
                 {
-                    deletedItems.Remove(item);
-
                     if (!addedItems.Contains(item))
                     {
                         addedItems.Add(item);
