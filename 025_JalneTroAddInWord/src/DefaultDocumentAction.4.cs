@@ -637,8 +637,9 @@ namespace JalneTro.AddIn.Word
                     var dlgResult = dlg.ShowDialog(GetActiveOfficeWindow());
                     if (dlg.Cancelled)
                     {
-                        // Cancelling returns without restoring protection here, as does the client
-                        // path below, which relies on SetDocumentFunctionArgs for that.
+                        // Cancelling restores protection here; the client path below relies on
+                        // SetDocumentFunctionArgs for that.
+                        RestoreProtectionAndResumeTracking();
                         return null;
                     }
 
