@@ -170,6 +170,11 @@ namespace JalneTro.AddIn.Word
                         RestoreProtectionAndResumeTracking();
                     }, enableStoringParameters: true, enableAutosave: true, xmlString: outputXml);
                 }
+                else
+                {
+                    WaitDialogController.Stop(true, true);
+                    RestoreProtectionAndResumeTracking();
+                }
 
             }
             catch (Exception ex)
@@ -177,6 +182,9 @@ namespace JalneTro.AddIn.Word
 #if TRACE
                 Trace.TraceError(@"ADDIN::OnGenerateDocument Exception: {0}", ex.ToMessageStack());
 #endif
+                WaitDialogController.Stop(true, true);
+                ScreenUpdating = true;
+                RestoreProtectionAndResumeTracking();
             }
         }
 
