@@ -149,8 +149,9 @@ namespace JalneTro.AddIn.Word
             {
                 Image image;
                 using (var ms = new MemoryStream(userCmd.Image))
+                using (var source = Image.FromStream(ms))
                 {
-                    image = Image.FromStream(ms);
+                    image = new Bitmap(source);
                 }
 
                 documentFunctionsUserCommandsImageCache.Add(userCmd, image);
