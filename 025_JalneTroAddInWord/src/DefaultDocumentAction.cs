@@ -180,7 +180,12 @@ namespace JalneTro.AddIn.Word
 
             // Generation is only requested when the document can be unprotected; otherwise nothing
             // is sent to the client and the flag stays set.
-            if (Unprotect())
+            if (!Unprotect())
+            {
+                WaitDialogController.Stop(true, true);
+                RestoreProtectionAndResumeTracking();
+            }
+            else
             {
                 var client = new JalneTroClientServiceProxy(this);
 
