@@ -106,7 +106,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
 
         /// <summary>
         /// Each button's tag carries its configuration index, which FileSaveOptionOnAction and
-        /// GetFileSaveOptionImage parse back. The display name goes into the XML attribute as is.
+        /// GetFileSaveOptionImage parse back. The display name is XML-escaped for the attribute.
         /// </summary>
         private object GetFileSaveOptionsContent(RibbonFactory.RibbonFactoryActionArgs arg)
         {
@@ -114,7 +114,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
             for (int index = 0; index < _saveConfigurations.Length; index++)
             {
                 var config = _saveConfigurations[index];
-                xml.AppendLine(string.Format(@"<button id=""FileSaveOption-{0}"" label=""{1}"" onAction=""OnAction"" getImage=""GetControlImage"" tag=""{2}""/>", index, config.DisplayName, index));
+                xml.AppendLine(string.Format(@"<button id=""FileSaveOption-{0}"" label=""{1}"" onAction=""OnAction"" getImage=""GetControlImage"" tag=""{2}""/>", index, System.Security.SecurityElement.Escape(config.DisplayName), index));
             }
             xml.AppendLine("</menu>");
             return xml.ToString();
