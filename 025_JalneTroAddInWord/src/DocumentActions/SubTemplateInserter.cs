@@ -194,6 +194,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
             }
             catch (Exception e)
             {
+                inFlatOpenXml = false;
                 Trace.TraceError("SubTemplate not insertable: " + e.ToMessageStack());
                 System.Windows.Forms.MessageBox.Show(Resource.SubTemplateNotInsertable, JalneTro.AddIn.Shared.Resource.ErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
             }
@@ -206,6 +207,7 @@ namespace JalneTro.AddIn.Word.DocumentActions
         {
             // With nothing before the target in its section, no leading break is needed; at the
             // document end, no trailing one.
+            target.Collapse(WdCollapseDirection.wdCollapseStart);
             var wasAtStart = target.Sections[1].Range.Start == target.Start;
             // Document end minus one excludes the final paragraph mark.
             var endOfDoc = Document.Range().End - 1;
