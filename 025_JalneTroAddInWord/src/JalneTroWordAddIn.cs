@@ -181,7 +181,7 @@ namespace JalneTro.AddIn.Word
 
         protected override void OnHostNotAvailable()
         {
-            WordViewProvider.OnHostNotAvailable();
+            WordViewProvider?.OnHostNotAvailable();
 
             base.OnHostNotAvailable();
         }
