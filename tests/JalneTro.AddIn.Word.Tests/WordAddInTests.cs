@@ -138,7 +138,7 @@ namespace JalneTro.AddIn.Word.Tests
         [Theory]
         [InlineData(512 + 83, 0, true, "^{s}")]
         [InlineData(256 + 1024 + 112, 0, true, "%+{F1}")]
-        [InlineData(512 + 103, 512 + 68, true, "^{d}")]
+        [InlineData(512 + 103, 512 + 68, false, null)]
         [InlineData(0, 0, false, null)]
         public void WordKeyBindingsBecomeKeystrokes(int keyCode, int keyCode2, bool converted, string sendKeys)
         {

@@ -22,8 +22,16 @@ namespace JalneTro.AddIn.Word.Misc
             var (canBeConverted, alt, ctrl, shift, keyCode) = GetKeysFromBinding(application.KeysBoundTo(category, command));
             if (canBeConverted)
             {
-                SendKeys.SendWait(GetSendKeyString(alt, ctrl, shift, keyCode));
-                result = true;
+                try
+                {
+                    SendKeys.SendWait(GetSendKeyString(alt, ctrl, shift, keyCode));
+                    result = true;
+                }
+                catch (ArgumentException)
+                {
+                    // The key has no SendKeys form.
+                    result = false;
+                }
             }
             return result;
         }
@@ -37,6 +45,13 @@ namespace JalneTro.AddIn.Word.Misc
                 // before the second one.
                 for (int i = 1; i <= keyBinding.Count; i++)
                 {
+                    // A chord sequence cannot be sent as a single keystroke, so it is skipped.
+                    var secondKey = keyBinding[i].KeyCode2 & 255;
+                    if (secondKey != 0 && secondKey != (int)WdKey.wdNoKey)
+                    {
+                        continue;
+                    }
+
                     var keys = GetKeysFromCode(keyBinding[i].KeyCode);
                     if (!keys.canBeConverted)
                     {

@@ -81,7 +81,7 @@ namespace NetOffice.WordApi.Enums
 
     public enum WdInlineShapeType { wdInlineShapePicture = 3 }
 
-    public enum WdKey { wdKeyF11 = 122 }
+    public enum WdKey { wdKeyF11 = 122, wdNoKey = 255 }
 
     public enum WdKeyCategory { wdKeyCategoryCommand = 1 }
 
