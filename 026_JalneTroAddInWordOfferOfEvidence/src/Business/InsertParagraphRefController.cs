@@ -92,7 +92,19 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                             viewModel.DisplayNumber = displayNumber;
                         }
                         viewModel.Paragraph = paragraph;
-                        GetEllipsisBeforeAndAfterMatch(regex, 240, range.Text, out string partBefore, out string highlightedPart, out string partAfter);
+                        string partBefore, highlightedPart, partAfter;
+                        try
+                        {
+                            GetEllipsisBeforeAndAfterMatch(regex, 240, range.Text, out partBefore, out highlightedPart, out partAfter);
+                        }
+                        catch (InvalidOperationException)
+                        {
+                            // Find matched text that the regex does not see; show the start of the paragraph instead.
+                            string paragraphText = range.Text ?? "";
+                            partBefore = paragraphText.Substring(0, Math.Min(240, paragraphText.Length));
+                            highlightedPart = "";
+                            partAfter = paragraphText.Length > 240 ? "..." : "";
+                        }
                         viewModel.TextExcerptBefore = partBefore;
                         viewModel.TextExcerptHighlighted = highlightedPart;
                         viewModel.TextExcerptAfter = partAfter;
@@ -227,13 +239,13 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
 
 
         /// <summary>
-        /// Waits for the search thread only while it is running; a thread that is still starting is
+        /// Waits for the search thread while it is alive; a thread that was never started is
         /// not joined.
         /// </summary>
         public void Stop()
         {
             stop = true;
-            if (t != null && t.ThreadState == System.Threading.ThreadState.Running)
+            if (t != null && t.IsAlive)
                 t.Join();
         }
 
