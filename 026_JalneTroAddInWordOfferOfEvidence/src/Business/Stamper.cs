@@ -309,13 +309,18 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                         // A new Word instance is started for every file, with alerts off so no
                         // dialog blocks the export.
                         XApplication app = new XApplication();
-                        app.DisplayAlerts = WdAlertLevel.wdAlertsNone;
-                        var doc = app.Documents.Open(file);
                         var pdfName = Path.ChangeExtension(file, ".pdf");
-                        doc.ExportAsFixedFormat(pdfName, WdExportFormat.wdExportFormatPDF, false);
-                        doc.Close(false);
-
-                        app.Quit(false);
+                        try
+                        {
+                            app.DisplayAlerts = WdAlertLevel.wdAlertsNone;
+                            var doc = app.Documents.Open(file);
+                            doc.ExportAsFixedFormat(pdfName, WdExportFormat.wdExportFormatPDF, false);
+                            doc.Close(false);
+                        }
+                        finally
+                        {
+                            app.Quit(false);
+                        }
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                         GC.Collect();
@@ -328,13 +333,18 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                         break;
                     case StampFileType.Excel:
                         NetOffice.ExcelApi.Application excelApp = new NetOffice.ExcelApi.Application();
-                        excelApp.DisplayAlerts = false;
-                        var excelDoc = excelApp.Workbooks.Open(file);
                         var pdfName2 = Path.ChangeExtension(file, ".pdf");
-                        excelDoc.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, pdfName2, null, null, null, null, null, false);
-                        excelDoc.Close(false);
-
-                        excelApp.Quit();
+                        try
+                        {
+                            excelApp.DisplayAlerts = false;
+                            var excelDoc = excelApp.Workbooks.Open(file);
+                            excelDoc.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, pdfName2, null, null, null, null, null, false);
+                            excelDoc.Close(false);
+                        }
+                        finally
+                        {
+                            excelApp.Quit();
+                        }
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                         GC.Collect();
