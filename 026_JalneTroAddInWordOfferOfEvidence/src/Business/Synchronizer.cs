@@ -39,50 +39,56 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             // sync each item without cascading into dependents.
             SynchronizationContext context = new SynchronizationContext(0);
             controller.StartWaitDialog(Resources.SyncingPleaseWait, true);
-            PrepareSynchronization(context);
-
-
-            int count = 1;
-            int max = controller.Data.AllEvidence.Count;
-            var start = DateTime.Now;
-            foreach (var e in controller.Data.AllEvidence)
+            try
             {
-                SynchronizeEvidence(e, context, false);
-                // The clock restarts after the first item, so the estimate excludes the first
-                // item's cost. The elapsed time for item 2 onward is divided by the whole count.
-                if (count == 1)
-                    start = DateTime.Now;
+                PrepareSynchronization(context);
 
-                var dif = DateTime.Now - start;
 
-                // Remaining time is average time per item times the items left. For example, 4 s
-                // after 2 of 10 items gives ceil(4/2*8)=16 s.
-                var seconds = (int)Math.Ceiling(dif.TotalSeconds / count * (max - count));
+                int count = 1;
+                int max = controller.Data.AllEvidence.Count;
+                var start = DateTime.Now;
+                foreach (var e in controller.Data.AllEvidence)
+                {
+                    SynchronizeEvidence(e, context, false);
+                    // The clock restarts after the first item, so the estimate excludes the first
+                    // item's cost. The elapsed time for item 2 onward is divided by the whole count.
+                    if (count == 1)
+                        start = DateTime.Now;
+
+                    var dif = DateTime.Now - start;
+
+                    // Remaining time is average time per item times the items left. For example, 4 s
+                    // after 2 of 10 items gives ceil(4/2*8)=16 s.
+                    var seconds = (int)Math.Ceiling(dif.TotalSeconds / count * (max - count));
 
     
-                WaitDialogController.SetMessage(Resources.SyncingPleaseWait +
-                    string.Format("\n{0}/{1} - {2} sec", count, max, seconds));
-                count++;
-            }
+                    WaitDialogController.SetMessage(Resources.SyncingPleaseWait +
+                        string.Format("\n{0}/{1} - {2} sec", count, max, seconds));
+                    count++;
+                }
 
-            count = 1;
-            max = controller.Data.Tables.Count;
-            WaitDialogController.SetMessage(Resources.SyncingPleaseWait + string.Format("\n{0}/{1}", count, max));
-            // Tables are processed from last to first. The start time is not reset, so this
-            // estimate also includes the time spent on evidence.
-            for (int i = controller.Data.Tables.Count - 1; i > -1; i--)
+                count = 1;
+                max = controller.Data.Tables.Count;
+                WaitDialogController.SetMessage(Resources.SyncingPleaseWait + string.Format("\n{0}/{1}", count, max));
+                // Tables are processed from last to first. The start time is not reset, so this
+                // estimate also includes the time spent on evidence.
+                for (int i = controller.Data.Tables.Count - 1; i > -1; i--)
+                {
+                    SynchronizeTable(controller.Data.Tables[i], context, false);
+
+                    var dif = DateTime.Now - start;
+                    var seconds = (int)Math.Ceiling(dif.TotalSeconds / count * (max - count));
+
+                    WaitDialogController.SetMessage(Resources.SyncingPleaseWait + string.Format("\n{0}/{1} - {2}" + Resources.SynchronizerSec, count, max, seconds));
+                    count++;
+                }
+
+            }
+            finally
             {
-                SynchronizeTable(controller.Data.Tables[i], context, false);
-
-                var dif = DateTime.Now - start;
-                var seconds = (int)Math.Ceiling(dif.TotalSeconds / count * (max - count));
-
-                WaitDialogController.SetMessage(Resources.SyncingPleaseWait + string.Format("\n{0}/{1} - {2}" + Resources.SynchronizerSec, count, max, seconds));
-                count++;
+                FinishSynchronization(context);
+                controller.StopWaitDialog(false);
             }
-
-            FinishSynchronization(context);
-            controller.StopWaitDialog(false);
         }
 
         private void FinishSynchronization(SynchronizationContext context)
@@ -146,30 +152,36 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
 
         public void SynchronizeTable(Table table, SynchronizationContext context, bool synchNearbyElements)
         {
-            PrepareSynchronization(context);
-            // Marking the ID as synchronized before syncing its dependencies stops the
-            // table→evidence→table recursion from looping.
-            if (!context.IsSynchronized(table.ID))
+            try
             {
-                PrinStartTimingInfo(context, "Table Synchronization");
-                context.ObjectSynchronized(table.ID, typeof(Table));
-                SynchDependencies(table, context, synchNearbyElements);
-                if (documentController.BookmarkExists(table.BookmarkID))
+                PrepareSynchronization(context);
+                // Marking the ID as synchronized before syncing its dependencies stops the
+                // table→evidence→table recursion from looping.
+                if (!context.IsSynchronized(table.ID))
                 {
-                    if (synchNearbyElements)
-                        SynchronizeElements(documentController.GetNearbyBookmarks(table.BookmarkID), context, table.BookmarkID);
+                    PrinStartTimingInfo(context, "Table Synchronization");
+                    context.ObjectSynchronized(table.ID, typeof(Table));
+                    SynchDependencies(table, context, synchNearbyElements);
+                    if (documentController.BookmarkExists(table.BookmarkID))
+                    {
+                        if (synchNearbyElements)
+                            SynchronizeElements(documentController.GetNearbyBookmarks(table.BookmarkID), context, table.BookmarkID);
 
-                    documentController.UpdateTable(table);
+                        documentController.UpdateTable(table);
+                    }
+                    else
+                    {
+                        // A table whose bookmark has gone is dropped from the lookup, so
+                        // nearby-element syncs no longer reach it.
+                        controller.BookmarkToTableLookup.Remove(table.BookmarkID);
+                    }
+                    PrinStopTimingInfo(context, "Table Synchronization");
                 }
-                else
-                {
-                    // A table whose bookmark has gone is dropped from the lookup, so
-                    // nearby-element syncs no longer reach it.
-                    controller.BookmarkToTableLookup.Remove(table.BookmarkID);
-                }
-                PrinStopTimingInfo(context, "Table Synchronization");
             }
-            FinishSynchronization(context);
+            finally
+            {
+                FinishSynchronization(context);
+            }
         }
 
         /// <summary>
@@ -208,70 +220,75 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
 
         public void SynchronizeEvidence(Evidence evidence, SynchronizationContext context, bool synchNearbyElements)
         {
-            PrepareSynchronization(context);
-            if (!context.IsSynchronized(evidence.ID))
+            try
             {
-                PrinStartTimingInfo(context, "Synchronizing evidence");
-                context.ObjectSynchronized(evidence.ID, typeof(Evidence));
-                int start;
-                int end;
-                // Iterating backwards lets RemoveAt delete missing bookmarks without skipping
-                // entries.
-                for (int i = evidence.Occurrences.Count - 1; i > -1; i--)
+                PrepareSynchronization(context);
+                if (!context.IsSynchronized(evidence.ID))
                 {
-                    //evidence uses the data saved in controller so remove bookmarks that dont exist anymore
-                    BookmarkIdentifier index = evidence.Occurrences[i];
-                    if (documentController.BookmarkExists(index.BookmarkID, out start, out end, context.IsWithinDeletedRange))
+                    PrinStartTimingInfo(context, "Synchronizing evidence");
+                    context.ObjectSynchronized(evidence.ID, typeof(Evidence));
+                    int start;
+                    int end;
+                    // Iterating backwards lets RemoveAt delete missing bookmarks without skipping
+                    // entries.
+                    for (int i = evidence.Occurrences.Count - 1; i > -1; i--)
                     {
-                        index.StartIndex = start;
-                        index.EndIndex = end;
+                        //evidence uses the data saved in controller so remove bookmarks that dont exist anymore
+                        BookmarkIdentifier index = evidence.Occurrences[i];
+                        if (documentController.BookmarkExists(index.BookmarkID, out start, out end, context.IsWithinDeletedRange))
+                        {
+                            index.StartIndex = start;
+                            index.EndIndex = end;
+                        }
+                        else
+                        {
+                            evidence.Occurrences.RemoveAt(i);
+                            controller.BookmarkToEvidenceLookup.Remove(index.BookmarkID);
+                        }
                     }
-                    else
+                    // The collection is replaced, not sorted in place, so anyone holding the old
+                    // instance no longer sees updates.
+                    evidence.Occurrences = new System.Collections.ObjectModel.ObservableCollection<BookmarkIdentifier>(evidence.Occurrences.OrderBy(b => b.StartIndex));// re-sort the bookmarks in the evidence view
+
+                    BookmarkIdentifier bookmark;
+                    // Updating from the last occurrence to the first means text length changes do not
+                    // shift the positions of the occurrences still to be updated.
+                    for (int i = evidence.Occurrences.Count - 1; i > -1; i--)
                     {
-                        evidence.Occurrences.RemoveAt(i);
-                        controller.BookmarkToEvidenceLookup.Remove(index.BookmarkID);
-                    }
-                }
-                // The collection is replaced, not sorted in place, so anyone holding the old
-                // instance no longer sees updates.
-                evidence.Occurrences = new System.Collections.ObjectModel.ObservableCollection<BookmarkIdentifier>(evidence.Occurrences.OrderBy(b => b.StartIndex));// re-sort the bookmarks in the evidence view
-
-                BookmarkIdentifier bookmark;
-                // Updating from the last occurrence to the first means text length changes do not
-                // shift the positions of the occurrences still to be updated.
-                for (int i = evidence.Occurrences.Count - 1; i > -1; i--)
-                {
-                    bookmark = evidence.Occurrences[i];
-                    documentController.UpdateEvidence(evidence, bookmark);
-                    if (synchNearbyElements)
-                        SynchronizeElements(documentController.GetNearbyBookmarks(bookmark.BookmarkID), context, bookmark.BookmarkID);
-                }
-
-                for (int i = evidence.CrossReferences.Count - 1; i > -1; i--)
-                {
-                    BookmarkIdentifier crossref = evidence.CrossReferences[i];
-                    if (documentController.BookmarkExists(crossref.BookmarkID))
-                    {
-                        string first, second, third, pattern;
-                        // The pattern depends only on the evidence, yet it is recomputed for every
-                        // cross reference.
-                        controller.GetCorrectPattern(evidence, true, out first, out second, out third, out pattern);
-
-                        documentController.UpdateBookmarkText(evidence, crossref, Utilities.GetString(evidence, pattern, controller.Data));
+                        bookmark = evidence.Occurrences[i];
+                        documentController.UpdateEvidence(evidence, bookmark);
                         if (synchNearbyElements)
-                            SynchronizeElements(documentController.GetNearbyBookmarks(crossref.BookmarkID), context, crossref.BookmarkID);
+                            SynchronizeElements(documentController.GetNearbyBookmarks(bookmark.BookmarkID), context, bookmark.BookmarkID);
                     }
-                    else
-                    {
-                        evidence.CrossReferences.RemoveAt(i);
-                        controller.BookmarkToEvidenceLookup.Remove(crossref.BookmarkID);
-                    }
-                }
-                SynchDependencies(evidence, context, synchNearbyElements);
-                PrinStopTimingInfo(context, "Synchronizing evidence");
-            }
 
-            FinishSynchronization(context);
+                    for (int i = evidence.CrossReferences.Count - 1; i > -1; i--)
+                    {
+                        BookmarkIdentifier crossref = evidence.CrossReferences[i];
+                        if (documentController.BookmarkExists(crossref.BookmarkID))
+                        {
+                            string first, second, third, pattern;
+                            // The pattern depends only on the evidence, yet it is recomputed for every
+                            // cross reference.
+                            controller.GetCorrectPattern(evidence, true, out first, out second, out third, out pattern);
+
+                            documentController.UpdateBookmarkText(evidence, crossref, Utilities.GetString(evidence, pattern, controller.Data));
+                            if (synchNearbyElements)
+                                SynchronizeElements(documentController.GetNearbyBookmarks(crossref.BookmarkID), context, crossref.BookmarkID);
+                        }
+                        else
+                        {
+                            evidence.CrossReferences.RemoveAt(i);
+                            controller.BookmarkToEvidenceLookup.Remove(crossref.BookmarkID);
+                        }
+                    }
+                    SynchDependencies(evidence, context, synchNearbyElements);
+                    PrinStopTimingInfo(context, "Synchronizing evidence");
+                }
+            }
+            finally
+            {
+                FinishSynchronization(context);
+            }
         }
 
         private void SynchDependencies(Evidence evidence, SynchronizationContext context, bool synchNearbyElements)
@@ -298,24 +315,30 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
         /// </summary>
         public void SynchronizeElements(IEnumerable<string> bookmarks, SynchronizationContext context, String excludeBookmark = "")
         {
-            PrepareSynchronization(context);
-            PrinStartTimingInfo(context, "Nearby elements");
-            foreach (var bookmark in bookmarks.Distinct())
+            try
             {
-                if (bookmark != excludeBookmark)
+                PrepareSynchronization(context);
+                PrinStartTimingInfo(context, "Nearby elements");
+                foreach (var bookmark in bookmarks.Distinct())
                 {
-                    if (controller.BookmarkToEvidenceLookup.ContainsKey(bookmark))
+                    if (bookmark != excludeBookmark)
                     {
-                        SynchronizeEvidence(controller.BookmarkToEvidenceLookup[bookmark], context, false);
-                    }
-                    else if (controller.BookmarkToTableLookup.ContainsKey(bookmark))
-                    {
-                        SynchronizeTable(controller.BookmarkToTableLookup[bookmark], context, false);
+                        if (controller.BookmarkToEvidenceLookup.ContainsKey(bookmark))
+                        {
+                            SynchronizeEvidence(controller.BookmarkToEvidenceLookup[bookmark], context, false);
+                        }
+                        else if (controller.BookmarkToTableLookup.ContainsKey(bookmark))
+                        {
+                            SynchronizeTable(controller.BookmarkToTableLookup[bookmark], context, false);
+                        }
                     }
                 }
+                PrinStopTimingInfo(context, "Nearby elements");
             }
-            PrinStopTimingInfo(context, "Nearby elements");
-            FinishSynchronization(context);
+            finally
+            {
+                FinishSynchronization(context);
+            }
         }
 
         /// <summary>
