@@ -114,7 +114,7 @@ namespace NetOffice.WordApi.Enums
 
     public enum WdRelativeHorizontalPosition { wdRelativeHorizontalPositionPage = 1 }
 
-    public enum WdRelativeVerticalPosition { wdRelativeVerticalPositionMargin = 0 }
+    public enum WdRelativeVerticalPosition { wdRelativeVerticalPositionMargin = 0, wdRelativeVerticalPositionPage = 1 }
 
     public enum WdRevisionsMarkup { wdRevisionsMarkupNone = 0, wdRevisionsMarkupSimple = 1, wdRevisionsMarkupAll = 2 }
 

@@ -104,6 +104,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration.MigrationsSteps
             textBox.WrapFormat.Side = WdWrapSideType.wdWrapRight;
             // Positions the text box relative to the page
             textBox.RelativeHorizontalPosition = WdRelativeHorizontalPosition.wdRelativeHorizontalPositionPage;
+            if (OfficeVersion.IsOffice2010OrHigher && OfficeVersionHelper.IsOffice2010OrHigher(doc.CompatibilityMode))
+            {
+                textBox.RelativeVerticalPosition = WdRelativeVerticalPosition.wdRelativeVerticalPositionPage;
+                textBox.Top = pTop;
+            }
 
             // The prefix plus a compressed GUID gives each margin box a unique, recognisable name.
             textBox.Name = "OOEMarg_" + Utilities.CompressGUID(Guid.NewGuid());
