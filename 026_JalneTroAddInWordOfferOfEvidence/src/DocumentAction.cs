@@ -112,9 +112,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             }
             lawyerModulePane.SizeChanged += new System.Windows.SizeChangedEventHandler(lawyerModulePane_SizeChanged);
 
-            // lawyerModuleTaskPanel is null when register returned null, and this line then throws
-            // for an offer-of-evidence document.
-            if (controller.IsOfferOfEvidenceDoc)
+            // lawyerModuleTaskPanel is null when register returned null, and the pane is then not
+            // shown for an offer-of-evidence document.
+            if (controller.IsOfferOfEvidenceDoc && lawyerModuleTaskPanel != null)
                 lawyerModuleTaskPanel.Visible = true;
 
             CheckHotKeys();
@@ -748,6 +748,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
         /// </summary>
         public override void DocumentBeforeSave(ref bool saveAsUi, ref bool cancel)
         {
+            this.isInAutoSave = false;
             if (!this.controller.IsOfferOfEvidenceDoc || cancel)
             {
                 return;
@@ -757,6 +758,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
 
         public override void DocumentBeforeAutoSave(ref bool saveAsUi, ref bool cancel)
         {
+            this.isInAutoSave = true;
             if (!controller.IsOfferOfEvidenceDoc || cancel)
             {
                 return;
