@@ -583,7 +583,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
                             range.Collapse(WdCollapseDirection.wdCollapseEnd);
 
                             bookmark.Delete();
-                            bookmarkWrapper.Bookmarks.Add(identifier.BookmarkID, range);
+                            bookmark = bookmarkWrapper.Bookmarks.Add(identifier.BookmarkID, range);
                         }
 
                         // A drop onto an existing entry or table returns false. The nearby
