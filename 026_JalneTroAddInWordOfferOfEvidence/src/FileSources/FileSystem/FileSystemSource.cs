@@ -198,9 +198,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.FileSources.FileSystem
             result.Text.Text = System.IO.Path.GetFileNameWithoutExtension(fileInfo.Name);
             // This assumes that a new Evidence already holds a File instance.
             result.File.DisplayName = System.IO.Path.GetFileName(file);
-            // The full path is appended without escaping; GetFilePath reads it back through
+            // The full path is appended escaped; GetFilePath reads it back unescaped through
             // LocalPath.
-            result.File.Source = new Uri("local://" + file);
+            result.File.Source = new Uri("local:" + Uri.EscapeDataString(file));
             return result;
         }
 
