@@ -94,7 +94,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.FileSources.WinJur
             // A file that does not exist locally is still imported, but with no File attached.
             if (File.Exists(winJurDataItem.File))
             {
-                retVal.File = new EvidenceFile() { DisplayName = Path.GetFileName(winJurDataItem.File), Source = new Uri(Protocol + "://" + winJurDataItem.File) };
+                retVal.File = new EvidenceFile() { DisplayName = Path.GetFileName(winJurDataItem.File), Source = new Uri(Protocol + ":" + Uri.EscapeDataString(winJurDataItem.File)) };
             }
 
             retVal.ID = Guid.NewGuid();
@@ -177,7 +177,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.FileSources.WinJur
         {
             if (uri.Scheme != Protocol)
                 throw new NotSupportedException("incorrect WinJur Uri");
-            return uri.PathAndQuery;
+            return uri.LocalPath;
         }
 
         public override bool IsExclusive
