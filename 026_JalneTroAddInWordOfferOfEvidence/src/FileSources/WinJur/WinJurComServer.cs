@@ -24,9 +24,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.FileSources.WinJur
 
         public string FileSeparator
         {
-            // The getter reads "FileSeperator" while the setter writes "FileSeparator"; the names
-            // are passed to the COM object as written.
-            get { return (string)comServerObj.FileSeperator; }
+            // Both accessors use the COM member "FileSeparator"; the name is passed to the COM
+            // object as written.
+            get { return (string)comServerObj.FileSeparator; }
             set { comServerObj.FileSeparator = value; }
         }
 
