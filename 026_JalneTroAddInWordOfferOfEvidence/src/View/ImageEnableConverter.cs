@@ -41,9 +41,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
             }
             if (mode)
             {
-                return NormalCache[source];
+                return new Image { Source = NormalCache[source].Source };
             }
-            return GreyscaleCache[source];
+            return new Image { Source = GreyscaleCache[source].Source };
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
