@@ -314,9 +314,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View {
         }
 
         private void CheckDragAndDrop(System.Windows.DragEventArgs e) {
-            // enum DragDropEffects has [Flag] so we use xor operator to prevent an combinatoric explosion
+            // enum DragDropEffects has [Flag] so we use and operator to prevent an combinatoric explosion
             if (e.Data.GetDataPresent(System.Windows.DataFormats.Text) || e.Data.GetDataPresent(System.Windows.DataFormats.FileDrop)) {
-                e.Effects = (DragDropEffects)((DragDropEffects.Copy | DragDropEffects.Move) ^ e.AllowedEffects);
+                e.Effects = (DragDropEffects)((DragDropEffects.Copy | DragDropEffects.Move) & e.AllowedEffects);
             } else {
                 e.Effects = DragDropEffects.None;
             }
