@@ -119,9 +119,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             get { return evidence.File.InheritsSettingsOfType; }
             set
             {
-                // Changed is set to whether this assignment differs from the stored value.
-                // Re-selecting the current value sets it to false.
-                Changed = !(evidence.File.InheritsSettingsOfType == value);
+                // Changed is set when this assignment differs from the stored value.
+                // Re-selecting the current value leaves it as it was.
+                Changed = Changed || !(evidence.File.InheritsSettingsOfType == value);
                 evidence.File.InheritsSettingsOfType = value;
                 RaisePropertyChanged(() => InheritsSettingsOfType);
             }
@@ -132,9 +132,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             get { return evidence.File.PublishOption; }
             set
             {
-                // Changed is likewise set to whether this assignment differs from the stored
+                // Changed is likewise set when this assignment differs from the stored
                 // value.
-                Changed = !(evidence.File.PublishOption == value);
+                Changed = Changed || !(evidence.File.PublishOption == value);
                 evidence.File.PublishOption = value;
                 RaisePropertyChanged(() => PublishOption);
             }
