@@ -60,9 +60,10 @@ namespace JalneTro.AddIn.Word.Regulations.ViewModel
                 {
                     this.selectedPrinter = value;
                     RaisePropertyChanged(() => SelectedPrinter);
-                    // Tray list is rebuilt from the new printer; a null printer here would throw,
-                    // so SelectedPrinter should only be set to a device.
-                    Trays = new ObservableCollection<Tray>(selectedPrinter.Trays);
+                    // Tray list is rebuilt from the new printer; a null printer leaves it empty.
+                    Trays = selectedPrinter != null
+                        ? new ObservableCollection<Tray>(selectedPrinter.Trays)
+                        : new ObservableCollection<Tray>();
 
                     // Both trays reset to the first tray of the new printer, or null when it has
                     // none, so no tray from the previous printer stays selected.
