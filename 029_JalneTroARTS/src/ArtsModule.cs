@@ -147,6 +147,10 @@ namespace JalneTro.ARTS
                                 result.AddWarning(message, message);
                             }
                         }
+                        else
+                        {
+                            WaitDialogController.Stop(true, true);
+                        }
                     }
                     break;
                 }
