@@ -286,9 +286,8 @@ namespace JalneTro.Core.Classes
 
 
         /// <summary>
-        /// Order: remove the old file, write a temp file, move it into place. Between the delete
-        /// and the move no config file exists, so if a later step fails, LoadConfigFile returns an
-        /// empty configuration. Creating the folder is not guarded and can throw.
+        /// Order: write a temp file, remove the old file, move the temp file into place. If the move
+        /// fails, the previous content is written back. Creating the folder is not guarded and can throw.
         /// </summary>
         public static bool TryToSaveConfigFile(OutlookSignatureConfiguredSignatures file)
         {
@@ -298,23 +297,7 @@ namespace JalneTro.Core.Classes
                 Directory.CreateDirectory(OutlookSignatureConstants.OutlookSignaturePath);
             }
 
-            if (DoesConfigFileExists())
-            {
-                try
-                {
-                    // Remove existing
-
-                    File.SetAttributes(SignatureConfigFilePath, FileAttributes.Normal);
-                    File.Delete(SignatureConfigFilePath);
-                }
-                catch (Exception x)
-                {
-                    Trace.TraceError(
-                        "OutlookSignatureHandler: Cannot delete xml file '{0}':\n{1}",
-                        SignatureConfigFilePath, x);
-                    return false;
-                }
-            }
+            byte[] previousContent = null;
 
             // Save to temp
             var tempFilePath = Path.GetTempFileName();
@@ -333,6 +316,25 @@ namespace JalneTro.Core.Classes
                 return false;
             }
 
+            if (DoesConfigFileExists())
+            {
+                try
+                {
+                    // Remove existing
+
+                    File.SetAttributes(SignatureConfigFilePath, FileAttributes.Normal);
+                    previousContent = File.ReadAllBytes(SignatureConfigFilePath);
+                    File.Delete(SignatureConfigFilePath);
+                }
+                catch (Exception x)
+                {
+                    Trace.TraceError(
+                        "OutlookSignatureHandler: Cannot delete xml file '{0}':\n{1}",
+                        SignatureConfigFilePath, x);
+                    return false;
+                }
+            }
+
             // Move to destination
             try
             {
@@ -344,6 +346,19 @@ namespace JalneTro.Core.Classes
                 Trace.TraceError(
                     "OutlookSignatureHandler: Cannot move config file from '{0}' to '{1}':\n{2}",
                     tempFilePath, SignatureConfigFilePath, x);
+                if (previousContent != null)
+                {
+                    try
+                    {
+                        File.WriteAllBytes(SignatureConfigFilePath, previousContent);
+                    }
+                    catch (Exception restoreException)
+                    {
+                        Trace.TraceError(
+                            "OutlookSignatureHandler: Cannot restore config file '{0}':\n{1}",
+                            SignatureConfigFilePath, restoreException);
+                    }
+                }
                 return false;
             }
             return true;
