@@ -323,19 +323,22 @@ namespace JalneTro.Core.Classes
 
                         try
                         {
-                            var zipEntry =
-                                new ZipFile(Path.Combine(s_themePath, themeName + ThemeExtension)).Entries.FirstOrDefault(
-                                    t => t.FileName.Contains(ThemeInternalName));
-                            if (zipEntry != null)
+                            using (var themeZip = new ZipFile(Path.Combine(s_themePath, themeName + ThemeExtension)))
                             {
-                                using (var memStream = new MemoryStream())
+                                var zipEntry =
+                                    themeZip.Entries.FirstOrDefault(
+                                        t => t.FileName.Contains(ThemeInternalName));
+                                if (zipEntry != null)
                                 {
-                                    zipEntry.Extract(memStream);
-                                    memStream.Position = 0;
+                                    using (var memStream = new MemoryStream())
+                                    {
+                                        zipEntry.Extract(memStream);
+                                        memStream.Position = 0;
 
-                                    // StreamReader detects the encoding from a byte order mark and
-                                    // otherwise reads UTF-8.
-                                    result = new StreamReader(memStream).ReadToEnd();
+                                        // StreamReader detects the encoding from a byte order mark and
+                                        // otherwise reads UTF-8.
+                                        result = new StreamReader(memStream).ReadToEnd();
+                                    }
                                 }
                             }
                         }
