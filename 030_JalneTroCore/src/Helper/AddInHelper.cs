@@ -70,9 +70,9 @@ namespace JalneTro.Core.Helper
                 var security = new EventWaitHandleSecurity();
                 security.AddAccessRule(rights);
 
-                // AutoReset: each Set releases a single waiter, so with several listeners in the
-                // session only one of them sees a given signal.
-                return new EventWaitHandle(false, EventResetMode.AutoReset, AddInStateChangedWaitHandleIdentifier, out createdNew, security);
+                // ManualReset: each Set, followed by a Reset, releases every listener in the
+                // session that is waiting at that moment.
+                return new EventWaitHandle(false, EventResetMode.ManualReset, AddInStateChangedWaitHandleIdentifier, out createdNew, security);
             }
             catch (Exception e)
             {
@@ -85,6 +85,7 @@ namespace JalneTro.Core.Helper
         {
             Trace.TraceInformation("Signal AddinState changed");
             s_addInStateChangedWaitHandle?.Set();
+            s_addInStateChangedWaitHandle?.Reset();
         }
 
         public static void ListenForAddInStateChanged(Action callback, System.Windows.Threading.Dispatcher invokeInto)
@@ -214,12 +215,12 @@ namespace JalneTro.Core.Helper
                 SetSettingsEnableFlag(progid, true);
 
                 //remove all resiliency disabled items, so this AddIn can't be switched off by the resiliency mechanism
-                GetResiliencyKeys(type, GetCodeBase(clsid), true)
-                .ForEach(t =>
+                var resiliencyKeys = GetResiliencyKeys(type, GetCodeBase(clsid), true);
+                resiliencyKeys.ForEach(t =>
                 {
                     t.Item1.DeleteValue(t.Item2);
-                    t.Item1.Dispose();
                 });
+                resiliencyKeys.Select(t => t.Item1).Distinct().ToList().ForEach(k => k.Dispose());
 
                 //enable the current user AddIn
                 using (var hkcu = s_registryHelper.OpenKey64BitOr32Bit(RegistryHive.CurrentUser, $@"Software\Microsoft\Office\{type}\AddIns\{progid}", true))
