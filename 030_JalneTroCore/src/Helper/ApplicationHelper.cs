@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -26,7 +27,7 @@ namespace JalneTro.Core.Helper
             if (keepArguments)
             {
                 // Skip(1) drops the executable path, which GetCommandLineArgs returns first.
-                Environment.GetCommandLineArgs().Skip(1).ToList().ForEach(x => arguments += (" " + x));
+                Environment.GetCommandLineArgs().Skip(1).ToList().ForEach(x => arguments += (" " + QuoteArgument(x)));
             }
             Process.Start(Application.ResourceAssembly.Location, arguments);
             if (Application.Current != null)
@@ -47,6 +48,27 @@ namespace JalneTro.Core.Helper
             }
             else
                 Trace.TraceWarning("Restart ended in an edge case: Application.Current was null, so the code couldn't Shutdown the WPF App. Maybe it is already 'closed'?");
+        }
+
+        private static string QuoteArgument(string arg)
+        {
+            if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+                return arg;
+            var sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in arg)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                sb.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+                sb.Append(c);
+                backslashes = 0;
+            }
+            sb.Append('\\', backslashes * 2).Append('"');
+            return sb.ToString();
         }
 
         public static NetOffice.OutlookApi.Application OutlookApplication
