@@ -168,7 +168,7 @@ namespace JalneTro.Core.Print
         /// <summary>
         /// Envelope 110 x 230 mm
         /// </summary>
-        EnvelopeItaly = 0x26,
+        EnvelopeItaly = 0x24,
         /// <summary>
         /// Envelope Monarch 3.875 x 7.5 in
         /// </summary>
@@ -176,7 +176,7 @@ namespace JalneTro.Core.Print
         /// <summary>
         /// Envelope 3 5/8 x 6 1/2 in
         /// </summary>
-        EnvelopePersonal = 0x24,
+        EnvelopePersonal = 0x26,
         /// <summary>
         /// 14 7/8 x 11 in
         /// </summary>
