@@ -217,10 +217,9 @@ namespace JalneTro.Core.Print
                 // driver must report a paper whose PageFormats name equals it.
                 if (paperFormat != null && PaperFormats.Any(t => paperFormat.Value == format && GetPaperNameByPaperId(t.Id) == paperFormat.Value))
                 {
-                    // XPath 1.0 has no case-insensitive compare, so DeviceId is upper-cased with
-                    // translate() and matched against the upper-cased Name. Trays marked
-                    // Invalid="true" are skipped.
-                    var tray = configuration.XPathSelectElement("/Configuration/Printer[translate(@DeviceId,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ') = " + ToXPathLiteral(Name.ToUpperInvariant()) + "]/Tray[(not(@Invalid) or @Invalid = 'false') and @Paper = " + ToXPathLiteral(selectedPaper.Attribute("Id").Value) + "]");
+                    // DeviceId is matched against Name ignoring case (see DeviceIdIsName). Trays
+                    // marked Invalid="true" are skipped.
+                    var tray = configuration.XPathSelectElement("/Configuration/Printer[" + DeviceIdIsName() + "]/Tray[(not(@Invalid) or @Invalid = 'false') and @Paper = " + ToXPathLiteral(selectedPaper.Attribute("Id").Value) + "]");
                     if (tray != null)
                     {
                         sectionTray = Convert.ToInt32(tray.Attribute("Id").Value);
@@ -237,22 +236,22 @@ namespace JalneTro.Core.Print
                       .Where(x => x.Attribute("Format") == null || format == null || x.Attribute("Format").Value == format)
                       .Select(x => (string) x.Attribute("Id")).ToList();
             
-            var tray2 = configuration.XPathSelectElement("/Configuration/Printer[translate(@DeviceId,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ') = " + ToXPathLiteral(Name.ToUpperInvariant()) + "]/Tray[(not(@Invalid) or @Invalid = 'false') and (not(@Paper) or @Paper = '')]");
+            var tray2 = configuration.XPathSelectElement("/Configuration/Printer[" + DeviceIdIsName() + "]/Tray[(not(@Invalid) or @Invalid = 'false') and (not(@Paper) or @Paper = '')]");
 
             // Builds "@Paper = 'a' or @Paper = 'b'" from the default paper ids, skipping empty
-            // ids. It is only queried when at least one default paper exists.
-            var tray3 = !defaultPaperIds.Any() ? null : configuration.XPathSelectElement("/Configuration/Printer[translate(@DeviceId,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ') = " + ToXPathLiteral(Name.ToUpperInvariant()) + "]/Tray[(not(@Invalid) or @Invalid = 'false') and (" + defaultPaperIds.Aggregate("", (s, attribute) =>
+            // ids. It is only queried when at least one default paper with a non-empty id exists.
+            var tray3 = !defaultPaperIds.Any(id => !string.IsNullOrEmpty(id)) ? null : configuration.XPathSelectElement("/Configuration/Printer[" + DeviceIdIsName() + "]/Tray[(not(@Invalid) or @Invalid = 'false') and (" + defaultPaperIds.Aggregate("", (s, attribute) =>
             {
                 if (string.IsNullOrEmpty(attribute))
                 {
                     return s ?? "";
                 }
 
-                return attribute == defaultPaperIds.First() ? s + @"@Paper = " + ToXPathLiteral(attribute) : s + @" or @Paper = " + ToXPathLiteral(attribute);
+                return string.IsNullOrEmpty(s) ? s + @"@Paper = " + ToXPathLiteral(attribute) : s + @" or @Paper = " + ToXPathLiteral(attribute);
             }) + ")]");
 
             // This finds a tray the driver reports but the configuration does not mention at all.
-            var tray4 = Trays.FirstOrDefault(x => configuration.XPathSelectElement("/Configuration/Printer[translate(@DeviceId,'abcdefghijklmnopqrstuvwxyz','ABCDEFGHIJKLMNOPQRSTUVWXYZ') = " + ToXPathLiteral(Name.ToUpperInvariant()) + "]/Tray[@Id = " + x.Id + "]") == null);
+            var tray4 = Trays.FirstOrDefault(x => configuration.XPathSelectElement("/Configuration/Printer[" + DeviceIdIsName() + "]/Tray[@Id = " + x.Id + "]") == null);
 
             // Fallback order: a tray holding a default paper, then a configured tray with no
             // paper, then an unconfigured driver tray.
@@ -275,6 +274,16 @@ namespace JalneTro.Core.Print
             }
 
             return 999;
+        }
+
+        /// <summary>
+        /// XPath 1.0 has no case-insensitive compare: translate() upper-cases the letters of Name
+        /// in DeviceId, ASCII or not, which is then compared with the upper-cased Name.
+        /// </summary>
+        private string DeviceIdIsName()
+        {
+            var lower = Name.ToLowerInvariant().Where(c => char.ToUpperInvariant(c) != c).Distinct().ToArray();
+            return "translate(@DeviceId," + ToXPathLiteral(new string(lower)) + "," + ToXPathLiteral(new string(lower.Select(char.ToUpperInvariant).ToArray())) + ") = " + ToXPathLiteral(Name.ToUpperInvariant());
         }
 
         /// <summary>
