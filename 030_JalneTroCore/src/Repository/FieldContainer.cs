@@ -63,11 +63,11 @@ namespace JalneTro.Core.Repository
 			return client.GetFields(partOf, id).Select(field =>
 			{
 				var blob = GetActualBlob(client, field.BlobId);
-				// With no inherited id, or one equal to the field's own blob id, the already
-				// fetched Blob is reused, so both properties then refer to the same object.
+				// With no inherited id InheritedBlob is null; with one equal to the field's own blob id, the
+				// already fetched Blob is reused, so both properties then refer to the same object.
 				var inheritedBlob = field.InheritedBlobId != null && field.BlobId != field.InheritedBlobId
 					? GetActualBlob(client, field.InheritedBlobId)
-					: blob;
+					: field.InheritedBlobId != null ? blob : null;
 
 				return new FieldContainer
 				{
