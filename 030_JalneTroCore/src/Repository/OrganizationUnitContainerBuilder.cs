@@ -245,10 +245,10 @@ namespace JalneTro.Core.Repository
                                 IDictionary<Guid, List<Field>> fieldCache,
                                 int level = 0)
         {
-            // The cache is keyed by unit id only. A hit returns the list first built for that
-            // unit, whatever requestedDateOfVersion or level this call passes. The returned list
+            // The cache is keyed by unit id only and is used for ancestor builds (level above 0).
+            // A hit returns the list first built for that unit as an ancestor. The returned list
             // is the cached instance itself, not a copy.
-            if (fieldCache != null && fieldCache.ContainsKey(organizationUnit.Id))
+            if (fieldCache != null && level > 0 && fieldCache.ContainsKey(organizationUnit.Id))
             {
                 return fieldCache[organizationUnit.Id];
             }
@@ -397,7 +397,7 @@ namespace JalneTro.Core.Repository
                 SetInheritProperties(field, defaultField);
             }
 
-            if (fieldCache != null)
+            if (fieldCache != null && level > 0)
             {
                 // Stored only after the full merge, so descendants that hit the cache see the
                 // inherited fields too.
