@@ -167,6 +167,7 @@ namespace JalneTro.Core.Repository
                                                     {
                                                         // StartSync is always paired with SyncFinished in
                                                         // the finally block, even when Synchronize throws.
+                                                        HasLastSyncSucceeded = false;
                                                         ConnectivityManager.StartSync();
                                                         Trace.TraceInformation("Sync with Service: {0}", JalneTroEnvironment.ConfigValueForServiceUrl);
                                                         HasLastSyncSucceeded = _proxyDataSet.Synchronize();
