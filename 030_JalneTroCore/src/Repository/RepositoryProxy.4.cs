@@ -485,7 +485,7 @@ namespace JalneTro.Core.Repository
             if (keys != null && keys.Any()) {
                 // Keys already covered by an id result are not looked up again. Except also drops
                 // duplicate keys.
-                var keysToFind = keys.Except(result.Select(g => g.Key));
+                var keysToFind = keys.Except(result.Where(g => g != null).Select(g => g.Key));
 
                 // SingleOrDefault throws if the "Key" index holds more than one entry for a key. A
                 // key with no entry adds a null element to the result.
@@ -511,7 +511,7 @@ namespace JalneTro.Core.Repository
             if (keys != null && keys.Any()) {
                 // A translation matches only when both Key and LCID are equal. For example,
                 // ("Title", 1031) does not cover ("Title", 1033).
-                var keysToFind = keys.Except(result.Select(g => (g.Key, g.LCID)));
+                var keysToFind = keys.Except(result.Where(g => g != null).Select(g => (g.Key, g.LCID)));
 
                 // The same rules as the configuration lookup apply: more than one entry for a
                 // key/LCID pair throws, and none adds null.
