@@ -141,8 +141,14 @@ namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
 
             // The main blob is read before the preview blob because both come from the same
             // content stream. Swapping these calls would assign each blob the other's bytes.
-            result.Blob = ReadBlobReferenceChunk(result.Id, "blob", headers, content, contentType => { result.BlobContentType = contentType; }, encoding => { result.BlobEncoding = encoding; });
-            result.PreviewBlob = ReadBlobReferenceChunk(result.Id, "previewblob", headers, content, contentType => { result.PreviewBlobContentType = contentType; }, encoding => { result.PreviewBlobEncoding = encoding; });
+            // Both blobs are written into one deflate stream, so one decompressor is shared.
+            var isBlobCompressed = headers.TryGetValue("blob.compression", out var blobCompression) && string.Equals(blobCompression, "deflate", StringComparison.OrdinalIgnoreCase);
+            using (var sharedContent = isBlobCompressed ? new DeflateStream(content, CompressionMode.Decompress, true) : null)
+            {
+                var source = (Stream)sharedContent ?? content;
+                result.Blob = ReadBlobReferenceChunk(result.Id, "blob", headers, source, contentType => { result.BlobContentType = contentType; }, encoding => { result.BlobEncoding = encoding; });
+                result.PreviewBlob = ReadBlobReferenceChunk(result.Id, "previewblob", headers, source, contentType => { result.PreviewBlobContentType = contentType; }, encoding => { result.PreviewBlobEncoding = encoding; });
+            }
             return result;
         }
 
@@ -243,28 +249,42 @@ namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
                 }
             }
             
-            // The length header only presizes the buffer; copying still runs to the end of the
-            // stream.
-            using (var memoryContentStream = new MemoryStream(int.Parse(headers[prefix + ".length"])))
+            // The length header gives this blob's size; exactly that many bytes are read so the
+            // following blob starts where this one ends.
+            var length = int.Parse(headers[prefix + ".length"]);
+            using (var memoryContentStream = new MemoryStream(length))
             {
                 if (isCompressed)
                 {
                     memoryContentStream.Position = 0;
-                    // The stream is left open so the shared content stream is still usable for the
-                    // following blob.
-                    using (var compressionStream = new DeflateStream(content, CompressionMode.Decompress, true))
+                    // A content stream that already decompresses is read directly. Otherwise the
+                    // stream is left open so the shared content stream is still usable.
+                    using (var compressionStream = content is DeflateStream ? null : new DeflateStream(content, CompressionMode.Decompress, true))
                     {
-                        StreamHelper.CopyUntilEnd(compressionStream, memoryContentStream, 0x4000);
+                        CopyExactly(compressionStream ?? content, memoryContentStream, length);
                     }
                 }
                 else
                 {
-                    StreamHelper.CopyUntilEnd(content, memoryContentStream, 0x4000);
+                    CopyExactly(content, memoryContentStream, length);
                 }
                 blobReference.Content = memoryContentStream.ToArray();
             }
 
             return blobReference;
+        }
+
+        private static void CopyExactly(Stream source, Stream destination, int count)
+        {
+            var buffer = new byte[0x4000];
+            while (count > 0)
+            {
+                var read = source.Read(buffer, 0, Math.Min(buffer.Length, count));
+                if (read == 0)
+                    break;
+                destination.Write(buffer, 0, read);
+                count -= read;
+            }
         }
 
         #endregion
