@@ -181,7 +181,8 @@ namespace JalneTro.Core.Repository.ServiceAdapter.WebApi
             blobCountString = response.GetResponseHeader("Jalnetro-Template-count");
 
             // Without a count header the response is not read and nothing is yielded, although the
-            // upload has already happened.
+            // upload has already happened. The response is disposed either way.
+            using (response)
             if (!string.IsNullOrWhiteSpace(blobCountString))
             {
                 var blobcount = long.Parse(blobCountString);
