@@ -73,7 +73,8 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor
 
         private static void AcceptsReturn_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((AutoCompletionTextBox)d)._textBox.AcceptsReturn = (bool)e.NewValue;
+            var textBox = ((AutoCompletionTextBox)d)._textBox;
+            if (textBox != null) textBox.AcceptsReturn = (bool)e.NewValue;
         }
 
         static AutoCompletionTextBox()
@@ -90,6 +91,8 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor
             _textBox = (TextBox)Template.FindName("PART_TextBox", this);
             _popUp = (Popup)Template.FindName("PART_AutoCompletionPopup", this);
             _completionListBox = (ListBox)Template.FindName("PART_CompletionList", this);
+
+            _textBox.AcceptsReturn = AcceptsReturn;
 
             _popUp.LostKeyboardFocus += _popUp_LostKeyboardFocus;
             _textBox.LostKeyboardFocus += _textBox_LostKeyboardFocus;
