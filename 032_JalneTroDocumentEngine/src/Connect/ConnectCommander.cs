@@ -205,6 +205,7 @@ namespace JalneTro.DocumentEngine.Connect {
         IsDesignMode = contexts?.IsDesignMode ?? false,
         Sender = contexts?.Sender ?? Shared.Document.SenderType.Unkown,
         TemplateId = TemplateIds.Create(System.Guid.Empty, System.Guid.Empty),
+        BindingIsDone = context.Length > 0,
         EntryIndex = null
       };
 
