@@ -61,9 +61,9 @@ namespace JalneTro.DocumentEngine.Documents
             { // Only setting values for text, bool, datetime, double and Integers for now
                 case DateTime time:
                     {
-                        var dt = time;
-                        // The "s" format gives a sortable local-style timestamp and "Z" is
-                        // appended without converting to UTC, e.g. 2020-03-01 14:05:00 becomes
+                        var dt = time.ToUniversalTime();
+                        // The value is converted to UTC, the "s" format gives a sortable timestamp
+                        // and "Z" is appended, e.g. 2020-03-01 14:05:00 UTC becomes
                         // "2020-03-01T14:05:00Z".
                         customDocumentProperty.VTFileTime = new VTFileTime($"{Convert.ToDateTime(dt):s}Z");
                         break;
