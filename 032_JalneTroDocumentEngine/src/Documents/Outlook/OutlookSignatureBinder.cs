@@ -146,7 +146,7 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
             foreach (TextNode textNode in nodes)
             {
                 template = template.Replace($"\\{{{textNode.Id}\\}}", RtfHelper.ConvertToRtfUnicodeEscapedString(textNode.Text));
-                string wildcardRegexPattern = $"\\\\{{{textNode.Id}}}.*\\\\}}";
+                string wildcardRegexPattern = $"\\\\{{{textNode.Id}}}.*?\\\\}}";
                 template = Regex.Replace(template, wildcardRegexPattern, RtfHelper.ConvertToRtfUnicodeEscapedString(textNode.Text));
             }
 
@@ -445,7 +445,7 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
                     if (parentElement != null)
                     {
                         string bindingValue;
-                        if (parentElement.HasAttributes && parentElement.Attribute("id").Value.StartsWith("CustomElements"))
+                        if (parentElement.HasAttributes && parentElement.Attribute("id")?.Value.StartsWith("CustomElements") == true)
                         {
                             bindingValue = parentElement.Value.Replace("\t", "&#x9;").Replace("\n", "<br>");
                         }
