@@ -194,26 +194,27 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
 
                             HtmlNode decHtmlNode = doc.DocumentNode.SelectSingleNode("//div");
 
-                            string bookmarkTag = $"<a name=\"{bookmark}\"></a>{decHtmlNode.InnerHtml}";
-
-                            // This is an ordinal search, so "</DIV>" is not found. Without a
-                            // closing div nothing is inserted, but the links below are still
-                            // rewritten.
-                            int attachStart = beforeTail.LastIndexOf("</div>", StringComparison.Ordinal);
-                            if (attachStart >= 0)
-                            {
-                                beforeTail = beforeTail.Insert(attachStart, bookmarkTag);
-                            }
+                            string attachedHtml = decHtmlNode.InnerHtml;
 
                             // The attaching content links to "Other_files/...", but those files
                             // now sit at "Sig_files/Other_files/...". Spaces are escaped, so "My
-                            // Sig_files" becomes "My%20Sig_files". The replace covers the whole
-                            // primary HTML.
+                            // Sig_files" becomes "My%20Sig_files". The replace covers only the
+                            // attached HTML.
                             if (!string.IsNullOrWhiteSpace(oldFileFolderName) && !string.IsNullOrWhiteSpace(newFileFolderName))
                             {
                                 oldFileFolderName = WordEscapeUriString(oldFileFolderName);
                                 newFileFolderName = WordEscapeUriString(newFileFolderName);
-                                beforeTail = beforeTail.Replace(oldFileFolderName, newFileFolderName);
+                                attachedHtml = attachedHtml.Replace(oldFileFolderName, newFileFolderName);
+                            }
+
+                            string bookmarkTag = $"<a name=\"{bookmark}\"></a>{attachedHtml}";
+
+                            // This is an ordinal search, so "</DIV>" is not found. Without a
+                            // closing div nothing is inserted.
+                            int attachStart = beforeTail.LastIndexOf("</div>", StringComparison.Ordinal);
+                            if (attachStart >= 0)
+                            {
+                                beforeTail = beforeTail.Insert(attachStart, bookmarkTag);
                             }
 
                             // Read as ANSI above, written back as UTF-8.
