@@ -41,7 +41,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
                 out var extendedBindingXmlPart, out var globalExendedBindingPart);
             //end get global Jalnetro parts
 
-            WordTemplateSection parentSection = null;
+            WordTemplateSection sectionBeforeParent = null;
 
             var sections = new List<WordTemplateSection>();
             var subSections = new List<(Guid sectionId, TemplatePipeline.ContentContainer content)>();
@@ -52,9 +52,6 @@ namespace JalneTro.DocumentEngine.Documents.Word
             {
                 if (parentNodeId >= 0 && !indexFound)
                 {
-                    // The sections list is still empty at this point, so parentSection is always
-                    // null here.
-                    parentSection = sections.LastOrDefault();
                     // The parent's own content is inserted once, right before the first child that
                     // has a parent node.
                     subSections.Add((Guid.Parse(context.SourceTemplate.Id), target));
@@ -64,13 +61,16 @@ namespace JalneTro.DocumentEngine.Documents.Word
             }
             if (!indexFound)
             {
-                parentSection = sections.LastOrDefault();
                 subSections.Add((Guid.Parse(context.SourceTemplate.Id), target));
             }
             // Ids are parsed with Guid.Parse, so a malformed template id throws before the
             // document is changed.
             var sectionIds = WordTemplateSection.ParseAndEnsureUniqunessOfIdsFrom(subSections);
             sections.AddRange(sectionIds);
+            // The section right before the parent's own section is the one placed before the main
+            // document.
+            var parentPosition = sections.FindIndex(s => s.TemplateId == Guid.Parse(context.SourceTemplate.Id));
+            sectionBeforeParent = parentPosition > 0 ? sections[parentPosition - 1] : null;
             //remove all the childs (to add then in right order again later)
             doc.Body.RemoveAllChildren();
 
@@ -92,7 +92,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
                     TemplateHelper.MergeExtendedBindingPart(globalExendedBindingPart, section.JalneTroExtendedBindingPart);
                 // Section order decides body order; the last section is flagged so that its
                 // content is written as the end of the document.
-                TemplateHelper.WriteTemplateContent(wordDoc, section, (section == parentSection), sections.Last() == section);
+                TemplateHelper.WriteTemplateContent(wordDoc, section, (section == sectionBeforeParent), sections.Last() == section);
             }
 
             // An XML part is only created when there is data, but an existing part is always
