@@ -111,10 +111,12 @@ namespace JalneTro.DocumentEngine.Documents.Word
                     {
                         // Opening first makes a part that is not a valid Word package throw here
                         // and end up as a warning.
-                        using (var wordAltChunkDocument = WordprocessingDocument.Open(altStream, true))
+                        using (var wordAltChunkDocument = WordprocessingDocument.Open(altStream, false))
                         {
-                            executionResult += BindToBindingMarkup(altStream);
                         }
+
+                        altStream.Position = 0;
+                        executionResult += BindToBindingMarkup(altStream);
                     }
                 }
                 catch (Exception ex)
