@@ -580,7 +580,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
                 newIdValue = 1;
             }
 
-            if (document.GetPartsCountOfType<WordprocessingCommentsPart>() == 0)
+            if (document.MainDocumentPart.GetPartsCountOfType<WordprocessingCommentsPart>() == 0)
             {
                 return newIdValue;
             }
@@ -590,6 +590,7 @@ namespace JalneTro.DocumentEngine.Documents.Word
                 return newIdValue;
             }
 
+            var commentIdMap = new Dictionary<uint, uint>();
             foreach (var comment in comments.Descendants<Comment>())
             {
                 // Comments whose id is not an unsigned integer keep their id and consume no
@@ -598,26 +599,28 @@ namespace JalneTro.DocumentEngine.Documents.Word
                 if (uint.TryParse(comment.Id, out oldId))
                 {
                     comment.Id = newIdValue.ToString(CultureInfo.InvariantCulture);
-
-
-                    document.MainDocumentPart.Document.UpdateCommentIds(oldId, newIdValue);
-                    document.MainDocumentPart.Document.Save();
-
-
-                    foreach (var headerPart in document.MainDocumentPart.HeaderParts)
+                    if (!commentIdMap.ContainsKey(oldId))
                     {
-                        headerPart.Header.UpdateCommentIds(oldId, newIdValue);
-                        headerPart.Header.Save();
-                    }
-
-                    foreach (var footerPart in document.MainDocumentPart.FooterParts)
-                    {
-                        footerPart.Footer.UpdateCommentIds(oldId, newIdValue);
-                        footerPart.Footer.Save();
+                        commentIdMap.Add(oldId, newIdValue);
                     }
 
                     ++newIdValue;
                 }
+            }
+
+            RemapCommentIds(document.MainDocumentPart.Document, commentIdMap);
+            document.MainDocumentPart.Document.Save();
+
+            foreach (var headerPart in document.MainDocumentPart.HeaderParts)
+            {
+                RemapCommentIds(headerPart.Header, commentIdMap);
+                headerPart.Header.Save();
+            }
+
+            foreach (var footerPart in document.MainDocumentPart.FooterParts)
+            {
+                RemapCommentIds(footerPart.Footer, commentIdMap);
+                footerPart.Footer.Save();
             }
 
             comments.Save();
@@ -698,6 +701,34 @@ namespace JalneTro.DocumentEngine.Documents.Word
                 commentRangeStart.Id = newId.ToString(CultureInfo.InvariantCulture);
             }
 
+        }
+
+        private static void RemapCommentIds(OpenXmlElement rootElement, IDictionary<uint, uint> idMap)
+        {
+            foreach (var start in rootElement.Descendants<CommentRangeStart>())
+            {
+                var mapped = MapCommentId(start.Id, idMap);
+                if (mapped != null) start.Id = mapped;
+            }
+            foreach (var end in rootElement.Descendants<CommentRangeEnd>())
+            {
+                var mapped = MapCommentId(end.Id, idMap);
+                if (mapped != null) end.Id = mapped;
+            }
+            foreach (var reference in rootElement.Descendants<CommentReference>())
+            {
+                var mapped = MapCommentId(reference.Id, idMap);
+                if (mapped != null) reference.Id = mapped;
+            }
+        }
+
+        private static string MapCommentId(string id, IDictionary<uint, uint> idMap)
+        {
+            uint oldId;
+            uint newId;
+            return uint.TryParse(id, out oldId) && idMap.TryGetValue(oldId, out newId)
+                ? newId.ToString(CultureInfo.InvariantCulture)
+                : null;
         }
 
         public static bool IsDocumentValid(WordprocessingDocument doc, FileFormatVersions version = FileFormatVersions.Office2007, bool suppressOutput = false)
