@@ -57,7 +57,7 @@ namespace JalneTro.DocumentEngine.Helper
 		{
             if(string.IsNullOrEmpty(nameOfBookmark)) return rtf;
 			var bookmark = new StringBuilder(@"{\rtf1\ansi\ansicpg1252\deff0\nouicompat\deflang2055{\fonttbl{\f0\fnil\fcharset0 Calibri;}} {\*\generator Riched20 6.3.9600}\viewkind4\uc1 \pard\sa200\sl276\slmult1\f0\fs22\lang7 {\*\bkmkstart");
-			bookmark.Append(nameOfBookmark);
+			bookmark.Append(" " + nameOfBookmark);
 			bookmark.Append("}{\\*\\bkmkend ");
 			bookmark.Append(nameOfBookmark);
 			bookmark.Append("}\\par}");
