@@ -189,7 +189,7 @@ namespace JalneTro.DocumentEngine.Helpers
                     parent.AppendChild(run);
                 }
             }
-            else if (!string.IsNullOrWhiteSpace(node.InnerText) || node.Name == "img" || node.Name == "textarea" || node.Name == "input")
+            else if (!string.IsNullOrWhiteSpace(node.InnerText) || node.Name == "img" || node.Name == "textarea" || node.Name == "input" || runs.Count > 0)
             {
                 if (activeParagraph == null)
                 {
@@ -750,7 +750,7 @@ namespace JalneTro.DocumentEngine.Helpers
                         {
                             var sdtContentDateControl = new SdtContentDate
                             {
-                                FullDate = System.Xml.XmlConvert.ToDateTime(value, System.Xml.XmlDateTimeSerializationMode.RoundtripKind)
+                                FullDate = string.IsNullOrWhiteSpace(value) ? null : (DateTimeValue)System.Xml.XmlConvert.ToDateTime(value, System.Xml.XmlDateTimeSerializationMode.RoundtripKind)
                             };
 
                             sdtContentDateControl.Append(new DateFormat { Val = "yyyy-MM-dd" });
@@ -1026,6 +1026,21 @@ namespace JalneTro.DocumentEngine.Helpers
                     // An inline <br> stays inside the current run, unlike the block-level one,
                     // which starts a new paragraph.
                     parent.Append(lineBreak);
+                    break;
+                }
+                default:
+                {
+                    // Other elements add no formatting of their own. Their children inherit the
+                    // current run's properties. A textarea's text is already in its control, and
+                    // head, style and script hold no document text.
+                    if (node.NodeType == HtmlNodeType.Element && !new[] { "textarea", "head", "style", "script" }.Contains(node.Name))
+                    {
+                        foreach (var childNode in node.ChildNodes)
+                        {
+                            runs.AddRange(ProcessRunsForHtmlNode(xmlPart, childNode, parent, backgroundFromParent, foregroundFromParent));
+                        }
+                    }
+
                     break;
                 }
             }
