@@ -331,7 +331,7 @@ namespace JalneTro.DocumentEngine.Helpers
       // The node name is cut out of an XPath in the form //Image[@id='name']. For example,
       // "//Image[@id='logo']" gives "logo".
       string elementName = imageDefinition.XPath.Substring("//Image[@id='".Count(), imageDefinition.XPath.Count() - "//Image[@id='".Count() - "']".Count());
-      if (!imageNodes.ContainsKey(elementName))
+      if (!imageNodes.ContainsKey(elementName) || string.IsNullOrEmpty(imageNodes[elementName].ImageBase64))
       {
         string warning = $"ImageHelper no image node found for element '{element.Name}' with name '{elementName}'";
         return retVal.AddWarning(warning, warning);
