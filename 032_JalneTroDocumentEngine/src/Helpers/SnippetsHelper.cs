@@ -398,11 +398,10 @@ namespace JalneTro.DocumentEngine.Helpers
                 return repository.SnippetRepository.GetSnippetContainer(snippetIds);
             });
 
-            // The result reflects only the last bookmark processed, because each iteration
-            // overwrites replaced.
+            // The result is true when any bookmark processed had content inserted.
             foreach (var bookmark in snippetMapping)
             {
-                replaced = SearchBookmarkAndReplace(rootElement, mainElement, styleDefinitionsPart, numberingDefinitions,
+                replaced |= SearchBookmarkAndReplace(rootElement, mainElement, styleDefinitionsPart, numberingDefinitions,
                     imagePart, images, bookmark, snippetCache, documentLanguage, defaultDocumentLanguage,
                     paragraphsToDelete, bookmarksToMove, executionResult);
             }
@@ -1064,6 +1063,12 @@ namespace JalneTro.DocumentEngine.Helpers
 
                     reference = bookmarkStart;
                 }
+            }
+
+            // Text placed beside a paragraph or table needs its own paragraph and run.
+            if (elementToInsert is Text && reference != bookmarkStart)
+            {
+                elementToInsert = new Paragraph(new Run(elementToInsert));
             }
 
             // The bookmark's own paragraph is dropped only when it has no runs and the content was
