@@ -56,9 +56,9 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     // The last section's properties sit at the end of the body rather than in a
                     // paragraph. When it goes, the previous section has to take over that role. If
-                    // the first section is also the last one, index - 1 is -1 and the indexer
-                    // throws.
-                    if (section == sectionList.Last())
+                    // the first section is also the last one, there is no previous section to take
+                    // over.
+                    if (section == sectionList.Last() && index > 0)
                         templateSection = sectionList[index - 1];
                     foreach (DocumentFormat.OpenXml.OpenXmlElement openXmlElement in (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)section.Items)
                         openXmlElement.Remove();
@@ -847,12 +847,12 @@ namespace JalneTro.DocumentEngine.Helpers
                             Id = (DocumentFormat.OpenXml.StringValue)markerName,
                             Name = (DocumentFormat.OpenXml.StringValue)markerName
                         };
-                        // In a paragraph, the bookmark goes into its properties element. Otherwise
-                        // it is placed in front of the existing children, start before end.
+                        // In a paragraph, the bookmark goes right after its properties element.
+                        // Otherwise it is placed in front of the existing children, start before end.
                         if (cloneNode.FirstChild is DocumentFormat.OpenXml.Wordprocessing.ParagraphProperties)
                         {
-                            cloneNode.FirstChild.AppendChild<DocumentFormat.OpenXml.Wordprocessing.BookmarkStart>(bookmarkStart);
-                            cloneNode.FirstChild.AppendChild<DocumentFormat.OpenXml.Wordprocessing.BookmarkEnd>(bookmarkEnd);
+                            cloneNode.InsertAfter<DocumentFormat.OpenXml.Wordprocessing.BookmarkStart>(bookmarkStart, cloneNode.FirstChild);
+                            cloneNode.InsertAfter<DocumentFormat.OpenXml.Wordprocessing.BookmarkEnd>(bookmarkEnd, bookmarkStart);
                         }
                         else
                         {
