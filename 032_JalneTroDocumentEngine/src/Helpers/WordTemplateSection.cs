@@ -190,7 +190,7 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     string relationId = docContent.MainDocumentPart.GetIdOfPart(partImage);
                     byte[] bytes = new byte[stream.Length];
-                    stream.Read(bytes, 0, (int)stream.Length);
+                    ReadAll(stream, bytes);
                     result.Images.Add(partImage.Uri.ToString(), new Tuple<string, byte[]>(relationId, bytes));
                 }
             }
@@ -215,7 +215,7 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     string id = docContent.MainDocumentPart.GetIdOfPart(partChunk);
                     byte[] rtfContent = new byte[stream.Length];
-                    stream.Read(rtfContent, 0, (int)stream.Length);
+                    ReadAll(stream, rtfContent);
                     result.AltChunkRelations.Add(id, new Tuple<string, byte[]>(partChunk.ContentType, rtfContent));
                 }
             }
@@ -271,7 +271,7 @@ namespace JalneTro.DocumentEngine.Helpers
                     {
                         string relationId = headerPart.GetIdOfPart(partImage);
                         byte[] bytes = new byte[stream.Length];
-                        stream.Read(bytes, 0, (int)stream.Length);
+                        ReadAll(stream, bytes);
                         // The key joins the header URI and the image URI, e.g. "/word/header1.xml"
                         // + "/word/media/image1.png". An image part shared by several headers thus
                         // gets one entry per header. Dictionary.Add throws on a duplicate key.
@@ -285,7 +285,7 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     string headerRelationId = docContent.MainDocumentPart.GetIdOfPart(headerPart);
                     byte[] headerBytes = new byte[stream.Length];
-                    stream.Read(headerBytes, 0, (int) stream.Length);
+                    ReadAll(stream, headerBytes);
                     result.Headers.Add(headerPart.Uri.ToString(), new Tuple<string, byte[]>(headerRelationId, headerBytes));
                 }
                 #endregion
@@ -311,7 +311,7 @@ namespace JalneTro.DocumentEngine.Helpers
                     {
                         string relationId = footerPart.GetIdOfPart(partImage);
                         byte[] bytes = new byte[stream.Length];
-                        stream.Read(bytes, 0, (int)stream.Length);
+                        ReadAll(stream, bytes);
                         result.FooterImages.Add(footerPart.Uri?.ToString() + partImage.Uri.ToString(), new Tuple<string, byte[]>(relationId, bytes));
                     }
                 }
@@ -323,7 +323,7 @@ namespace JalneTro.DocumentEngine.Helpers
 
                     string footerRelationId = docContent.MainDocumentPart.GetIdOfPart(footerPart);
                     byte[] footerBytes = new byte[stream.Length];
-                    stream.Read(footerBytes, 0, (int)stream.Length);
+                    ReadAll(stream, footerBytes);
                     result.Footers.Add(footerPart.Uri.ToString(), new Tuple<string, byte[]>(footerRelationId, footerBytes));
                 }
                 #endregion
@@ -373,6 +373,23 @@ namespace JalneTro.DocumentEngine.Helpers
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Fills the buffer from the stream, reading until it is full or the stream ends.
+        /// </summary>
+        private static void ReadAll(Stream stream, byte[] buffer)
+        {
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int read = stream.Read(buffer, offset, buffer.Length - offset);
+                if (read <= 0)
+                {
+                    break;
+                }
+                offset += read;
+            }
         }
 
         /// <summary>
