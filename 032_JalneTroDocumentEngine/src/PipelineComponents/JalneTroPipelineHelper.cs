@@ -197,7 +197,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
         {
             // This loads the root template once just to test that it exists.
             // CreateTreeFromTemplate then loads the whole tree again.
-            if (GetTemplate(templateId, mode, pipelineVersion) == null)
+            if (LoadTemplateWithModeFallback(templateId, mode) == null)
             {
                 templateTree = null;
                 return false;
@@ -419,7 +419,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                 var rootTemplate = TemplateIds.Published(templateTree.Root.GetValue<Guid>(PublishedTemplateIdPropertyKey));
                 var t = LoadTemplate(rootTemplate, CreationMode.Published);
 
-                if (validateSupportedLanguages && !t.SupportedLanguages.Contains(docLcid))
+                if (validateSupportedLanguages && t != null && !t.SupportedLanguages.Contains(docLcid))
                 {
                     throw new LanguageNotSupportedException(docLcid, t.SupportedLanguages, t.Id, t.TemplateId);
                 }
@@ -684,7 +684,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
             // Falls back to the template's own meta template when the args' meta template is
             // unknown. A disabled meta template still throws.
             var metaTemplate = this.GetMetaTemplate(temporaryArgs.MetaTemplateId)
-                               ?? this.GetMetaTemplate(Guid.Parse(this.GetTemplate(temporaryArgs.TemplateId, mode, templatePipelineVersion).MetaTemplateId));
+                               ?? this.GetMetaTemplate(this.LoadTemplateWithModeFallback(temporaryArgs.TemplateId, mode).MetaTemplateId);
             
             var currentContent = new ContentContainer(temporaryArgs.DocumentData, metaTemplate.ContentType);
             var context = ExecuteDocumentFunctions(currentContent, temporaryArgs, null);
@@ -788,10 +788,10 @@ namespace JalneTro.DocumentEngine.PipelineComponents
 
         private ITemplate AddEdgeToGraph(TemplateTreeTemplateGraph graph, CreationMode mode, PipelineVersion pipelineVersion, Template from, TemplateIds baseTemplateId)
         {
-            var t = this.LoadTemplate(baseTemplateId, mode);
+            var t = this.LoadTemplateWithModeFallback(baseTemplateId, mode);
 
-            // Templates that are not published are left out of the graph. GetTemplate would
-            // likewise get null for them.
+            // Templates that cannot be loaded, even in the default-mode fallback, are left out of
+            // the graph. GetTemplate would likewise get null for them.
             if (t != null)
             {
                 var to = new Template(t.Id.ToString(), t.MetaTemplateId.ToString(), t.Configuration);
