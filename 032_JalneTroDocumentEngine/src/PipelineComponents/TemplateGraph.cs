@@ -71,7 +71,7 @@ namespace JalneTro.DocumentEngine.PipelineComponents
                     // exists.
                     var templateInternalId = templateIdToInternalId[template.TemplateId];
                     graph.AddEdge(template.Id, templateInternalId, RelationType.VersionOf, CombineRelationType);
-                    graph.AddEdge(templateInternalId, template.Id, RelationType.VersionOf, CombineRelationType);
+                    graph.AddEdge(templateInternalId, template.Id, RelationType.Version, CombineRelationType);
                 }
             }
 
