@@ -45,7 +45,8 @@ namespace JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml
         public XDocument GetCustomXmlPart(string ns)
         {
             CustomXmlPart part = OpenXmlExtensions.FindCustomXmlPartByNamespace(Document, ns);
-            return part == null ? default : XDocument.Load(part.GetStream());
+            if (part == null) return default;
+            using (var partStream = part.GetStream()) return XDocument.Load(partStream);
         }
         public bool UpdateOrCreateCustomXmlPart(string ns, Stream content)
         {
