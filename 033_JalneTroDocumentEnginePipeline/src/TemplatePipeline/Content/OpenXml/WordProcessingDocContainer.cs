@@ -31,13 +31,12 @@ namespace JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml
 		{
 			var memoryStream = new System.IO.MemoryStream();
 			data.CopyTo(memoryStream);
-			// Rewinds data after the copy so that Open reads the package from the start.
-			data.Position = 0;
-			// The document opens over data itself, so data must stay readable, writable and
-			// seekable, and edits land in it.
-			Document = WordprocessingDocument.Open(data, true);
+			// Rewinds the copy after the copy so that Open reads the package from the start.
+			memoryStream.Position = 0;
+			// The document opens over the private copy, so edits never touch data.
+			Document = WordprocessingDocument.Open(memoryStream, true);
 
-			Stream = new System.IO.MemoryStream();
+			Stream = memoryStream;
 		}
 
 		public MemoryStream Stream { get; }
