@@ -48,6 +48,11 @@ namespace JalneTro.DocumentParameter.Designer.Controls
             Placeholder.Children.Clear();
 
             Control?.Unselect();
+            if (Control != null)
+            {
+                Control.ParameterPropertyChanged -= ElementOnParameterPropertyChanged;
+                Control.RemoveElement -= ControlOnRemoveElement;
+            }
             Control = null;
 
 
