@@ -66,11 +66,16 @@ namespace JalneTro.DocumentParameter.Designer.Providers
             // every view has at least one row.
             if (CurrentConfiguration?.Equals(configuration) != true && IsConfigurationHistoryValid(configuration))
             {
+                if (_historyIndex + 1 < ConfigurationHistory.Count)
+                {
+                    ConfigurationHistory.RemoveRange(_historyIndex + 1, ConfigurationHistory.Count - _historyIndex - 1);
+                }
+
                 // A deep clone is stored so later edits to the live configuration cannot change
                 // history entries.
                 ConfigurationHistory.Add(configuration.DeepClone());
-                // Appending never drops entries after the index, so after an undo a new snapshot
-                // lands at the end, past any redo states.
+                // Entries after the index are dropped first, so after an undo a new snapshot
+                // replaces any redo states.
                 _historyIndex = ConfigurationHistory.Count - 1;
             }
         }
