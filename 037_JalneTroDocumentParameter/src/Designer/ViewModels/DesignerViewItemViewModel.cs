@@ -270,7 +270,7 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
 
 		public void SetMain(bool main)
 		{
-			ViewId = main ? "main" : null;
+			viewId = main ? "main" : null;
 			ItemChanged?.Invoke(null, false);
 		}
 
