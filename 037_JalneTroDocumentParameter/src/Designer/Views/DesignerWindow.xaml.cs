@@ -135,13 +135,13 @@ namespace JalneTro.DocumentParameter.Designer.Views
 			// tab still holds focus. Items also holds the Settings and "+" tabs, so Count is the
 			// number of views plus two.
 			var index = ViewsTabControl.Items.IndexOf(item);
-			if (ViewsTabControl.Items.Count - 1 <= 1)
+			if (ViewsTabControl.Items.Count - SpecialTabs.Count <= 1)
 			{
 				CurrentDesignerViewItem = OnAddTab();
 			}
 			else
 			{
-				index = index == 0 ? 0 : index - 1;
+				index = index == 0 ? 1 : index - 1;
 				CurrentDesignerViewItem = (DesignerViewTabItem) ViewsTabControl.Items[index];
 				CurrentDesignerViewItem.Focus();
 			}
