@@ -118,7 +118,7 @@ namespace JalneTro.DocumentParameter.View
             {
                 // The node is written back on every key press before the callback runs, so the
                 // callback sees the node's current value.
-                result.KeyDown += (sender, args) =>
+                result.KeyUp += (sender, args) =>
                 {
                     AssignFromControl(dataNode, result);
                     observeCallback();
@@ -221,7 +221,7 @@ namespace JalneTro.DocumentParameter.View
                 {
                     Style = null,
                     Content = t.Value,
-                    Name = t.Key,
+                    Uid = t.Key,
                     IsSelected = t.Key == dataNode.SelectedValue,
                     Tag = t,
                     VerticalContentAlignment = VerticalAlignment.Center,
@@ -351,9 +351,9 @@ namespace JalneTro.DocumentParameter.View
             if (control is ComboBox comboBox)
             {
                 ComboBoxItem i = comboBox.SelectedItem as ComboBoxItem;
-                // The item's Name holds the list key, so the key is stored rather than the display
+                // The item's Uid holds the list key, so the key is stored rather than the display
                 // text. No selection gives null.
-                dataNode.SelectedValue = i?.Name;
+                dataNode.SelectedValue = i?.Uid;
                 if (dataNode.SelectedValue == null && dataNode.IsEditable)
                 {
                     // For editable boxes, typed text that matches no item is stored as the value.
