@@ -451,7 +451,7 @@ namespace JalneTro.DocumentParameter.View
                                     // The dialog closes only when the script returns a value that
                                     // is true as a boolean; undefined or false shows the
                                     // validation messages in the overlay instead.
-                                    if (!result.IsUndefined() && result.AsBoolean())
+                                    if (result.IsBoolean() && result.AsBoolean())
                                     {
                                         this.DialogResult = true;
                                     }
@@ -586,7 +586,7 @@ namespace JalneTro.DocumentParameter.View
                 this.ViewContainer.AddOrUpdateBag(node.Id, node.GetValue(), node.IsValid());
             }
 
-            if (this.ViewContainer.Data.Nodes != null)
+            if (this.ViewContainer.Data?.Nodes != null)
             {
                 foreach (var node in this.ViewContainer.Data.Nodes.Values)
                 {
