@@ -297,7 +297,7 @@ namespace JalneTro.DocumentParameter.ViewComponents.Controls
 
         private void EvalMappings(Action<ObserveCallback> observeCallback, ComboBoxCollectionNodeItem selectedItem)
         {
-            if (selectedItem == null)
+            if (selectedItem == null || observeCallback == null)
             {
                 return;
             }
