@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using JalneTro.DocumentParameter.Designer.Elements;
 using JalneTro.Shared.Document;
@@ -63,16 +64,20 @@ namespace JalneTro.DocumentParameter.ViewComponents.Controls
         public override UIElement BuildDesktopUIElement(CustomDataNode definedDataNode,
             IEnumerable<CustomDataNode> allDataNodes, Action<ObserveCallback> observeCallback)
         {
+            DateTime? storedDate = null;
             if (definedDataNode != null && DateTime.TryParse(definedDataNode.GetValue(), out var retDateTime))
             {
+                storedDate = retDateTime;
                 // The stored date is re-written in DateFormat; unparseable stored text keeps the
                 // definition default.
                 InitialValue = retDateTime.ToString(DateFormat);
             }
 
             // Falls back to today when neither the node nor the definition gives a parseable date.
-            var defaultDate = DateTime.Now;
-            if (!string.IsNullOrWhiteSpace(InitialValue) && DateTime.TryParse(InitialValue, out var outDate))
+            var defaultDate = storedDate ?? DateTime.Now;
+            if (!storedDate.HasValue && !string.IsNullOrWhiteSpace(InitialValue) &&
+                ((!string.IsNullOrEmpty(DateFormat) && DateTime.TryParseExact(InitialValue, DateFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out var outDate)) ||
+                 DateTime.TryParse(InitialValue, out outDate)))
             {
                 defaultDate = outDate;
             }
@@ -115,7 +120,14 @@ namespace JalneTro.DocumentParameter.ViewComponents.Controls
 
                 if (int.TryParse(args.Text, out var daysint))
                 {
-                    datePickerControl.SelectedDate = datePickerControl.SelectedDate.Value.AddDays(daysint);
+                    try
+                    {
+                        datePickerControl.SelectedDate = datePickerControl.SelectedDate.Value.AddDays(daysint);
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        // An offset beyond the supported date range is ignored like other invalid text.
+                    }
                 }
             };
             // Set after the handlers are attached, so the initial date is also reported through
