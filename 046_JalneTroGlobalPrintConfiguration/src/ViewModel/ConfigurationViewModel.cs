@@ -183,6 +183,7 @@ namespace JalneTro.GlobalPrintConfigurationProvider.ViewModel
                 var newPrinter = new Printer
                                      {
                                          DeviceId = printer.Name,
+                                         Priority = this.Configuration.Printers.Count,
                                          Trays = new List<PrinterTray>()
                                      };
 
@@ -199,7 +200,7 @@ namespace JalneTro.GlobalPrintConfigurationProvider.ViewModel
                                 TopMargin = x.TopMargin.ToString(CultureInfo.InvariantCulture)
                             }));
 
-                // The new printer keeps Priority 0 by default until its priority is changed.
+                // The new printer takes the next priority, after all configured printers.
                 this.Configuration.Printers.Add(newPrinter);
                 this.RaisePropertyChanged(() => this.Configuration.Printers);
                 this.RaisePropertyChanged(() => this.IsPrinterConfigurationAvailable);
@@ -215,6 +216,11 @@ namespace JalneTro.GlobalPrintConfigurationProvider.ViewModel
                 }
 
                 this.Configuration.Printers.Remove(printerToRemove);
+                for (int i = 0; i < this.Configuration.Printers.Count; i++)
+                {
+                    this.Configuration.Printers[i].Priority = i;
+                }
+
                 this.RaisePropertyChanged(() => this.Configuration.Printers);
                 this.RaisePropertyChanged(() => this.IsPrinterConfigurationAvailable);
             }
