@@ -117,9 +117,9 @@ namespace JalneTro.GlobalTranslationProvider
             }
 
             var converter = new Converter.TranslationConfigurationToCsvConverter();
-            using(Stream fileStream = fileDialog.OpenFile())
+            try
             {
-                try
+                using(Stream fileStream = fileDialog.OpenFile())
                 {
                     // The stored XML configuration is turned into CSV text by the shared XSLT
                     // converter; a null or non-string configuration yields an empty file.
@@ -130,13 +130,13 @@ namespace JalneTro.GlobalTranslationProvider
                     // would otherwise never reach the file stream.
                     writer.Flush();
                 }
-                catch(Exception ex)
-                {
-                    System.Diagnostics.Trace.TraceError("Problem exporting configuration: " + ex);
-                    MessageBox.Show(Resources.Resources.ExportFailMessage, Resources.Resources.ButtonExport,
-                                    MessageBoxButton.OK, MessageBoxImage.Error);
-                    return;
-                }
+            }
+            catch(Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError("Problem exporting configuration: " + ex);
+                MessageBox.Show(Resources.Resources.ExportFailMessage, Resources.Resources.ButtonExport,
+                                MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show(Resources.Resources.ExportSuccessMessage, Resources.Resources.ButtonExport,
@@ -170,24 +170,26 @@ namespace JalneTro.GlobalTranslationProvider
                                     MessageBoxButton.OK, MessageBoxImage.Error);
                     return false;
                 }
-                Stream inputStream = fileDialog.OpenFile();
-                // The semicolon delimiter has to match the layout the export produces so that
-                // exported files can be imported back.
-                var reader = new CsvReader(inputStream, (int)inputStream.Length) {Delimiter = ';'};
                 var csvLines = new List<List<string>>();
-                while(reader.Read())
+                using(Stream inputStream = fileDialog.OpenFile())
                 {
-                    var entries = new List<string>();
-                    for(int i = 0; i < reader.FieldCount; i++)
+                    // The semicolon delimiter has to match the layout the export produces so that
+                    // exported files can be imported back.
+                    var reader = new CsvReader(inputStream, (int)inputStream.Length) {Delimiter = ';'};
+                    while(reader.Read())
                     {
-                        entries.Add(reader[i]);
-                    }
-                    // Rows need at least two fields with a non-blank group and keyword; anything
-                    // else, including blank lines, is dropped before the header is taken.
-                    if(entries.Count() > 1 && !string.IsNullOrWhiteSpace(entries[0]) &&
-                       !string.IsNullOrWhiteSpace(entries[1]))
-                    {
-                        csvLines.Add(entries.ToList());
+                        var entries = new List<string>();
+                        for(int i = 0; i < reader.FieldCount; i++)
+                        {
+                            entries.Add(reader[i]);
+                        }
+                        // Rows need at least two fields with a non-blank group and keyword; anything
+                        // else, including blank lines, is dropped before the header is taken.
+                        if(entries.Count() > 1 && !string.IsNullOrWhiteSpace(entries[0]) &&
+                           !string.IsNullOrWhiteSpace(entries[1]))
+                        {
+                            csvLines.Add(entries.ToList());
+                        }
                     }
                 }
 
