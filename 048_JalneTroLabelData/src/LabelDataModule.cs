@@ -146,7 +146,7 @@ namespace JalneTro.LabelData
         {
             ExecutionResult executionResult = ExecutionResult.OK();
             var isLabelTemplate = arguments.MetaTemplateId == WordLabelTemplate.ID;
-            var contactsPart = customXmlStore.GetCustomXmlPart<JalneTroContactsPart>();
+            var contactsPart = customXmlStore.GetCustomXmlPart<JalneTroContactsPart>() ?? new JalneTroContactsPart();
             var documentPart = customXmlStore.GetCustomXmlPart<JalneTroDocumentPart>();
             // CreateSections must run before Sections is read, because the profile lookup and the
             // dialog depend on it.
@@ -231,39 +231,46 @@ namespace JalneTro.LabelData
                             var dfArgs = new XElement(XName.Get("Arguments", ""));
                             dfArgs.Add(arg);
 
-                            AsyncHelpers.RunSync(() => 
-                                new ClientSideConnectExecuter(repositoryProxy, arguments.WindowHandle, null)
-                                    .HandleSingleConnectAsync(
-                                        null, 
-                                        false, 
-                                        false,
-                                        new ClientSideConnectCommander(),
-                                        new JalneTroConnectAnalyser.ConnectAnalysis
-                                        {
-                                            Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument,
-                                            Connect = new JalneTroConnect
+                            try
+                            {
+                                AsyncHelpers.RunSync(() => 
+                                    new ClientSideConnectExecuter(repositoryProxy, arguments.WindowHandle, null)
+                                        .HandleSingleConnectAsync(
+                                            null, 
+                                            false, 
+                                            false,
+                                            new ClientSideConnectCommander(),
+                                            new JalneTroConnectAnalyser.ConnectAnalysis
                                             {
-                                                Arguments = new JalneTro.Shared.Connect.Arguments
-                                                { 
-                                                    TemplateId = template.TemplateId,
-                                                    LanguageLcid = arguments.DocumentLanguageId,
-                                                    ProfileId = arguments.Profile.ProfileId.ToString()
-                                                },
-                                                Commands = CommonCommands.UiDefaultCommands().Append(new Command("Silent", new Dictionary<string, string>())).ToList(),
-                                                DocumentFunctions = new List<DocumentFunction>
+                                                Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument,
+                                                Connect = new JalneTroConnect
                                                 {
-                                                    new DocumentFunction
+                                                    Arguments = new JalneTro.Shared.Connect.Arguments
+                                                    { 
+                                                        TemplateId = template.TemplateId,
+                                                        LanguageLcid = arguments.DocumentLanguageId,
+                                                        ProfileId = arguments.Profile.ProfileId.ToString()
+                                                    },
+                                                    Commands = CommonCommands.UiDefaultCommands().Append(new Command("Silent", new Dictionary<string, string>())).ToList(),
+                                                    DocumentFunctions = new List<DocumentFunction>
                                                     {
-                                                        Id = Guid.Parse("b9e8ec94-bec0-418a-b985-c565ac3bec23"),
-                                                        Settings = new List<SettingValue>
+                                                        new DocumentFunction
                                                         {
-                                                            new SettingValue { Key = "ShowDialog", Value = "false" }
-                                                        },
-                                                        Arguments = dfArgs
+                                                            Id = Guid.Parse("b9e8ec94-bec0-418a-b985-c565ac3bec23"),
+                                                            Settings = new List<SettingValue>
+                                                            {
+                                                                new SettingValue { Key = "ShowDialog", Value = "false" }
+                                                            },
+                                                            Arguments = dfArgs
+                                                        }
                                                     }
                                                 }
-                                            }
-                                        }));
+                                            }));
+                            }
+                            catch (Exception ex)
+                            {
+                                Trace.TraceError("LabelDataModule: Opening label template failed: {0}", ex);
+                            }
                         });
                         // Word automation and WPF dialogs need a single-threaded apartment, so the
                         // new label document is opened on a dedicated STA thread instead of a pool
