@@ -322,7 +322,7 @@ namespace JalneTro.LabelData.ViewModel
         /// </summary>
         public void AddSelectedContactListItem(LabelViewModel label)
         {
-            if (!label.IsSourceLabel)
+            if (!label.IsSourceLabel || selectedContactListItems.Contains(label))
                 return;
 
             selectedContactListItems.Add(label);
@@ -643,7 +643,7 @@ namespace JalneTro.LabelData.ViewModel
 
         private void UpdateLabelPreviews(LabelViewModel label)
         {
-            if (label == null || label.Contact == null)
+            if (label == null || label.Contact == null || SelectedLabelTemplate == null || Labels == null)
                 return;
 
             LabelDataModule.InitializeLabelPreviews(
