@@ -97,12 +97,13 @@ namespace JalneTro.LabelData.ViewModel
 					Name          = "Etikettenvorlage",
 					Configuration = new Configuration
 					{
-						Xml = new XDocument
+						Xml = XDocument.Parse
 						                   (
 						                    "<LabelDataConfiguration>" +
 						                    "<LabelTemplate>" +
 						                    "<Columns>2</Columns>" +
 						                    "<Rows>3</Rows>" +
+						                    "</LabelTemplate>" +
 						                    "</LabelDataConfiguration>"
 						                   ),
 					},
@@ -113,12 +114,13 @@ namespace JalneTro.LabelData.ViewModel
 					Name = "Etikettenvorlage gross",
 						Configuration = new Configuration
 						{
-							Xml = new XDocument
+							Xml = XDocument.Parse
 								(
 								"<LabelDataConfiguration>" +
 								"<LabelTemplate>" +
 								"<Columns>2</Columns>" +
 								"<Rows>3</Rows>" +
+								"</LabelTemplate>" +
 								"</LabelDataConfiguration>"
 						),
 					},
