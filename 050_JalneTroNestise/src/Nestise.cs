@@ -367,6 +367,7 @@ namespace JalneTro.Nestise
             catch (Exception ex)
             {
                 Trace.TraceError($"{Name}: Error while Saving file({outputFile}) exc: " + ex.ToMessageStack());
+                throw;
             }
             finally
             {
