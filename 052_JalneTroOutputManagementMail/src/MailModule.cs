@@ -570,6 +570,16 @@ namespace JalneTro.OutputManagement.Mail
                 if (!result)
                 {
                     WaitDialogController.Stop(arguments.WindowHandle, true, true);
+
+                    // Word is only still running when no render was attempted.
+                    if (string.IsNullOrEmpty(attachment))
+                    {
+                        var wordInstance = this.GetWordInstance();
+                        wordInstance.Quit(WdSaveOptions.wdDoNotSaveChanges, WdOriginalFormat.wdOriginalDocumentFormat, false);
+                        wordInstance.Dispose();
+                    }
+
+                    this.GetOutlookApplication().Dispose();
                     return;
                 }
 
@@ -1003,8 +1013,8 @@ namespace JalneTro.OutputManagement.Mail
             Trace.TraceInformation("Query " + id + " (TemplateId) for MailTemplate...");
 
             var pipeline = new ClientSideJalneTroPipeline(this.repositoryProxy);
-            // A missing or unpublished mail template ends the method silently after a trace. No
-            // mail is created and the wait dialog stays as it was.
+            // A missing or unpublished mail template ends the method after a trace. No mail is
+            // created, the wait dialog is closed and an error message is shown.
             if (!pipeline.TryCreateTreeFromTemplate(
                 TemplateIds.Published(Guid.Parse(id)),
                 JalneTro.Shared.Document.Pipeline.CreationMode.Published,
@@ -1012,6 +1022,8 @@ namespace JalneTro.OutputManagement.Mail
                 out var tree))
             {
                 Trace.TraceWarning("Couldn't find MailTemplate...");
+                WaitDialogController.Stop(false, true);
+                MessageBox.Show(Resources.Resources.SendFailureText, Resources.Resources.SendFailureCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -1333,15 +1345,15 @@ namespace JalneTro.OutputManagement.Mail
             {
                 if (selectedAttachmentType.Id == AttachmentItem.AttachmentType.ToString())
                 {
-                    // "//" searches the whole document that owns the group, not just this group.
-                    // The first <Attachment> anywhere therefore wins.
-                    var attachmentNode = recipientGroup.XPathSelectElement("//Attachment");
+                    // ".//" searches only within this group, so the group's own <Attachment>
+                    // is used.
+                    var attachmentNode = recipientGroup.XPathSelectElement(".//Attachment");
 
                     result = GetResultingString(attachmentNode, xml, isDraftMode, lcid, isFileSaved);
                 }
                 else if (selectedAttachmentType.Id == AttachmentItem.LinkType.ToString())
                 {
-                    var linkNode = recipientGroup.XPathSelectElement("//Link");
+                    var linkNode = recipientGroup.XPathSelectElement(".//Link");
 
                     result = GetResultingString(linkNode, xml, isDraftMode, lcid, isFileSaved);
 
@@ -1461,9 +1473,8 @@ namespace JalneTro.OutputManagement.Mail
         public static string GetSubject(XElement subjectNode, XDocument xml, bool isDraftMode, int lcid, bool isFileSaved)
         {
             var result = string.Empty;
-            // subjectNode is dereferenced here, so a missing <Subject> node throws before the null
-            // check below is reached.
-            var subjectBinding = subjectNode.XPathSelectElement("Binding");
+            // A missing <Subject> node gives no binding and an empty subject.
+            var subjectBinding = subjectNode?.XPathSelectElement("Binding");
 
             if (subjectBinding != null)
             {
@@ -1483,7 +1494,7 @@ namespace JalneTro.OutputManagement.Mail
                     }
                 }
             }
-            else
+            else if (subjectNode != null)
             {
                 // Without a binding, the subject comes from Text children and the draft rules like
                 // a file name, including the saved/unsaved choice.
