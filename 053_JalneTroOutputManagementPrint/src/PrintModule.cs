@@ -47,6 +47,7 @@ namespace JalneTro.OutputManagement.Print
 
         // printer settings
         private byte[] privateData;
+        private byte[] privateDataBefore;
         private IntPtr printerHandle;
         private DEVMODE devModeBefore;
 
@@ -298,6 +299,7 @@ namespace JalneTro.OutputManagement.Print
             wordApp.Visible = false;
             PrintDefinition layoutData = null;
             string currentPrinter = null;
+            devModeBefore = default(DEVMODE);
             bool rewindPrinter = true;
             bool updateFieldsAtPrintOption = true;
             bool updateFieldsWithTrackedChangesAtPrintOption = true;
@@ -495,7 +497,10 @@ namespace JalneTro.OutputManagement.Print
                         Trace.TraceInformation("PrintModule: Updating shape states");
                         // The active printer is remembered before it is switched so the finally
                         // block can restore it.
-                        currentPrinter = wordApp.ActivePrinter;
+                        if (currentPrinter == null)
+                        {
+                            currentPrinter = wordApp.ActivePrinter;
+                        }
                         var shapeHolder = new ShapeStateHolder(document, SenderType.PrintComposer, () => arguments.DocumentLanguageId);
                         shapeHolder.OverrideShapeState(new Dictionary<string, bool> {
                             { "###Logo###", layoutData.Logo.HasValue && layoutData.Logo.Value },
@@ -722,8 +727,12 @@ namespace JalneTro.OutputManagement.Print
         /// </summary>
         private bool ChangePrinterSettings(string printerName, PrintDefinition definition)
         {
-            devModeBefore = GetPrinterSettings(printerName);
-            var newSettings = devModeBefore;
+            var newSettings = GetPrinterSettings(printerName);
+            if (devModeBefore.dmSize == 0)
+            {
+                devModeBefore = newSettings;
+                privateDataBefore = privateData;
+            }
             // Duplex is only set when the driver reports it supports duplex in dmFields.
             if ((newSettings.dmFields & DM.Duplex) != 0)
             {
@@ -807,10 +816,10 @@ namespace JalneTro.OutputManagement.Print
                 pDevMode = Marshal.AllocCoTaskMem(devModeBefore.dmSize + devModeBefore.dmDriverExtra);
                 Marshal.StructureToPtr(devModeBefore, pDevMode, true);
 
-                if (devModeBefore.dmDriverExtra > 0 && privateData != null && devModeBefore.dmDriverExtra == privateData.Length)
+                if (devModeBefore.dmDriverExtra > 0 && privateDataBefore != null && devModeBefore.dmDriverExtra == privateDataBefore.Length)
                 {
                     IntPtr device = new IntPtr(pDevMode.ToInt64() + devModeBefore.dmSize);
-                    Marshal.Copy(privateData, 0, device, privateData.Length);
+                    Marshal.Copy(privateDataBefore, 0, device, privateDataBefore.Length);
                 }
 
                 var info = new PRINTER_INFO_9
