@@ -84,7 +84,7 @@ namespace JalneTro.OutputManagement.Print.ViewModel
                 };
 
             // Set before any Definition exists, so only the field changes and nothing is written
-            // back. A later Definition keeps its own Copies until Ok writes this value over it.
+            // back. A later Definition loads its own Copies.
             Copies = 1;
             // The field already holds 0, so the equality guard makes this a no-op.
             SelectedPrintRangeOfPages = 0;
@@ -113,8 +113,8 @@ namespace JalneTro.OutputManagement.Print.ViewModel
 
         /// <summary>
         /// Setting this pulls every dialog value out of the definition. Printers must already be
-        /// assigned, and one of them must match PrinterName, because SelectedPrinter reads the
-        /// chosen device's Name and Trays.
+        /// assigned and non-empty; the one matching PrinterName is chosen, else the first, because
+        /// SelectedPrinter reads the chosen device's Name and Trays.
         /// </summary>
         public PrintDefinition Definition 
         {
@@ -126,7 +126,15 @@ namespace JalneTro.OutputManagement.Print.ViewModel
                 // Runs before the flags below because SelectedPrinter rebuilds the per-section
                 // tray lists from definition.Sections.
                 this.SelectedPrinter =
-                    this.Printers.FirstOrDefault(t => t.IsEqual(this.definition.PrinterName));
+                    this.Printers.FirstOrDefault(t => t.IsEqual(this.definition.PrinterName)) ??
+                    this.Printers.FirstOrDefault();
+
+                if (definition.Duplex != Duplexing.Unknown)
+                    this.SelectedDuplex = definition.Duplex.ToString();
+                this.SelectedMultiPage = definition.MultiPage ?? this.SelectedMultiPage;
+                this.Copies = definition.Copies;
+                this.IsMultiLetter = definition.MultiLetter;
+                this.IsSaveMode = definition.SaveMode;
 
                 // IsLogoOn
                 this.IsLogoOn = definition.Logo.HasValue && definition.Logo.Value;
