@@ -260,8 +260,8 @@ namespace JalneTro.ProfileData
         private bool ChangeSigner(IDocumentFunctionArgs docArgs, JalneTroDocumentPart documentPart, string configuration, XElement arguments)
         {
             var dialogOwner = docArgs != null ? docArgs.WindowHandle : IntPtr.Zero;
-            // docArgs.Profile is read without a null check, so a profile is expected here.
-            var profileId = docArgs != null ? docArgs.Profile.ProfileId : Guid.Empty;
+            // A missing profile falls back to Guid.Empty.
+            var profileId = docArgs?.Profile?.ProfileId ?? Guid.Empty;
             return ProcessDialogData(dialogOwner, profileId, documentPart, docArgs.Arguments, configuration);
         }
 
@@ -270,6 +270,8 @@ namespace JalneTro.ProfileData
             // The part's ProfileId is taken from the container. A missing container or profile
             // gives Guid.Empty.
             documentPart.ProfileId = profileContainer != null && profileContainer.Profile != null ? profileContainer.Profile.Id : Guid.Empty;
+            if (profileContainer == null)
+                profileContainer = repositoryProxy.EmptyProfileFieldContainer();
             var overwrittenElementsFromConnect = new List<XElement>();
 
             // Override values are kept in the "ProfileOverwrittinData" section. A later run
@@ -346,7 +348,7 @@ namespace JalneTro.ProfileData
                         {
                             var signerSectionName = $"Signer_{priority}";
 
-                            var signatureProfile = profileContainer.Profile.Signer.FirstOrDefault(x => x.Priority == priority);
+                            var signatureProfile = profileContainer.Profile.Signer?.FirstOrDefault(x => x.Priority == priority);
 
                             // A priority without a signer, or a signer the repository cannot find,
                             // gets the empty container. Every requested slot therefore still gets
