@@ -269,7 +269,15 @@ namespace JalneTro.QRCodeGenerator
             {
                 // The selector is first tried as an XPath against the content; an element with
                 // only whitespace text falls back to its selectedValue attribute.
-                var element = documentPart.Content.XPathSelectElement(select);
+                XElement element;
+                try
+                {
+                    element = documentPart.Content.XPathSelectElement(select);
+                }
+                catch (Exception)
+                {
+                    element = null;
+                }
 
                 if (element != null)
                 {
