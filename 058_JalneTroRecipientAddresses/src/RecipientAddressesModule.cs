@@ -450,7 +450,7 @@ namespace JalneTro.RecipientAddresses {
                     WindowHandle = arguments.WindowHandle,
                     Arguments = arguments.Arguments,
                     Configuration = arguments.Configuration,
-                    Settings = arguments.Settings.ToDictionary(k => k.Key, k => k.Value),
+                    Settings = arguments.Settings == null ? null : arguments.Settings.ToDictionary(k => k.Key, k => k.Value),
                     ShapeStates = arguments.ShapeStates
                 };
                 // The document bytes are copied so that the pipeline runs below overwrite only the
@@ -462,7 +462,7 @@ namespace JalneTro.RecipientAddresses {
                     documentFunctionArgs.Settings = new Dictionary<string, string>();
               
                 //dont show the dialog!
-                documentFunctionArgs.Settings.Add("ShowDialog", false.ToString()); //avoid MessageBoxes with heavyweight form handle creation failed error while executing multiletter.
+                documentFunctionArgs.Settings["ShowDialog"] = false.ToString(); //avoid MessageBoxes with heavyweight form handle creation failed error while executing multiletter.
 
                 // Add document mode part (binding mode)
                 var documentModePart = documentFunctionArgs.GetCxml<JalneTroDocumentPart>();
@@ -527,7 +527,7 @@ namespace JalneTro.RecipientAddresses {
                     contactDocument.ActiveWindow.View.Type = NetOffice.WordApi.Enums.WdViewType.wdPrintView;
 
                     //if we need to combine several pdf to a single pdf, generate one pdf for every contact and merge thereafter 
-                    string pdfPath = combineDocuments ? Path.GetTempFileName() : FileHelper.GetUniqueFileName(path, GetPdfFilename(contactSection, contactNumber++, filename) + ".pdf");
+                    string pdfPath = combineDocuments ? Path.GetTempFileName() : oneToOneMultiLetter ? path : FileHelper.GetUniqueFileName(path, GetPdfFilename(contactSection, contactNumber++, filename) + ".pdf");
 
                     //update the content
                     var shapeStateHolder = new ShapeStateHolder(contactDocument, SenderType.Word, () => arguments.DocumentLanguageId);
