@@ -71,7 +71,7 @@ namespace JalneTro.RecipientAddresses.View
 
         private void buttonCancel_Click( object sender, RoutedEventArgs e )
         {
-            this.DialogResult = true;
+            this.DialogResult = false;
         }
 
         private void buttonDetail_Click (object sender, RoutedEventArgs e )
