@@ -14,6 +14,9 @@ namespace JalneTro.RecipientAddresses.View
     /// </summary>
     public partial class RecipientDetailsSimpleView
     {
+        private readonly List<UIElement> _extendedFieldElements = new List<UIElement>();
+        private readonly List<RowDefinition> _extendedFieldRows = new List<RowDefinition>();
+
         public RecipientDetailsSimpleView()
         {
             // Subscribed before InitializeComponent so a DataContext assigned during or after
@@ -27,6 +30,17 @@ namespace JalneTro.RecipientAddresses.View
         private void DataContextChangedHandler(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (ViewViewModel == null) return;
+
+            foreach (var element in _extendedFieldElements)
+            {
+                ExtendedFieldsGrid.Children.Remove(element);
+            }
+            _extendedFieldElements.Clear();
+            foreach (var row in _extendedFieldRows)
+            {
+                ExtendedFieldsGrid.RowDefinitions.Remove(row);
+            }
+            _extendedFieldRows.Clear();
 
             // Only the field-group grids are filtered here; the default layout grid and the
             // extended-fields grid are excluded. The cast assumes every child of DetailsSimpleView
@@ -55,6 +69,7 @@ namespace JalneTro.RecipientAddresses.View
                 var hidden = 0;
                 foreach (var control in group.Children)
                 {
+                    ((Control)control).Visibility = Visibility.Visible;
                     // Control names follow "<field>_<suffix>", and the part before the last
                     // underscore is matched against the configured fields. Group labels are never
                     // collapsed.
@@ -71,6 +86,10 @@ namespace JalneTro.RecipientAddresses.View
                 if (group.Children.Count - hidden != 1)
                 {
                     group.Visibility = Visibility.Visible;
+                }
+                else
+                {
+                    group.Visibility = Visibility.Collapsed;
                 }
             }
 
@@ -101,11 +120,14 @@ namespace JalneTro.RecipientAddresses.View
                 txt.IsReadOnly = true;
 
                 // Each field adds one auto-height row, so row i exists for the label and text box.
-                ExtendedFieldsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-
+                var row = new RowDefinition { Height = GridLength.Auto };
+                ExtendedFieldsGrid.RowDefinitions.Add(row);
+                _extendedFieldRows.Add(row);
 
                 ExtendedFieldsGrid.Children.Add(lbl);
                 ExtendedFieldsGrid.Children.Add(txt);
+                _extendedFieldElements.Add(lbl);
+                _extendedFieldElements.Add(txt);
 
                 i++;
             }
