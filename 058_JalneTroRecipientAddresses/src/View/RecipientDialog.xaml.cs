@@ -193,10 +193,24 @@ namespace JalneTro.RecipientAddresses.View
     /// <summary>
     /// All three buttons are disabled when the view model rejects the current selection count.
     /// Otherwise they are enabled only if at least one selected contact is not already a recipient.
-    /// Note that the visibility part runs only when nothing can be added.
+    /// Note that the visibility part runs first, whatever the selection.
     /// </summary>
     private void UpdateAddressTypingButtons()
     {
+      // With IsMultiLetter only To is shown, so CC and BCC cannot be picked.
+      if (this.ViewModel.IsMultiLetter)
+      {
+        this.BccButton.Visibility = Visibility.Collapsed;
+        this.CcButton.Visibility = Visibility.Collapsed;
+        this.ToButton.Visibility = Visibility.Visible;
+      }
+      else
+      {
+        this.BccButton.Visibility = Visibility.Visible;
+        this.CcButton.Visibility = Visibility.Visible;
+        this.ToButton.Visibility = Visibility.Visible;
+      }
+
       if (!this.ViewModel.AddRecipientsAllowed(this.ListSearchResult.SelectedItems.Count))
       {
         this.BccButton.IsEnabled = false;
@@ -211,8 +225,8 @@ namespace JalneTro.RecipientAddresses.View
         // if something can be added - enable all and stop
         if (!this.ViewModel.FilterListContains(recipientItems, contact))
         {
-          this.BccButton.IsEnabled = true;
-          this.CcButton.IsEnabled = true;
+          this.BccButton.IsEnabled = !this.ViewModel.IsMultiLetter;
+          this.CcButton.IsEnabled = !this.ViewModel.IsMultiLetter;
           this.ToButton.IsEnabled = true;
           return;
         }
@@ -221,20 +235,6 @@ namespace JalneTro.RecipientAddresses.View
       this.BccButton.IsEnabled = false;
       this.CcButton.IsEnabled = false;
       this.ToButton.IsEnabled = false;
-
-      // With IsMultiLetter only To is shown, so CC and BCC cannot be picked.
-      if (this.ViewModel.IsMultiLetter)
-      {
-        this.BccButton.Visibility = Visibility.Collapsed;
-        this.CcButton.Visibility = Visibility.Collapsed;
-        this.ToButton.Visibility = Visibility.Visible;
-      }
-      else
-      {
-        this.BccButton.Visibility = Visibility.Visible;
-        this.CcButton.Visibility = Visibility.Visible;
-        this.ToButton.Visibility = Visibility.Visible;
-      }
     }
 
     /// <summary>
