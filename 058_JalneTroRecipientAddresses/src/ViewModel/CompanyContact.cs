@@ -412,7 +412,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
         // the private control.
         case "Company":
           // Split the company into lines otherwise each characer will be a separate row.
-          details.ContactItem.Company.CompanyName = new MultiLineText { Lines = new List<string>(Company.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)) };
+          details.ContactItem.Company.CompanyName = new MultiLineText { Lines = new List<string>((Company ?? string.Empty).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries)) };
           // Company and department affect which address type is available, so the type is
           // recomputed before the view is notified.
           details.SetAddressType();
