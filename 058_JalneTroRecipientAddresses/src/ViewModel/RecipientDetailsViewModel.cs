@@ -652,7 +652,8 @@ namespace JalneTro.RecipientAddresses.ViewModel
 
                     this.ContactItem.SetFixedFullAddress(generatedAddressBlock);
 
-                    this.AddressBlock = generatedAddressBlock;
+                    this._addressBlock = generatedAddressBlock;
+                    this.RaisePropertyChanged(() => AddressBlock);
                 }
 
                 // The contact views are refreshed because their editability depends on this flag.
@@ -1422,8 +1423,10 @@ namespace JalneTro.RecipientAddresses.ViewModel
             if (propertyName == null)
             {
                 // SelectMany keeps the order of the groups and of the rules inside each group, so
-                // a full pass follows the order of GetRules.
-                var allRules = this._rulesByPropertyName.SelectMany(x => x);
+                // a full pass follows the order of GetRules. The rule that turns the separate-line
+                // option on is skipped here, so a loaded or default choice stays.
+                var allRules = this._rulesByPropertyName.SelectMany(x => x)
+                    .Where(x => x.Name != nameof(SalutationOnSeparateLineAvailable) + " [1]");
                 foreach (var rule in allRules)
                 {
                     rule.Action();
