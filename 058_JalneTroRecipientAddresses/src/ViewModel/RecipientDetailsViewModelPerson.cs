@@ -122,7 +122,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
             // the default is taken first. If none matches, the selection becomes null and the
             // change handler falls back to the IsDefault entry.
             SelectedLetterSalutation = LetterSalutations
-                .OrderBy(x => x.Qualification.IsDefault ? 0 : 1)
+                .OrderBy(x => x.Qualification?.IsDefault == true ? 0 : 1)
                 .FirstOrDefault(e => e.Qualification != null && e.Qualification.Id == SelectedSalutation.Qualification.Id);
 
             ViewModel.UpdateSalutations = true;
@@ -142,7 +142,7 @@ namespace JalneTro.RecipientAddresses.ViewModel
             ViewModel.UpdateSalutations = false;
 
             SelectedSalutation = Salutations
-                .OrderBy(x => x.Qualification.IsDefault ? 0 : 1)
+                .OrderBy(x => x.Qualification?.IsDefault == true ? 0 : 1)
                 .FirstOrDefault(e => e.Qualification != null && e.Qualification.Id == SelectedLetterSalutation.Qualification.Id);
             
             ViewModel.UpdateSalutations = true;
