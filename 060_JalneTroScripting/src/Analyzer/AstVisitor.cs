@@ -96,8 +96,15 @@ namespace JalneTro.Scripting.Analyzer
 					break;
 				case SwitchStatement switchStatement:
 					VisitExpressionInternal(switchStatement.Discriminant);
-					// Cases go through Visit, so each case must be an expression or a statement.
-					VisitSyntaxNodes(switchStatement.Cases);
+					// Each case's test (absent for default) is visited, then its statements.
+					foreach (var switchCase in switchStatement.Cases)
+					{
+						if (switchCase.Test != null)
+						{
+							VisitExpressionInternal(switchCase.Test);
+						}
+						VisitStatements(switchCase.Consequent);
+					}
 					break;
 				case ThrowStatement throwStatement:
 					VisitExpressionInternal(throwStatement.Argument);
