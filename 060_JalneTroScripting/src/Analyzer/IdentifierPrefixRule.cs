@@ -11,9 +11,9 @@ namespace JalneTro.Scripting.Analyzer
 
 		public IdentifierPrefixRule(params string[] disallowedPrefixes)
 		{
-			// Unanchored alternation, so a listed text matches anywhere in the name, not only at
-			// its start.
-			_disallowedPrefixes = new Regex(string.Join("|", disallowedPrefixes.Select(s => Regex.Escape(s))));
+			// Alternation anchored at the start, so a listed text matches only at the start of
+			// the name.
+			_disallowedPrefixes = new Regex("^(?:" + string.Join("|", disallowedPrefixes.Select(s => Regex.Escape(s))) + ")");
 		}
 
 		public override void Evaluate(Identifier item)
