@@ -39,7 +39,7 @@ namespace JalneTro.Scripting.Mapping.ObjectMapping
 				}
 				else if (entry is ArrayPropertyPathElement array)
 				{
-					// Passing null makes a new default element and continues into it, so
+					// Passing null reuses the element or makes a new default one and continues into it, so
 					// "Arr[3].Name" works on an empty Arr.
 					currentObject = InitializeArrayElement(array, currentObject, null);
 				}
@@ -103,11 +103,16 @@ namespace JalneTro.Scripting.Mapping.ObjectMapping
 
 			if (value == null)
 			{
+				var existing = currentArray.GetValue(index);
+				if (existing != null)
+				{
+					return existing;
+				}
 				//array.ResultingType is the element type, so cannot be null.
 				value = Activator.CreateInstance(array.ResultingType);
 			}
-			// The element is replaced even when it already existed, so an intermediate "Arr[0]"
-			// always gets a fresh instance.
+			// An intermediate "Arr[0]" keeps an existing element; only a missing one gets a
+			// fresh instance.
 			currentArray.SetValue(MappingHelper.GetValueAs(array.ResultingType, value), index);
 
 			return value;
