@@ -1,12 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace JalneTro.Scripting.Mapping.ObjectMapping
 {
 	public class PropertiesToDictionaryConverter<T>
 	{
 		private readonly ObjectHelper _objHelper = new ObjectHelper();
+
+		private sealed class ReferenceComparer : IEqualityComparer<object>
+		{
+			bool IEqualityComparer<object>.Equals(object x, object y) => ReferenceEquals(x, y);
+			public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
+		}
 
 		/// <summary>
 		/// Flattens obj into keys like "Child.Name", "Arr.Length" and "Arr[0]"; null values produce
@@ -16,7 +23,7 @@ namespace JalneTro.Scripting.Mapping.ObjectMapping
 			PropertyMappingLoopBehavior loopBehavior = PropertyMappingLoopBehavior.Ignore)
 		{
 			var result = new Dictionary<string, object>();
-			var antiInfiniteLoop = new HashSet<object>();
+			var antiInfiniteLoop = new HashSet<object>(new ReferenceComparer());
 			GetPublicPropertiesAsValues(result, antiInfiniteLoop, obj, prefix, recursive, loopBehavior);
 
 			return result;
