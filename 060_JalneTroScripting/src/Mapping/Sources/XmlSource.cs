@@ -33,7 +33,7 @@ namespace JalneTro.Scripting.Mapping.Sources
 
                  // A node-set yields only its first item. An empty set becomes null and reports
                  // not found.
-                 if(value is IEnumerable enumerable)
+                 if(!(value is string) && value is IEnumerable enumerable)
                  {
                      value = enumerable.OfType<object>().FirstOrDefault();
                  }
