@@ -390,10 +390,9 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
                     }
                     else
                     {
-                        // A configured field with no passed value counts as an error once any
-                        // connect argument is present; the message refers to the field id that was
-                        // not supplied.
-                        result.AddError("Forms.Connect.MissingField", $"No field with id '{field.Id}' is available.");
+                        // A configured field with no passed value keeps its configured value; this
+                        // is only traced.
+                        Trace.WriteLine(Name + ": No connect value passed for field '" + field.Id + "', keeping configured value");
                     }
                 }
                 if (connectDict.Count > 0)
