@@ -179,8 +179,8 @@ namespace JalneTro.Server.CustomInterfaceConnector
                 ConcurrentBag<CustomDataNode> dataNodes = new ConcurrentBag<CustomDataNode>();
                 interfaceDescription.Nodes.AsParallel().ForAll(node =>
                 {
-                    XElement nodeElement = ParseXPath(interfaceDescription, input, node);
-                    dataNodes.Add(CreateDataNode(node, nodeElement, isDesignMode));
+                    XElement nodeElement = ParseXPath(interfaceDescription, input, node, out var valueXPath);
+                    dataNodes.Add(CreateDataNode(node, nodeElement, valueXPath, isDesignMode));
                 });
                 nodeGroup.DataNodes.AddRange(dataNodes);
             }
@@ -188,8 +188,8 @@ namespace JalneTro.Server.CustomInterfaceConnector
             {
                 interfaceDescription.Nodes.ForEach(node =>
                 {
-                    XElement nodeElement = ParseXPath(interfaceDescription, input, node);
-                    nodeGroup.DataNodes.Add(CreateDataNode(node, nodeElement, isDesignMode));
+                    XElement nodeElement = ParseXPath(interfaceDescription, input, node, out var valueXPath);
+                    nodeGroup.DataNodes.Add(CreateDataNode(node, nodeElement, valueXPath, isDesignMode));
                 });
             }
 
@@ -229,9 +229,9 @@ namespace JalneTro.Server.CustomInterfaceConnector
 
             foreach (var node in nodeCollection.Nodes)
             {
-                XElement nodeElement = ParseXPath(interfaceDescription, input, node);
+                XElement nodeElement = ParseXPath(interfaceDescription, input, node, out var valueXPath);
 
-                var dataNode = CreateDataNode(node, nodeElement, isDesignMode);
+                var dataNode = CreateDataNode(node, nodeElement, valueXPath, isDesignMode);
                 dataNodes.Add(dataNode);
             }
 
@@ -264,9 +264,10 @@ namespace JalneTro.Server.CustomInterfaceConnector
             return dataNodes;
         }
 
-        private static XElement ParseXPath(InterfaceDescription interfaceDescription, XElement input, InterfaceDescription.Node node)
+        private static XElement ParseXPath(InterfaceDescription interfaceDescription, XElement input, InterfaceDescription.Node node, out string valueXPath)
         {
             XElement nodeElement;
+            valueXPath = node.XPath;
             if (string.IsNullOrEmpty(node.XPath))
             {
                 //Take value+type attributes of  /Interface[@Name='Invoice']/Node[@Id='TotalAmount']
@@ -274,7 +275,7 @@ namespace JalneTro.Server.CustomInterfaceConnector
                     ? $"//Interface[@Name='{interfaceDescription.Name}']/Node[@Id='{node.Id}']"
                     : string.Format(interfaceDescription.ItemXPath, node.Id);
                 nodeElement = input?.XPathSelectElement(xpath);
-                node.XPath = interfaceDescription.ValueXPath;
+                valueXPath = interfaceDescription.ValueXPath;
             }
             else
             {
@@ -284,17 +285,17 @@ namespace JalneTro.Server.CustomInterfaceConnector
             return nodeElement;
         }
 
-        private static CustomDataNode CreateDataNode(InterfaceDescription.Node node, XElement input, bool isDesignMode)
+        private static CustomDataNode CreateDataNode(InterfaceDescription.Node node, XElement input, string valueXPath, bool isDesignMode)
         {
             var content = " "; // default-placeholder if no value delivered
             XObject targetNode = null;
 
             if (input != null)
             {
-                if (!string.IsNullOrEmpty(node.XPath))
+                if (!string.IsNullOrEmpty(valueXPath))
                 {
                     // get inner-text or attribute of node by path-expression
-                    (input.XPathEvaluate(node.XPath) as IEnumerable<object>)?.FirstOrDefault(o =>
+                    (input.XPathEvaluate(valueXPath) as IEnumerable<object>)?.FirstOrDefault(o =>
                     {
                         targetNode = o as XObject;
                         return true;
