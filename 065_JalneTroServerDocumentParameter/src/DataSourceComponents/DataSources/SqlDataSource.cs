@@ -141,6 +141,10 @@ namespace JalneTro.Server.DocumentParameter.DataSourceComponents.DataSources
             foreach (Match placeHolder in Regex.Matches(query, @"\{.*?\}"))
             {
                 string replacement = "@" + placeHolder.Value.Substring(1, placeHolder.Length - 2).Replace(".", string.Empty);
+                if (sqlParameters.Any(p => p.Item2 == replacement))
+                {
+                    continue;
+                }
                 sqlParameters.Add(new Tuple<string, string>(placeHolder.Value, replacement));
             }
             return sqlParameters;
