@@ -168,17 +168,16 @@ namespace JalneTro.Server.GlobalTranslationProvider
 			int documentLanguageId = 0,
 			int uiLanguageId = 0)
 		{
-			// A document language of zero or less falls back to the UI language. The result is
-			// that both cultures come from uiLanguageId when no document language is given.
-			var documentLanguage = documentLanguageId > 0 ? documentLanguageId : uiLanguageId;
+			// A document language of zero or less falls back to the UI language, and a UI language
+			// of zero or less to the default languages.
+			var documentLanguage = documentLanguageId > 0 ? documentLanguageId : (uiLanguageId > 0 ? uiLanguageId : this.DefaultDocumentLanguage);
 			// GetCultureInfo throws for an LCID it does not know. That exception leaves Preprocess
 			// before any replacement is done.
 			var documentCulture = CultureInfo.GetCultureInfo(documentLanguage);
 			// The fallback goes up only one level. A specific culture uses its parent LCID, and a
-			// neutral culture stays as it is. With LCID 0 the parent is the invariant culture, so
-			// the neutral value is also 0 in that case.
+			// neutral culture stays as it is.
 			var neutralDocumentLanguage = documentCulture.IsNeutralCulture ? documentCulture.LCID : documentCulture.Parent.LCID;
-			var uiLanguage = uiLanguageId;
+			var uiLanguage = uiLanguageId > 0 ? uiLanguageId : DefaultUiLanguage;
 			var uiCulture = CultureInfo.GetCultureInfo(uiLanguage);
 			var neutralUiLanguage = uiCulture.IsNeutralCulture ? uiCulture.LCID : uiCulture.Parent.LCID;
 
