@@ -11,7 +11,7 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser {
         public string Zip { get; set; }
         /// <summary>
         /// Country is written and read through CountryRegionName and CountryName instead. Setting
-        /// either replaces the other, so the later one in the JSON wins.
+        /// either to a non-null value replaces the other, so the later non-null one in the JSON wins.
         /// </summary>
         [JsonIgnore]
         public Or<RegionInfo, string> Country { get; set; }
@@ -21,12 +21,12 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser {
         public string CountryRegionName {
             get { return Country.HasT1 ? ((RegionInfo)Country).Name : null; }
             // A name RegionInfo does not know throws ArgumentException.
-            set { Country = (Or<RegionInfo, string>)new RegionInfo(value); }
+            set { if (value != null) Country = (Or<RegionInfo, string>)new RegionInfo(value); }
         }
 
         public string CountryName {
             get { return Country.HasT2 ? Country.Field2 : null; }
-            set { Country = (Or<RegionInfo, string>)value; }
+            set { if (value != null) Country = (Or<RegionInfo, string>)value; }
         }
     }
 
