@@ -38,7 +38,7 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser.Data
                     {
                         // Later writes overwrite earlier ones, so for a shared key the region of
                         // the lowest LCID wins, because LCIDs are processed in descending order.
-                        CultureInfo.GetCultures(CultureTypes.SpecificCultures).OrderByDescending(l => l.LCID).Select(c => new RegionInfo(c.LCID)).ForEach(r => {
+                        CultureInfo.GetCultures(CultureTypes.SpecificCultures).OrderByDescending(l => l.LCID).Select(c => new RegionInfo(c.Name)).ForEach(r => {
                             s_infosByName[r.Name.ToLowerInvariant()] = r;
                             s_infosByNativeName[r.NativeName.ToLowerInvariant()] = r;
                             s_infosByEnglishName[r.EnglishName.ToLowerInvariant()] = r;
