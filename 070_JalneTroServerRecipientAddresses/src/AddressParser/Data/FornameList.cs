@@ -26,13 +26,15 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser.Data
         {
             if (nameList == null)
             {
-                nameList = new HashSet<string>();
+                var list = new HashSet<string>();
                 foreach (JObject jObject in JArray.Parse(Resources.Resources.FornameList))
                 {
                     // Each entry is an object whose "N" field holds a percent-escaped name, which
                     // is unescaped and then lowercased.
-                    nameList.Add(Uri.UnescapeDataString(jObject["N"].Value<string>()).ToLowerInvariant());
+                    list.Add(Uri.UnescapeDataString(jObject["N"].Value<string>()).ToLowerInvariant());
                 }
+
+                System.Threading.Volatile.Write(ref nameList, list);
             }
         }
     }
