@@ -17,12 +17,13 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser.Data
         {
             if (list == null)
             {
-                list = new HashSet<string>();
+                var set = new HashSet<string>();
                 foreach (var t in JArray.Parse(Resources.Resources.SalutationList))
                 {
                     // Entries are stored lowercased so lookups are case-insensitive.
-                    list.Add(t.ToObject<string>().ToLowerInvariant());
+                    set.Add(t.ToObject<string>().ToLowerInvariant());
                 }
+                list = set;
             }
         }
 
