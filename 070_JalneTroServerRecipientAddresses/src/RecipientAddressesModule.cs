@@ -180,9 +180,12 @@ namespace JalneTro.Server.RecipientAddresses
                         var defaultcountryElement =
                             readConfiguration.Xml.Descendants("DefaultCountryCode").FirstOrDefault();
                         // An empty string is passed to the parser when DefaultCountryCode is
-                        // absent. The "CH" fallback in UpdateConfiguration runs later and does not
-                        // affect parsing.
+                        // absent. The "CH" fallback in UpdateConfiguration does not affect parsing.
                         string countr = defaultcountryElement != null ? defaultcountryElement.Value : "";
+
+                        // Country settings are read before the contacts, so they are localized
+                        // with the current configuration. Warnings are merged by the later call.
+                        this.UpdateConfiguration(readConfiguration, contactsPart);
 
                         var contactList =
                             result.MergeAndReturnValue(
@@ -198,9 +201,8 @@ namespace JalneTro.Server.RecipientAddresses
                             contactsPart.Contacts.AddRange(contactList.ContactItems);
                         }
 
-                        // UpdateConfiguration runs after the contacts have been read, so
-                        // CustomCountries and UseEnglishCountryNames set there are not yet current
-                        // for GetContactListFromArguments above. It also sets IsMultiLetter and
+                        // UpdateConfiguration runs again after the contacts have been read, so the
+                        // preferred selection applies to them. It also sets IsMultiLetter and
                         // the preferred selection that UpdateDocumentPart depends on, so it must
                         // stay before that call.
                         result += this.UpdateConfiguration(readConfiguration, contactsPart);
