@@ -28,6 +28,10 @@ namespace JalneTro.Server.RecipientAddresses.ResourceProviders {
         /// LCID of the neutral English culture ("en").
         /// </summary>
         private static int neutralEnglishLcid = 9;
+        /// <summary>
+        /// Guards both cached lists while they are read or extended.
+        /// </summary>
+        private static readonly object CountriesLock = new object();
 
         /// <summary> Returns the Countries list with the specified language. Killes English as the UI language</summary>
         /// <param name="language">LCID of the language</param>
@@ -98,71 +102,73 @@ namespace JalneTro.Server.RecipientAddresses.ResourceProviders {
                 setDisplayNameAsEnglish = true;
             }
 
-            foreach (var culture in Cultures) {
-                try {
-                    // Neutral cultures and the invariant culture (127) have no region, so no
-                    // RegionInfo can be built for them.
-                    if (culture.IsNeutralCulture || culture.LCID == 127) {
-                        continue;
-                    }
+            lock (CountriesLock) {
+                foreach (var culture in Cultures) {
+                    try {
+                        // Neutral cultures and the invariant culture (127) have no region, so no
+                        // RegionInfo can be built for them.
+                        if (culture.IsNeutralCulture || culture.LCID == 127) {
+                            continue;
+                        }
 
-                    var region = new RegionInfo(culture.LCID);
+                        var region = new RegionInfo(culture.LCID);
 
-                    // Several cultures share one region (de-CH, fr-CH and it-CH all give CH), so
-                    // only the first is kept.
-                    if (setDisplayNameAsEnglish
-                        && CountriesEnglish.Any(c => c.Id.Equals(region.TwoLetterISORegionName))) {
-                        continue;
-                    }
+                        // Several cultures share one region (de-CH, fr-CH and it-CH all give CH), so
+                        // only the first is kept.
+                        if (setDisplayNameAsEnglish
+                            && CountriesEnglish.Any(c => c.Id.Equals(region.TwoLetterISORegionName))) {
+                            continue;
+                        }
 
-                    if (!setDisplayNameAsEnglish
-                        && CountriesOther.Any(c => c.Id.Equals(region.TwoLetterISORegionName))) {
-                        continue;
-                    }
+                        if (!setDisplayNameAsEnglish
+                            && CountriesOther.Any(c => c.Id.Equals(region.TwoLetterISORegionName))) {
+                            continue;
+                        }
 
-                    // An entry is dropped only when both names are empty; one of them is enough.
-                    if (string.IsNullOrEmpty(region.DisplayName)
-                        && string.IsNullOrEmpty(region.EnglishName)) {
-                        continue;
-                    }
+                        // An entry is dropped only when both names are empty; one of them is enough.
+                        if (string.IsNullOrEmpty(region.DisplayName)
+                            && string.IsNullOrEmpty(region.EnglishName)) {
+                            continue;
+                        }
 
-                    if (setDisplayNameAsEnglish) {
-                        CountriesEnglish.Add(
-                            new CountryField {
-                                                 DisplayName = region.EnglishName,
-                                                 Name = region.TwoLetterISORegionName,
-                                                 Id = region.TwoLetterISORegionName
-                                             });
-                    } else if (string.IsNullOrEmpty(region.DisplayName)) {
-                        // Fall back to the English name when no localized one exists.
-                        CountriesOther.Add(
-                            new CountryField {
-                                                 DisplayName = region.EnglishName,
-                                                 Name = region.TwoLetterISORegionName,
-                                                 Id = region.TwoLetterISORegionName
-                                             });
-                    } else {
-                        CountriesOther.Add(
-                            new CountryField {
-                                                 DisplayName = region.DisplayName,
-                                                 Name = region.TwoLetterISORegionName,
-                                                 Id = region.TwoLetterISORegionName
-                                             });
+                        if (setDisplayNameAsEnglish) {
+                            CountriesEnglish.Add(
+                                new CountryField {
+                                                     DisplayName = region.EnglishName,
+                                                     Name = region.TwoLetterISORegionName,
+                                                     Id = region.TwoLetterISORegionName
+                                                 });
+                        } else if (string.IsNullOrEmpty(region.DisplayName)) {
+                            // Fall back to the English name when no localized one exists.
+                            CountriesOther.Add(
+                                new CountryField {
+                                                     DisplayName = region.EnglishName,
+                                                     Name = region.TwoLetterISORegionName,
+                                                     Id = region.TwoLetterISORegionName
+                                                 });
+                        } else {
+                            CountriesOther.Add(
+                                new CountryField {
+                                                     DisplayName = region.DisplayName,
+                                                     Name = region.TwoLetterISORegionName,
+                                                     Id = region.TwoLetterISORegionName
+                                                 });
+                        }
+                    } catch (Exception e) {
+                        // A culture that fails is logged and skipped so the rest of the list still
+                        // builds.
+                        Trace.TraceError("Exception in JalneTro.Server.RecipientAddresses.ResourceProviders.CountryProvider.Get :" + e);
                     }
-                } catch (Exception e) {
-                    // A culture that fails is logged and skipped so the rest of the list still
-                    // builds.
-                    Trace.TraceError("Exception in JalneTro.Server.RecipientAddresses.ResourceProviders.CountryProvider.Get :" + e);
                 }
-            }
 
-            // Return a sorted copy so callers, including AddCustomCountries, change only their own
-            // list and not the cache.
-            return new ObservableCollection<CountryField>(
-                setDisplayNameAsEnglish
-                ? CountriesEnglish.OrderBy(e => e.DisplayName)
-                : CountriesOther.OrderBy(e => e.DisplayName)
-            );
+                // Return a sorted copy so callers, including AddCustomCountries, change only their own
+                // list and not the cache.
+                return new ObservableCollection<CountryField>(
+                    setDisplayNameAsEnglish
+                    ? CountriesEnglish.OrderBy(e => e.DisplayName)
+                    : CountriesOther.OrderBy(e => e.DisplayName)
+                );
+            }
         }
 
         /// <summary> Add custom countries to the shared Countries list. If a custom Country already
