@@ -16,18 +16,20 @@ namespace JalneTro.Server.RecipientAddresses.ResourceProviders {
         /// <summary> Returns the Languages list</summary>
         /// <returns>ObservableCollection of Languages</returns>
         public static ObservableCollection<Language> Get() {
-            foreach (var culture in cultures) {
-                if (!culture.IsNeutralCulture && !(culture.LCID == 127) && !languages.Any(c => c.Id.Equals(culture.TwoLetterISOLanguageName))) {
-                    languages.Add(new Language {
-                                                   DisplayName = culture.DisplayName,
-                                                   Name = culture.TwoLetterISOLanguageName,
-                                                   Id = culture.TwoLetterISOLanguageName
-                                               });
+            lock (languages) {
+                foreach (var culture in cultures) {
+                    if (!culture.IsNeutralCulture && !(culture.LCID == 127) && !languages.Any(c => c.Id.Equals(culture.TwoLetterISOLanguageName))) {
+                        languages.Add(new Language {
+                                                       DisplayName = culture.DisplayName,
+                                                       Name = culture.TwoLetterISOLanguageName,
+                                                       Id = culture.TwoLetterISOLanguageName
+                                                   });
+                    }
                 }
-            }
 
-            // Sorted copy; callers may change it without touching the cache.
-            return new ObservableCollection<Language>(languages.OrderBy(e => e.DisplayName));
+                // Sorted copy; callers may change it without touching the cache.
+                return new ObservableCollection<Language>(languages.OrderBy(e => e.DisplayName));
+            }
         }
     }
 }
