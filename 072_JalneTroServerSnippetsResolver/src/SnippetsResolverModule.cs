@@ -383,7 +383,7 @@ namespace JalneTro.Server.Snippets.Resolver
             // without a null check.
             EnsureNumberingPartInGlossaryExists(wordDocument);
 
-            var paragraphs = snippetDoc.MainDocumentPart.Document.Body.ChildElements.OfType<Paragraph>();
+            var paragraphs = snippetDoc.MainDocumentPart.Document.Body.Descendants<Paragraph>();
             var glossaryNumbering = wordDocument.MainDocumentPart.GlossaryDocumentPart.NumberingDefinitionsPart.Numbering;
             var snippetNumbering = snippetDoc.MainDocumentPart.NumberingDefinitionsPart?.Numbering;
             if (snippetNumbering != null)
@@ -415,6 +415,7 @@ namespace JalneTro.Server.Snippets.Resolver
                 }
 
                 var pictureBulletTranslation = CopyBulletPictures(glossaryNumbering, snippetNumbering);
+                var numberingIdTranslation = new Dictionary<int, int>();
 
                 foreach (var paragraph in paragraphs)
                 {
@@ -423,11 +424,18 @@ namespace JalneTro.Server.Snippets.Resolver
                     // Ignore ids with 0 or -1 - those means removing or inheriting
                     if(paragraphNumberingId != null && !paragraphNumberingId.NumberingIdMeansInterruptingInheritance())
                     {
+                        var snippetNumberId = paragraphNumberingId.Val.Value;
+                        if (numberingIdTranslation.TryGetValue(snippetNumberId, out var glossaryNumberId))
+                        {
+                            paragraphNumberingId.Val = glossaryNumberId;
+                            continue;
+                        }
                         // First throws if the paragraph refers to an instance or abstract
                         // numbering that is absent from the snippet numbering.
                         var snippetNumberingInstance = snippetNumberingInstances.First(x => x.NumberID.Value == paragraphNumberingId.Val.Value);
                         var snippetAbstractNum = snippetAbstactNums.First(x => x.AbstractNumberId.Value == snippetNumberingInstance.AbstractNumId.Val.Value);
                         AddNumberingToGlossary(glossaryNumbering, paragraph.ParagraphProperties.NumberingProperties, snippetNumberingInstance, snippetAbstractNum, pictureBulletTranslation);
+                        numberingIdTranslation.Add(snippetNumberId, paragraphNumberingId.Val.Value);
                     }
                 }
             }
@@ -598,17 +606,24 @@ namespace JalneTro.Server.Snippets.Resolver
         private static void HandleHyperlinksInSnippet(WordprocessingDocument wordDocument, WordprocessingDocument snippetDoc)
         {
             var snippetHyperlinks = snippetDoc.MainDocumentPart.HyperlinkRelationships.ToList();
-            // Each body hyperlink is indexed by its relationship id so it can be repointed to the
-            // relationship added on the glossary part. A relationship with no matching hyperlink
-            // makes the indexer throw.
-            var hyperlinkList = snippetDoc.MainDocumentPart.Document.Body.Descendants<Hyperlink>().Where(x => x.Id != null).ToDictionary(x => x.Id.Value);
+            // Body hyperlinks and picture links are grouped by their relationship id so they can be
+            // repointed to the relationship added on the glossary part.
+            var hyperlinkList = snippetDoc.MainDocumentPart.Document.Body.Descendants<Hyperlink>().Where(x => x.Id != null).ToLookup(x => x.Id.Value);
+            var pictureLinkList = snippetDoc.MainDocumentPart.Document.Body.Descendants<Drawing.HyperlinkOnClick>().Where(x => x.Id != null).ToLookup(x => x.Id.Value);
             foreach (var relation in snippetHyperlinks)
             {
                 var relationship = wordDocument.MainDocumentPart.GlossaryDocumentPart
                     .AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
                 // The glossary part assigns its own relationship ids, so the hyperlink must take
                 // on the new id.
-                hyperlinkList[relation.Id].Id = relationship.Id;
+                foreach (var hyperlink in hyperlinkList[relation.Id])
+                {
+                    hyperlink.Id = relationship.Id;
+                }
+                foreach (var pictureLink in pictureLinkList[relation.Id])
+                {
+                    pictureLink.Id = relationship.Id;
+                }
             }
         }
 
@@ -620,9 +635,9 @@ namespace JalneTro.Server.Snippets.Resolver
         private static void HandleImageInSnippet(WordprocessingDocument wordDocument, WordprocessingDocument snippetDoc)
         {
             var snippetImages = snippetDoc.MainDocumentPart.ImageParts.ToList();
-            // DrawingML blips are indexed one per id. VML imagedata is grouped, because several
-            // shapes may share one image.
-            var imageList = snippetDoc.MainDocumentPart.Document.Body.Descendants<Drawing.Blip>().Where(x => x.Embed != null).ToDictionary(x => x.Embed.Value);
+            // DrawingML blips and VML imagedata are grouped, because several pictures or shapes
+            // may share one image.
+            var imageList = snippetDoc.MainDocumentPart.Document.Body.Descendants<Drawing.Blip>().Where(x => x.Embed != null).ToLookup(x => x.Embed.Value);
             var vmlImages = snippetDoc.MainDocumentPart.Document.Body.Descendants<ImageData>().Where(x => x.RelationshipId != null).ToLookup(x => x.RelationshipId.Value);
             foreach (var part in snippetImages)
             {
@@ -630,9 +645,9 @@ namespace JalneTro.Server.Snippets.Resolver
                 var imagePart = wordDocument.MainDocumentPart.GlossaryDocumentPart.AddImagePart(part.ContentType);
                 imagePart.FeedData(part.GetStream());
                 var newId = wordDocument.MainDocumentPart.GlossaryDocumentPart.GetIdOfPart(imagePart);
-                if (imageList.ContainsKey(id))
+                foreach (var blip in imageList[id])
                 {
-                    imageList[id].Embed = newId;
+                    blip.Embed = newId;
                 }
                 // A lookup returns an empty sequence for an unknown key, never null, so this check
                 // always passes.
