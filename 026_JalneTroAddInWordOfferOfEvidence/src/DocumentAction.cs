@@ -722,6 +722,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             Settings.JalneTroSettingsProvider<UserSettings>.SaveSettings();
 
             OfferOfEvidenceAddIn.Singleton.UnregisterCustomTaskPanes(this);
+            docController?.Release();
             base.Destruct();
             OfferOfEvidenceAddIn.Singleton.Ribbon.Invalidate();
         }

@@ -58,6 +58,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
         private NetOffice.OfficeApi.CustomXMLPart customXMLPart;
         private Business.Synchronizer synchronizer;
         private Business.Controller controller;
+        private NetOffice.WordApi.Application selectionChangeApplication;
         
         /// <summary>
         /// Nesting depth of StartCustomUndoRecord/EndCustomUndoRecord. Only the outermost pair
@@ -92,8 +93,15 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             this.synchronizer = synchronizer;
             this.controller = controller;
             // The handler is application-wide, so selection changes in other documents arrive here
-            // as well and are filtered out in the handler.
-            document.WordDocument.Application.WindowSelectionChangeEvent += Application_WindowSelectionChange;
+            // as well and are filtered out in the handler. Release removes it through the same
+            // application reference.
+            selectionChangeApplication = document.WordDocument.Application;
+            selectionChangeApplication.WindowSelectionChangeEvent += Application_WindowSelectionChange;
+        }
+
+        public void Release()
+        {
+            selectionChangeApplication.WindowSelectionChangeEvent -= Application_WindowSelectionChange;
         }
 
         /// <summary>
