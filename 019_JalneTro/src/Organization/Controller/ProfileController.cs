@@ -205,6 +205,7 @@ namespace JalneTro.Organization.Controller
                 if (result.HasValue && result.Value)
                 {
                     // store changed permission set to architect
+                    var existingShares = profileToShare.Profile.ProfileShares.ToList();
                     profileToShare.Profile.ProfileShares.Clear();
                     foreach (var item in profilePermissionDialogViewModel.ProfileItems)
                     {
@@ -219,16 +220,23 @@ namespace JalneTro.Organization.Controller
 
                             };
 
-                            // Title and login are recovered from the display text in "Title
-                            // (login)" form. For example, "Ann Smith (asmith)" gives Title "Ann
-                            // Smith" and LoginName "asmith". Text with no '(' becomes the whole
-                            // title with an empty login.
+                            // Existing shares keep their stored title and login. For other rows
+                            // they are recovered from the display text in "Title (login)" form,
+                            // split at the last '(': "Ann Smith (asmith)" gives Title "Ann Smith"
+                            // and LoginName "asmith". Other text becomes the whole title with an
+                            // empty login.
                             var text = item.Text;
-                            var index = text.IndexOf('(');
-                            if (index > -1)
+                            var original = existingShares.FirstOrDefault(s => s.Id == item.ProfileShareId);
+                            var index = text.EndsWith(")") ? text.LastIndexOf('(') : -1;
+                            if (original != null)
+                            {
+                                profileShare.Title = original.Title;
+                                profileShare.LoginName = original.LoginName;
+                            }
+                            else if (index > -1)
                             {
                                 profileShare.Title = text.Substring(0, index).Trim();
-                                profileShare.LoginName = text.Substring(index + 1).Replace(")", "").Trim();
+                                profileShare.LoginName = text.Substring(index + 1, text.Length - index - 2).Trim();
                             }
                             else
                             {
