@@ -15,6 +15,7 @@ using System.ComponentModel.Composition;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Controls;
 
 namespace JalneTro.Organization.ViewModels
@@ -120,7 +121,9 @@ namespace JalneTro.Organization.ViewModels
                                                where x.Column == 1 && x.PartOf == FieldPartOfEnum.User
                                                select x).ToDictionary(x => x.Id, x => x);
 
-            var bitmap = System.Drawing.Image.FromHbitmap(Core.Resources.FieldDefinitionTypImage.GetHbitmap());
+            var hBitmap = Core.Resources.FieldDefinitionTypImage.GetHbitmap();
+            var bitmap = System.Drawing.Image.FromHbitmap(hBitmap);
+            DeleteObject(hBitmap);
             IFieldOptionsGroupBox fieldOptions = RibbonTab.FieldOptionsGroupBox;
 
             LeftGroups = FieldUIFactory.BuildGroupsForColumn(stackPanelLeftFields, fieldDefinitionsColumnLeft, DefaultLanguage.Culture.LCID, CultureInfo.CurrentUICulture.LCID, () => Controller.RaiseChanged(), FieldUIFactory.Context.ForUsers, bitmap, fieldOptions);
@@ -326,6 +329,9 @@ namespace JalneTro.Organization.ViewModels
         public event EventHandler Init;
 
         #region Methodes
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         private void Validate()
         {
