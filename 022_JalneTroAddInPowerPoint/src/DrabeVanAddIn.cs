@@ -110,7 +110,7 @@ namespace JalneTro.AddIn.PowerPoint
 			Core.Settings.JalneTroSettingsProvider<Core.Settings.AddInStates.PowerPointAddInState>.Settings.Enabled = flag;
 			Core.Settings.JalneTroSettingsProvider<Core.Settings.AddInStates.PowerPointAddInState>.SaveSettings();
 
-			PowerPointViewProvider.ObservePresentations();
+			PowerPointViewProvider?.ObservePresentations();
 
 			base.SetEnabled(flag);
 		}
