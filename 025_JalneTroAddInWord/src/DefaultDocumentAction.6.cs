@@ -93,15 +93,15 @@ namespace JalneTro.AddIn.Word
 
 				foreach (var category in categories)
 				{
-					// Titles are inserted into the XML without escaping, so they must not contain
-					// quotes or angle brackets or the menu XML becomes invalid.
-					customUiContent.AppendFormat(@"<menuSeparator id=""{0}"" title=""{1}""/>", category.Id, category.Title);
+					// Titles are escaped for the XML, so quotes or angle brackets in them keep the
+					// menu XML valid.
+					customUiContent.AppendFormat(@"<menuSeparator id=""{0}"" title=""{1}""/>", category.Id, System.Security.SecurityElement.Escape(category.Title));
 
 					foreach (var style in category.CustomStyleConfig.ToList())
 					{
 						customUiContent.AppendFormat(@"<button id=""CustomStyles-{0}"" label=""{1}"" onAction=""OnAction"" getImage=""GetControlImage"" screentip=""{1}"" tag=""{2}""/>",
 							imgIndex++,
-							style.Title,
+							System.Security.SecurityElement.Escape(style.Title),
 							"customStyle:"+ style.Style
 						);
 					}
