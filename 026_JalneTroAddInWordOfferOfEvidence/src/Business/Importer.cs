@@ -28,7 +28,8 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             exception = null;
             try
             {
-                using (var document = WordprocessingDocument.Open(fileName, false))
+                using (var file = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var document = WordprocessingDocument.Open(file, false))
                 {
                     foreach (var part in document.MainDocumentPart.CustomXmlParts)
                     {
