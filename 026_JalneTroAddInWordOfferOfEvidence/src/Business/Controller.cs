@@ -312,7 +312,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                 {
                     var repositoryGuid = GetRepositoryGuid(file);
                     var path = repositoryGuid == Guid.Empty ? null : sourceRepository?.GetFile(repositoryGuid)?.FileName;
-                    AttachFile(e, path != null ? new Uri(new FileSystemSource().Protocol + "://" + path) : repositoryGuid == Guid.Empty ? file.Source : null);
+                    AttachFile(e, path != null ? new Uri(new FileSystemSource().Protocol + ":" + Uri.EscapeDataString(path)) : repositoryGuid == Guid.Empty ? file.Source : null);
                 }
                 if (assignNewNumbers || e.Number < data.StartNumber)
                 {
