@@ -392,40 +392,47 @@ namespace JalneTro.AddressCover
                         var args = new XElement("Arguments");
                         args.Add(argument);
 
-                        AsyncHelpers.RunSync(() =>
+                        try
                         {
-                            var executer = new ClientSideConnectExecuter(repositoryProxy, arguments.WindowHandle);
-                            return executer.HandleSingleConnectAsync(null, false, false, new ClientSideConnectCommander(), new JalneTroConnectAnalyser.ConnectAnalysis
+                            AsyncHelpers.RunSync(() =>
                             {
-                                Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument,
-                                Connect = new JalneTroConnect
+                                var executer = new ClientSideConnectExecuter(repositoryProxy, arguments.WindowHandle);
+                                return executer.HandleSingleConnectAsync(null, false, false, new ClientSideConnectCommander(), new JalneTroConnectAnalyser.ConnectAnalysis
                                 {
-                                    Arguments = new Arguments
+                                    Action = JalneTroConnectAnalyser.ConnectAnalysis.ConnectActions.CreateNewDocument,
+                                    Connect = new JalneTroConnect
                                     {
-                                        TemplateId = template.TemplateId,
-                                        LanguageLcid = arguments.DocumentLanguageId,
-                                        ProfileId = arguments.Profile.ProfileId.ToString()
-                                    },
-                                    Commands = CommonCommands.UiDefaultCommands().Append(new Command("Silent", new Dictionary<string, string>())).ToList(),
-                                    DocumentFunctions = new List<DocumentFunction>
-                                    {
-                                        new DocumentFunction
+                                        Arguments = new Arguments
                                         {
-                                            Id = Guid.Parse("b9e8ec94-bec0-418a-b985-c565ac3bec23"),
-                                            Settings = new List<SettingValue>
+                                            TemplateId = template.TemplateId,
+                                            LanguageLcid = arguments.DocumentLanguageId,
+                                            ProfileId = arguments.Profile.ProfileId.ToString()
+                                        },
+                                        Commands = CommonCommands.UiDefaultCommands().Append(new Command("Silent", new Dictionary<string, string>())).ToList(),
+                                        DocumentFunctions = new List<DocumentFunction>
+                                        {
+                                            new DocumentFunction
                                             {
-                                                new SettingValue
+                                                Id = Guid.Parse("b9e8ec94-bec0-418a-b985-c565ac3bec23"),
+                                                Settings = new List<SettingValue>
                                                 {
-                                                    Key = "ShowDialog",
-                                                    Value = "false",
+                                                    new SettingValue
+                                                    {
+                                                        Key = "ShowDialog",
+                                                        Value = "false",
+                                                    },
                                                 },
-                                            },
-                                            Arguments = args,
-                                        }
+                                                Arguments = args,
+                                            }
+                                        },
                                     },
-                                },
+                                });
                             });
-                        });
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceError("AddressCoverModule: Opening address cover template failed: {0}", ex);
+                        }
                     })
                     {
                         IsBackground = true
