@@ -69,7 +69,7 @@ namespace JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml
 		{
 			var part = Document.FindCustomXmlPartByNamespace(ns);
 			if (part != null)
-				return XDocument.Load(part.GetStream());
+				using (var partStream = part.GetStream()) return XDocument.Load(partStream);
 			else return null;
 
 		}
