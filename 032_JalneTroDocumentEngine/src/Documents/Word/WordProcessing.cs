@@ -772,12 +772,12 @@ namespace JalneTro.DocumentEngine.Documents.Word
             try
             {
                 // Exactly one of these branches matches, and any other type is rejected below and
-                // turns into a warning. A DateTime is written in sortable form with a trailing Z,
-                // without converting it to UTC first.
+                // turns into a warning. A DateTime is converted to UTC and written in sortable
+                // form with a trailing Z.
                 if (propertyValue is DateTime)
                 {
                     typedPropertyValue.VTFileTime = new VTFileTime(
-                        string.Format("{0:s}Z", Convert.ToDateTime(propertyValue)));
+                        string.Format("{0:s}Z", Convert.ToDateTime(propertyValue).ToUniversalTime()));
                     convertedPropertyValue = true;
                 }
                 if (propertyValue is int)
