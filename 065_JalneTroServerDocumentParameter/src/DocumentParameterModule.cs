@@ -183,7 +183,7 @@ namespace JalneTro.Server.DocumentParameter
             foreach (var node in xPathNodes)
             {
                 var result = data.XPathEvaluate(node.XPath, namespaceManager);
-                if (result is IEnumerable selection)
+                if (result is IEnumerable selection && !(result is string))
                 {
                     var first = selection.Cast<XObject>().FirstOrDefault();
                     if (first is XElement element)
