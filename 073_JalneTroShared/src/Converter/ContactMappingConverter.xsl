@@ -903,7 +903,7 @@
     </xsl:variable>
     <xsl:variable name="attribute2value">
       <xsl:choose>
-        <xsl:when test="$attribute1content = ''">
+        <xsl:when test="$attribute2content = ''">
           <xsl:call-template name="mapText">
             <xsl:with-param name="xpath" select="$attribute2xpath"/>
             <xsl:with-param name="data" select="$data"/>
@@ -920,7 +920,7 @@
             <xsl:value-of select="translate($attribute1value, '&quot;', '')"/>
           </xsl:attribute>
         </xsl:if>
-        <xsl:if test="$attribute2value != '' and $attribute1name and $attribute1name != ''">
+        <xsl:if test="$attribute2value != '' and $attribute2name != ''">
           <xsl:attribute name="{normalize-space($attribute2name)}">
             <xsl:value-of select="translate($attribute2value, '&quot;', '')"/>
           </xsl:attribute>
