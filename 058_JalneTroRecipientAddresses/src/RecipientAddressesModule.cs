@@ -117,6 +117,10 @@ namespace JalneTro.RecipientAddresses {
                             contactsPart.Contacts.Clear();
                         }
 
+                        // Country settings are read before the contacts, so they are localized
+                        // with the current configuration. Warnings are merged by the later call.
+                        UpdateConfiguration(mergeConfiguration, contactsPart);
+
                         var contactListFromXml = result.MergeAndReturnValue(GetContactListFromArguments(context.GetService<XElement>(string.Format("Arguments_{0}", this.Id)), 
                                                 salutationsProvider, letterSalutationsProvider, greetingFormulaProvider, CustomCountries, UseEnglishCountryNames, documentPart.LCID, defaultCountryCode),"");
 
