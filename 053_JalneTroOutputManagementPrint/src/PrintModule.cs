@@ -360,7 +360,7 @@ namespace JalneTro.OutputManagement.Print
                         childArguments.Settings = new Dictionary<string, string>();
                     }
                     // set ShowDialog=false
-                    childArguments.Settings.Add("ShowDialog", false.ToString());
+                    childArguments.Settings["ShowDialog"] = false.ToString();
 
                     // SaveAs = Copy
                     JalneTroDocumentPart documentStateInformation = childArguments.GetCxml<JalneTroDocumentPart>();
