@@ -82,6 +82,12 @@ namespace AddressProvider.ExchangeAddressProvider.Tests
             Assert.False(string.IsNullOrEmpty(employee.Id));
 
             Assert.Empty(SearchByCity("Kontakte", "Basel").ContactItems);
+
+            // An address book without contacts gives no contacts.
+            var service = new ExchangeService(ExchangeVersion.Exchange2007_SP1);
+            var empty = new ContactsFolder(service) { DisplayName = "Leer" };
+            empty.Save(WellKnownFolderName.Root);
+            Assert.Empty(FindContacts.FindContactsInSpecificFolder(service, new SearchFilter.SearchFilterCollection(LogicalOperator.And), empty));
         }
 
         [Fact]

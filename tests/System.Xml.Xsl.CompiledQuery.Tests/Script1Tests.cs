@@ -55,6 +55,7 @@ namespace System.Xml.Xsl.CompiledQuery.Tests
         [Theory]
         [InlineData("079 123 45 67", "000 000 00 00", "", "079 123 45 67")]
         [InlineData("079 123 45 67", "+00 00 000 00 00", "true", "+41 79 123 45 67")]
+        [InlineData("+4179 123 45 67", "+00 00 000 00 00", "true", "+41 79 123 45 67")]
         [InlineData("117", "0", "true", "117")]
         [InlineData("+41 79 123 45 67", "000 000 00 00", "false", "079 123 45 67")]
         [InlineData("044 123 45 67", "0", "+41", "41441234567")]
