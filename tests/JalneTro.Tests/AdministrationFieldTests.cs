@@ -52,6 +52,21 @@ namespace JalneTro.Tests
         }
 
         [Fact]
+        public void ADefinitionInTheRowOfAnotherGroupStartsARowInItsOwnGroup()
+        {
+            var street = Definition("Street", 0, 0, FieldTypeEnum.Text, new Dictionary<int, string> { [German] = "Adresse" });
+            var phone = Definition("Phone", 0, 1, FieldTypeEnum.Text, new Dictionary<int, string> { [German] = "Kontakt" });
+            var definitions = new[] { street, phone }.ToDictionary(x => x.Id);
+            var containers = new[] { street, phone }.Select(d => Container(d)).ToList();
+
+            var groups = FieldUIFactory.BuildGroupsForColumn(containers, definitions, German, German, null, FieldUIFactory.Context.ForUsers, null, null);
+
+            Assert.Equal(new[] { "Adresse", "Kontakt" }, groups.Select(g => g.Title));
+            var phoneRow = Assert.IsType<FieldTextRowViewModel>(Assert.Single(groups[1].Rows));
+            Assert.Same(containers[1], phoneRow.Field.UnderlyingFieldContainer);
+        }
+
+        [Fact]
         public void EditMakesAnInheritedFieldOwnAndTakingItBackRestoresTheInheritedValue()
         {
             var definition = Definition("Company", 0, 0, FieldTypeEnum.Text, new Dictionary<int, string>());
