@@ -121,6 +121,21 @@ namespace JalneTro.AddIn.Outlook.Tests
         }
 
         [Fact]
+        public void RecipientsOfTheContactsPartGoIntoTheAddressLinesOfTheMail()
+        {
+            var part = new JalneTroContactsPart();
+            part.Contacts.Add(JalneTroContactsPartHelper.CreateJalneTroContactItem("anna@example.com", "Muster (Sales)", OlMailRecipientType.olTo));
+            // a person of an address provider with a first name only
+            var bob = JalneTroContactsPartHelper.CreateJalneTroContactItem("bob@example.com", null, OlMailRecipientType.olCC);
+            bob.Person.FirstName = "Bob";
+            part.Contacts.Add(bob);
+
+            var recipients = JalneTroContactsPartHelper.TransfromFrom(part);
+
+            Assert.Equal(("Muster <anna@example.com>", "Bob <bob@example.com>", ""), (recipients.To, recipients.Cc, recipients.Bcc));
+        }
+
+        [Fact]
         public void NewMailOfAnAccountGetsTheDefaultSignaturePublishedForIt()
         {
             var unit = Guid.NewGuid();

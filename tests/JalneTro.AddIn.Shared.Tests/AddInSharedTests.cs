@@ -116,6 +116,23 @@ namespace JalneTro.AddIn.Shared.Tests
         }
 
         [Fact]
+        public void ViewTakenOverByAnotherViewModelKeepsItsCallbacksWhenTheFormerIsUnregistered()
+        {
+            var (addIn, former, view, _) = Connect();
+            var successor = new TestViewModel();
+            addIn.RegisterCustomTaskPanes(successor, view);
+            var calls = new List<string>();
+            successor.Invoker().AddCallback("Btn", "OnAction", a => { calls.Add(a.Tag); return null; });
+
+            addIn.UnregisterCustomTaskPanes(former);
+            addIn.OnAction(new TestControl("Btn", view, "tag"));
+
+            Assert.Equal(new[] { "tag" }, calls);
+            // a list that no view model answers shows its first entry
+            Assert.Equal(0, addIn.GetSelectedIndex(new TestControl("List", view)));
+        }
+
+        [Fact]
         public void EntryOfADynamicMenuReachesTheCallbackOfItsNameWithItsTag()
         {
             var (addIn, viewModel, view, _) = Connect();
@@ -152,6 +169,19 @@ namespace JalneTro.AddIn.Shared.Tests
         }
 
         [Fact]
+        public void DeletingAPartDropsItsOwnWrapperAmongPartsOfTheSameNamespace()
+        {
+            var document = new WordApplication().Documents.Add();
+            var binding = new Document(document);
+            var first = document.CustomXMLParts.Add($"<JalneTroDocumentPart xmlns='{JalneTroDocumentPart.Namespace}'/>");
+            var second = document.CustomXMLParts.Add($"<JalneTroDocumentPart xmlns='{JalneTroDocumentPart.Namespace}'/>");
+
+            second.Delete();
+
+            Assert.Same(first, binding.GetJalneTroCustomXmlPart().OfficeCustomXmlPart);
+        }
+
+        [Fact]
         public void BookmarkOfANodeIsRecordedInTheSnippetsPart()
         {
             var document = JalneTroDocument("<Text id='Name'>Ann</Text>");
@@ -165,6 +195,16 @@ namespace JalneTro.AddIn.Shared.Tests
             Assert.Equal(new[] { "Name", "Name" }, snippets.Select(s => s.NodeId));
             Assert.Equal(snippets.Select(s => s.Bookmark), document.Bookmarks.Select(b => b.Name));
             Assert.All(document.Bookmarks, b => Assert.Equal("Name", b.Range.Text));
+        }
+
+        [Fact]
+        public void PictureOfANodeMissingInTheDataModelInsertsNothing()
+        {
+            var document = JalneTroDocument("<Text id='Name'>Ann</Text>");
+
+            new Document(document).InsertImage("//Image[@id='Logo']");
+
+            Assert.Empty(document.Shapes);
         }
 
         [Theory]
@@ -261,6 +301,45 @@ namespace JalneTro.AddIn.Shared.Tests
             Assert.Equal(expected, (document.Application.Selection.Style as NetOffice.WordApi.Style)?.NameLocal);
         }
 
+        [Fact]
+        public void SelectionCountsAsFormattedWithMarginsWhenOnlyAnEmptyParagraphLacksOne()
+        {
+            var document = new WordApplication().Documents.Add();
+            var controller = new TestMarginController(document);
+            var body = document.Styles.Add("Body");
+            document.Paragraphs.InnerList.AddRange(new[] { Paragraph(document, 0, "Claim\r", body, controller), Paragraph(document, 6, "\r", body) });
+            document.Application.Selection.SetRange(0, 7);
+
+            Assert.True(controller.IsSelectionFormattedWithMargins());
+        }
+
+        [Fact]
+        public void AdjacentDeletedMarginsDoNotStopFormattingTheSelection()
+        {
+            var document = new WordApplication().Documents.Add();
+            var controller = new TestMarginController(document);
+            foreach (var start in new[] { 0, 6 })
+            {
+                var deleted = new NetOffice.WordApi.Revision(document.Revisions, Paragraph(document, start, "Claim\r", null, controller).Range) { Type = NetOffice.WordApi.Enums.WdRevisionType.wdRevisionDelete };
+                document.Revisions.InnerList.Add(deleted);
+            }
+
+            Assert.Equal(0, controller.FormatSelectionWithMargins());
+        }
+
+        /// <summary>A paragraph at start with its text; given a controller, with that controller's margin shape.</summary>
+        private static NetOffice.WordApi.Paragraph Paragraph(NetOffice.WordApi.Document document, int start, string text, NetOffice.WordApi.Style style, TestMarginController margin = null)
+        {
+            var range = new NetOffice.WordApi.Range(document, start, start + text.Length) { Text = text, Style = style };
+            if (margin != null)
+            {
+                var shape = document.Shapes.AddTextbox(NetOffice.OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, 0, 0, 35, 20, range);
+                shape.Name = shape.AlternativeText = margin.MarginShapeNamePrefix + start;
+                range.ShapeRange.InnerList.Add(shape);
+            }
+            return new NetOffice.WordApi.Paragraph(range);
+        }
+
         private static JalneTroSnippetsPart Snippets(string bookmark)
         {
             var part = new JalneTroSnippetsPart();
@@ -313,6 +392,22 @@ namespace JalneTro.AddIn.Shared.Tests
             protected override string GetRibbonXml(string ribbonId) => $"<customUI id=\"{ribbonId}\"/>";
             protected override void OnInitializationComplete() => throw new InvalidOperationException("Initialize needs the task panes");
             protected override void OnShuttingDown() { }
+        }
+
+        private class TestMarginController : MarginController
+        {
+            public TestMarginController(NetOffice.WordApi.Document document) : base(document, MarginPosition.Left, "MarginLeft", "MarginRight", "Margin_", "MarginMark_") { }
+
+            public override void PrepareParagraphMarginStyles()
+            {
+                foreach (var name in new[] { LeftMarginStyleName, RightMarginStyleName }.Where(n => !document.Styles.Any(s => s.NameLocal == n)))
+                    document.Styles.Add(name);
+            }
+            protected override int GetParagraphNumberVerticalMargin() => 0;
+            protected override void GetParagraphNumberHorizontalMargin(out int left, out int right) => (left, right) = (-40, -60);
+            protected override string GetText(int number, NetOffice.WordApi.Paragraph p) => number.ToString();
+            protected override string GetText(int currentParagraph, string oldValue) => oldValue;
+            public override string GetUniqueBookmarkName() => "MarginMark_" + Guid.NewGuid().ToString("N");
         }
 
         private class TestViewModel : IRibbonViewModel, IRegisterRibbonViewModel
