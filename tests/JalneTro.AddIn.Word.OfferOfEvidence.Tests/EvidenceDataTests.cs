@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,7 @@ using JalneTro.AddIn.Word.OfferOfEvidence.Business;
 using JalneTro.AddIn.Word.OfferOfEvidence.Data;
 using JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration;
 using JalneTro.AddIn.Word.OfferOfEvidence.FileSources.FileSystem;
+using JalneTro.AddIn.Word.OfferOfEvidence.ViewModel;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Helper;
 using PdfSharp.Drawing;
@@ -224,6 +226,51 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Tests
             Assert.True(source.ImportIntoRepository(pdf.File.Source));
             Assert.False(source.ImportIntoRepository(new Uri(pdf.File.Source + "?IsExternal=true")));
             Assert.Throws<NotSupportedException>(() => source.GetFilePath(new Uri("rep://" + Guid.NewGuid()), null));
+        }
+
+        [Fact]
+        public void AFileWhosePathHoldsAHashOrPercentIsFoundAgainAfterTheDocumentIsSaved()
+        {
+            var folder = Path.Combine(TempFolder(), "Akten 50%");
+            Directory.CreateDirectory(folder);
+            var file = Path.Combine(folder, "Beilage #1.pdf");
+            File.WriteAllText(file, "x");
+            var source = new FileSystemSource();
+
+            var stored = new EvidenceFile { SerializableSource = source.CreateEvidenceFromFile(file).File.SerializableSource };
+
+            Assert.Equal(file, source.GetFilePath(stored.Source, null));
+        }
+
+        [Fact]
+        public void AnEmptyRepositoryCanBeMovedToItsOwnFolderAgain()
+        {
+            var documentFolder = TempFolder();
+            var folder = Path.Combine(documentFolder, "Beilagen");
+            var repository = new FileRepository.FileRepository();
+
+            repository.MoveTo(folder, documentFolder);
+            repository.MoveTo(folder, documentFolder);
+
+            Assert.True(repository.IsCreated);
+            Assert.False(Directory.Exists(folder));
+        }
+
+        [Fact]
+        public void StagedSettingsListsUndoADeletionOnReaddAndDropARemovedReplacement()
+        {
+            var categories = new ObservableCollection<string> { "Beweisofferte", "Dritte" };
+            var list = new SettingsWindowViewModel.ListViewModel<string>(categories, new List<bool> { false, false }, null);
+
+            list.RemoveItem("Dritte");
+            list.AddItem("Dritte");
+            list.ReplaceItem("Beweisofferte", "Beilagen");
+            list.RemoveItem("Beilagen");
+
+            Assert.Equal(new[] { "Beweisofferte", "Dritte" }, list.ActualList);
+            Assert.Empty(list.DeletedItems);
+            list.Perform();
+            Assert.Equal(new[] { "Beweisofferte", "Dritte" }, categories);
         }
     }
 }
