@@ -48,5 +48,18 @@ namespace JalneTro.AddIn.Word.RegulationsView.Tests
             viewModel.OkCommand.Execute();
             Assert.True(viewModel.DialogResult);
         }
+
+        [Fact]
+        public void ClearedPrinterSelectionLeavesNoTraysAndNoOk()
+        {
+            var viewModel = new PrintDialogViewModel();
+            viewModel.Printers = new ObservableCollection<PrinterDevice>(new List<PrinterDevice> { Printer("Office", "Upper") });
+
+            viewModel.SelectedPrinter = null;
+
+            Assert.Empty(viewModel.Trays);
+            Assert.Null(viewModel.SelectedTray);
+            Assert.False(viewModel.OkCommand.CanExecute());
+        }
     }
 }
