@@ -59,6 +59,22 @@ namespace JalneTro.Core.Tests
         }
 
         [Fact]
+        public void ActivationClearsEveryResiliencyEntryOfOneOfficeVersion()
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(DisabledItemsKey))
+            {
+                key.SetValue("4F1A2B", Encoding.Unicode.GetBytes("\u0001\u0000" + CodeBase + "\0word addin\0"), RegistryValueKind.Binary);
+                key.SetValue("5C3D4E", Encoding.Unicode.GetBytes("\u0002\u0000" + CodeBase + "\0word addin\0"), RegistryValueKind.Binary);
+            }
+
+            Assert.Equal(AddInState.Activated, AddInHelper.TryActivateAddIn(AddInHelper.WordProgId));
+            using (var key = Registry.CurrentUser.OpenSubKey(DisabledItemsKey))
+                Assert.Empty(key.GetValueNames());
+            using (var key = Registry.CurrentUser.OpenSubKey(AddInKey))
+                Assert.Equal(3, key.GetValue("LoadBehavior"));
+        }
+
+        [Fact]
         public void UnregisteredAddInIsNotRegistered()
         {
             Assert.Equal(AddInState.NotRegistered, AddInHelper.GetAddInState(AddInHelper.ExcelProgId));

@@ -122,6 +122,23 @@ namespace JalneTro.Core.Tests
         }
 
         /// <summary>
+        /// The global configuration and translation editors' save after a stored row was deleted in the background: its
+        /// id finds nothing (null), and the keys are still looked up.
+        /// </summary>
+        [Fact]
+        public async Task AnUnknownIdBesideKeysGivesNullAndTheKeysAreStillFound()
+        {
+            _repository.AddOrUpdate(new[] { new GlobalConfiguration { Id = Guid.NewGuid(), Key = "Company.Name", Value = "Muster AG" } });
+            _repository.AddOrUpdate(new[] { new GlobalTranslation { Id = Guid.NewGuid(), Key = "Title", LCID = 1031, Value = "Titel" } });
+
+            var configurations = await _repository.GetGlobalConfigurationAsync(new[] { Guid.NewGuid() }, new[] { "Company.Name" });
+            var translations = await _repository.GetGlobalTranslationsAsync(new[] { Guid.NewGuid() }, new[] { ("Title", 1031) });
+
+            Assert.Equal(new[] { null, "Muster AG" }, configurations.Select(x => x?.Value));
+            Assert.Equal(new[] { null, "Titel" }, translations.Select(x => x?.Value));
+        }
+
+        /// <summary>
         /// Snippet groups deleted for an add-in: with their subgroups, only where the user may write the parent (a
         /// private group always, a public one only as snippet administrator).
         /// </summary>

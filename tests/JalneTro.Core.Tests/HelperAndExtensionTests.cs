@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -6,8 +7,12 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using JalneTro.Core.Extensions;
 using JalneTro.Core.Helper;
+using JalneTro.Core.JalneTroService;
+using JalneTro.Core.Repository.ServiceAdapter.WebApi;
 using JalneTro.Core.Utilities;
 using JalneTro.DocumentEngine.Helpers;
+using JalneTro.Shared.Helper;
+using JalneTro.Shared.WebApi.v1;
 using Xunit;
 
 namespace JalneTro.Core.Tests
@@ -41,6 +46,22 @@ namespace JalneTro.Core.Tests
             Assert.Equal(16, OfficeVersionHelper.Version("16.0.4266.1001"));
             Assert.True("14.0".IsOffice2010OrHigher());
             Assert.False("12.0".IsOffice2010OrHigher());
+        }
+
+        [Fact]
+        public void SnippetDataKeepsBlobAndPreviewApartInTheWebApiStream()
+        {
+            var data = new SnippetData { Id = Guid.NewGuid(), SnippetId = Guid.NewGuid(), LCID = 1031, Type = "Text" };
+            data.Blob = new BlobReference { Content = new byte[] { 1, 2, 3 } };
+            data.PreviewBlob = new BlobReference { Content = new byte[] { 4, 5 } };
+
+            using (var stream = new MultipleEntityStream<SnippetData>(new[] { data }, EntityReaderExtractorMethods.SnippetDataContentExtractor, EntityReaderExtractorMethods.SnippetDataHeaderExtractor))
+            using (var reader = new MultipleEntityStreamReader<SnippetData>(stream, EntityReaderExtractorMethods.SnippetDataReader))
+            {
+                var read = reader.ReadNextEntity();
+                Assert.Equal(new byte[] { 1, 2, 3 }, read.Blob.Content);
+                Assert.Equal(new byte[] { 4, 5 }, read.PreviewBlob.Content);
+            }
         }
 
         [Fact]
