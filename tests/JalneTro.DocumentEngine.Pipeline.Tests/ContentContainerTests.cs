@@ -31,6 +31,14 @@ namespace JalneTro.DocumentEngine.Pipeline.Tests
         }
 
         [Fact]
+        public void WordContainerOpenedFromAStreamKeepsItsContent()
+        {
+            var container = new WordProcessingDocContainer(new MemoryStream(Docs.Docx("kept")));
+
+            Assert.Equal("kept", Docs.BodyText(container.ToArray()));
+        }
+
+        [Fact]
         public void NullOutlookContentGivesInMemoryStore()
         {
             var store = new ContentContainer(null, "Outlook Content").GetCurrentTemplateData<ICustomXmlStore>();

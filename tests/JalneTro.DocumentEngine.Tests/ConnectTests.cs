@@ -95,6 +95,19 @@ namespace JalneTro.DocumentEngine.Tests
         }
 
         [Fact]
+        public void MergeKeepsBindingDoneWhenEveryEntryIsBound()
+        {
+            var entries = new[] { Context(Docs.Word("a")), Context(Docs.Word("b")) };
+            foreach (var entry in entries)
+            {
+                entry.BindingIsDone = true;
+                entry.ConnectCommandResult = ExecutionResult.OK();
+            }
+
+            Assert.True(new Merge().Execute(entries).Value.BindingIsDone);
+        }
+
+        [Fact]
         public void ConvertToDocumentTurnsTheTemplateIntoADocument()
         {
             var context = Context(Docs.Word(true));

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
+using Ionic.Zip;
+using JalneTro.DocumentEngine.Documents.Outlook;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Helpers;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
@@ -26,6 +30,28 @@ namespace JalneTro.DocumentEngine.Tests
             return content.GetCurrentTemplateData<byte[]>();
         }
 
+        private static byte[] Zip(params (string name, string content)[] entries)
+        {
+            using (var zip = new ZipFile())
+            using (var ms = new MemoryStream())
+            {
+                foreach (var (name, content) in entries)
+                    zip.AddEntry(name, Encoding.UTF8.GetBytes(content));
+                zip.Save(ms);
+                return ms.ToArray();
+            }
+        }
+
+        private static string Entry(byte[] package, string name)
+        {
+            using (var zip = ZipFile.Read(new MemoryStream(package)))
+            using (var ms = new MemoryStream())
+            {
+                zip[name].Extract(ms);
+                return Encoding.UTF8.GetString(ms.ToArray());
+            }
+        }
+
         [Fact]
         public void ConvertsHtmlToWordMarkup()
         {
@@ -35,6 +61,44 @@ namespace JalneTro.DocumentEngine.Tests
             Assert.Equal(new[] { "Hello World", "Second" }, paragraphs.Select(p => p.InnerText));
             var bold = paragraphs[0].Elements<Run>().Single(r => r.InnerText == "World");
             Assert.NotNull(bold.RunProperties.Bold);
+        }
+
+        [Fact]
+        public void KeepsTheTextOfElementsWithoutFormattingOfTheirOwn()
+        {
+            var body = new HtmlToWordprocessingOpenXmlConverter().ToOpenXml("<ul><li><div>Item</div></li></ul><p>Fine <small>print</small></p>").Body;
+
+            Assert.Equal(new[] { "Item", "Fine print" }, body.Elements<Paragraph>().Select(p => p.InnerText));
+        }
+
+        [Fact]
+        public void ConvertsAnEmptyDateFieldToADateControlWithoutDate()
+        {
+            var body = new HtmlToWordprocessingOpenXmlConverter().ToOpenXml("<p>Due <input type=\"datetime\"/></p>").Body;
+
+            Assert.Null(body.Descendants<SdtContentDate>().Single().FullDate);
+        }
+
+        [Fact]
+        public void BindsEachRtfPlaceholderUpToItsOwnClosingBrace()
+        {
+            var nodes = new List<TextNode> { new TextNode { Id = "Name", Text = "Anna" }, new TextNode { Id = "City", Text = "Bern" } };
+
+            var rtf = new OutlookSignatureBinder().BindRtfText(@"{\rtf1 \{Name}{\b\} from \{City}{\b\}\par}", nodes);
+
+            Assert.Equal(@"{\rtf1 Anna from Bern\par}", rtf);
+        }
+
+        [Fact]
+        public void MergedSignatureKeepsThePrimaryImageLinks()
+        {
+            var primary = Zip(("Sig.htm", "<div><img src=\"Sig_files/image001.png\"></div>"), ("Sig_files/image001.png", "1"));
+            var attaching = Zip(("Other.htm", "<div><img src=\"Sig_files/image002.png\"></div>"), ("Sig_files/image002.png", "2"));
+
+            var html = Entry(OutlookSignatureUtility.Merge(primary, attaching, "_MailAutoDisc"), "Sig.htm");
+
+            Assert.Contains("src=\"Sig_files/image001.png\"", html);
+            Assert.Contains("src=\"Sig_files/Sig_files/image002.png\"", html);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
+using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using Xunit;
@@ -67,6 +68,29 @@ namespace JalneTro.DocumentEngine.Tests
             pipeline.Templates[first].BaseTemplateId = second;
 
             Assert.Throws<NotSupportedException>(() => pipeline.Generate(first));
+        }
+
+        [Fact]
+        public void TryCreateRejectsCyclicTemplateDependencies()
+        {
+            var pipeline = new TestPipeline();
+            var first = pipeline.Add("First");
+            var second = pipeline.Add("Second", first);
+            pipeline.Templates[first].BaseTemplateId = second;
+
+            Assert.Throws<NotSupportedException>(() => pipeline.TryCreateTreeFromTemplate(TemplateIds.Published(first), CreationMode.Published, PipelineVersion.V2, out _));
+        }
+
+        [Fact]
+        public void GeneratesDocumentFromAnUnpublishedTemplateInDraftMode()
+        {
+            var pipeline = new TestPipeline();
+            var template = pipeline.Add("Draft", default, (AppendText.FunctionId, "<Text>Added</Text>"));
+            pipeline.Templates[template].IsPublished = false;
+
+            var context = pipeline.Generate(template, CreationMode.Draft);
+
+            Assert.Equal("Draft|Added", Docs.Text(context.ResultData.Data.GetCurrentTemplateData<byte[]>()));
         }
     }
 }

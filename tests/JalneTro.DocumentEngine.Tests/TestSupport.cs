@@ -162,8 +162,9 @@ namespace JalneTro.DocumentEngine.Tests
 
         public override bool IsDfActive(string dfId) => true;
 
+        /// <summary>A template that is not published is found only outside the published mode, as in the repository.</summary>
         public override ITemplate LoadTemplate(TemplateIds templateId, CreationMode mode) =>
-            this.Templates.TryGetValue(templateId.TemplateId ?? templateId.InternalTemplateId ?? Guid.Empty, out var t) ? t : null;
+            this.Templates.TryGetValue(templateId.TemplateId ?? templateId.InternalTemplateId ?? Guid.Empty, out var t) && (t.IsPublished || mode != CreationMode.Published) ? t : null;
 
         public override CreationContext GetLegacyServices(TemplateTree templateTree, CreationChain chain, JalneTro.Shared.Connect.JalneTroConnect connect, IDocumentFunctionArgs documentFunctionArgs)
         {
@@ -173,10 +174,10 @@ namespace JalneTro.DocumentEngine.Tests
         }
 
         /// <summary>Generates a document from the template: tree, chain, legacy services, execution.</summary>
-        public CreationContext Generate(Guid templateId)
+        public CreationContext Generate(Guid templateId, CreationMode mode = CreationMode.Published)
         {
             var profile = new Profile(Guid.Empty);
-            var tree = this.CreateTreeFromTemplate(TemplateIds.Published(templateId), CreationMode.Published, PipelineVersion.V2);
+            var tree = this.CreateTreeFromTemplate(TemplateIds.Published(templateId), mode, PipelineVersion.V2);
             var chain = this.CreateChain(tree, profile, 1031, 1031, null, commands: "InitialData");
             var context = this.GetLegacyServices(tree, chain, null, IntPtr.Zero, profile, 1031, 1031, new Dictionary<string, bool>(), "InitialData");
             return chain.Execute(context);
