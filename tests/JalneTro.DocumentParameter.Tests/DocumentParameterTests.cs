@@ -197,5 +197,23 @@ namespace JalneTro.DocumentParameter.Tests
             Assert.Equal(new[] { "Internal" }, designer.ConfigCustomDataNodes.Select(n => n.Id));
             Assert.Equal(2, designer.ViewCustomDataNodes.Count);
         }
+
+        [Fact]
+        public void AnEditAfterUndoReplacesTheUndoneStates()
+        {
+            Designer.Models.Configuration Layout(string label) => ConfigurationProvider.GenerateConfiguration(
+                $"<Configuration><CustomContentSection Name='Offer' /><Views><View Id='main' Label='{label}'><Row><TextBox Id='Customer' /></Row></View></Views></Configuration>");
+
+            ConfigurationProvider.InitHistory();
+            foreach (var label in new[] { "A", "B", "C" })
+                ConfigurationProvider.PopulateHistory(Layout(label));
+            ConfigurationProvider.Undo();
+            ConfigurationProvider.Undo();
+            ConfigurationProvider.PopulateHistory(Layout("D"));
+
+            Assert.False(ConfigurationProvider.CanRedo);
+            ConfigurationProvider.Undo();
+            Assert.Equal("A", ConfigurationProvider.CurrentConfiguration.AllViews.Single().Label);
+        }
     }
 }
