@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Serialization;
+using JalneTro.Core.Print;
 using JalneTro.GlobalPrintConfigurationProvider.ViewModel;
 using Xunit;
 
@@ -10,6 +13,8 @@ namespace JalneTro.GlobalPrintConfigurationProvider.Tests
 {
     public class GlobalPrintConfigurationTests
     {
+        static GlobalPrintConfigurationTests() => WpfPlaceholders.Register();
+
         /// <summary>The dialog's view model over four printers A0 B1 C2 D3, without the machine's printer list.</summary>
         private class FourPrinters : ConfigurationViewModelDesignTime
         {
@@ -32,6 +37,22 @@ namespace JalneTro.GlobalPrintConfigurationProvider.Tests
 
             Assert.Equal(expected, string.Concat(viewModel.Configuration.Printers.Select(p => p.DeviceId)));
             Assert.Equal(new[] { 0, 1, 2, 3 }, viewModel.Configuration.Printers.Select(p => p.Priority));
+        }
+
+        [Theory]
+        [InlineData("E", true, "BCDEA")]    // checked: the installed printer E joins at the end
+        [InlineData("B", false, "CDA")]     // unchecked: the printers after B move up
+        public void CheckingOrUncheckingAPrinterKeepsPrioritiesInStepWithThePlaces(string name, bool selected, string expected)
+        {
+            var viewModel = new FourPrinters();
+            typeof(ConfigurationViewModel).GetField("printerDevices", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewModel, new List<PrinterDevice> { new PrinterDevice { Name = "E" } });
+
+            Assert.True(viewModel.SelectPrinter(new PrinterItem { Name = name, IsSelected = selected }));
+            var printers = viewModel.Configuration.Printers;
+            viewModel.ChangePrinterPriority(printers.First(), printers.Last());
+
+            Assert.Equal(expected, string.Concat(viewModel.Configuration.Printers.Select(p => p.DeviceId)));
+            Assert.Equal(Enumerable.Range(0, expected.Length), viewModel.Configuration.Printers.Select(p => p.Priority));
         }
 
         [Fact]

@@ -104,6 +104,17 @@ namespace JalneTro.OutputManagement.Mail.Tests
             Assert.Equal(expected.Replace('/', Path.DirectorySeparatorChar), fileName);
         }
 
+        [Fact]
+        public void EachRecipientGroupNamesTheAttachmentByItsOwnConfigurationAndMayLackASubject()
+        {
+            var configuration = XDocument.Parse("<Configuration>" + Group + "<RecipientGroup domains='example.org'><Attachment><Text>Rechnung</Text></Attachment></RecipientGroup></Configuration>");
+            var group = configuration.XPathSelectElement("//RecipientGroup[@domains = 'example.org']");
+            var attachment = AttachmentItem.Types.Single(t => t.TypeName == "Attachment");
+
+            Assert.Equal("Rechnung.pdf", MailModule.ExtractFileName(attachment, ".pdf", group, true, Path.Combine("docs", "Letter.docx"), 1031, false, Xml()));
+            Assert.Equal(string.Empty, MailModule.GetSubject(group.XPathSelectElement(".//Subject"), Xml(), false, 1031, true));
+        }
+
         [Theory]
         [InlineData(false, "Hello")]
         [InlineData(true, "Hello (draft)")]

@@ -23,14 +23,14 @@ namespace JalneTro.ProfileData.Tests
 {
     public class ProfileDataTests
     {
-        private static readonly Guid User = Guid.NewGuid(), Author = Guid.NewGuid(), Signer = Guid.NewGuid();
+        private static readonly Guid User = Guid.NewGuid(), Author = Guid.NewGuid(), Signer = Guid.NewGuid(), Missing = Guid.NewGuid();
         private static readonly byte[] Logo = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 1 }, NewLogo = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 2 };
 
         private const string Configuration = "<ProfileData><IncludeSignatures withImage='false'>1</IncludeSignatures><IncludeImages><Image id='Logo' /></IncludeImages></ProfileData>";
 
         private static FieldContainer Text(string id, string text, int lcid = 1031) => new FieldContainer(new Field { FieldId = id, FieldType = FieldTypeEnum.Text, Text = text, LCID = lcid });
 
-        /// <summary>The client's repository: the author's profile (signed by the signer's), both of the current user, and the empty profile.</summary>
+        /// <summary>The client's repository: the author's profile (signed by the signer's), both of the current user, the empty profile, and no container for a missing one.</summary>
         private class RepositoryProxy : RealProxy
         {
             public RepositoryProxy() : base(typeof(IRepositoryProxy)) { }
@@ -45,12 +45,12 @@ namespace JalneTro.ProfileData.Tests
                     case nameof(IRepositoryProxy.GetProfileContainer):
                         var id = (Guid)call.InArgs[0];
                         var logo = new FieldContainer(new Field { FieldId = "Logo", FieldType = FieldTypeEnum.Image, LCID = 1031 }, new Blob { Content = Logo }, null);
-                        result = id == Author
+                        result = id == Missing ? null : id == Author
                             ? new ProfileFieldContainer { Profile = new Core.JalneTroService.Profile { Id = Author, UserId = User, Signer = new List<Signature> { new Signature { SignerId = Signer } } }, Fields = new List<FieldContainer> { Text("Name", "Anna"), Text("Name", "Anne", 1036), logo } }
                             : new ProfileFieldContainer { Profile = new Core.JalneTroService.Profile { Id = Signer, UserId = User, Signer = new List<Signature>() }, Fields = new List<FieldContainer> { Text("Name", "Sven") } };
                         break;
                     case nameof(IRepositoryProxy.EmptyProfileFieldContainer):
-                        result = new ProfileFieldContainer { Profile = new Core.JalneTroService.Profile { Signer = new List<Signature>() }, Fields = new List<FieldContainer> { Text("Name", null) } };
+                        result = new ProfileFieldContainer { Profile = new Core.JalneTroService.Profile(), Fields = new List<FieldContainer> { Text("Name", null) } };
                         break;
                     default: throw new NotSupportedException(call.MethodName);
                 }
@@ -68,7 +68,7 @@ namespace JalneTro.ProfileData.Tests
         private static readonly IRepositoryProxy Repository = (IRepositoryProxy)new RepositoryProxy().GetTransparentProxy();
 
         /// <summary>Runs the module as the client composes it (repository and dialog service imported) in one document-function step.</summary>
-        private static (ExecutionResult Result, byte[] Docx) Run(byte[] docx, string command, XElement arguments = null)
+        private static (ExecutionResult Result, byte[] Docx) Run(byte[] docx, string command, XElement arguments = null, Guid? profile = null)
         {
             ServiceLocator.SetLocatorProvider(() => new Locator());
             var container = new CompositionContainer(new AssemblyCatalog(typeof(ProfileDataModule).Assembly));
@@ -79,7 +79,7 @@ namespace JalneTro.ProfileData.Tests
             var chain = new CreationChain(PipelineVersion.V2) { SourceTemplate = new TemplateData(null, null, "root", new ContentContainer(docx, "Word Template")) };
             chain.Steps.Add(new DocumentFunctionStep(module, Configuration));
             var context = new CreationContext(chain.SourceTemplate, chain.Version);
-            context.AddService<IDocumentFunctionArgs>(new DocumentFunctionArgs { Commands = new[] { command }, Profile = new Shared.DocumentFunction.Profile(Author), DocumentLanguageId = 1031 });
+            context.AddService<IDocumentFunctionArgs>(new DocumentFunctionArgs { Commands = new[] { command }, Profile = new Shared.DocumentFunction.Profile(profile ?? Author), DocumentLanguageId = 1031 });
             if (arguments != null)
                 context.AddService("Arguments_" + module.Id, arguments);
             chain.Execute(context);
@@ -113,6 +113,16 @@ namespace JalneTro.ProfileData.Tests
                 ["Author.Name"] = "Anna", ["Author.Logo"] = logo,
                 ["Signer_0.Name"] = "Sven", ["Signer_0.Id"] = Signer.ToString()
             }, Values(docx));
+        }
+
+        [Fact]
+        public void AProfileTheRepositoryLacksGivesEmptyProfileFields()
+        {
+            var (result, docx) = Run(Docx(), "InitialData", profile: Missing);
+
+            Assert.Equal(ExecutionResultType.OK, result.GetResultType(true));
+            var values = Values(docx);
+            Assert.Equal(("", "", Guid.Empty.ToString()), (values["Profile.Name"], values["Author.Name"], values["Profile.Id"]));
         }
 
         [Fact]

@@ -27,7 +27,8 @@ namespace JalneTro.QRCodeGenerator.Tests
         {
             Content = new XElement(Ns + "DataModel", new XElement(Ns + "Parameter",
                 new XElement(Ns + "Text", new XAttribute("id", "Customer"), "Muster AG"),
-                new XElement(Ns + "Text", new XAttribute("id", "Choice"), new XAttribute("selectedValue", "B"), " ")))
+                new XElement(Ns + "Text", new XAttribute("id", "Choice"), new XAttribute("selectedValue", "B"), " "),
+                new XElement(Ns + "Text", new XAttribute("id", "4711"), "Akte 4711")))
         };
 
         private static string Decode(ImageNode node)
@@ -91,6 +92,7 @@ namespace JalneTro.QRCodeGenerator.Tests
         [Theory]
         [InlineData("{Customer}", "Muster AG", 0)]
         [InlineData("//*[@id='Choice']", "B", 0)]
+        [InlineData("4711", "Akte 4711", 0)]    // a numeric id is no node-set XPath
         [InlineData("Nobody", "", 1)]
         [InlineData("{[}", "", 1)]
         public void DataIsFoundByXPathOrIdAndMissingDataIsWarnedAbout(string select, string expected, int warnings)
