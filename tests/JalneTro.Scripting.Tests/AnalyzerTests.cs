@@ -21,6 +21,21 @@ namespace JalneTro.Scripting.Tests
             Assert.Equal(new[] { "Name", "Street" }, gatherer.Dependencies.OrderBy(d => d));
         }
 
+        [Fact]
+        public void RuleVisitor_WalksSwitchCasesAndReportsOnlyLeadingPrefixes()
+        {
+            var prefixRule = new IdentifierPrefixRule("oo_");
+            var gatherer = new ApiDependencyGatherer("oo", "OO");
+            var visitor = new RuleVisitor(prefixRule, gatherer);
+
+            visitor.Visit(JavascriptEnvironment.ParseExpression(
+                "switch (oo('Kind')) { case 'a': var foo_x = OO('Street'); break; default: oo_y = 1; }").ParsedAst);
+
+            var error = Assert.Single(visitor.GetAllErrors());
+            Assert.Contains("oo_y", error.Message);
+            Assert.Equal(new[] { "Kind", "Street" }, gatherer.Dependencies.OrderBy(d => d));
+        }
+
         [Theory]
         [InlineData("oo(name)", "string literals")]
         [InlineData("oo('a', 'b')", "single parameter")]

@@ -71,6 +71,7 @@ namespace JalneTro.Scripting.Tests
         [InlineData("/r/@a", true, "1")]
         [InlineData("/r/e", true, "text")]
         [InlineData("count(/r/e)", true, 1.0)]
+        [InlineData("string(/r/e)", true, "text")]
         [InlineData("/r/none", false, null)]
         [InlineData("///", false, null)]
         public void XmlSource_EvaluatesKeyAsXPath(string key, bool found, object expected)

@@ -6,7 +6,7 @@ namespace JalneTro.Scripting.Tests
 {
     public class ObjectMappingTests
     {
-        public class Item { public string Label { get; set; } }
+        public class Item { public string Label { get; set; } public string Code { get; set; } }
         public class Child { public string City { get; set; } }
         public class Target
         {
@@ -37,6 +37,18 @@ namespace JalneTro.Scripting.Tests
             Assert.Null(target.Items[0]);
             Assert.Equal("second", target.Items[1].Label);
             Assert.Equal("appended", target.Items[2].Label);
+        }
+
+        [Fact]
+        public void MappingFunction_KeepsEarlierPropertiesOfAnArrayElement()
+        {
+            var map = new AutoPropertyMappingFunction<Target>();
+            var target = new Target();
+
+            map.MappingFunction("Items[0].Label", "first", target);
+            map.MappingFunction("Items[0].Code", "A1", target);
+
+            Assert.Equal(new[] { "first", "A1" }, new[] { target.Items[0].Label, target.Items[0].Code });
         }
 
         [Theory]

@@ -62,6 +62,15 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms.Tests
         }
 
         [Fact]
+        public void AnUnpassedFieldKeepsItsConfiguredValue()
+        {
+            var run = Run(Args(("Accept", "true")), form: Form.Replace(" Required=\"true\"", ""));
+
+            Assert.Equal(ExecutionResultType.OK, run.Result.GetResultType());
+            Assert.Equal("true", FormsSection(run).DataNodes.Single(n => n.Id == "Forms.Accept").GetValue());
+        }
+
+        [Fact]
         public void BadOrUnknownConnectValuesAreErrors()
         {
             var run = Run(Args(("Customer.Name", "Anna"), ("Accept", "yes"), ("Other", "x")));

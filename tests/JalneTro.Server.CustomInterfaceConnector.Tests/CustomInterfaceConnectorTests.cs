@@ -43,6 +43,20 @@ namespace JalneTro.Server.CustomInterfaceConnector.Tests
         }
 
         [Fact]
+        public void ItemAndValueXPathAreUsedForEveryCollectionRow()
+        {
+            var config = "<Configuration><InterfaceDescription Name=\"Invoice\" ItemXPath=\"Node[@Id='{0}']\" ValueXPath=\"@Value\">" +
+                         "<NodeCollection Id=\"Items\" XPath=\"Item\"><Node Id=\"Article\" /></NodeCollection>" +
+                         "</InterfaceDescription></Configuration>";
+            var input = XElement.Parse("<Arguments><Interface Name=\"Invoice\"><Item><Node Id=\"Article\" Value=\"Pen\" /></Item>" +
+                                       "<Item><Node Id=\"Article\" Value=\"Ink\" /></Item></Interface></Arguments>");
+
+            var items = (CollectionNode)Interfaces(ServerPipeline.Run(config, input)).DataNodeGroups.Single().DataNodes.Single();
+
+            Assert.Equal(new[] { "Pen", "Ink" }, items.Elements.Select(e => ((TextNode)e.DataNodes.Single()).Text));
+        }
+
+        [Fact]
         public void UnconfiguredInterfaceIsSkippedWithAWarning()
         {
             var run = ServerPipeline.Run(Config, XElement.Parse("<Arguments><Interface Name=\"Order\"><Node Id=\"Total\" Value=\"1\" /></Interface></Arguments>"));

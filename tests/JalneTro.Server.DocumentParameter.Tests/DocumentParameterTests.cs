@@ -68,6 +68,26 @@ namespace JalneTro.Server.DocumentParameter.Tests
             Assert.Equal("Dear O'Neil", nodes.Single(n => n.Id == "Greeting").GetValue());
         }
 
+        [Fact]
+        public void AComputedXPathValueIsWrittenToItsNode()
+        {
+            var module = new DocumentParameterModule();
+            var context = new CreationContext(null, PipelineVersion.V2);
+            context.AddService<IDocumentFunctionArgs>(new DocumentFunctionArgs { Commands = new[] { "InitialData" }, DocumentLanguageId = 1033 });
+            var content = new ContentContainer(NewDocx(), "Word Template");
+            var store = content.GetCurrentTemplateData<ICustomXmlStore>();
+            var stored = store.GetCustomXmlPart<JalneTroDocumentPart>();
+            stored.CreateContent();
+            store.UpdateOrCreateCustomXmlPart(stored);
+            content.SetCurrentTemplateData(store);
+
+            module.Execute(context, content, "<Configuration><CustomContentSection><DataNodes><XPath Id='Greeting' XPath=\"concat('Dear ', 'Anna')\" /></DataNodes></CustomContentSection></Configuration>");
+
+            var part = content.GetCurrentTemplateData<ICustomXmlStore>().GetCustomXmlPart<JalneTroDocumentPart>();
+            part.CreateSections();
+            Assert.Equal("Dear Anna", ((XPathNode)part.Sections.Single(s => s.Name == "Parameter").DataNodes.Single()).Value);
+        }
+
         [Theory]
         [InlineData("GetInitialData", "O'Neil")]
         [InlineData("GetDesignData", " ")]
@@ -106,6 +126,12 @@ namespace JalneTro.Server.DocumentParameter.Tests
             Assert.Equal("SELECT Name FROM Person WHERE City = @AddressCity AND Remark = 'Dear ' + @Customer + '!'",
                 source.ReplaceQueryPlaceHolder(query, new CustomContentSection()));
             Assert.Equal(new[] { "@AddressCity", "@Customer" }, source.AssembleParameter(query).Select(p => p.Item2));
+        }
+
+        [Fact]
+        public void ARepeatedPlaceholderIsOneParameter()
+        {
+            Assert.Equal(new[] { "@Customer" }, new SqlDataSource().AssembleParameter("SELECT {Customer} || ' ' || {Customer}").Select(p => p.Item2));
         }
 
         [Fact]

@@ -71,6 +71,12 @@ namespace JalneTro.Server.GlobalTranslationProvider.Tests
         }
 
         [Fact]
+        public void NoLanguagesFallBackToTheDefaultLanguages()
+        {
+            Assert.Equal("Hallo Hallo", Initialized().Preprocess("{U[Hello]} {D[Hello]}", null).Value);
+        }
+
+        [Fact]
         public void DuplicateTranslationFailsLoadingAndReleasesTheLock()
         {
             var repository = new Repository();

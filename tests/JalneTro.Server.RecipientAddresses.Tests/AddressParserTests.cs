@@ -1,7 +1,10 @@
+using System.Globalization;
 using System.Linq;
 using JalneTro.Server.RecipientAddresses.AddressParser;
 using JalneTro.Server.RecipientAddresses.AddressParser.ML;
 using JalneTro.Shared.Contact;
+using Newtonsoft.Json;
+using ParsedAddress = JalneTro.Server.RecipientAddresses.AddressParser.Address;
 using Xunit;
 
 namespace JalneTro.Server.RecipientAddresses.Tests
@@ -35,6 +38,16 @@ namespace JalneTro.Server.RecipientAddresses.Tests
             Assert.Equal("80331", contact.Person.Address.City.ZipCode);
             Assert.Equal("München", contact.Person.Address.City.Name);
             Assert.Equal("DE", contact.Person.Address.Country.ShortCode);
+        }
+
+        [Fact]
+        public void AnAddressCountryComesBackFromJson()
+        {
+            var region = JsonConvert.DeserializeObject<ParsedAddress>(JsonConvert.SerializeObject(new ParsedAddress { Country = new RegionInfo("CH") }));
+            var name = JsonConvert.DeserializeObject<ParsedAddress>(JsonConvert.SerializeObject(new ParsedAddress { Country = "Atlantis" }));
+
+            Assert.Equal("CH", region.CountryRegionName);
+            Assert.Equal("Atlantis", name.CountryName);
         }
     }
 }

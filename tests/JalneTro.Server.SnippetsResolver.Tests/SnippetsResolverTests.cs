@@ -54,6 +54,26 @@ namespace JalneTro.Server.SnippetsResolver.Tests
             public Task<byte[]> GetBlobBinaryDataAsync() => Task.Run(() => Encoding.UTF8.GetBytes(WordprocessingDocument.Open(Docx(Text), false).ToFlatOpcString()));
         }
 
+        /// <summary>A snippet whose numbered items, one inside a table, all link to one address.</summary>
+        private class ListData : Data, ISnippetData
+        {
+            Task<byte[]> ISnippetData.GetBlobBinaryDataAsync() => Task.Run(() =>
+            {
+                var stream = new MemoryStream();
+                using (var document = WordprocessingDocument.Create(stream, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+                {
+                    var main = document.AddMainDocumentPart();
+                    main.AddNewPart<NumberingDefinitionsPart>().Numbering = new Numbering(
+                        new AbstractNum(new Level(new NumberingFormat { Val = NumberFormatValues.Decimal }, new LevelText { Val = "%1." }) { LevelIndex = 0 }) { AbstractNumberId = 0 },
+                        new NumberingInstance(new AbstractNumId { Val = 0 }) { NumberID = 5 });
+                    var link = main.AddHyperlinkRelationship(new Uri("https://example.org/"), true).Id;
+                    Paragraph Item(string text) => new Paragraph(new ParagraphProperties(new NumberingProperties(new NumberingLevelReference { Val = 0 }, new NumberingId { Val = 5 })), new Hyperlink(new Run(new Text(text))) { Id = link });
+                    main.Document = new Document(new Body(Item("one"), Item("two"), new Table(new TableRow(new TableCell(Item("three"))))));
+                }
+                return Encoding.UTF8.GetBytes(WordprocessingDocument.Open(stream, false).ToFlatOpcString());
+            });
+        }
+
         private class Repository : IDataRepositoryRegistration, IDocumentFunctionRepository<IDocumentFunctionData>, ISnippetRepository<ISnippetData, ISnippet, ISnippetGroup>
         {
             private readonly SnippetContainer<ISnippetData, ISnippet, ISnippetGroup> container;
@@ -151,6 +171,22 @@ namespace JalneTro.Server.SnippetsResolver.Tests
 
                 Assert.Equal(new[] { "Greeting", "Greeting 2" }, document.MainDocumentPart.GlossaryDocumentPart.GlossaryDocument.DocParts.Elements<DocPart>().Select(p => p.DocPartProperties.DocPartName.Val.Value));
                 Assert.Single(result.GetMessages(LogMessageType.Warning));
+            }
+        }
+
+        [Fact]
+        public void SnippetListItemsKeepOneNumberingAndTheirLinksAlsoInTables()
+        {
+            using (var document = WordprocessingDocument.Open(Docx("Letter"), true))
+            {
+                new SnippetsResolverModule().InsertGlossary(document, new[] { ((ISnippetGroup)new Group(), (ISnippet)new AutoText { AutoTextName = "List" }, (ISnippetData)new ListData()) });
+
+                var glossary = document.MainDocumentPart.GlossaryDocumentPart;
+                var body = glossary.GlossaryDocument.DocParts.Elements<DocPart>().Single().DocPartBody;
+                var instance = glossary.NumberingDefinitionsPart.Numbering.Elements<NumberingInstance>().Single();
+                Assert.Equal(new[] { instance.NumberID.Value, instance.NumberID.Value, instance.NumberID.Value }, body.Descendants<NumberingId>().Select(n => n.Val.Value));
+                var link = glossary.HyperlinkRelationships.Single();
+                Assert.All(body.Descendants<Hyperlink>(), h => Assert.Equal(link.Id, h.Id.Value));
             }
         }
     }
