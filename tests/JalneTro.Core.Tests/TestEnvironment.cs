@@ -1,5 +1,10 @@
 using System;
 using System.IO;
+using Xunit;
+
+// The offline tables and the file cache serialize through MessagePack, which builds each type's formatter the first time
+// it is asked for; under Mono two test classes doing that for the same type at once fail with a TypeLoadException.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace JalneTro.Core.Tests
 {
