@@ -126,6 +126,7 @@ namespace JalneTro.Shared.Document
                 new AttributeToDeserialize("lid", CultureInfo.GetCultureInfo(lid).NativeName),
                 new AttributeToDeserialize("format", DateFormat), 
                 new AttributeToDeserialize("calendar", Calendar),
+                new AttributeToDeserialize("offset", Offset),
                 new AttributeToDeserialize("row", Row),
                 new AttributeToDeserialize("column", Column),
                 new AttributeToDeserialize("columnspan", ColumnSpan),
