@@ -73,8 +73,8 @@ namespace JalneTro.Shared.Document
                 new AttributeToDeserialize("readonly", ReadOnly),
                 new AttributeToDeserialize("visible", Visible),
                 new AttributeToDeserialize("required", Required),
-                new AttributeToDeserialize("regex", Regex),
-                new AttributeToDeserialize("validationmessage", ValidationMessage),
+                new AttributeToDeserialize("regex", SecurityElement.Escape(Regex)),
+                new AttributeToDeserialize("validationmessage", SecurityElement.Escape(ValidationMessage)),
                 new AttributeToDeserialize("tooltip", SecurityElement.Escape(Tooltip)),
                 new AttributeToDeserialize("tracked", Tracked)
             };
