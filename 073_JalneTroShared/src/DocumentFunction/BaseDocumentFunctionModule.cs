@@ -167,10 +167,11 @@ namespace JalneTro.Shared.DocumentFunction
 
 				if (idsOfAllScriptsInThisConfiguration == null)
 				{
-					// Ids are taken from the first run only; scripts that first appear in later
-					// runs are not removed before adding, so their elements can pile up.
+					// The id set is created on the first run and extended on every later run, so
+					// scripts that first appear in later runs are removed before adding as well.
 					idsOfAllScriptsInThisConfiguration = new HashSet<string>(executionResultFromScriptRun.Elements().Select(x => (string)x.Attribute("id")));
 				}
+				idsOfAllScriptsInThisConfiguration.UnionWith(executionResultFromScriptRun.Elements().Select(x => (string)x.Attribute("id")));
 
 				// Old results of these scripts are removed before adding the new ones to keep one
 				// element per script id.
