@@ -89,6 +89,11 @@ namespace JalneTro.Shared.Helper
                 if (posData > 0)
                 {
                     var posMimeType = image.Value.IndexOf("base64,", StringComparison.InvariantCulture);
+                    if (posMimeType < 0)
+                    {
+                        Trace.TraceInformation("Invalid image entry '{0}'", image.Value);
+                        continue;
+                    }
 
                     // For src="data:image/png;base64,AAAA": posData is 5 and posMimeType is 20, so
                     // contentType is "image/png". Content starts after "base64," (7 chars) and
