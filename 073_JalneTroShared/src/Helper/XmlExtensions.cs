@@ -55,9 +55,8 @@ namespace JalneTro.Shared.Helper
 			foreach (var control in document.XPathSelectElements("//pkg:part[not(contains(@pkg:name, 'customXml'))]//w:control", namespaceManager).ToList())
 			{
 				var nameAttr = control.Attribute(NameAttrName);
-				// The counter moves only when a name is rewritten, so a control already named
-				// "Control"+id1 keeps that name and its number goes to the next control.
-				if (nameAttr != null && nameAttr.Value != ("Control" + id1))
+				// The counter moves for every named control, so no two controls share a number.
+				if (nameAttr != null)
 				{
 					nameAttr.SetValue("Control" + id1);
 					id1++;
