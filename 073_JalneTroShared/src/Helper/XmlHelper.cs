@@ -128,8 +128,12 @@ namespace JalneTro.Shared.Helper
             }
             catch (XmlException)
             {
-                // Only XmlException is turned into null; other exceptions from the serializer
-                // propagate to the caller.
+                // Only XML parse errors, thrown directly or wrapped by the serializer, are turned
+                // into null; other exceptions from the serializer propagate to the caller.
+                return null;
+            }
+            catch (InvalidOperationException ex) when (ex.InnerException is XmlException)
+            {
                 return null;
             }
         }
@@ -193,7 +197,8 @@ namespace JalneTro.Shared.Helper
                 }
                 // The writer must already be disposed so its buffered output is in the stream. The
                 // bytes are decoded with the same encoding they were written in.
-                return settings.Encoding.GetString(ms.ToArray());
+                var text = settings.Encoding.GetString(ms.ToArray());
+                return text.Length > 0 && text[0] == '\uFEFF' ? text.Substring(1) : text;
             }
         }
 
@@ -273,7 +278,8 @@ namespace JalneTro.Shared.Helper
         {
             // Convert Base64 String to byte[]
             byte[] imageBytes = Convert.FromBase64String(base64String);
-            using (var ms = new MemoryStream(imageBytes, 0, imageBytes.Length))
+            // The stream must stay open for the lifetime of the image, so it is not disposed here.
+            var ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
             {
                 // Convert byte[] to Image               
                 var image = Image.FromStream(ms, true);
