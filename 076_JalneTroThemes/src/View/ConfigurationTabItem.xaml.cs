@@ -151,7 +151,7 @@ namespace JalneTro.Themes.View
             {
                 if (e.Row.Item is Theme theme)
                 {
-                    ConfigurationViewModel.EditingOUsOnTheme = theme;
+                    ConfigurationViewModel.EditingOUsOnTheme = null;
                 }
             }
         }
