@@ -283,9 +283,13 @@ namespace JalneTro.ToolboxData
         newSection = new CustomContentSection { Name = "Toolbox" };
         documentPart.Sections.Add(newSection);
       }
-      // Existing Toolbox nodes are dropped before the three save nodes are added, so repeated
+      // Existing save nodes are dropped before the three save nodes are added, so repeated
       // saves never leave duplicate path, name or timestamp entries in the section.
-      newSection.DataNodes.Clear();
+      var saveNodeIds = new[] { JalneTroDocumentPart.NodeIdSavePath, JalneTroDocumentPart.NodeIdDocumentName, JalneTroDocumentPart.NodeIdSaveTimestamp };
+      foreach (var node in newSection.DataNodes.Where(n => saveNodeIds.Contains(n.Id)).ToList())
+      {
+        newSection.DataNodes.Remove(node);
+      }
 
       newSection.DataNodes.Add(new TextNode
       {
