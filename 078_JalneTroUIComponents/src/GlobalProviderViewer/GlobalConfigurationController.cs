@@ -573,10 +573,11 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
             var conflicts = new List<GlobalTranslationLanguageEntryViewModel>();
             foreach (var update in allChanges)
             {
-                // Unlike SaveConfigurationsAsync, any entry with an OldId enters the first branch
-                // even when no row with its key and LCID exists. existingItem can then be null,
-                // which is why it is null-checked on the next line.
-                if (dbInfos.TryGetValue((update.Key, update.LCID), out var existingItem) || update.OldId.HasValue)
+                // As in SaveConfigurationsAsync, an entry is matched by key and LCID, or through
+                // its OldId and LCID, so a translation whose row has disappeared reaches the
+                // else branch.
+                if (dbInfos.TryGetValue((update.Key, update.LCID), out var existingItem)
+                    || (update.OldId.HasValue && existingItemsById.TryGetValue((update.OldId.Value, update.LCID), out existingItem)))
                 {
                     if ((existingItem != null && existingItem.RowVersion > update.RowVersion) || update.IsNew)
                     {
