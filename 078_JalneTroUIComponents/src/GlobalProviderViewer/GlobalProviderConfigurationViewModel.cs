@@ -673,6 +673,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                                      // detach group and adjust entries
                                      GroupsAll.Remove(groupToRename);
                                      GroupsVisible.Remove(groupToRename);
+                                     groupsByKey.Remove(oldName);
 
                                      foreach (var entry in groupToRename.EntriesAll)
                                      {
