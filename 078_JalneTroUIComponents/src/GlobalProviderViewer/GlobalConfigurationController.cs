@@ -685,7 +685,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
         private GlobalProviderConfigurationWindowViewModel CreateConfigurationsViewModel(IRepositoryProxy repositoryProxy, Window window)
         {
             var viewModel = new GlobalProviderConfigurationWindowViewModel(false, window, repositoryProxy.CurrentUser.LoginName);
-            Task.Run(() => LoadConfigurationViewModelsAsync(repositoryProxy, viewModel.Configurations, window.Dispatcher));
+            Task.Run(() => viewModel.RunReportingErrorsAsync(() => LoadConfigurationViewModelsAsync(repositoryProxy, viewModel.Configurations, window.Dispatcher)));
             // Resets the window view model's change flag before the background load marks
             // anything.
             viewModel.ResetChanged();
@@ -697,7 +697,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
             // The translation editor passes Title here, while the configuration editor passes
             // LoginName.
             var viewModel = new GlobalProviderConfigurationWindowViewModel(true, window, repositoryProxy.CurrentUser.Title);
-            Task.Run(() => LoadTranslationViewModelsAsync(repositoryProxy, viewModel.Configurations, window.Dispatcher));
+            Task.Run(() => viewModel.RunReportingErrorsAsync(() => LoadTranslationViewModelsAsync(repositoryProxy, viewModel.Configurations, window.Dispatcher)));
             viewModel.ResetChanged();
             return viewModel;
         }

@@ -193,7 +193,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
         {
             Configurations.IsReady = false;
 
-            Task.Run(ReloadAsync);
+            Task.Run(() => RunReportingErrorsAsync(ReloadAsync));
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
         {
             Configurations.IsReady = false;
 
-            Task.Run(async () =>
+            Task.Run(() => RunReportingErrorsAsync(async () =>
             {
                 var saved = Configurations.IsTranslation
                     ? await GlobalConfigurationController.Instance.SaveTranslationsAsync(Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IRepositoryProxy>(), this.Configurations)
@@ -247,7 +247,27 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                 {
                     Configurations.IsReady = true;
                 }
-            });
+            }));
+        }
+
+        /// <summary>
+        /// Runs background work for this window. A failure is shown to the user and the window is
+        /// made ready again, so it does not stay blocked after a lost exception.
+        /// </summary>
+        internal async Task RunReportingErrorsAsync(Func<Task> work)
+        {
+            try
+            {
+                await work();
+            }
+            catch (Exception ex)
+            {
+                await _ownerWindow.Dispatcher.InvokeAsync(() =>
+                {
+                    Configurations.IsReady = true;
+                    _ownerWindow.ShowMessageAsync(Title, ex.Message, FontAwesomeIcon.ExclamationCircle);
+                });
+            }
         }
 
         public GlobalProviderConfigurationViewModel Configurations
