@@ -87,9 +87,9 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
 				// For a specific culture, the parent's name is followed by the region, e.g. en-US
 				// gives "English (United States)".
 				text = CultureInfo.Parent.DisplayName;
-				if (IsSpecific)
+				if (IsSpecific && !string.IsNullOrEmpty(CultureInfo.Name))
 				{
-					var regionInfo = new RegionInfo(CultureInfo.LCID);
+					var regionInfo = new RegionInfo(CultureInfo.Name);
 					text += " (" + regionInfo.DisplayName + ")";
 				}
 			}
