@@ -198,13 +198,14 @@ namespace JalneTro.UI.Components.HealthCheck
                 testCase.IsRunning = true;
                 testCase.HasResult = false;
             });
-            var (xtt, imagesOfConnect) = HealthCheckStorage.LoadTestCase(testCase.TemplateId, testCase.Name);
-
+            Bitmap[] imagesOfConnect = null;
             Bitmap[] imagesGenerated = null;
             Bitmap[] diffCollageForTestRunResult = null;
             var hasError = false;
             try
             {
+                string xtt;
+                (xtt, imagesOfConnect) = HealthCheckStorage.LoadTestCase(testCase.TemplateId, testCase.Name);
                 var windowInteropHelper = new ThreadSafeWindowInteropHelper(Owner);
                 imagesGenerated = Core.HealthCheck.HealthCheck.GenerateImagesFromConnect(xtt, _repositoryProxy.GetDefaultDocumentLanguage().LCID, windowInteropHelper.Handle);
                 // CompareImages returns one entry per page. A null entry means that page matched,
