@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using JalneTro.Shared.Helper;
 using JalneTro.UI.Components.Infrastructure;
 
 // ReSharper disable once CheckNamespace
@@ -94,11 +96,22 @@ namespace JalneTro.UI.Components.Shared.MessageBox
         internal void Start()
         {
             // The action runs on a thread-pool thread and is expected to poll CancellationToken;
-            // IsRunning is reset on the UI thread once it returns.
+            // IsRunning is reset on the UI thread once it finishes.
             Task.Run(async () =>
             {
-                _progressAction?.Invoke(this);
-                await ExecuteOnUi(() => { IsRunning = false; }).ConfigureAwait(false);
+                try
+                {
+                    _progressAction?.Invoke(this);
+                }
+                catch (Exception ex)
+                {
+                    // Nobody awaits this task, so a failure is traced here rather than lost with it.
+                    Trace.TraceError($"Background task error: {ex.ToMessageStack()}@{ex.ToFullStackTrace()}");
+                }
+                finally
+                {
+                    await ExecuteOnUi(() => { IsRunning = false; }).ConfigureAwait(false);
+                }
             });
         }
     }
