@@ -51,6 +51,7 @@ namespace JalneTro.UI.Components.Shared.MessageBox
             BackgroundTask.React(nameof(BackgroundTask.IsRunning), () =>
             {
                 RaisePropertyChanged(nameof(FontAwesomeIconOrProgressSpinner));
+                RaisePropertyChanged(nameof(HasProgressOrIcon));
                 Buttons.ForEach(c => { c.RaiseCanExecuteChanged(); });
             });
         }
