@@ -348,8 +348,8 @@ namespace JalneTro.UI.Components.TemplateEditor
             }
 
             // For an unpublished version, rights are judged against a published version of the
-            // same template other than this one; First throws if no such version exists.
-            var isPermitted = template.IsPublished ? this.EvaluatePermissionsFor(_repository.CurrentUser, template) : this.EvaluatePermissionsFor(_repository.CurrentUser, _repository.GetAllVersions(template.TemplateId).Where(t => t.Id != template.Id && t.IsPublished).ToList().First());
+            // same template other than this one; if no such version exists, this version is used.
+            var isPermitted = template.IsPublished ? this.EvaluatePermissionsFor(_repository.CurrentUser, template) : this.EvaluatePermissionsFor(_repository.CurrentUser, _repository.GetAllVersions(template.TemplateId).Where(t => t.Id != template.Id && t.IsPublished).ToList().FirstOrDefault() ?? template);
             newVm.IsEditOrChangePermitted = isPermitted;
 
             this.SetupProperties(template, newVm);
