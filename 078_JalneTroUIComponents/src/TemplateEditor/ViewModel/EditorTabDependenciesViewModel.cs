@@ -56,7 +56,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             set
             {
                 RaisePropertyChanged(ref _isLoading, value);
-                RaisePropertyChanged(nameof(IsNotLoadingOrFirstTime));
+                RaisePropertyChanged(nameof(IsNotLoadingOrFirstTime), nameof(HasDependencies));
             }
         }
 
