@@ -41,9 +41,9 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
 
             var current = this.SelectedBranch;
             var index = branches.IndexOf(current);
-            // A selection that is not in the list gives index -1, and branches[-1] would throw on
-            // the first pass.
-            for (var i = index; i < branches.Count && current != null; i++)
+            // A selection that is not in the list gives index -1; no line is drawn for it, since
+            // branches[-1] would throw on the first pass.
+            for (var i = index; index >= 0 && i < branches.Count && current != null; i++)
             {
                 branches[i].ShowUpperLine = i != index;
                 branches[i].ShowBottomLine = true;
