@@ -356,8 +356,8 @@ namespace DraviVel
             {
                 HttpClient client = CreateHttpClient();
                 HttpContent content = GetConfigurationQueryContent(config);
-                HttpResponseMessage response = await client.PostAsync(GetServiceUrl("Configuration"), content);
-                return JsonConvert.DeserializeObject<AddressSearchConfiguration>(await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync());
+                HttpResponseMessage response = await client.PostAsync(GetServiceUrl("Configuration"), content).ConfigureAwait(false);
+                return JsonConvert.DeserializeObject<AddressSearchConfiguration>(await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().ConfigureAwait(false));
             }
             catch (Exception exception)
             {
