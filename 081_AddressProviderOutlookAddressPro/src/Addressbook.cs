@@ -258,7 +258,7 @@ namespace AddressProvider.OutlookAddressProvider
 
             // Iterates backwards so that removing an item does not shift the indexes that are
             // still to be visited.
-            for (var i = current.Items.Count - 1; i >= 0; i--)
+            for (var i = current.Items.Count; i >= 1; i--)
             {
                 current.Items.Remove(i);
             }
