@@ -126,7 +126,7 @@ namespace AddressProvider.OutlookAddressProvider
                                 // Text is converted to the setter's parameter type; when that
                                 // fails, an integer parse is tried as a fallback, and values that
                                 // are not integers either are traced and skipped.
-                                value = Convert.ChangeType(element.Value, paramType);
+                                value = paramType.IsEnum ? Enum.Parse(paramType, element.Value) : Convert.ChangeType(element.Value, paramType);
                             }
                             catch (Exception ex)
                             {
