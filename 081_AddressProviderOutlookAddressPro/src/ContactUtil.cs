@@ -311,9 +311,9 @@ namespace AddressProvider.OutlookAddressProvider
                     {
                         foreach (var ctn in conflict.Contact.AddressProviderData)
                         {
-                            // Entries are skipped only when both name and id are empty; one empty
-                            // side becomes '%%' in the filter and matches any value.
-                            if (string.IsNullOrEmpty(ctn.Name) && string.IsNullOrEmpty(ctn.Id))
+                            // Entries are skipped when name or id is empty; an empty side would
+                            // become '%%' in the filter and match any value.
+                            if (string.IsNullOrEmpty(ctn.Name) || string.IsNullOrEmpty(ctn.Id))
                             {
                                 continue;
                             }
