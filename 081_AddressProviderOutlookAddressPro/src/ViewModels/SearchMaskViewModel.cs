@@ -145,7 +145,7 @@ namespace AddressProvider.OutlookAddressProvider.ViewModels
                 if (addressbooks.Any())
                 {
                     // try to find the default
-                    var selectedFromProvider = addressbooks.SingleOrDefault(bookCandidate => bookCandidate.Name == preselectedAddressbookName);
+                    var selectedFromProvider = addressbooks.FirstOrDefault(bookCandidate => bookCandidate.Name == preselectedAddressbookName);
 
                     // fallback: use first
                     if (selectedFromProvider != null)
