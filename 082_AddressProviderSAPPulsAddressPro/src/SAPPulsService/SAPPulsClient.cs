@@ -1,3 +1,4 @@
+using System;
 using System.ServiceModel;
 
 namespace AddressProvider.SAPPulsAddressProvider.SAPPulsService {
@@ -8,7 +9,9 @@ namespace AddressProvider.SAPPulsAddressProvider.SAPPulsService {
                 Security = new BasicHttpSecurity {
                     Mode = string.IsNullOrEmpty(userName) && string.IsNullOrEmpty(password)
                         ? BasicHttpSecurityMode.None
-                        : BasicHttpSecurityMode.TransportCredentialOnly,
+                        : uri?.StartsWith("https:", StringComparison.OrdinalIgnoreCase) == true
+                            ? BasicHttpSecurityMode.Transport
+                            : BasicHttpSecurityMode.TransportCredentialOnly,
                     Transport = new HttpTransportSecurity {
                         ClientCredentialType = HttpClientCredentialType.Basic
                     }
