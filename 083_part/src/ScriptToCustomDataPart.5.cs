@@ -116,9 +116,8 @@ using Functions = System.Xml.Xsl.Runtime.XsltFunctions;
                     output.WriteStringUnchecked(String.Concat(nameprefix, label));
                 }
                 else {
-                    // Without a prefix, the element type is appended to the label, so label "Name"
-                    // on a text field becomes "Name" followed by the text type value.
-                    output.WriteStringUnchecked(String.Concat(label, elementType.Value));
+                    // Without a prefix, the label is written as given.
+                    output.WriteStringUnchecked(label);
                 }
             }
             else if (HasNonEmptyValue(id)) {

@@ -133,7 +133,7 @@
         <xsl:when test="string-length($label) != 0 and $label != ''">
           <xsl:choose>
             <xsl:when test="string-length($nameprefix) != 0"><xsl:value-of select="concat($nameprefix, $label)"/></xsl:when>
-            <xsl:otherwise><xsl:value-of select="concat($label, $elementType)"/></xsl:otherwise>
+            <xsl:otherwise><xsl:value-of select="$label"/></xsl:otherwise>
           </xsl:choose>
         </xsl:when>
         <xsl:when test="$id[. != '']"><xsl:value-of select="concat($nameprefix, $id)"/></xsl:when>
