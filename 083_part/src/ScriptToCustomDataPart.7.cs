@@ -58,7 +58,7 @@ public static partial class ScriptToCustomDataPart
         {
             if (!string.Equals(System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(System.Xml.Xsl.Runtime.XsltConvert.ToString(snippets)), ""))
             {
-                if (System.Xml.Xsl.Runtime.XsltFunctions.Contains(System.Xml.Xsl.Runtime.XsltConvert.ToString(snippets), "##StartSnippet::"))
+                if (System.Xml.Xsl.Runtime.XsltFunctions.Contains(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(System.Xml.Xsl.Runtime.XsltConvert.ToString(snippets), "#EndSnippet##"), "##StartSnippet::"))
                 {
                     System.Xml.Xsl.Runtime.XmlQueryItemSequence remainingSnippets = System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(null, System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue(System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(System.Xml.Xsl.Runtime.XsltConvert.ToString(snippets), "#EndSnippet##"), 1, runtime));
                     af(runtime, remainingSnippets, type);

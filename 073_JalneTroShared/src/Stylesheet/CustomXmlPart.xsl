@@ -663,7 +663,7 @@
         </xsl:if>
       </Snippet>
     </xsl:if>
-    <xsl:if test="$snippets and normalize-space($snippets) != '' and contains($snippets, '##StartSnippet::')">
+    <xsl:if test="$snippets and normalize-space($snippets) != '' and contains(substring-after($snippets, '#EndSnippet##'), '##StartSnippet::')">
       <xsl:call-template name="snippets">
         <xsl:with-param name="snippets" select="substring-after($snippets, '#EndSnippet##')"/>
         <xsl:with-param name="type" select="$type"/>
