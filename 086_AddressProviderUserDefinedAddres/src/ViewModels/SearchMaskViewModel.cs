@@ -363,7 +363,7 @@ namespace AddressProvider.UserDefinedAddressProvider.ViewModels
 
         /// <summary>
         /// Returns null when the file is missing or unreadable, and the error is only traced.
-        /// Extensions are compared case-sensitively, so ".XLS" is read as CSV.
+        /// Extensions are compared without regard to case.
         /// </summary>
         internal static DataTable LoadDataTable(DataSourceConfiguration configuration)
         {
@@ -376,7 +376,7 @@ namespace AddressProvider.UserDefinedAddressProvider.ViewModels
                 if (File.Exists(configuration.SourceFileName))
                 {
                     DataTable inputData;
-                    string extension = Path.GetExtension(configuration.SourceFileName);
+                    string extension = Path.GetExtension(configuration.SourceFileName).ToLowerInvariant();
                     using (FileStream stream = File.Open(configuration.SourceFileName, FileMode.Open, FileAccess.Read))
                     {
                         if (extension == ".xls")
