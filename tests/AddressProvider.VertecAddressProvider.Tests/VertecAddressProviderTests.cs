@@ -75,10 +75,10 @@ namespace AddressProvider.VertecAddressProvider.Tests
                     var tokenEl = requestConfiguration.XPathSelectElement("//Header/*/Token");
                     if (tokenEl != null)
                     {
-                        var result = httpClient.PostAsync(uri.Replace("/xml", "/auth/xml"), new StringContent("&vertec_username=" + user + "&password=" + password)).Result;
+                        var result = httpClient.PostAsync(uri.Replace("/xml", "/auth/xml"), new StringContent("&vertec_username=" + Uri.EscapeDataString(user) + "&password=" + Uri.EscapeDataString(password))).Result;
                         if (!result.IsSuccessStatusCode)
                             return (null, Resource.ErrorInvalidLogin);
-                        tokenEl.Value = result.Content.ReadAsStringAsync().Result;
+                        tokenEl.Value = result.Content.ReadAsStringAsync().Result.Replace("{", "{{").Replace("}", "}}");
                     }
                     var data = string.Format(requestConfiguration.ToString(), SecurityElement.Escape(name));
                     xDoc = XDocument.Parse(Encoding.UTF8.GetString(downloader.UploadData(uri, "POST", Encoding.UTF8.GetBytes(data))));

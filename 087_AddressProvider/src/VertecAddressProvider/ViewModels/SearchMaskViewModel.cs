@@ -151,7 +151,7 @@ namespace AddressProvider.VertecAddressProvider.ViewModels
                     if (tokenEl != null)
                     {
 
-                        var postContent = new StringContent("&vertec_username=" + user + "&password=" + Secure.UnprotectString(password, DataProtectionScope.CurrentUser));
+                        var postContent = new StringContent("&vertec_username=" + Uri.EscapeDataString(user ?? "") + "&password=" + Uri.EscapeDataString(Secure.UnprotectString(password, DataProtectionScope.CurrentUser) ?? ""));
 
                         var authUri = provider.Properties.Uri.Replace("/xml","/auth/xml");
 
@@ -164,7 +164,7 @@ namespace AddressProvider.VertecAddressProvider.ViewModels
                             provider.Logger.Log("Request token from " + authUri + " succeeded", Category.Info, Priority.None);
                             var jsonToken = AsyncHelpers.RunSync(() => result.Content.ReadAsStringAsync());
 
-                            tokenEl.Value = jsonToken;
+                            tokenEl.Value = jsonToken.Replace("{", "{{").Replace("}", "}}");
                         }
                         else
                         {
