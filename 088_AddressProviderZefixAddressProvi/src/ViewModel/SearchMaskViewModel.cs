@@ -72,14 +72,16 @@ namespace AddressProvider.ZefixAddressProvider.ViewModel
         {
             try
             {
-                var binding = new System.ServiceModel.BasicHttpBinding();
-                binding.Security.Mode = System.ServiceModel.BasicHttpSecurityMode.TransportCredentialOnly;
-                binding.Security.Transport.ClientCredentialType = System.ServiceModel.HttpClientCredentialType.Basic;
-                binding.MaxReceivedMessageSize = 1000000;
-
                 var uri = String.IsNullOrEmpty(provider.Properties.Uri)
                     ? Settings.Default.ZefixServiceUri
                     : provider.Properties.Uri;
+                var binding = new System.ServiceModel.BasicHttpBinding();
+                binding.Security.Mode = uri.StartsWith("https:", StringComparison.OrdinalIgnoreCase)
+                    ? System.ServiceModel.BasicHttpSecurityMode.Transport
+                    : System.ServiceModel.BasicHttpSecurityMode.TransportCredentialOnly;
+                binding.Security.Transport.ClientCredentialType = System.ServiceModel.HttpClientCredentialType.Basic;
+                binding.MaxReceivedMessageSize = 1000000;
+
                 var remote = new System.ServiceModel.EndpointAddress(uri);
 
                 var command = new ZefixServicePortTypeClient(binding, remote);
