@@ -125,6 +125,26 @@ namespace AddressProvider.OutlookAddressProvider.Tests
             Assert.Equal(new[] { "Peter", "Hans" }, conflicts.Take(2).Select(c => c.Items.Single().Person.FirstName));
         }
 
+        /// <summary>A provider entry without an id (as OM Creativ writes it) does not match every contact saved from that provider.</summary>
+        [Fact]
+        public void ResolveContactsDoesNotMatchByAProviderNameAlone()
+        {
+            var saved = contacts.Items.OfType<_ContactItem>().Last();
+            saved.UserProperties.Add("JalneTro-AddressProviderDataID", OlUserPropertyType.olText).Value = "";
+            saved.UserProperties.Add("JalneTro-AddressProviderDataName", OlUserPropertyType.olText).Value = "OM Creativ";
+            var unknown = new ContactItem { Person = { FirstName = "Max", LastName = "Neu" }, AddressProviderData = { new AddressProviderData { Name = "OM Creativ" } } };
+
+            Assert.Equal(ConflictResolutionEnum.CreateNew, Addressbooks()[0].ResolveContacts(new[] { unknown }).Single().Proposal);
+        }
+
+        [Fact]
+        public void SavingANonWritableFolderBookRemovesAllItsItems()
+        {
+            new Addressbook(contacts.EntryID, contacts.StoreID, contacts.Name, false, true, new TraceLogger()).Save();
+
+            Assert.Empty(contacts.Items);
+        }
+
         [Fact]
         public void ADistributionListSavedWithContactsListsThemAndCanBeRenamedDeletedAndMadeAgain()
         {

@@ -58,9 +58,9 @@ namespace AddressProvider.UserDefinedAddressProvider.Tests
             return path;
         }
 
-        private string WriteXlsx()
+        private string WriteXlsx(string extension)
         {
-            var path = Path.Combine(folder, "adressen.xlsx");
+            var path = Path.Combine(folder, "adressen." + extension);
             using (var document = SpreadsheetDocument.Create(path, SpreadsheetDocumentType.Workbook))
             {
                 var workbook = document.AddWorkbookPart();
@@ -124,9 +124,10 @@ namespace AddressProvider.UserDefinedAddressProvider.Tests
         [Theory]
         [InlineData("csv")]
         [InlineData("xlsx")]
+        [InlineData("XLSX")]
         public void SearchFindsTheRowsMatchingAllSearchFieldsMappedToContacts(string type)
         {
-            var viewModel = ViewModel(type == "csv" ? Configuration(WriteCsv(), "CSV") : Configuration(WriteXlsx(), "Adressen"));
+            var viewModel = ViewModel(type == "csv" ? Configuration(WriteCsv(), "CSV") : Configuration(WriteXlsx(type), "Adressen"));
             Assert.True(viewModel.IsDatasourceReady);
             Assert.True(viewModel.IsLastNameAvailable);
             Assert.False(viewModel.IsCustomerIdAvailable);

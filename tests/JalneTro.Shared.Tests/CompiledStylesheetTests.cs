@@ -110,5 +110,14 @@ namespace JalneTro.Shared.Tests
 
             Assert.Equal(expected, section.Element("Text").Value.Trim('\u00A0'));
         }
+
+        [Fact]
+        public void TextAfterASnippetAddsNoSnippet()
+        {
+            var section = ConvertScript(
+                "<CustomDataNode id='Block'><Snippet id='S1' type='t'>Hello</Snippet><Line><Text>after</Text></Line></CustomDataNode>");
+
+            Assert.Equal("S1", (string)section.Descendants("Snippet").Single().Attribute("id"));
+        }
     }
 }

@@ -33,6 +33,7 @@ namespace JalneTro.Shared.Tests
             Assert.Equal("Anna", read.FindNode("Contact.Name").GetValue());
             Assert.Equal(new[] { "Contact.Vip" }, read.GetTrackedNodes().Keys);
             Assert.Null(XmlHelper.DeserializeNotStrict<JalneTroDocumentPart>("<Other />"));
+            Assert.Null(XmlHelper.DeserializeNotStrict<JalneTroDocumentPart>($"<JalneTroDocumentPart xmlns=\"{JalneTroDocumentPart.Namespace}\"><LCID>2055</JalneTroDocumentPart>"));
         }
 
         [Fact]
@@ -60,6 +61,28 @@ namespace JalneTro.Shared.Tests
             var broken = XmlHelper.Deserialize<JalneTroDocumentPart>("<JalneTroDocumentPart");
             Assert.Equal(ExecutionResultType.Error, broken.GetResultType());
             Assert.Contains("XmlException", broken.GetAllMessages().Single().InternalMessage);
+        }
+
+        [Fact]
+        public void NodeMarkupKeepsTheDayOffsetAndEscapesTheValidation()
+        {
+            var date = new DateTimeNode(XElement.Parse("<DateTime id='d' offset='-2' />"));
+            var text = XElement.Parse(new TextNode(XElement.Parse("<Text id='t' regex='^[^&lt;]*$' validationmessage='No \"&lt;\"' />")).ToString());
+
+            Assert.Equal("-2", (string)XElement.Parse(date.ToString()).Attribute("offset"));
+            Assert.Equal("^[^<]*$", (string)text.Attribute("regex"));
+            Assert.Equal("No \"<\"", (string)text.Attribute("validationmessage"));
+        }
+
+        [Fact]
+        public void EveryNamedControlTakesTheNextNumber()
+        {
+            XNamespace pkg = "http://schemas.microsoft.com/office/2006/xmlPackage", w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+            var document = new XDocument(new XElement(pkg + "package", new XElement(pkg + "part", new XAttribute(pkg + "name", "/word/document.xml"),
+                new XElement(w + "control", new XAttribute(w + "name", "Control1")), new XElement(w + "control", new XAttribute(w + "name", "Other")))));
+
+            Assert.Equal(3u, document.UpdateControlNames(1));
+            Assert.Equal(new[] { "Control1", "Control2" }, document.Descendants(w + "control").Select(c => (string)c.Attribute(w + "name")));
         }
 
         [Theory]

@@ -69,6 +69,17 @@ namespace JalneTro.ToolboxData.Tests
         }
 
         [Fact]
+        public void SavingKeepsTheToolNodesOfTheToolboxSection()
+        {
+            XNamespace ns = JalneTroDocumentPart.Namespace;
+            var old = new XElement(ns + "Toolbox", new XElement(ns + "Tool", new XAttribute("id", "Logo")));
+
+            var (_, toolbox) = Run(new DocumentFunctionArgs { Commands = new[] { "DocumentSaved" } }, toolbox: old);
+
+            Assert.Contains("Logo", Assert.Single(toolbox).DataNodes.Select(n => n.Id));
+        }
+
+        [Fact]
         public void UnsavedDocumentGetsBlankPathAndNameAndToday()
         {
             var (_, toolbox) = Run(new DocumentFunctionArgs { Commands = new[] { "InitialData" } });

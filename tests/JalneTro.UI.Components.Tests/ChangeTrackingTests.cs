@@ -93,5 +93,13 @@ namespace JalneTro.UI.Components.Tests
             Assert.Equal(1, translation.DefinedLanguagesCount);
             Assert.True(translation.Changed);
         }
+
+        [Fact]
+        public void AStoredInvariantLanguageIsShownByItsName()
+        {
+            var invariant = new LanguageViewModel(CultureInfo.InvariantCulture, new LanguageViewModel[0], false, false, false, false, true);
+
+            Assert.Equal(CultureInfo.InvariantCulture.DisplayName, invariant.DisplayText);
+        }
     }
 }

@@ -137,6 +137,17 @@ namespace JalneTro.UI.Components.Tests
         }
 
         [Fact]
+        public void ASelectionFromAReplacedVersionListDrawsNoLine()
+        {
+            var branches = new[] { Add("v1"), Add("v2") }.Select(t => new JalneTro.UI.Components.Infrastructure.ConnectedListItem<SimpleTemplateViewModel>(SimpleTemplateViewModel.MapFrom(t, MetaTemplateDirectory.Instance))).ToList();
+            var versioning = new EditorTabVersioningViewModel { Branches = branches.Take(1).ToList() };
+
+            versioning.SelectedBranch = branches[1];
+
+            Assert.False(versioning.Branches.Single().ShowPoint);
+        }
+
+        [Fact]
         public void PublishingBranchingAndDraftingStoreTheVersionAndAnnounceIt()
         {
             var announced = new List<TemplateUpdateEventArgs>();
