@@ -196,7 +196,7 @@ namespace JalneTro.Core.Repository
 
         TemplateGroup GetTemplateGroup(Guid id);
 
-        void SaveTemplateGroups(List<TemplateGroup> list);
+        void SaveTemplateGroups(List<TemplateGroup> templateGroups);
 
         void CopyOrMoveTemplate(Guid publicTemplateId, Guid? targetTemplateGroupId, string newName, bool copy);
 

@@ -463,7 +463,7 @@ namespace JalneTro.Core.Repository
         public ITask<IEnumerable<GlobalConfiguration>> GetAllGlobalConfigurationsAsync()
         {
             // The work is synchronous and the task is already complete. No snapshot is taken here.
-            return Task.FromResult<IEnumerable<GlobalConfiguration>>((IEnumerable<GlobalConfiguration>)_proxyDataSet.GlobalConfigurations).AsITask();
+            return Task.FromResult<IEnumerable<GlobalConfiguration>>(_proxyDataSet.GlobalConfigurations).AsITask();
         }
 
         public ITask<IEnumerable<GlobalTranslation>> GetAllGlobalTranslationsAsync()

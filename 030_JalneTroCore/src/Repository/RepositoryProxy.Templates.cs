@@ -397,8 +397,7 @@ namespace JalneTro.Core.Repository
 
 			var result = creationChain.Execute(srcPipeline.GetLegacyServices(srcTree, creationChain, null, IntPtr.Zero, new JalneTro.Shared.DocumentFunction.Profile(profileId), lcid, currentUILCID, null, null));
 
-			var data = result.ResultData.Data.GetCurrentTemplateData<byte[]>(true);
-			return data;
+			return result.ResultData.Data.GetCurrentTemplateData<byte[]>(true);
 		}
 
 		public IEnumerable<DocumentFunction> GetDocumentFunctions()

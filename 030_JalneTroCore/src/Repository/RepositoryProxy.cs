@@ -23,20 +23,20 @@ namespace JalneTro.Core.Repository
         /// templates, so an empty list deletes every group and template. The remaining groups are
         /// then inserted or updated.
         /// </summary>
-        public void SaveTemplateGroups(List<TemplateGroup> list)
+        public void SaveTemplateGroups(List<TemplateGroup> templateGroups)
         {
-            ProxyDataTable<TemplateGroup, Guid> reference = this._proxyDataSet.TemplateGroups;
+            ProxyDataTable<TemplateGroup, Guid> templateGroupTable = this._proxyDataSet.TemplateGroups;
             // Materialised with ToList before any delete, so the table is not changed while this
             // query still enumerates it.
-            List<TemplateGroup> list2 = (from i in reference.Select((TemplateGroup x) => x.Id).Except(from x in list
+            List<TemplateGroup> removedGroups = (from i in templateGroupTable.Select((TemplateGroup x) => x.Id).Except(from x in templateGroups
                                                                                                       select x.Id)
                                          select this._proxyDataSet.TemplateGroups.Get(i)).ToList();
-            (from t in list2.SelectMany((TemplateGroup g) => this._proxyDataSet.Templates.GetViaIndex("TemplateGroup_Id", g.Id))
-             select t.TemplateId).ToHashSet().ForEach(new Action<Guid>(this.DeleteTemplate));
-            list2.ForEach(new Action<TemplateGroup>(reference.Delete));
-            foreach (TemplateGroup item in list)
+            (from t in removedGroups.SelectMany((TemplateGroup g) => this._proxyDataSet.Templates.GetViaIndex("TemplateGroup_Id", g.Id))
+             select t.TemplateId).ToHashSet().ForEach(this.DeleteTemplate);
+            removedGroups.ForEach(templateGroupTable.Delete);
+            foreach (TemplateGroup templateGroup in templateGroups)
             {
-                reference.InsertOrUpdate(item);
+                templateGroupTable.InsertOrUpdate(templateGroup);
             }
         }
 
@@ -46,12 +46,12 @@ namespace JalneTro.Core.Repository
             // At most one favourite per TemplateId. An unknown template id does nothing.
             if (template != null && this._proxyDataSet.UserFavoriteTemplates.GetViaIndex("TemplateId", template.TemplateId).SingleOrDefault() == null)
             {
-                UserFavoriteTemplate item = new UserFavoriteTemplate
+                UserFavoriteTemplate favorite = new UserFavoriteTemplate
                 {
                     Id = Guid.NewGuid(),
                     TemplateId = template.TemplateId
                 };
-                this._proxyDataSet.UserFavoriteTemplates.InsertOrUpdate(item);
+                this._proxyDataSet.UserFavoriteTemplates.InsertOrUpdate(favorite);
             }
         }
 
@@ -71,17 +71,16 @@ namespace JalneTro.Core.Repository
         public List<Template> GetFavorites()
         {
             // Snapshot, because the loop deletes from this table.
-            UserFavoriteTemplate[] array = this._proxyDataSet.UserFavoriteTemplates.ToArray();
-            List<Template> list = new List<Template>();
-            UserFavoriteTemplate[] array2 = array;
-            foreach (UserFavoriteTemplate userFavoriteTemplate in array2)
+            UserFavoriteTemplate[] favorites = this._proxyDataSet.UserFavoriteTemplates.ToArray();
+            List<Template> templates = new List<Template>();
+            foreach (UserFavoriteTemplate userFavoriteTemplate in favorites)
             {
                 // Favourites whose template has no published row are deleted as a side effect of
                 // reading. Throws if more than one published row matches.
                 Template template = this._proxyDataSet.Templates.GetViaIndex("TemplateId", userFavoriteTemplate.TemplateId).SingleOrDefault((Template t) => t.IsPublished);
                 if (template != null)
                 {
-                    list.Add(template);
+                    templates.Add(template);
                 }
                 else
                 {
@@ -89,15 +88,15 @@ namespace JalneTro.Core.Repository
                 }
             }
 
-            return list.OrderBy((Template x) => x.Sort).ToList();
+            return templates.OrderBy((Template x) => x.Sort).ToList();
         }
 
         public List<Template> GetSubDocuments(SenderType application)
         {
-            IEnumerable<Guid> enumerable = from x in new MetaTemplateDirectory().GetByApplication(application)
+            IEnumerable<Guid> metaTemplateIds = from x in new MetaTemplateDirectory().GetByApplication(application)
                                            where x.CanBeSubDocument
                                            select x.Id;
-            return enumerable.SelectMany((Guid m) => this._proxyDataSet.Templates.GetViaIndex("MetaTemplateId", m)).Where((Template t) => t.IsSubDocument && t.IsPublished).OrderBy((Template t) => t.Sort).ToList();
+            return metaTemplateIds.SelectMany((Guid m) => this._proxyDataSet.Templates.GetViaIndex("MetaTemplateId", m)).Where((Template t) => t.IsSubDocument && t.IsPublished).OrderBy((Template t) => t.Sort).ToList();
         }
 
         /// <summary>
@@ -160,43 +159,43 @@ namespace JalneTro.Core.Repository
         public bool ChangeTemplateSortOrder(Guid templateGroupId, Guid template1Id, Guid template2Id)
         {
             IList<Template> publishedTemplatesOfGroupOrdered = this.GetPublishedTemplatesOfGroupOrdered(templateGroupId);
-            List<Template> list = new List<Template>();
-            Template template = null;
+            List<Template> changedTemplates = new List<Template>();
+            Template template1 = null;
             Template template2 = null;
             for (int i = 0; i < publishedTemplatesOfGroupOrdered.Count; i++)
             {
-                Template template3 = publishedTemplatesOfGroupOrdered[i];
-                bool flag = false;
+                Template current = publishedTemplatesOfGroupOrdered[i];
+                bool isCollected = false;
                 // A row is collected here when its Sort is off, and again below only if it is one
                 // of the two being swapped. The flag keeps it from being collected twice.
-                if (template3.Sort != i)
+                if (current.Sort != i)
                 {
-                    template3.Sort = i;
-                    list.Add(template3);
-                    flag = true;
+                    current.Sort = i;
+                    changedTemplates.Add(current);
+                    isCollected = true;
                 }
 
-                if (template3.Id == template1Id)
+                if (current.Id == template1Id)
                 {
-                    template = template3;
-                    if (!flag)
+                    template1 = current;
+                    if (!isCollected)
                     {
-                        list.Add(template3);
+                        changedTemplates.Add(current);
                     }
 
-                    flag = true;
+                    isCollected = true;
                 }
-                else if (template3.Id == template2Id)
+                else if (current.Id == template2Id)
                 {
-                    template2 = template3;
-                    if (!flag)
+                    template2 = current;
+                    if (!isCollected)
                     {
-                        list.Add(template3);
+                        changedTemplates.Add(current);
                     }
                 }
             }
 
-            if (template == null)
+            if (template1 == null)
             {
                 throw new InvalidOperationException(string.Format("Could not find template with ID '{0}' in group with ID '{1}' when trying to change the order.", template1Id, templateGroupId));
             }
@@ -207,11 +206,11 @@ namespace JalneTro.Core.Repository
             }
 
             int sort2 = template2.Sort;
-            int sort1 = template.Sort;
-            template.Sort = sort2;
+            int sort1 = template1.Sort;
+            template1.Sort = sort2;
             template2.Sort = sort1;
-            this._proxyDataSet.Templates.InsertOrUpdate(list);
-            return list.Count == 2;
+            this._proxyDataSet.Templates.InsertOrUpdate(changedTemplates);
+            return changedTemplates.Count == 2;
         }
 
         public void CopyOrMoveTemplate(Guid publicTemplateId, Guid? targetTemplateGroupId, string newName, bool copy)
@@ -220,45 +219,44 @@ namespace JalneTro.Core.Repository
             {
                 if (copy)
                 {
-                    List<Template> list = new List<Template>();
+                    List<Template> copies = new List<Template>();
                     // Only the published row is copied. If there is none, nothing happens.
-                    Template template = this._proxyDataSet.Templates.GetViaIndex("TemplateId", publicTemplateId).SingleOrDefault((Template t) => t.IsPublished);
-                    if (template == null)
+                    Template publishedTemplate = this._proxyDataSet.Templates.GetViaIndex("TemplateId", publicTemplateId).SingleOrDefault((Template t) => t.IsPublished);
+                    if (publishedTemplate == null)
                     {
                         return;
                     }
 
-                    Template template2 = this.CreateTemplateCopy(template);
-                    list.Add(template2);
+                    Template templateCopy = this.CreateTemplateCopy(publishedTemplate);
+                    copies.Add(templateCopy);
                     if (targetTemplateGroupId.HasValue)
                     {
-                        template2.TemplateGroup_Id = targetTemplateGroupId.GetValueOrDefault();
+                        templateCopy.TemplateGroup_Id = targetTemplateGroupId.GetValueOrDefault();
                     }
 
                     // New Sort is one past the highest in the target group, held at int.MaxValue
                     // to avoid overflow. An empty group gives 1. Example: sorts 0,3,7 give 8.
-                    int num = this._proxyDataSet.Templates.GetViaIndex("TemplateGroup_Id", template2.TemplateGroup_Id).Select((Template x) => x.Sort).DefaultIfEmpty(0)
+                    int maxSort = this._proxyDataSet.Templates.GetViaIndex("TemplateGroup_Id", templateCopy.TemplateGroup_Id).Select((Template x) => x.Sort).DefaultIfEmpty(0)
                                                 .Max();
-                    template2.Sort = ((num == int.MaxValue) ? int.MaxValue : (num + 1));
+                    templateCopy.Sort = ((maxSort == int.MaxValue) ? int.MaxValue : (maxSort + 1));
                     TemplateLocalize templateLocalize = null;
                     if (newName != null)
                     {
-                        templateLocalize = this.SetNewName(newName, template2);
+                        templateLocalize = this.SetNewName(newName, templateCopy);
                     }
 
-                    Guid templateGroup_Id = template.TemplateGroup_Id;
-                    Guid? guid2 = targetTemplateGroupId;
+                    Guid sourceGroupId = publishedTemplate.TemplateGroup_Id;
                     // Only an explicit target equal to the source group marks the other localized
                     // names with "*". A null target keeps the copy in the source group unmarked.
-                    if (templateGroup_Id == guid2.GetValueOrDefault() && guid2.HasValue)
+                    if (sourceGroupId == targetTemplateGroupId.GetValueOrDefault() && targetTemplateGroupId.HasValue)
                     {
-                        foreach (TemplateLocalize item in template2.LocalizedText.Except(templateLocalize.WrapInArray()))
+                        foreach (TemplateLocalize otherLocalize in templateCopy.LocalizedText.Except(templateLocalize.WrapInArray()))
                         {
-                            item.Name += "*";
+                            otherLocalize.Name += "*";
                         }
                     }
 
-                    list.ForEach(delegate (Template t)
+                    copies.ForEach(delegate (Template t)
                     {
                         this._proxyDataSet.Templates.InsertOrUpdate(t);
                     });
@@ -267,27 +265,27 @@ namespace JalneTro.Core.Repository
                 {
                     // Moves every row sharing the TemplateId, published or not, and gives them all
                     // the same Sort. A move requires a target group; Value throws on null.
-                    IEnumerable<Template> source = this._proxyDataSet.Templates.GetViaIndex("TemplateId", publicTemplateId).ToArray();
-                    if (source.Any())
+                    IEnumerable<Template> versions = this._proxyDataSet.Templates.GetViaIndex("TemplateId", publicTemplateId).ToArray();
+                    if (versions.Any())
                     {
-                        int num3 = this._proxyDataSet.Templates.GetViaIndex("TemplateGroup_Id", targetTemplateGroupId.Value).Select((Template x) => x.Sort).DefaultIfEmpty(0)
+                        int maxSort = this._proxyDataSet.Templates.GetViaIndex("TemplateGroup_Id", targetTemplateGroupId.Value).Select((Template x) => x.Sort).DefaultIfEmpty(0)
                                                     .Max();
-                        int num4 = ((num3 == int.MaxValue) ? int.MaxValue : (num3 + 1));
-                        foreach (Template item2 in source)
+                        int newSort = ((maxSort == int.MaxValue) ? int.MaxValue : (maxSort + 1));
+                        foreach (Template version in versions)
                         {
-                            item2.TemplateGroup_Id = targetTemplateGroupId.Value;
-                            item2.Sort = num4;
+                            version.TemplateGroup_Id = targetTemplateGroupId.Value;
+                            version.Sort = newSort;
                         }
 
                         if (newName != null)
                         {
                             // Only the published row is renamed. Single throws when there is none
                             // or more than one.
-                            Template publishedTemplate = source.Single((Template t) => t.IsPublished);
+                            Template publishedTemplate = versions.Single((Template t) => t.IsPublished);
                             this.SetNewName(newName, publishedTemplate);
                         }
 
-                        source.ForEach(delegate (Template t)
+                        versions.ForEach(delegate (Template t)
                         {
                             this._proxyDataSet.Templates.InsertOrUpdate(t);
                         });
@@ -303,12 +301,12 @@ namespace JalneTro.Core.Repository
         public Guid BranchTemplateInternal(Guid internalTemplateId)
         {
             Guid retVal;
-            using (IDisposable dis = this._proxyDataSet.CreateScope())
+            using (IDisposable scope = this._proxyDataSet.CreateScope())
             {
                 Template template = this._proxyDataSet.Templates.Get(internalTemplateId);
-                Template template2 = this.CreateTemplateCopy(template);
-                retVal = template2.Id;
-                this._proxyDataSet.Templates.InsertOrUpdate(template2);
+                Template branch = this.CreateTemplateCopy(template);
+                retVal = branch.Id;
+                this._proxyDataSet.Templates.InsertOrUpdate(branch);
             }
 
             return retVal;
@@ -352,25 +350,25 @@ namespace JalneTro.Core.Repository
             template.TagItems = ((templateToCopy.TagItems == null) ? new List<TagItem>() : templateToCopy.TagItems.ToList());
             template.DocumentStaleDate = templateToCopy.DocumentStaleDate;
             template.DocumentStaleInformation = templateToCopy.DocumentStaleInformation;
-            List<TemplateDocument> list = this._proxyDataSet.TemplateDocuments.GetViaIndex("TemplateId", templateToCopy.Id).ToList();
-            foreach (TemplateDocument item in list)
+            List<TemplateDocument> templateDocuments = this._proxyDataSet.TemplateDocuments.GetViaIndex("TemplateId", templateToCopy.Id).ToList();
+            foreach (TemplateDocument templateDocument in templateDocuments)
             {
-                if (item == null)
+                if (templateDocument == null)
                 {
                     this.Logger.Log("CreateTemplateCopy::TemplateDocument not found!", Category.Warn, Priority.High);
                     continue;
                 }
 
-                TemplateDocument objA = ObjectMapper.MapFrom(item);
-                objA.Id = Guid.NewGuid();
-                objA.TemplateId = template.Id;
+                TemplateDocument documentCopy = ObjectMapper.MapFrom(templateDocument);
+                documentCopy.Id = Guid.NewGuid();
+                documentCopy.TemplateId = template.Id;
                 // The blob is keyed by the new document Id and gets a cloned byte array, so the
                 // copy does not share content with the source.
-                objA.Document = new BlobReferenceChunk(objA.Id.ToString())
+                documentCopy.Document = new BlobReferenceChunk(documentCopy.Id.ToString())
                 {
-                    Content = (byte[])item.Document.Content.Clone()
+                    Content = (byte[])templateDocument.Document.Content.Clone()
                 };
-                this._proxyDataSet.TemplateDocuments.InsertOrUpdate(objA);
+                this._proxyDataSet.TemplateDocuments.InsertOrUpdate(documentCopy);
             }
 
             template.DocumentFunctions = ObjectMapper.MapManyFrom(templateToCopy.DocumentFunctions).ToList();
