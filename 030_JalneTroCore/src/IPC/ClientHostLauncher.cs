@@ -168,21 +168,21 @@ namespace JalneTro.Core.IPC
                         var cnt = 5;
                         do
                         {
-                            var p = new ProcessStartInfo
+                            var startInfo = new ProcessStartInfo
                             {
                                 FileName = "jalnetro:hidden&silent"
                             };
-                            var x = new Process { StartInfo = p };
-                            var bStarted = x.Start();
+                            var process = new Process { StartInfo = startInfo };
+                            var bStarted = process.Start();
                             Trace.TraceInformation("StartHost result:" + bStarted);
                             try
                             {
                                 // wait for it to become idle 
-                                x.Refresh();
+                                process.Refresh();
                                 // Waits at most 3000 ms, and a timeout still ends the loop.
                                 // InvalidOperationException here, such as when no process is
                                 // associated, costs one attempt.
-                                x.WaitForInputIdle(3000);
+                                process.WaitForInputIdle(3000);
                                 cnt = 0; //ok, it's done. stop this thread
                             }
                             catch (InvalidOperationException ioe)

@@ -191,8 +191,7 @@ namespace JalneTro.Core.JalneTroService
             var repository = ServiceLocator.Current.GetInstance<IRepositoryProxy>();
             var allSIDs = repository.CurrentUserSIDs.ToHashSet();
 
-            var oPermissions = (Permissions ?? Enumerable.Empty<OrganizationUnitPermission>()).Where(p => allSIDs.Contains(p.Account.SID));
-            return oPermissions;
+            return (Permissions ?? Enumerable.Empty<OrganizationUnitPermission>()).Where(p => allSIDs.Contains(p.Account.SID));
         }
         
         public bool CanCurrentUseThis()

@@ -18,11 +18,11 @@ namespace JalneTro.Shared.NetStandard.Collections
 
         public DistinctMultiValueDictionary(bool allowNullKeys)
         {
-            var t = typeof(TKey);
+            var keyType = typeof(TKey);
             // A key type counts as nullable only when it is a reference type or Nullable<T>; for
             // other value types default(TKey) is an ordinary key such as 0 and is stored in the
             // dictionary.
-            KeyIsNullable = allowNullKeys && (!t.IsValueType || Nullable.GetUnderlyingType(t) != null);
+            KeyIsNullable = allowNullKeys && (!keyType.IsValueType || Nullable.GetUnderlyingType(keyType) != null);
             if (KeyIsNullable)
             {
                 // The null key is kept in this separate grouping because Dictionary cannot hold a

@@ -16,10 +16,10 @@ namespace JalneTro.Shared.NetStandard.Collections
 
         public MultiValueDictionary()
         {
-            var t = typeof(TKey);
+            var keyType = typeof(TKey);
             // The null key is kept in this separate grouping because Dictionary cannot hold a
             // null key. It is emptied, never removed.
-            KeyIsNullable = !t.IsValueType || Nullable.GetUnderlyingType(t) != null;
+            KeyIsNullable = !keyType.IsValueType || Nullable.GetUnderlyingType(keyType) != null;
             if (KeyIsNullable)
             {
                 _nullGrouping = new Grouping(default(TKey));

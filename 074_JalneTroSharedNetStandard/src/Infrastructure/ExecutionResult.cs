@@ -34,10 +34,10 @@ namespace JalneTro.Shared.NetStandard.Infrastructure
         {
             // Warnings are copied out before RemoveAll so the loop does not enumerate the
             // collection it changes.
-            var array = _logMessages.GetOrEmpty(LogMessageType.Warning).ToArray();
+            var warnings = _logMessages.GetOrEmpty(LogMessageType.Warning).ToArray();
             _logMessages.RemoveAll(LogMessageType.Warning);
 
-            array.ForEach(l =>
+            warnings.ForEach(l =>
             {
                 // The same LogMessage objects are retyped, so any other result sharing them after
                 // a Merge sees them as errors too.

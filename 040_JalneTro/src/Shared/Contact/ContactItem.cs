@@ -79,17 +79,17 @@ namespace JalneTro.Shared.Contact
         public ContactItem Clone()
         {
             // use XmlSerializer to clone the ContactItem object
-            var s = new XmlSerializer(typeof (ContactItem));
+            var serializer = new XmlSerializer(typeof (ContactItem));
             using (var writer = new StringWriter())
             {
                 // serialize object to string
-                s.Serialize(writer, this);
+                serializer.Serialize(writer, this);
                 writer.Flush();
 
                 using (var reader = new StringReader(writer.ToString()))
                 {
                     // deserialize string back to object
-                    return (ContactItem) s.Deserialize(reader);
+                    return (ContactItem) serializer.Deserialize(reader);
                 }
             }
         }
