@@ -191,10 +191,10 @@ namespace JalneTro
                             repository.SynchronizeFinishedEvent += RepositoryOnSynchronizeFinishedEvent;
                             repository.SynchronizeProgressEvent += RepositoryOnSynchronizeProgressEvent;
                             repository.SynchronizeFailedEvent += RepositoryOnSynchronizeFailedEvent;
-                            var rv = repository.StartSyncWithTicket(true, true);
+                            var syncStarted = repository.StartSyncWithTicket(true, true);
                             // If the sync could not be started, the three handlers are removed
                             // again so none of them stays attached.
-                            if (!rv)
+                            if (!syncStarted)
                             {
                                 repository.SynchronizeFinishedEvent -= RepositoryOnSynchronizeFinishedEvent;
                                 repository.SynchronizeProgressEvent -= RepositoryOnSynchronizeProgressEvent;

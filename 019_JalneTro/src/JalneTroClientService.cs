@@ -121,8 +121,7 @@ namespace JalneTro
         {
             try
             {
-                var list = repositoryProxy.Languages.ToList();
-                return list;
+                return repositoryProxy.Languages.ToList();
             }
             catch (Exception exception)
             {
@@ -360,13 +359,13 @@ namespace JalneTro
 
         public int GetCurrentEmailLanguageId()
         {
-            var ret = JalneTroSettingsProvider.Settings.CurrentEmailLanguageId;
-            Trace.TraceInformation("GetCurrentEmailLanguageId: " + ret);
+            var emailLanguageId = JalneTroSettingsProvider.Settings.CurrentEmailLanguageId;
+            Trace.TraceInformation("GetCurrentEmailLanguageId: " + emailLanguageId);
             // A stored value of 0 or below means no e-mail language was chosen, and the default
             // document language is returned instead.
-            if (ret > 0)
+            if (emailLanguageId > 0)
             {
-                return ret;
+                return emailLanguageId;
             }
             else
             {
@@ -1011,7 +1010,7 @@ namespace JalneTro
         {
             ExecuteOnCustomXmlPartChanged(args, "GetAddressAction", 
                 updateDocumentPart: true,
-                updateContactsPart: true, // bug #3996
+                updateContactsPart: true,
 
                 updateThemeData: false,
                 updateCustomFileProperties: args.Sender == SenderType.Outlook

@@ -434,7 +434,7 @@ namespace JalneTro
 			Height = userPreferences.WindowHeight;
 			Width = userPreferences.WindowWidth;
 
-			// Fix inconsistent window placement #6155
+			// Fix inconsistent window placement
 			// Happens if Third party multimonitor-programs (i.e. DisplayFusion) are removed during application runtime.
 			// Check top-border...
 			var top = userPreferences.WindowTop;
@@ -523,15 +523,15 @@ namespace JalneTro
 
 		private void Ribbon_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
 		{
-			var obj = e.OriginalSource as DependencyObject;
-			if (obj == null)
+			var originalSource = e.OriginalSource as DependencyObject;
+			if (originalSource == null)
 			{
 				e.Handled = true;
 			}
 
 			// Wheel events are swallowed unless they start inside a backstage tab item, which
 			// stops the wheel from switching ribbon tabs.
-			if (obj.TryFindParent<BackstageTabItem>() == null)
+			if (originalSource.TryFindParent<BackstageTabItem>() == null)
 			{
 				e.Handled = true;
 			}

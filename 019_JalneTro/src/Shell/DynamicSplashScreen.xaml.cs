@@ -34,7 +34,7 @@ namespace JalneTro.Shell {
             ResizeMode = ResizeMode.NoResize;
             WindowStyle = WindowStyle.None;
             Topmost = true;
-            this.Loaded += new RoutedEventHandler(OnLoaded);
+            this.Loaded += OnLoaded;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -60,8 +60,8 @@ namespace JalneTro.Shell {
 
             // Margins of -1 on all sides extend the DWM frame over the whole client area, which
             // gives the borderless window its shadow.
-            Margins m = new Margins { bottomHeight = -1, leftWidth = -1, rightWidth = -1, topHeight = -1 };
-            DwmExtendFrameIntoClientArea(helper.Handle, ref m);
+            Margins margins = new Margins { bottomHeight = -1, leftWidth = -1, rightWidth = -1, topHeight = -1 };
+            DwmExtendFrameIntoClientArea(helper.Handle, ref margins);
             IntPtr mainWindowPtr = new WindowInteropHelper(this).Handle;
         }
 
@@ -96,11 +96,11 @@ namespace JalneTro.Shell {
         {
         
             // get a rendering of the visible form
-            var m = new RenderTargetBitmap((int)this.Width, (int)this.Height, 96, 96, PixelFormats.Pbgra32);
-            m.Render(this);
+            var bitmap = new RenderTargetBitmap((int)this.Width, (int)this.Height, 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(this);
 
             // write a snapshot image file
-            encoder.Frames.Add(BitmapFrame.Create(m));
+            encoder.Frames.Add(BitmapFrame.Create(bitmap));
 
             // File.Create overwrites any existing file at the path.
             using (Stream stm = File.Create(filePath))

@@ -862,9 +862,9 @@ namespace JalneTro.Document.Controllers
                 // unchanged name.
                 string invalidChars = new string(System.IO.Path.GetInvalidFileNameChars());
                 var invalidCharRegex = new Regex($"[{Regex.Escape(invalidChars)}]");
-                string name2 = invalidCharRegex.Replace(name, "");
+                string fileName = invalidCharRegex.Replace(name, "");
 
-                var shortcut = (IWshRuntimeLibrary.IWshShortcut)wshShell.CreateShortcut(Path.Combine(deskDir, name2 + ".lnk"));
+                var shortcut = (IWshRuntimeLibrary.IWshShortcut)wshShell.CreateShortcut(Path.Combine(deskDir, fileName + ".lnk"));
                 // The target is a jalnetro: URI that carries the template id, not a file path, so
                 // the shortcut opens a new document from that template.
                 shortcut.TargetPath = "jalnetro:new=" + this.templateListViewModel.SelectedTemplate.Template.TemplateId.ToString();

@@ -266,14 +266,14 @@ namespace JalneTro.Document.ViewModels
         // force OK when active editor was not committed yet
         EnsureContainsDefaultLanguageName();
 
-        var tmp = repository.GetTemplateGroups();
+        var serviceGroups = repository.GetTemplateGroups();
         var groupResult = new List<JalneTro.Core.JalneTroService.TemplateGroup>();
 
         foreach (var group in Groups)
         {
           // Existing groups are updated in place; ids not found on the server produce new service
           // groups.
-          var serviceGroup = tmp.SingleOrDefault(x => x.Id == group.Id) ?? new JalneTro.Core.JalneTroService.TemplateGroup();
+          var serviceGroup = serviceGroups.SingleOrDefault(x => x.Id == group.Id) ?? new JalneTro.Core.JalneTroService.TemplateGroup();
 
           serviceGroup.Id = group.Id;
           serviceGroup.Sort = group.Sort;

@@ -541,11 +541,11 @@ namespace JalneTro.Document.ViewModels
         /// </summary>
         public void TemplateUp()
         {
-            int id = this.SelectedIndex;
+            int index = this.SelectedIndex;
             // Reads the entry above the selection. CanTemplateUp guarantees SelectedIndex > 0 and
             // a single selection, so this must only be called after that check.
-            TemplateViewModel template1 = this.Templates[id - 1];
-            TemplateViewModel template2 = this.Templates[id];
+            TemplateViewModel template1 = this.Templates[index - 1];
+            TemplateViewModel template2 = this.Templates[index];
 
             this.SwapOrderAndHandleChanges(template1, template2);
         }
@@ -574,11 +574,11 @@ namespace JalneTro.Document.ViewModels
         /// </summary>
         public void TemplateDown()
         {
-            int id = this.SelectedIndex;
+            int index = this.SelectedIndex;
             // Reads the entry below the selection. CanTemplateDown guarantees SelectedIndex <
             // Count - 1.
-            TemplateViewModel template1 = this.Templates[id];
-            TemplateViewModel template2 = this.Templates[id + 1];
+            TemplateViewModel template1 = this.Templates[index];
+            TemplateViewModel template2 = this.Templates[index + 1];
 
             this.SwapOrderAndHandleChanges(template1, template2);
         }

@@ -118,17 +118,15 @@ namespace JalneTro.Setting.ViewModels
         {
             get
             {
-                string result;
-                var tmp = this.color.ToString();
+                var colorText = this.color.ToString();
                 // Color.ToString gives "#AARRGGBB"; removing two characters at index 1 leaves
                 // "#RRGGBB". A null colour gives an empty string, which is stored as no colour.
-                if (tmp.Length > 7) // remove alpha channel
+                if (colorText.Length > 7) // remove alpha channel
                 {
-                    tmp = tmp.Remove(1, 2);
+                    colorText = colorText.Remove(1, 2);
                 }
 
-                result = tmp;
-                return result;
+                return colorText;
             }
 
             set

@@ -60,17 +60,17 @@ namespace JalneTro.Setting.Views
 				return;
 			}
 
-			var list = this.AvailableTagsList.Items.SortDescriptions.ToList();
+			var sortDescriptions = this.AvailableTagsList.Items.SortDescriptions.ToList();
 			// Any earlier IsNew description is removed so it appears only once, as the first key.
-			var isNewDescription = list.FirstOrDefault(x => x.PropertyName == propertyIsNew);
+			var isNewDescription = sortDescriptions.FirstOrDefault(x => x.PropertyName == propertyIsNew);
 
 			// The list is cleared and filled again, because SortDescriptions cannot be reordered
 			// in place.
 			this.AvailableTagsList.Items.SortDescriptions.Clear();
-			list.Remove(isNewDescription);
-			list.Insert(0, new SortDescription(propertyIsNew, ListSortDirection.Descending));
+			sortDescriptions.Remove(isNewDescription);
+			sortDescriptions.Insert(0, new SortDescription(propertyIsNew, ListSortDirection.Descending));
 
-			this.AvailableTagsList.Items.SortDescriptions.AddRange(list);
+			this.AvailableTagsList.Items.SortDescriptions.AddRange(sortDescriptions);
 		}
 
 		private void ColorPicker_MouseEnter(object sender, MouseEventArgs e)

@@ -78,16 +78,16 @@ namespace JalneTro.Shell.Views
         /// </summary>
         public bool SelectFirstItem()
         {
-            var ret = list.Items.Count > 0;
-            if (ret)
+            var hasItems = list.Items.Count > 0;
+            if (hasItems)
             {
                 list.SelectedItem = list.Items[0];
-                return ret;
+                return hasItems;
             }
             else
             {
                 Unselect();
-                return ret;
+                return hasItems;
             }
         }
 
