@@ -126,7 +126,7 @@ namespace JalneTro.TemplateDistribution
 				}
 				else
 				{
-					var sourceType = Path.GetDirectoryName(configSourceWithRoot);
+					var sourceDirectory = Path.GetDirectoryName(configSourceWithRoot);
 					var sourceFileName = Path.GetFileName(configSourceWithRoot);
 					if (string.IsNullOrWhiteSpace(sourceFileName))
 					{
@@ -135,7 +135,7 @@ namespace JalneTro.TemplateDistribution
 						sourceFileName = "*.*";
 					}
 
-					var filesToCopy = this._fileSystem.Directory.GetFiles(sourceType, sourceFileName);
+					var filesToCopy = this._fileSystem.Directory.GetFiles(sourceDirectory, sourceFileName);
 
 					foreach (var file in filesToCopy)
 					{

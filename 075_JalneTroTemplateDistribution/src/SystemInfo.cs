@@ -33,10 +33,10 @@ namespace JalneTro.TemplateDistribution
 			// is the major version.
 			using (var officeKey = this._registryHelper.OpenKey64BitOr32Bit(RegistryHive.ClassesRoot, name + ".Application\\CurVer", false))
 			{
-				if (officeKey?.GetValue(null) is string clsid)
+				if (officeKey?.GetValue(null) is string progId)
 				{
-					var clsidSplit = clsid.Split('.');
-					if (clsidSplit.Length == 3 && int.TryParse(clsidSplit[2], out var version))
+					var progIdParts = progId.Split('.');
+					if (progIdParts.Length == 3 && int.TryParse(progIdParts[2], out var version))
 					{
 						// Version 16 gives "SOFTWARE\Microsoft\Office\16.0\Word\InstallRoot".
 						var installPath = $@"SOFTWARE\Microsoft\Office\{version}.0\{name}\InstallRoot";

@@ -243,8 +243,8 @@ namespace JalneTro.Themes
 
             cxml.CreateSections();
 
-            string value = this.GetCurrentConfiguration(configuration);
-            var mergedConfig = result.MergeAndReturnValue(CreateConfiguration(value, false), "");
+            string currentConfiguration = this.GetCurrentConfiguration(configuration);
+            var mergedConfig = result.MergeAndReturnValue(CreateConfiguration(currentConfiguration, false), "");
             var mergedThemesDfConfig = mergedConfig.Xml;
 
             XElement themeConfigNode;
@@ -273,7 +273,7 @@ namespace JalneTro.Themes
                 // per pair is used for image binding.
                 IDictionary<(string Id, int LCID), FieldContainer> fieldsDictionary = profileContainer.Fields.ToDictionaryIgnoreDuplicates(f => (f.Field.FieldId, f.Field.LCID));
                 List<XElement> activeImages = themeConfigNode.Parent.XPathSelectElements("Images/Image").ToList();
-                var dictionary = cxml.ExtractImages(false);
+                var documentImages = cxml.ExtractImages(false);
 
                 foreach (var imageElement in activeImages)
                 {
@@ -282,9 +282,9 @@ namespace JalneTro.Themes
 
                     // Only images already present in the document by name are replaced. Configured
                     // images without a matching name are ignored.
-                    if (dictionary.ContainsKey(name))
+                    if (documentImages.ContainsKey(name))
                     {
-                        dictionary[name].ImageBase64 = _repositoryProxy.GetImageDataForBinding(fieldsDictionary, id, cxml.LCID);
+                        documentImages[name].ImageBase64 = _repositoryProxy.GetImageDataForBinding(fieldsDictionary, id, cxml.LCID);
                     }
                 }
 
