@@ -67,8 +67,7 @@ namespace JalneTro.Shared.Document
 
             // The checked state is written as the element's text, not as an attribute, which
             // matches how the XML constructor reads it back.
-            string SerializedString = $"<CheckBox{attributesStr}>{IsChecked.ToString().ToLower()}</CheckBox>";
-            return SerializedString;
+            return $"<CheckBox{attributesStr}>{IsChecked.ToString().ToLower()}</CheckBox>";
         }
 
         /// <summary>

@@ -38,12 +38,11 @@ namespace JalneTro.Shared.DocumentFunction
 		string IDocumentFunction.Id => Id.ToString();
 		public virtual ExecutionResult ExecuteScripts(JalneTroDocumentPart documentPart, string command, string configuration)
 		{ 
-			ExecutionResult erg                                   = ExecutionResult.OK();
+			ExecutionResult executionResult                       = ExecutionResult.OK();
 			// An empty or whitespace effective configuration gives an empty XDocument whose Root
 			// is null, so ProceedScript returns without running scripts.
-			XDocument        configurationDocument                = (string.IsNullOrWhiteSpace(GetCurrentConfiguration(configuration)) == false? erg.MergeAndReturnValue(CreateXDocument(configuration, true), $".{Name}.ExecuteScripts"): new XDocument());
-			var              result                               = erg.Merge(ProceedScript(documentPart, command, configurationDocument?.Root));
-            return result;
+			XDocument        configurationDocument                = (string.IsNullOrWhiteSpace(GetCurrentConfiguration(configuration)) == false? executionResult.MergeAndReturnValue(CreateXDocument(configuration, true), $".{Name}.ExecuteScripts"): new XDocument());
+            return executionResult.Merge(ProceedScript(documentPart, command, configurationDocument?.Root));
 		}
 
 		/// <summary>
@@ -197,14 +196,14 @@ namespace JalneTro.Shared.DocumentFunction
 		{
 			ExecutionResult executionResult = ExecutionResult.OK();
 			var customDataNodesInContent = input.Elements("CustomDataNode");
-			var array = customDataNodesInContent as XElement[] ?? customDataNodesInContent.ToArray();
-			if (array.Length < AmountOfTasks * MinimumThresholdPerTask)
+			var customDataNodes = customDataNodesInContent as XElement[] ?? customDataNodesInContent.ToArray();
+			if (customDataNodes.Length < AmountOfTasks * MinimumThresholdPerTask)
 			{
-				Trace.WriteLine($"Only {array.Length} CustomDataNodes - transforming sequentially because of minimum threshold of {MinimumThresholdPerTask} per task.");
+				Trace.WriteLine($"Only {customDataNodes.Length} CustomDataNodes - transforming sequentially because of minimum threshold of {MinimumThresholdPerTask} per task.");
 				return converter.Convert(input, parameters, out currentOutputHash).Merge(executionResult);
 			}
 
-			Trace.WriteLine($"Processing {array.Length} CustomDataNodes...");
+			Trace.WriteLine($"Processing {customDataNodes.Length} CustomDataNodes...");
 
 			XElement dataModel = input.Element("DataModel");
 			// Attribute values are inserted unescaped; a value containing a quote or ampersand
@@ -222,12 +221,12 @@ namespace JalneTro.Shared.DocumentFunction
 			var tasks = new Task<ExecutionResult<XElement>>[partitions.Length];
 
 			// Distribute content of content list to each group in turn
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < customDataNodes.Length; i++)
 			{
 				// Round-robin: with 300 nodes each partition gets 75, node i going to partition i
 				// % 4.
 				var partitionNumber = i % partitions.Length;
-				partitions[partitionNumber].Add(array[i]);
+				partitions[partitionNumber].Add(customDataNodes[i]);
 			}
 
 			// Process each group in it's own task
@@ -241,17 +240,16 @@ namespace JalneTro.Shared.DocumentFunction
 				tasks[i] = new Task<ExecutionResult<XElement>>(() =>
 				{
 					var stopwatchTask = Stopwatch.StartNew();
-					var erg = converter.Convert(doc.Root, parameters, out var hash2);
+					var taskResult = converter.Convert(doc.Root, parameters, out var taskOutputHash);
 					Trace.WriteLine($"- Task {taskNumber}: {stopwatchTask.ElapsedMilliseconds}ms");
-					return erg;
+					return taskResult;
 				});
 				tasks[i].Start();
 			}
 
-			Task[] emptyTaskArray = tasks;
 			// Blocks until all four tasks finish; a failing task makes WaitAll throw an
 			// AggregateException.
-			Task.WaitAll(emptyTaskArray);
+			Task.WaitAll(tasks);
 
 			// Merge all results from all tasks together
 			const string parsedCustomContentSection = @"<CustomContentSection></CustomContentSection>";
@@ -285,15 +283,15 @@ namespace JalneTro.Shared.DocumentFunction
 			if(string.IsNullOrEmpty(configToMerge)) return ExecutionResult<string>.OK(existingConfig);
 			if(string.IsNullOrEmpty(existingConfig)) return ExecutionResult<string>.OK(configToMerge);
 
-			ExecutionResult erg = ExecutionResult.OK();
-			XDocument configDoc = erg.MergeAndReturnValue(CreateXDocument(configToMerge), "");
+			ExecutionResult executionResult = ExecutionResult.OK();
+			XDocument configDoc = executionResult.MergeAndReturnValue(CreateXDocument(configToMerge), "");
 
 
 			// Copy the unchangeble Script Node from Existing config
 			// Copying this part allows to manage the script on each document function
-			XDocument existingConfigDoc      = erg.MergeAndReturnValue(CreateXDocument(existingConfig), "");
+			XDocument existingConfigDoc      = executionResult.MergeAndReturnValue(CreateXDocument(existingConfig), "");
 			MergeScriptNodesConfig(configDoc, existingConfigDoc);
-			return ExecutionResult<string>.OK(configDoc.ToString()).Merge(erg);
+			return ExecutionResult<string>.OK(configDoc.ToString()).Merge(executionResult);
 		}
 
 		/// <summary>
@@ -302,10 +300,10 @@ namespace JalneTro.Shared.DocumentFunction
 		/// <param name="configuration">The configuration.</param>
 		public virtual ExecutionResult ValidateConfiguration(string configuration)
 		{
-			ExecutionResult erg = ExecutionResult.OK();
-			erg.Merge(ValidateXml(configuration), $"XML validation");
-			erg.Merge(ModuleSpecificValidation(configuration), "Specific validation");
-			return erg;
+			ExecutionResult executionResult = ExecutionResult.OK();
+			executionResult.Merge(ValidateXml(configuration), $"XML validation");
+			executionResult.Merge(ModuleSpecificValidation(configuration), "Specific validation");
+			return executionResult;
 		}
 
 		protected static ExecutionResult<ConfigurationDeserializationType> ValidateThroughDeserialization<ConfigurationDeserializationType>(string configuration) where ConfigurationDeserializationType : class

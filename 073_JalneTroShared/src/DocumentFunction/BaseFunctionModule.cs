@@ -209,14 +209,14 @@ namespace JalneTro.Shared.DocumentFunction
 
 		protected static byte[] GetPNGBytes(Image bitmap)
 		{
-			byte[] ret;
+			byte[] pngBytes;
 
 			using (MemoryStream mem = new MemoryStream())
 			{
 				bitmap.Save(mem, System.Drawing.Imaging.ImageFormat.Png);
-				ret = mem.ToArray();
+				pngBytes = mem.ToArray();
 			}
-			return ret;
+			return pngBytes;
 		}
 	}
 }

@@ -29,7 +29,7 @@ namespace JalneTro.Shared.Helper
 
 		public static uint UpdateDocPrId(this XDocument document, uint id)
 		{
-			var id1 = id;
+			var newId = id;
 			var namespaceManager = XmlHelper.CreateNamespaceManager();
 
 			// recreate list after each modification, to support Linq lazy query evaluation
@@ -41,15 +41,15 @@ namespace JalneTro.Shared.Helper
 				{
 					// For example, three docPr elements with startid 1 get ids 1, 2 and 3, and 4
 					// is returned.
-					idAttr.SetValue(id1++);
+					idAttr.SetValue(newId++);
 				}
 			}
 
-			return id1;
+			return newId;
 		}
 		public static uint UpdateControlNames(this XDocument document, uint id)
 		{
-			var id1 = id;
+			var newId = id;
 			var namespaceManager = XmlHelper.CreateNamespaceManager();
 			// recreate list after each modification, to support Linq lazy query evaluation
 			foreach (var control in document.XPathSelectElements("//pkg:part[not(contains(@pkg:name, 'customXml'))]//w:control", namespaceManager).ToList())
@@ -58,11 +58,11 @@ namespace JalneTro.Shared.Helper
 				// The counter moves for every named control, so no two controls share a number.
 				if (nameAttr != null)
 				{
-					nameAttr.SetValue("Control" + id1);
-					id1++;
+					nameAttr.SetValue("Control" + newId);
+					newId++;
 				}
 			}
-			return id1;
+			return newId;
 		}
 
 		/// <summary>Start with given id, update doc PR element and then starts and ends of bookmarks, starts and ends of insertions, starts and ends of deletions per unique ids</summary>

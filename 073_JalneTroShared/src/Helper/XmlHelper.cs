@@ -282,8 +282,7 @@ namespace JalneTro.Shared.Helper
             var ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
             {
                 // Convert byte[] to Image               
-                var image = Image.FromStream(ms, true);
-                return image;
+                return Image.FromStream(ms, true);
             }
         }
 

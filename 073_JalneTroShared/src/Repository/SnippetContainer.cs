@@ -155,14 +155,14 @@ namespace JalneTro.Shared.Repository
         private TGroup ConvertHierarchyInternal<TS, TGroup, TBase>(
             Func<TSnippet, (bool Successful, TS Converted)> snippetConverter,
             Func<TSnippetGroup, TGroup> snippetGroupConverter, Action<TGroup, TBase> addToGroup,
-            TSnippetGroup c)
+            TSnippetGroup snippetGroup)
             where TS : TBase where TGroup : TBase
         {
-            var group = snippetGroupConverter(c);
+            var group = snippetGroupConverter(snippetGroup);
             // Child groups and snippets are merged into one list ordered by Sort, so groups and
             // snippets interleave by their sort number.
-            foreach (var sortableEntity in this._groupsByParentId.GetOrEmpty(c.Id).OfType<ISortableEntity>() //aufsteigend nach Sortierungszahl sortiert
-                .Concat(this._snippetsByGroupId.GetOrEmpty(c.Id).OfType<ISortableEntity>()).OrderBy(s => s.Sort))
+            foreach (var sortableEntity in this._groupsByParentId.GetOrEmpty(snippetGroup.Id).OfType<ISortableEntity>() //aufsteigend nach Sortierungszahl sortiert
+                .Concat(this._snippetsByGroupId.GetOrEmpty(snippetGroup.Id).OfType<ISortableEntity>()).OrderBy(s => s.Sort))
             {
                 if (sortableEntity is TSnippetGroup subGroup)
                 {

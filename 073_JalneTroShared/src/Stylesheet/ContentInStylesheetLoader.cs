@@ -40,11 +40,11 @@ namespace JalneTro.Shared.Stylesheet
         {
             // A null stream yields an empty string instead of throwing, so a missing resource
             // cannot be told apart from an empty one.
-            using (var s = GetStreamFor(file))
+            using (var stream = GetStreamFor(file))
             {
-                if (s != null)
+                if (stream != null)
                 {
-                    using (StreamReader reader = new StreamReader(s))
+                    using (StreamReader reader = new StreamReader(stream))
                     {
                         return reader.ReadToEnd();
                     }
