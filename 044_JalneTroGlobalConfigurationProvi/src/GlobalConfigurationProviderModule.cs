@@ -52,10 +52,10 @@ namespace JalneTro.GlobalConfigurationProvider
             {
                 // The keys are copied under the read lock, so the registry gets its own list that
                 // later map rebuilds cannot modify.
-                var list = KeywordMap.Keys.ToList();
+                var keywords = KeywordMap.Keys.ToList();
                 // Sorting gives the registry a stable, alphabetical keyword order.
-                list.Sort();
-                _moduleRegister.ConfigurationProviderKeywords = list;
+                keywords.Sort();
+                _moduleRegister.ConfigurationProviderKeywords = keywords;
             }
         }
     }

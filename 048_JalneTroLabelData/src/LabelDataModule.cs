@@ -227,9 +227,9 @@ namespace JalneTro.LabelData
                             // The contacts are passed as serialized XML under an "Arguments"
                             // element, so the target document function receives a detached copy
                             // instead of live objects.
-                            var arg = XElement.Parse(XmlHelper.Serialize(serializableContactList));
+                            var contactListElement = XElement.Parse(XmlHelper.Serialize(serializableContactList));
                             var dfArgs = new XElement(XName.Get("Arguments", ""));
-                            dfArgs.Add(arg);
+                            dfArgs.Add(contactListElement);
 
                             try
                             {
@@ -530,11 +530,11 @@ namespace JalneTro.LabelData
             // A null contact is replaced with an empty ContactItem, so that empty labels still
             // receive the full set of fields.
             contactList.ContactItems.Add(contact ?? new ContactItem());
-            var newList = converterContact.Convert(contactList, typeof(CustomContentSection), contactParameters, (CultureInfo)null) as CustomContentSection;
-            if (newList == null)
+            var contactSection = converterContact.Convert(contactList, typeof(CustomContentSection), contactParameters, null) as CustomContentSection;
+            if (contactSection == null)
                 return null;
 
-            var dataNodes = newList.DataNodes;
+            var dataNodes = contactSection.DataNodes;
 
             dataNodes.Add(new TextNode
             {
@@ -547,22 +547,22 @@ namespace JalneTro.LabelData
             {
                 // Unassigned labels get fresh profile nodes through CreateNew, which also takes
                 // the design flag; assigned labels get clones of the profile data.
-                profileSection.DataNodes.ForEach(x => newList.DataNodes.Add(
+                profileSection.DataNodes.ForEach(x => contactSection.DataNodes.Add(
                     contact == null ? x.CreateNew(isDesignMode) : (CustomDataNode)x.Clone()));
             }
 
             // A temporary document part is used only so that the "Init" script can run against
             // this label's nodes; any "Scripting" nodes it produces are copied into the label.
             var documentPart = new JalneTroDocumentPart();
-            newList.Name = "Labels";
+            contactSection.Name = "Labels";
 
-            documentPart.Sections.Add(newList);
+            documentPart.Sections.Add(contactSection);
             BaseDocumentFunctionModule.ProceedScript(documentPart, "Init", templateConfiguration);
             var section = documentPart.Sections.SingleOrDefault(x => x.Name == "Scripting");
             if (section != null)
-                newList.DataNodes.AddRange(section.DataNodes);
+                contactSection.DataNodes.AddRange(section.DataNodes);
 
-            return newList;
+            return contactSection;
         }
 
         internal static Tuple<int, int> GetDimensions(Configuration configuration)

@@ -122,15 +122,15 @@ namespace JalneTro.Nestise
                     var part = content.GetCurrentTemplateData<ICustomXmlStore>(true).GetCustomXmlPart<JalneTroNestisePart>();
                     // Empty when the part or its configuration is missing, so the no-path message
                     // box is shown instead of a null failure.
-                    string search = part?.Configuration?.Value ?? string.Empty;
-                    if (string.IsNullOrWhiteSpace(search))
+                    string outputPath = part?.Configuration?.Value ?? string.Empty;
+                    if (string.IsNullOrWhiteSpace(outputPath))
                     {
-                        DialogHelper.MessageBox(DialogHelper.GetForegroundWindow(), string.Format(Resources.Resources.NestisePathErrorMessageNoPath, search), Resources.Resources.NestisePathErrorCaption, DialogHelper.MessageBoxOptions.OkOnly | DialogHelper.MessageBoxOptions.IconError);
+                        DialogHelper.MessageBox(DialogHelper.GetForegroundWindow(), string.Format(Resources.Resources.NestisePathErrorMessageNoPath, outputPath), Resources.Resources.NestisePathErrorCaption, DialogHelper.MessageBoxOptions.OkOnly | DialogHelper.MessageBoxOptions.IconError);
                         return NetStandardExecutionResult.Cancelled();
                     }
                     // The same check as in ProcessNestCommand. A failing path shows a message box
                     // here, while ProcessNestCommand only returns warnings.
-                    if ((PathExists(search)))
+                    if ((PathExists(outputPath)))
                     {
                         // The store is fetched again, and ProcessNestCommand reads the path from
                         // it a second time.
@@ -138,7 +138,7 @@ namespace JalneTro.Nestise
                     }
                     else
                     {
-                        DialogHelper.MessageBox(DialogHelper.GetForegroundWindow(), string.Format(Resources.Resources.NestisePathErrorMessage, search), Resources.Resources.NestisePathErrorCaption, DialogHelper.MessageBoxOptions.OkOnly | DialogHelper.MessageBoxOptions.IconError);
+                        DialogHelper.MessageBox(DialogHelper.GetForegroundWindow(), string.Format(Resources.Resources.NestisePathErrorMessage, outputPath), Resources.Resources.NestisePathErrorCaption, DialogHelper.MessageBoxOptions.OkOnly | DialogHelper.MessageBoxOptions.IconError);
                         return NetStandardExecutionResult.Cancelled();
                     }
                 }
@@ -184,9 +184,9 @@ namespace JalneTro.Nestise
                 var expanded = Environment.ExpandEnvironmentVariables(path);
 
                 var store = content.GetCurrentTemplateData<ICustomXmlStore>(true);
-                var cxml = new JalneTroNestisePart { Configuration = new XElement("Path") { Value = expanded } };
+                var nestisePart = new JalneTroNestisePart { Configuration = new XElement("Path") { Value = expanded } };
 
-                store.UpdateOrCreateCustomXmlPart(cxml);
+                store.UpdateOrCreateCustomXmlPart(nestisePart);
 
                 // Writes the updated store back so the part is kept with the document for the
                 // later user command.
@@ -221,12 +221,12 @@ namespace JalneTro.Nestise
 
                 // Expands any variables still left in the stored value, such as a path stored
                 // without going through ProcessInitialDataCommand.
-                string complpath = Environment.ExpandEnvironmentVariables(path);
+                string expandedPath = Environment.ExpandEnvironmentVariables(path);
 
-                var directory = new DirectoryInfo(complpath);
+                var directory = new DirectoryInfo(expandedPath);
                 if (directory.Parent != null && !directory.Parent.Exists || string.IsNullOrEmpty(directory.Extension))
                 {
-                    var message = "The specified path of the file \"" + complpath + "\" does not exist, execution cancelled";
+                    var message = "The specified path of the file \"" + expandedPath + "\" does not exist, execution cancelled";
                     return result.AddWarning(message, message);
                 }
                 // Save depending on the fileextension of the path
@@ -235,7 +235,7 @@ namespace JalneTro.Nestise
                     case ".docx":
                         {
                             // FileMode.Create overwrites an existing file at the target path.
-                            using (var file = File.Open(complpath, FileMode.Create))
+                            using (var file = File.Open(expandedPath, FileMode.Create))
                             {
                                 // The document bytes are written unchanged, so the .docx output is
                                 // exactly the created document.
@@ -257,7 +257,7 @@ namespace JalneTro.Nestise
                                 var data = context.GetService<IDocumentFunctionArgs>().DocumentData;
                                 file.Write(data, 0, data.Length);
                             }
-                            SavePdf(tempfile, complpath, WdExportFormat.wdExportFormatPDF, lcid);
+                            SavePdf(tempfile, expandedPath, WdExportFormat.wdExportFormatPDF, lcid);
                             // Failing to clean up only adds a warning. The PDF has already been
                             // written at this point.
                             try

@@ -428,16 +428,16 @@ namespace JalneTro.LabelData.ViewModel
             // Unlocked labels are filled in list order and any remaining unlocked labels are
             // emptied. Example: 3 contacts on 10 free labels fill 3 and clear 7; 12 contacts on 10
             // free labels leave the last 2 unplaced.
-            var itContacts = 0;
+            var contactIndex = 0;
             foreach (var label in Labels)
             {
                 if (label.IsLocked)
                     continue;
 
-                if (itContacts < contactCount)
+                if (contactIndex < contactCount)
                 {
-                    label.Contact = contactListItems[itContacts].Contact;
-                    itContacts++;
+                    label.Contact = contactListItems[contactIndex].Contact;
+                    contactIndex++;
                 }
                 else
                     label.Contact = null;
