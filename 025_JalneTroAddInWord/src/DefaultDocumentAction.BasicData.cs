@@ -62,7 +62,7 @@ namespace JalneTro.AddIn.Word
                 // The client call runs on a pool thread so opening the document does not wait on
                 // the desktop client; args is built first because the document is read here, on
                 // the calling thread.
-                ThreadPool.QueueUserWorkItem(obj =>
+                ThreadPool.QueueUserWorkItem(state =>
                 {
                     try
                     {

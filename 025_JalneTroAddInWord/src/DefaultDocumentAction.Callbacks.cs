@@ -349,10 +349,10 @@ namespace JalneTro.AddIn.Word
                     // IPC, using the normal document function args with the Commands list
                     // replaced.
                     var ipc = new JalneTroClientServiceProxy(this);
-                    IDocumentFunctionArgs args1 = new DocumentFunctionArgs();
-                    this.SetDocumentFunctionArgs(args1, false);
-                    args1.Commands = new string[] { "Finalize" };
-                    ipc.CommandDelegate(args1);
+                    IDocumentFunctionArgs functionArgs = new DocumentFunctionArgs();
+                    this.SetDocumentFunctionArgs(functionArgs, false);
+                    functionArgs.Commands = new string[] { "Finalize" };
+                    ipc.CommandDelegate(functionArgs);
 
                     return null;
                 })
@@ -387,10 +387,10 @@ namespace JalneTro.AddIn.Word
                     // Reopening for editing is also delegated over IPC with a single "DeFinalize"
                     // command.
                     var ipc = new JalneTroClientServiceProxy(this);
-                    IDocumentFunctionArgs args1 = new DocumentFunctionArgs();
-                    this.SetDocumentFunctionArgs(args1, false);
-                    args1.Commands = new string[] { "DeFinalize" };
-                    ipc.CommandDelegate(args1);
+                    IDocumentFunctionArgs functionArgs = new DocumentFunctionArgs();
+                    this.SetDocumentFunctionArgs(functionArgs, false);
+                    functionArgs.Commands = new string[] { "DeFinalize" };
+                    ipc.CommandDelegate(functionArgs);
 
                     return null;
 

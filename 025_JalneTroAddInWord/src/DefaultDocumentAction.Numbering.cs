@@ -122,16 +122,16 @@ namespace JalneTro.AddIn.Word
 
 		private object NumberingBehaviorAction(RibbonFactoryActionArgs arg) {
 			selectedNumberingBehaviorIndex = arg.Parameter.Index;
-			var list = formatCtrl.Config.GetNumberingBehaviors().ToList();
+			var behaviors = formatCtrl.Config.GetNumberingBehaviors().ToList();
 			// An index at or past the end of the configured behaviors returns without touching the
 			// document and without invalidating the gallery.
-			if (selectedNumberingBehaviorIndex >= list.Count) {
+			if (selectedNumberingBehaviorIndex >= behaviors.Count) {
 				return null;
 			}
 
 			// Each configured behavior maps to exactly one document operation; a value outside the
 			// six cases throws.
-			switch (list[selectedNumberingBehaviorIndex]) {
+			switch (behaviors[selectedNumberingBehaviorIndex]) {
 				case NumberingBehaviors.Increment:
 					formatCtrl.IncNumber(Document.WordDocument);
 					break;
@@ -171,11 +171,11 @@ namespace JalneTro.AddIn.Word
 			if (formatCtrl.Config == null) {
 				return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorIncrementImage);
 			}
-			var list = formatCtrl.Config.GetNumberingBehaviors().ToList();
+			var behaviors = formatCtrl.Config.GetNumberingBehaviors().ToList();
 
 			// Indexes the list directly, so the index must stay below the count that
 			// NumberingBehaviorItemCount reports for the same configuration.
-			switch (list[(int)arg.Parameter.Index]) {
+			switch (behaviors[(int)arg.Parameter.Index]) {
 				case NumberingBehaviors.Increment:
 					return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorIncrementImage);
 				case NumberingBehaviors.Decrement:
@@ -198,9 +198,9 @@ namespace JalneTro.AddIn.Word
 				return ImageConverter.Convert(JalneTro.AddIn.Shared.Resource.NumberingBehaviorIncrementImage);
 			}
 
-			var list = formatCtrl.Config.GetNumberingBehaviors().ToList();
+			var behaviors = formatCtrl.Config.GetNumberingBehaviors().ToList();
 
-			switch (list[(int)arg.Parameter.Index]) {
+			switch (behaviors[(int)arg.Parameter.Index]) {
 				case NumberingBehaviors.Increment:
 					return JalneTro.AddIn.Shared.Resource.NumberingBehaviorsIncrement;
 				case NumberingBehaviors.Decrement:

@@ -203,11 +203,11 @@ namespace JalneTro.AddIn.Word
             }
         }
 
-        private object ToggleSnippetPane(RibbonFactoryActionArgs obj)
+        private object ToggleSnippetPane(RibbonFactoryActionArgs arg)
         {
             if (Unprotect())
             {
-                SnippetPanelVisible = obj.Parameter.Pressed;
+                SnippetPanelVisible = arg.Parameter.Pressed;
                 if (SnippetPanelVisible)
                 {
                     _snippets.Initialize(_snippetAppConnector,
@@ -245,9 +245,9 @@ namespace JalneTro.AddIn.Word
             return SubDocumentsPanelVisible;
         }
 
-        private object ToggleSubDocumentsPane(RibbonFactoryActionArgs obj)
+        private object ToggleSubDocumentsPane(RibbonFactoryActionArgs arg)
         {
-            SubDocumentsPanelVisible = obj.Parameter.Pressed;
+            SubDocumentsPanelVisible = arg.Parameter.Pressed;
             if (SubDocumentsPanelVisible)
             {
                 subDocuments.SuppressRefresh = false;
@@ -279,9 +279,9 @@ namespace JalneTro.AddIn.Word
             return ExtendedBindingPanelVisible;
         }
 
-        private object ToggleExtendedBindingPane(RibbonFactoryActionArgs obj)
+        private object ToggleExtendedBindingPane(RibbonFactoryActionArgs arg)
         {
-            ExtendedBindingPanelVisible = obj.Parameter.Pressed;
+            ExtendedBindingPanelVisible = arg.Parameter.Pressed;
             if (ExtendedBindingPanelVisible)
             {
                 extendedBindingPane.Focus();
@@ -556,11 +556,11 @@ namespace JalneTro.AddIn.Word
                     {
                         // On 2013 there is an additionally WdRevisionsMarkup option.
                         // Changes will not be shown on document if we don't restore these setting.
-                        var flags = Document.GetCustomProperty<string>("OORevisionsMarkup");
-                        WdRevisionsMarkup flag;
-                        if (!string.IsNullOrEmpty(flags) && Enum.TryParse(flags, out flag))
+                        var storedMarkup = Document.GetCustomProperty<string>("OORevisionsMarkup");
+                        WdRevisionsMarkup markup;
+                        if (!string.IsNullOrEmpty(storedMarkup) && Enum.TryParse(storedMarkup, out markup))
                         {
-                            Document.WordDocument.Application.ActiveWindow.View.RevisionsFilter.Markup = flag;
+                            Document.WordDocument.Application.ActiveWindow.View.RevisionsFilter.Markup = markup;
                         }
                     }
                 }

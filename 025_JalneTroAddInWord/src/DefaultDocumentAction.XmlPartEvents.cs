@@ -90,8 +90,7 @@ namespace JalneTro.AddIn.Word
             }
 
             var subTemplateList = assignedSubTemplates.ToList();
-            var subTemplateTitle = subTemplateList[(int)arg.Parameter.Index].Value;
-            return subTemplateTitle;
+            return subTemplateList[(int)arg.Parameter.Index].Value;
         }
         #endregion
 

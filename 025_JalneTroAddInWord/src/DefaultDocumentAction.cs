@@ -133,17 +133,17 @@ namespace JalneTro.AddIn.Word
                     var property = customProperties[DocumentPropertiesTemplateIdKey];
                     if (property.Value != null)
                     {
-                        var s = property.Value as string;
-                        var ret = Guid.TryParse(s, out id);
-                        if (ret)
+                        var templateIdText = property.Value as string;
+                        var parsed = Guid.TryParse(templateIdText, out id);
+                        if (parsed)
                         {
                             Trace.TraceInformation("Found valid JalneTro-TemplateID: '{0}'", id);
                         }
                         else
                         {
-                            Trace.TraceWarning("Invalid JalneTro-TemplateID: '{0}'", s);
+                            Trace.TraceWarning("Invalid JalneTro-TemplateID: '{0}'", templateIdText);
                         }
-                        return ret;
+                        return parsed;
                     }
                 }
             }
@@ -504,24 +504,24 @@ namespace JalneTro.AddIn.Word
                     return;
                 }
 
-                foreach (Hyperlink l in Document.WordDocument.Hyperlinks)
+                foreach (Hyperlink hyperlink in Document.WordDocument.Hyperlinks)
                 {
-                    if (l.Type == MsoHyperlinkType.msoHyperlinkRange)
+                    if (hyperlink.Type == MsoHyperlinkType.msoHyperlinkRange)
                     {
-                        var r = l.Range;
+                        var range = hyperlink.Range;
 
-                        if (r.ContentControls.Any())  //Range is a content control
+                        if (range.ContentControls.Any())  //Range is a content control
                         {
                             // Hyperlinks on content controls take their address from the control
                             // text; when the old address contains an @, the new one is built as a
                             // mailto link.
-                            string address = l.Address.Contains("@") ? "mailto:" + r.Text : r.Text;
-                            l.Address = address.Trim();
+                            string address = hyperlink.Address.Contains("@") ? "mailto:" + range.Text : range.Text;
+                            hyperlink.Address = address.Trim();
                         }
                     }
                     // Each hyperlink COM wrapper is disposed inside the loop so references are
                     // released while iterating.
-                    l.Dispose();
+                    hyperlink.Dispose();
                 }
             }
             catch (Exception ex)
@@ -825,7 +825,7 @@ namespace JalneTro.AddIn.Word
 
                     AutoResetEvent resetEvent = new AutoResetEvent(false);
 
-                    EventHandler onReceivedCommand = delegate (object s, EventArgs o)
+                    EventHandler onReceivedCommand = delegate (object sender, EventArgs e)
                     {
                         resetEvent.Set();
                     };

@@ -215,9 +215,9 @@ namespace JalneTro.AddIn.Word
             return SnippetPanelVisible;
         }
 
-        private object ToggleSnippetPane(RibbonFactoryActionArgs obj)
+        private object ToggleSnippetPane(RibbonFactoryActionArgs arg)
         {
-            SnippetPanelVisible = obj.Parameter.Pressed;
+            SnippetPanelVisible = arg.Parameter.Pressed;
 
             if (SnippetPanelVisible)
             {
