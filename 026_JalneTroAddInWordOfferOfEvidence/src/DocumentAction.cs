@@ -331,7 +331,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
                         // open and Yes marks the settings to be stored even though no reference is
                         // inserted.
                         view.Closing +=
-                            (object s, System.ComponentModel.CancelEventArgs e) =>
+                            (object sender, System.ComponentModel.CancelEventArgs e) =>
                             {
                                 if (oldValuePrefPattern != viewModel.PRefPattern || oldValueIncludeAllParagraphs != viewModel.IncludeAllParagraphs)
                                 {
@@ -346,7 +346,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
                             
                   
                         // required for focussing as much as is inside the OoW
-                        view.Activated += delegate(object o, EventArgs e) { waitHandle.Set(); };
+                        view.Activated += delegate(object sender, EventArgs e) { waitHandle.Set(); };
                         // This blocks the dialog thread until the view closes; the Word document
                         // thread is already released once Activated has fired.
                         bool result = DialogHelper.ShowDialog(view, windowHandle).GetValueOrDefault(false);
@@ -487,15 +487,15 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             return true;
         }
 
-        private object RemoveHighlighting(RibbonFactoryActionArgs obj)
+        private object RemoveHighlighting(RibbonFactoryActionArgs arg)
         {
             this.docController.ClearHighlight();
             return null;
         }
 
-        private object ToggleLaywerModulePane(RibbonFactoryActionArgs obj)
+        private object ToggleLaywerModulePane(RibbonFactoryActionArgs arg)
         {
-            this.LawyerModulePanelVisible = obj.Parameter.Pressed ? true : false;
+            this.LawyerModulePanelVisible = arg.Parameter.Pressed ? true : false;
 
             if (LawyerModulePanelVisible == true)
                 lawyerModulePane.Focus();
@@ -503,7 +503,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             return null;
         }
 
-        private object ShowAd(RibbonFactoryActionArgs obj)
+        private object ShowAd(RibbonFactoryActionArgs arg)
         {
             try
             {
@@ -517,7 +517,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
         /// Toggles margin numbering on the selection. All edits are grouped into one custom undo
         /// record, so a single Undo reverts them.
         /// </summary>
-        private object ToggleParagraphNumbering(RibbonFactoryActionArgs obj)
+        private object ToggleParagraphNumbering(RibbonFactoryActionArgs arg)
         {
             int start, end;
             bool rangeCollision=false;
@@ -576,7 +576,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             OfferOfEvidenceAddIn.Singleton.Ribbon.InvalidateControl(BtnLawyerModulePanel);
         }
 
-        private object CompleteSync(RibbonFactoryActionArgs obj)
+        private object CompleteSync(RibbonFactoryActionArgs arg)
         {
             if (!this.ShowHugeDocumentWarning())
             {
@@ -612,12 +612,12 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
                 {
                     this.controller.StartWaitDialog(Resources.SyncingPleaseWait, true);
 
-                    DateTime t1 = DateTime.Now;
+                    DateTime syncStart = DateTime.Now;
                     this.controller.Synchronizer.CompleteSynchronize();
-                    TimeSpan tsFindSyncWord2 = DateTime.Now - t1;
+                    TimeSpan syncDuration = DateTime.Now - syncStart;
 
                     StringBuilder sbFindSyncWord = new StringBuilder();
-                    sbFindSyncWord.AppendFormat("Doc evidence/table sync - total time {0:0.0000000} s - 100%\n", tsFindSyncWord2.TotalSeconds);
+                    sbFindSyncWord.AppendFormat("Doc evidence/table sync - total time {0:0.0000000} s - 100%\n", syncDuration.TotalSeconds);
 
 
                     Trace.TraceInformation(sbFindSyncWord.ToString());
@@ -633,7 +633,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             return null;
         }
 
-        private object ParagraphFormattingSettings(RibbonFactoryActionArgs obj)
+        private object ParagraphFormattingSettings(RibbonFactoryActionArgs arg)
         {
             ParagraphNumberingSettignsView view = new ParagraphNumberingSettignsView();
             view.DataContext = this.controller.GetParagraphNumberingSettignsViewModel();
@@ -645,7 +645,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             return null;
         }
 
-        private object HighlightAllEvidence(RibbonFactoryActionArgs obj)
+        private object HighlightAllEvidence(RibbonFactoryActionArgs arg)
         {
             // CurrentTab is read without a null check, while IsNavigationEnabled treats a null tab
             // as disabled.
@@ -690,7 +690,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             return null;
         }
 
-        private object JumpToNextEvidence(RibbonFactoryActionArgs obj)
+        private object JumpToNextEvidence(RibbonFactoryActionArgs arg)
         {
             Evidence activeEvidence = this.lawyerModulePane.ViewModel.CurrentTab.SelectedEvidence;
 
@@ -701,7 +701,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
             return null;
         }
 
-        private object JumpToLastEvidence(RibbonFactoryActionArgs obj)
+        private object JumpToLastEvidence(RibbonFactoryActionArgs arg)
         {
             Evidence activeEvidence = this.lawyerModulePane.ViewModel.CurrentTab.SelectedEvidence;
 

@@ -1231,34 +1231,34 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence
                 int pos = bookmarks.FindIndex(bs => bs.Start > selStart);
                 int posGreaterSelStart = bookmarks.FindIndex(bs => bs.Start <= selStart && bs.End >= selEnd);
 
-                Bookmark bm2 = null;
+                Bookmark bookmarkToSelect = null;
 
                 if (forward)
                 {
                     if (pos == -1 && bookmarks.Count > 0)
-                        bm2 = bookmarks[0];
+                        bookmarkToSelect = bookmarks[0];
                     else if (pos > -1)
-                        bm2 = bookmarks[pos];
+                        bookmarkToSelect = bookmarks[pos];
                 }
                 else
                 {
                     if (pos == -1 && bookmarks.Count > 0)
                     {
                         if (posGreaterSelStart == -1)
-                            bm2 = bookmarks[bookmarks.Count - 1];
+                            bookmarkToSelect = bookmarks[bookmarks.Count - 1];
                         else if (bookmarks.Count > 1)
-                            bm2 = bookmarks[bookmarks.Count - 2];
+                            bookmarkToSelect = bookmarks[bookmarks.Count - 2];
                     }
                     else if (pos > 1)
-                        bm2 = bookmarks[pos - 2];
+                        bookmarkToSelect = bookmarks[pos - 2];
                     else if (pos == 1 && bookmarks.Count > 0)
                     {
-                        bm2 = bookmarks[bookmarks.Count - 1];
+                        bookmarkToSelect = bookmarks[bookmarks.Count - 1];
                     }
                 }
 
-                if (bm2 != null)
-                    bm2.Select();
+                if (bookmarkToSelect != null)
+                    bookmarkToSelect.Select();
             }
         }
 

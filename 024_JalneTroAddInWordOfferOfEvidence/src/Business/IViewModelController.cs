@@ -26,7 +26,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
         /// Migrates the existing data by pattern.
         /// </summary>
         /// <param name="data">The model data object.</param>
-        void ImportData(OfferOfEvidenceDataRoot data, bool p);
+        void ImportData(OfferOfEvidenceDataRoot data, bool importSettings);
 
         /// <summary>
         /// Corrects the pattern - changes old croos reference to new forms.

@@ -266,9 +266,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             {
                 for (int y = 0; y < bitmap.Height; y++)
                 {
-                    var c = bitmap.GetPixel(x, y);
-                    var grey = (int)(c.R * 0.3 + c.G * 0.59 + c.B * 0.11);
-                    bitmap.SetPixel(x, y, System.Drawing.Color.FromArgb(Math.Min(c.A, alpha), grey, grey, grey));
+                    var pixel = bitmap.GetPixel(x, y);
+                    var grey = (int)(pixel.R * 0.3 + pixel.G * 0.59 + pixel.B * 0.11);
+                    bitmap.SetPixel(x, y, System.Drawing.Color.FromArgb(Math.Min(pixel.A, alpha), grey, grey, grey));
                 }
             }
         }

@@ -194,18 +194,18 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             target.ShowNumberInTaskPane = source.ShowNumberInTaskPane;
         }
 
-        private TableViewModel GetTableViewModel(OfferOfEvidenceDataRoot data, Table t, Func<StyleRef, string> styleNames)
+        private TableViewModel GetTableViewModel(OfferOfEvidenceDataRoot data, Table table, Func<StyleRef, string> styleNames)
         {
             TableViewModel viewModel = new TableViewModel();
-            viewModel.ID = t.ID;
-            viewModel.PostTableText = t.PostTableText;
-            viewModel.PostTableTextStyle = styleNames(t.PostTableTextStyle);
-            viewModel.PreTableText = t.PreTableText;
-            viewModel.PreTableTextStyle = styleNames(t.PreTableTextStyle);
-            viewModel.TableStyle = styleNames(t.TableStyle);
-            viewModel.Title = t.Title;
-            viewModel.TitleStyle = styleNames(t.TitleStyle);
-            viewModel.TableEntryPattern = SingletonProvider.EvidencePatternMap.Unformat(t.TableEntryPattern);
+            viewModel.ID = table.ID;
+            viewModel.PostTableText = table.PostTableText;
+            viewModel.PostTableTextStyle = styleNames(table.PostTableTextStyle);
+            viewModel.PreTableText = table.PreTableText;
+            viewModel.PreTableTextStyle = styleNames(table.PreTableTextStyle);
+            viewModel.TableStyle = styleNames(table.TableStyle);
+            viewModel.Title = table.Title;
+            viewModel.TitleStyle = styleNames(table.TitleStyle);
+            viewModel.TableEntryPattern = SingletonProvider.EvidencePatternMap.Unformat(table.TableEntryPattern);
             foreach (EvidenceType type in data.Types)
             {
                 var checkedItem = new CheckedItemViewModel<TableViewModel.TypeCategoryFilterViewModel>();
@@ -215,7 +215,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                     cat => new CheckedItemViewModel<string>() { Item = cat }));
                 // A type without saved criteria is unchecked, and all of its categories stay
                 // unchecked too.
-                var savedCriteria = t.ListCriterias.FirstOrDefault(f => f.Type == type.Name);
+                var savedCriteria = table.ListCriterias.FirstOrDefault(f => f.Type == type.Name);
                 checkedItem.IsChecked = savedCriteria != null;
                 if (checkedItem.IsChecked)
                 {

@@ -342,7 +342,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
 
             // Apply changes the view model while the dialog is open, so the values from before are
             // kept here and written back if the user cancels.
-            var oldColor2 = this.ViewModel.FontColor.Color;
+            var oldFontColor = this.ViewModel.FontColor.Color;
             var oldFontFamily = this.ViewModel.FontFamily;
             var oldFontSize = this.ViewModel.FontSize;
             var oldFontStyle = this.ViewModel.FontStyle;
@@ -360,7 +360,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
             }
             else
             {
-                this.ViewModel.FontColor.Color = oldColor2;
+                this.ViewModel.FontColor.Color = oldFontColor;
                 this.ViewModel.FontFamily = oldFontFamily;
                 this.ViewModel.FontSize = oldFontSize;
                 this.ViewModel.FontStyle = oldFontStyle;

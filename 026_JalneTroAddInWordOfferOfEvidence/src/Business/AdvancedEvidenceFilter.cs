@@ -53,19 +53,19 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
 
         void ParseDateFilterExpression()
         {
-            var m = dateFilterRegex.Match(textFilter);
-            hasDateFilter = m.Success;
+            var match = dateFilterRegex.Match(textFilter);
+            hasDateFilter = match.Success;
 
             if (hasDateFilter)
             {
-                isDateFilterRange = m.Groups["end"].Success;
+                isDateFilterRange = match.Groups["end"].Success;
 
                 // A date that fails to parse turns the whole date filter off and leaves its token
                 // in the text filter.
-                if (!DateTime.TryParse(m.Groups["start"].Value, out startDateFilter))
+                if (!DateTime.TryParse(match.Groups["start"].Value, out startDateFilter))
                     hasDateFilter = false;
 
-                if (isDateFilterRange && !DateTime.TryParse(m.Groups["end"].Value, out endDateFilter))
+                if (isDateFilterRange && !DateTime.TryParse(match.Groups["end"].Value, out endDateFilter))
                     hasDateFilter = false;
 
                 if (hasDateFilter)

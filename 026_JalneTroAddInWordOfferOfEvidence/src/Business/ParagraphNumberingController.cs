@@ -55,11 +55,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
             // Reloads the start and next numbers before formatting, because the stored values may
             // have changed since the last run.
             this.UpdateNumbers();
-            var i = base.FormatSelectionWithMargins(ignoreEmptyParagraphs);
+            var paragraphCount = base.FormatSelectionWithMargins(ignoreEmptyParagraphs);
             // Advances the stored next number by the count of paragraphs just formatted. For
             // example, 3 paragraphs with next number 10 store 13.
-            controller.SetNextParagraphNumber(i + nextNumber);
-            return i;
+            controller.SetNextParagraphNumber(paragraphCount + nextNumber);
+            return paragraphCount;
         }
         public override void FormatParagraphWithMargin(Paragraph p, bool ignoreEmptyParagraphs = true)
         {
@@ -70,11 +70,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
         public override int UpdateMargins(bool updatePositions)
         {
             this.UpdateNumbers();
-            var i = base.UpdateMargins(updatePositions);
+            var paragraphCount = base.UpdateMargins(updatePositions);
             // A full update renumbers from startNumber, so the next number is based on startNumber
             // rather than nextNumber.
-            controller.SetNextParagraphNumber(i + startNumber);
-            return i;
+            controller.SetNextParagraphNumber(paragraphCount + startNumber);
+            return paragraphCount;
         }
 
         private void UpdateNumbers()

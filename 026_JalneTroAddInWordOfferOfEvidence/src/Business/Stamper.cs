@@ -333,12 +333,12 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                         break;
                     case StampFileType.Excel:
                         NetOffice.ExcelApi.Application excelApp = new NetOffice.ExcelApi.Application();
-                        var pdfName2 = Path.ChangeExtension(file, ".pdf");
+                        var excelPdfName = Path.ChangeExtension(file, ".pdf");
                         try
                         {
                             excelApp.DisplayAlerts = false;
                             var excelDoc = excelApp.Workbooks.Open(file);
-                            excelDoc.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, pdfName2, null, null, null, null, null, false);
+                            excelDoc.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, excelPdfName, null, null, null, null, null, false);
                             excelDoc.Close(false);
                         }
                         finally
@@ -350,7 +350,7 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Business
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
 
-                        StampPdf(pdfName2, e, image, root, out newFileName);
+                        StampPdf(excelPdfName, e, image, root, out newFileName);
                         File.Delete(file);
                         break;
                     case StampFileType.Image:

@@ -185,14 +185,14 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View {
 
         private Evidence GetEvidenceFromClick(object sender, object originalSource) {
             Evidence item = null;
-            DependencyObject obj = originalSource as DependencyObject;
+            DependencyObject element = originalSource as DependencyObject;
             // walk up the dependency tree searching for a container instance,
             // if one is found it can be added to our selectedItems
-            while (item == null && obj != null && obj != sender) {
-                if (obj is ListViewItem) {
-                    item = ((obj as ListViewItem).Content) as Evidence;
+            while (item == null && element != null && element != sender) {
+                if (element is ListViewItem) {
+                    item = ((element as ListViewItem).Content) as Evidence;
                 } else {
-                    obj = VisualTreeHelper.GetParent(obj);
+                    element = VisualTreeHelper.GetParent(element);
                 }
             }
             return item;

@@ -285,12 +285,12 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
                     {
                         if (NewFileName.Contains("IsExternal=true"))
                         {
-                            var s = NewFileName.Replace("IsExternal=true", "");
-                            if (s.EndsWith("&") || s.EndsWith("?"))
+                            var strippedFileName = NewFileName.Replace("IsExternal=true", "");
+                            if (strippedFileName.EndsWith("&") || strippedFileName.EndsWith("?"))
                             {
-                                s = s.Substring(0, s.Length - 1);
+                                strippedFileName = strippedFileName.Substring(0, strippedFileName.Length - 1);
                             }
-                            NewFileName = s;
+                            NewFileName = strippedFileName;
                         }
                     }
                 }

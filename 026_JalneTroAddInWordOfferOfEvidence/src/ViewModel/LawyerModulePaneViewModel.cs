@@ -110,9 +110,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             if (enumerable == null)
                 return;
 
-            foreach (object obj in enumerable)
+            foreach (object entry in enumerable)
             {
-                if (obj is NotificationObject notification)
+                if (entry is NotificationObject notification)
                 {
                     notification.PropertyChanged += notObj_PropertyChanged;
                 }
@@ -124,9 +124,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             if (enumerable == null)
                 return;
 
-            foreach (object obj in enumerable)
+            foreach (object entry in enumerable)
             {
-                if (obj is NotificationObject notification)
+                if (entry is NotificationObject notification)
                 {
                     notification.PropertyChanged -= notObj_PropertyChanged;
                 }

@@ -62,9 +62,9 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.Data.Migration.MigrationsSteps
                 int number = 1;
 
                 // The stored start number must be an int; any other type makes the cast throw.
-                if (TryGetDocumentProperty(doc, "OfferOfEvidenceParagraphStartNumber", out object obj))
+                if (TryGetDocumentProperty(doc, "OfferOfEvidenceParagraphStartNumber", out object storedStartNumber))
                 {
-                    number = (int)obj;
+                    number = (int)storedStartNumber;
                 }
 
                 foreach (Paragraph p in paragraphs)
