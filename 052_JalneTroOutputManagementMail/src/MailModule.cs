@@ -282,16 +282,16 @@ namespace JalneTro.OutputManagement.Mail
             {
                 // Every RecipientGroup must carry a "domains" attribute. Otherwise .Value is read
                 // on null.
-                var dom = recipientGroup.Attribute("domains").Value;
-                foreach (var tmp in dom.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
+                var groupDomains = recipientGroup.Attribute("domains").Value;
+                foreach (var domainEntry in groupDomains.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    if (recips.ContainsKey(tmp))
+                    if (recips.ContainsKey(domainEntry))
                     {
-                        recips[tmp].Add(dom);
+                        recips[domainEntry].Add(groupDomains);
                     }
                     else
                     {
-                        recips.Add(tmp, new List<string> { dom });
+                        recips.Add(domainEntry, new List<string> { groupDomains });
                     }
                 }
             }
@@ -325,25 +325,25 @@ namespace JalneTro.OutputManagement.Mail
             }
 
             // When no recipient matched, "*" is used. This needs a group whose domains attribute
-            // is exactly "*", because recipientGroup2 is dereferenced without a null check.
+            // is exactly "*", because matchingRecipientGroup is dereferenced without a null check.
             string domainToUse = result.Item1 ?? DefaultDomain;
             // The value is pasted into the XPath literal as it is, so a domains attribute that
             // contains a single quote would break this query.
-            var recipientGroup2 = configurationXml.XPathSelectElement("//RecipientGroup[@domains = '" + domainToUse + "']");
+            var matchingRecipientGroup = configurationXml.XPathSelectElement("//RecipientGroup[@domains = '" + domainToUse + "']");
 
-            this.viewModel.RecipientGroup = recipientGroup2;
+            this.viewModel.RecipientGroup = matchingRecipientGroup;
 
-            var extensionNode = recipientGroup2.XPathSelectElement(".//Extension");
+            var extensionNode = matchingRecipientGroup.XPathSelectElement(".//Extension");
 
-            var embedNode = recipientGroup2.XPathSelectElement(".//EmbeddedType");
+            var embedNode = matchingRecipientGroup.XPathSelectElement(".//EmbeddedType");
 
-            var mailTemplateNode = recipientGroup2.XPathSelectElement(".//MailTemplate");
+            var mailTemplateNode = matchingRecipientGroup.XPathSelectElement(".//MailTemplate");
 
-            var subjectNode = recipientGroup2.XPathSelectElement(".//Subject");
+            var subjectNode = matchingRecipientGroup.XPathSelectElement(".//Subject");
 
-            var recipientNode = recipientGroup2.XPathSelectElement(".//Recipient");
+            var recipientNode = matchingRecipientGroup.XPathSelectElement(".//Recipient");
 
-            var contentNode = recipientGroup2.XPathSelectElement(".//Content");
+            var contentNode = matchingRecipientGroup.XPathSelectElement(".//Content");
 
             // Apply the settings from the configuration.
             this.viewModel.SelectedFileType =
