@@ -1051,9 +1051,9 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             set { _snippetTaskPanel.Visible = value; }
         }
 
-        private object ToggleSnippetPane(RibbonFactoryActionArgs obj)
+        private object ToggleSnippetPane(RibbonFactoryActionArgs arg)
         {
-            SnippetPanelVisible = obj.Parameter.Pressed;
+            SnippetPanelVisible = arg.Parameter.Pressed;
             if (SnippetPanelVisible)
             {
                 _snippets.Initialize(_snippetAppConnector,

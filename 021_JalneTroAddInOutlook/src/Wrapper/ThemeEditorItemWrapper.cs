@@ -268,12 +268,12 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
         File.Move(FullQuickStylePathForTemplateEdit, Path.Combine(packageEditor, TemplateId.ToString() + ".dotx"));
         ExportMailSettingsRegistryKey( packageEditor );
 
-        using (var s = new MemoryStream())
+        using (var zipStream = new MemoryStream())
         {
           using (var ionicZipFile = new ZipFile())
           {
             ionicZipFile.AddDirectory(packageEditor);
-            ionicZipFile.Save(s);
+            ionicZipFile.Save(zipStream);
           }
 
           var client = new JalneTroClientServiceProxy(this);
@@ -284,12 +284,12 @@ namespace JalneTro.AddIn.Outlook.Wrapper {
             client.SaveTemplateData(TemplateId, BlobTypeEnum.Document, "application/vnd.openxmlformats-officedocument.wordprocessingml.template", memoryStream);
           }
 
-          // Disposing s twice is harmless. Position must be reset after the zip was written, or an
+          // Disposing zipStream twice is harmless. Position must be reset after the zip was written, or an
           // empty stream would be uploaded.
-          using (s)
+          using (zipStream)
           {
-            s.Position = 0;
-            client.SaveTemplateData(TemplateId, BlobTypeEnum.Zip, "application/zip", s);
+            zipStream.Position = 0;
+            client.SaveTemplateData(TemplateId, BlobTypeEnum.Zip, "application/zip", zipStream);
           }
 
           client.Close();

@@ -35,10 +35,10 @@ namespace JalneTro.AddIn.Shared.Converters
                 // values array stays visible.
                 if (values.Any(t =>
                 {
-                    bool b;
+                    bool parsed;
                     // A value that does not parse as a boolean (null, text, a number) counts as
                     // not false here, so it never collapses the element on its own.
-                    return bool.TryParse(System.Convert.ToString(t), out b) && !b;
+                    return bool.TryParse(System.Convert.ToString(t), out parsed) && !parsed;
                 }))
                 {
                     retVal = Visibility.Collapsed;
@@ -50,8 +50,8 @@ namespace JalneTro.AddIn.Shared.Converters
                 // value parses as false. An empty values array satisfies All, so it collapses.
                 if (values.All(t =>
                 {
-                    bool b;
-                    return bool.TryParse(System.Convert.ToString(t), out b) && !b;
+                    bool parsed;
+                    return bool.TryParse(System.Convert.ToString(t), out parsed) && !parsed;
                 }))
                 {
                     retVal = Visibility.Collapsed;

@@ -219,14 +219,14 @@ namespace JalneTro.AddIn.Shared.Word {
             startTime = DateTime.Now;
         }
 
-        private string FormatSecondsString(double p) {
+        private string FormatSecondsString(double seconds) {
             // Over 120 s is shown in whole minutes, so 150 s becomes "3 min" (2.5 rounded away
             // from zero).
-            if (p > 120) {
-                return Math.Round(p / 60, MidpointRounding.AwayFromZero).ToString() + " min";
+            if (seconds > 120) {
+                return Math.Round(seconds / 60, MidpointRounding.AwayFromZero).ToString() + " min";
             }
 
-            return p.ToString() + " s";
+            return seconds.ToString() + " s";
         }
 
         #endregion
@@ -606,14 +606,14 @@ namespace JalneTro.AddIn.Shared.Word {
         /// <param name="updatePositions">true if the update should check for incorrect margin shape anchor positioning</param>
         public virtual int UpdateMargins(bool updatePositions) {
             // Revision options before
-            WdRevisionsMarkup opt = (WdRevisionsMarkup)0;
+            WdRevisionsMarkup markup = (WdRevisionsMarkup)0;
             WdRevisionsView view = (WdRevisionsView)0;
 
             // The revisions filter is only read and restored on Office 2013 or higher. Otherwise
-            // opt and view stay at 0 and are never written back.
+            // markup and view stay at 0 and are never written back.
             if (AddInBase.OfficeVersion.IsOffice2013OrHigher) {
                 using (RevisionsFilter revOpts = this.document.ActiveWindow.View.RevisionsFilter) {
-                    opt = revOpts.Markup;
+                    markup = revOpts.Markup;
                     view = revOpts.View;
                 }
             }
@@ -699,7 +699,7 @@ namespace JalneTro.AddIn.Shared.Word {
 
                 if (AddInBase.OfficeVersion.IsOffice2013OrHigher) {
                     using (RevisionsFilter revOpts = this.document.ActiveWindow.View.RevisionsFilter) {
-                        revOpts.Markup = opt;
+                        revOpts.Markup = markup;
                         revOpts.View = view;
                     }
                 }

@@ -203,8 +203,8 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
 			// SnippetLocalizationViewModel; null NewItems on both sides is accepted, e.g. for
 			// removals and resets.
 			int? count = e.NewItems?.Count;
-			int? num = e.NewItems?.OfType<SnippetLocalizationViewModel>().Count();
-			if (!(count.GetValueOrDefault() == num.GetValueOrDefault() & count.HasValue == num.HasValue))
+			int? localizationCount = e.NewItems?.OfType<SnippetLocalizationViewModel>().Count();
+			if (!(count.GetValueOrDefault() == localizationCount.GetValueOrDefault() & count.HasValue == localizationCount.HasValue))
 			{
 				throw new NotSupportedException();
 			}
