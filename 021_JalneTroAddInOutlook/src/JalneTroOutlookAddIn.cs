@@ -120,13 +120,13 @@ namespace JalneTro.AddIn.Outlook
 		/// Throws KeyNotFoundException if the pointer is no longer present, for example after the
 		/// wrapper's own Close handler has already removed it.
 		/// </summary>
-		private void UnwrapInspector(IntPtr i)
+		private void UnwrapInspector(IntPtr inspectorPointer)
 		{
-			wrappedInspectors[i].Dispose();
-			wrappedInspectors.Remove(i);
+			wrappedInspectors[inspectorPointer].Dispose();
+			wrappedInspectors.Remove(inspectorPointer);
 		}
 
-		private void UnwrapExplorer(IntPtr e)
+		private void UnwrapExplorer(IntPtr explorerPointer)
 		{
 		}
 
@@ -280,7 +280,7 @@ namespace JalneTro.AddIn.Outlook
 			{
 				Explorers exps = (Explorers)OutlookApplication.Explorers;
 				if (null == exps) return;
-				exps.NewExplorerEvent -= new NetOffice.OutlookApi.Explorers_NewExplorerEventHandler(explorers_NewExplorerEvent);
+				exps.NewExplorerEvent -= explorers_NewExplorerEvent;
 			}
 			catch (Exception exc)
 			{

@@ -141,12 +141,11 @@ namespace JalneTro.AddIn.PowerPoint
 		/// </summary>
 		public static JalneTroDocumentPart GetJalneTroCustomXml()
 		{
-			var jalneTroDocumentPart = Singleton.PowerPointApplication.ActivePresentation.CustomXMLParts.FirstOrDefault(x => ((CustomXMLPart)x).NamespaceURI == "http://schema.jalnetro.com/JalneTroDocumentPart/1");
+			var jalneTroDocumentPart = Singleton.PowerPointApplication.ActivePresentation.CustomXMLParts.FirstOrDefault(x => x.NamespaceURI == "http://schema.jalnetro.com/JalneTroDocumentPart/1");
 
 			if (jalneTroDocumentPart != null)
 			{
-				var xml = XmlHelper.DeserializeNotStrict<JalneTroDocumentPart>(((CustomXMLPart)jalneTroDocumentPart).XML);
-				return xml;
+				return XmlHelper.DeserializeNotStrict<JalneTroDocumentPart>(jalneTroDocumentPart.XML);
 			}
 
 			return null;

@@ -978,7 +978,7 @@ namespace JalneTro.AddIn.Shared
         /// OnApplicationAvailable can be called from CTPFactoryAvailable or GetCustomUI before
         /// OnConnection has run, and then it receives this placeholder instead of an application.
         /// </summary>
-        private object directOfficeApplication = (object)false;
+        private object directOfficeApplication = false;
 
         /// <summary>
         /// Stores the host application and whether the add-in runs in OLE mode.

@@ -180,14 +180,14 @@ namespace JalneTro.AddIn.Word.Regulations.ViewModel
         {
             get
             {
-                return okCommand ?? (okCommand = new DelegateCommand(new Action(delegate
+                return okCommand ?? (okCommand = new DelegateCommand(delegate
                 {
                     // Setting to null first makes the next assignment raise a change notification
                     // even when the result was already true, so a repeated OK still reaches the
                     // view.
                     DialogResult = null;
                     DialogResult = true;
-                }), delegate
+                }, delegate
                 {
                     return SelectedPrinter != null;
                 }));
@@ -198,13 +198,13 @@ namespace JalneTro.AddIn.Word.Regulations.ViewModel
         {
             get
             {
-                return cancelCommand ?? (cancelCommand = new DelegateCommand(new Action(delegate
+                return cancelCommand ?? (cancelCommand = new DelegateCommand(delegate
                 {
                     // Clearing first forces a change notification even if the result was already
                     // false, so each Cancel is seen by the view.
                     DialogResult = null;
                     DialogResult = false;
-                }), () => true));
+                }, () => true));
             }
         }
 

@@ -32,7 +32,7 @@ namespace JalneTro.AddIn.Outlook.Wrapper
             // never raised.
             if (OfficeVersion.IsOffice2013OrHigher)
             {
-                explorer.InlineResponseEvent += new Explorer_InlineResponseEventHandler(explorer_InlineResponseEvent);
+                explorer.InlineResponseEvent += explorer_InlineResponseEvent;
                 // The close event is received through a separate COM sink on the explorer, not
                 // through a NetOffice event on the explorer itself.
                 eventSink = new InlineResponseCloseEventSink(explorer);

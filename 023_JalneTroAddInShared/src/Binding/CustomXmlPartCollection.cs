@@ -31,9 +31,9 @@ namespace JalneTro.AddIn.Shared.Binding
             }
             // Handlers are attached after the initial fill, so the Add notifications raised above
             // reach only listeners already subscribed, which is normally none during construction.
-            this._officeXmlParts.PartAfterLoadEvent += new NetOffice.OfficeApi.CustomXMLParts_PartAfterLoadEventHandler(this.WordXmlParts_PartAfterLoad);
-            this._officeXmlParts.PartAfterAddEvent += new NetOffice.OfficeApi.CustomXMLParts_PartAfterAddEventHandler(this.WordXmlParts_PartAfterAdd);
-            this._officeXmlParts.PartBeforeDeleteEvent += new NetOffice.OfficeApi.CustomXMLParts_PartBeforeDeleteEventHandler(this.WordXmlParts_PartBeforeDelete);
+            this._officeXmlParts.PartAfterLoadEvent += this.WordXmlParts_PartAfterLoad;
+            this._officeXmlParts.PartAfterAddEvent += this.WordXmlParts_PartAfterAdd;
+            this._officeXmlParts.PartBeforeDeleteEvent += this.WordXmlParts_PartBeforeDelete;
         }
 
         public IEnumerator<CustomXmlPart> GetEnumerator()

@@ -116,8 +116,7 @@ namespace JalneTro.AddIn.Shared.Binding
 				throw new InvalidOperationException("Can not insert this content control because the current selection contains one or more Content Controls.");
 			}
 
-			var contentControl = wordDocument.ContentControls.Add(wdContentControlType, range);
-			return contentControl;
+			return wordDocument.ContentControls.Add(wdContentControlType, range);
 		}
 
 		public void InsertBookmark(string id, string xPath)
@@ -318,7 +317,7 @@ namespace JalneTro.AddIn.Shared.Binding
 			var range = (Range)wordDocument.Application.Selection.Range;
 
 			// Add a hyperlink
-			range = range.Hyperlinks.Add((object)range, (object)address, " ", " ", "  ").Range;
+			range = range.Hyperlinks.Add(range, address, " ", " ", "  ").Range;
 			range.Select();
 			range.Collapse(WdCollapseDirection.wdCollapseStart);
 

@@ -52,7 +52,7 @@ namespace JalneTro.AddIn.Shared.Helper
         private static extern bool QueryPerformanceFrequency(out long lpFrequency);
 
         // NUL means message will be handled by OS, ONE means it is handled by app
-        private const int NONZERO_HANDLED_VALUE = (int)1;
+        private const int NONZERO_HANDLED_VALUE = 1;
 
         private const int VK_SHIFT = 0x10;
         private const int VK_CONTROL = 0x11;

@@ -85,7 +85,7 @@ namespace JalneTro.AddIn.Shared.Helper
                 WindowHandleHelper.GetWindowClassName(WindowHandleHelper.GetForegroundWindow()) == _windowClassToCheck;
 
             if (checkForeground)
-                _uiDispatcher.BeginInvoke((Delegate)action);
+                _uiDispatcher.BeginInvoke(action);
 
             // A false result tells the caller the key was not consumed, even when a binding
             // exists.

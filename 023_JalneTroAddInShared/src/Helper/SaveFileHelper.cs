@@ -128,7 +128,7 @@ namespace JalneTro.AddIn.Shared.Helper
                     return false;
                 }
 
-                string savePath = PrepareSavePath(((NetOffice.OfficeApi.CustomXMLPart)wrapperPart.OfficeCustomXmlPart).XML, savePart);
+                string savePath = PrepareSavePath(wrapperPart.OfficeCustomXmlPart.XML, savePart);
                 var dialog = presentation.PowerPointPresentation.Application.FileDialog(NetOffice.OfficeApi.Enums.MsoFileDialogType.msoFileDialogSaveAs);
                 dialog.InitialFileName = savePath;
                 // A non-zero Show result means the user confirmed. Cancel only clears IsClosing.
@@ -198,7 +198,7 @@ namespace JalneTro.AddIn.Shared.Helper
                     return false;
                 }
 
-                string savePath = PrepareSavePath(((NetOffice.OfficeApi.CustomXMLPart)wrapperPart.OfficeCustomXmlPart).XML, savePart);
+                string savePath = PrepareSavePath(wrapperPart.OfficeCustomXmlPart.XML, savePart);
                 if (string.IsNullOrEmpty(savePath))
                 {
                     return false;
@@ -599,7 +599,7 @@ namespace JalneTro.AddIn.Shared.Helper
                     {
                         if (winFormsDialog.Filter == WordFilter)
                         {
-                            document.WordDocument.SaveAs(winFormsDialog.FileName, (object)GetFileFormat(winFormsDialog.FilterIndex));
+                            document.WordDocument.SaveAs(winFormsDialog.FileName, GetFileFormat(winFormsDialog.FilterIndex));
                         }
                         else if (winFormsDialog.Filter == PdfFilter)
                         {

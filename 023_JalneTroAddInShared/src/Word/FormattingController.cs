@@ -289,17 +289,17 @@ namespace JalneTro.AddIn.Shared.Word
         /// </summary>
         private static void RearrangeSelection(Selection selection, int pend)
         {
-            selection.HomeKey((object)WdUnits.wdLine);
+            selection.HomeKey(WdUnits.wdLine);
 
-            selection.EndKey((object)WdUnits.wdLine, (object)1);
-            selection.MoveUp((object)WdUnits.wdParagraph, (object)1);
+            selection.EndKey(WdUnits.wdLine, 1);
+            selection.MoveUp(WdUnits.wdParagraph, 1);
 
             // The start is kept here because setting End and moving down would otherwise lose the
             // paragraph start found above.
             var pStart = selection.Start;
 
             selection.End = pend;
-            selection.MoveDown((object)WdUnits.wdParagraph, (object)1);
+            selection.MoveDown(WdUnits.wdParagraph, 1);
 
             selection.Start = pStart;
         }

@@ -365,8 +365,7 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
 
         public void Dropped(IDropInfo dropInfo)
         {
-            bool tmp = dropInfo?.DragInfo?.SourceItem is BaseSnippetViewModel;
-            _droppedOnOurTarget = tmp;
+            _droppedOnOurTarget = dropInfo?.DragInfo?.SourceItem is BaseSnippetViewModel;
         }
 
         public void DragCancelled()
