@@ -45,7 +45,7 @@ namespace JalneTro.AddIn.Shared.Helper
             try
             {
                 // Collect images
-                var images = jalneTroDocumentPart.ExtractImages(jalneTroDocumentPart.BindingMode != 0);
+                var images = jalneTroDocumentPart.ExtractImages(jalneTroDocumentPart.BindingMode != JalneTroDocumentModeEnum.EditTemplate);
                 if (!images.Any())
                     return;
 
@@ -249,7 +249,7 @@ namespace JalneTro.AddIn.Shared.Helper
                             // The picture is added inline at the anchor and then converted, so the
                             // new floating shape is anchored where the old one was.
                             var newShape = anchorContainer.InlineShapes
-                                .AddPicture(filename, false, true, (object) anchor)
+                                .AddPicture(filename, false, true, anchor)
                                 .ConvertToShape();
 
                             // Unlocking before height and width are copied lets both be set

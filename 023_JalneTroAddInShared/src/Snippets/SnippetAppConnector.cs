@@ -75,8 +75,8 @@ namespace JalneTro.AddIn.Shared.Snippets {
                     var rtf = GetText(snippetData.BlobEncoding, rawData);
 
                     if (plainText) {
-                        var t = GetRtfAsText(rtf);
-                        InsertText(range, t);
+                        var rtfAsText = GetRtfAsText(rtf);
+                        InsertText(range, rtfAsText);
                     } else {
                         InsertRtf(range, rtf);
                     }
@@ -145,7 +145,7 @@ namespace JalneTro.AddIn.Shared.Snippets {
             // updating.
             UndoRecord record = null;
             if (AddInBase.OfficeVersion.IsOffice2013OrHigher) {
-                record = ((Range)_appConnector.GetRange()).Document.Application.UndoRecord;
+                record = _appConnector.GetRange().Document.Application.UndoRecord;
                 record.StartCustomRecord(undoActionName);
             }
             // Screen updating stays off until the returned scope is disposed; callers must dispose
@@ -507,7 +507,7 @@ namespace JalneTro.AddIn.Shared.Snippets {
                 // start will be never less than 0.
                 range.Start = Math.Max(0, range.Start - max);
                 if (range.End - range.Start > 0 && string.IsNullOrEmpty(range.Text)) {
-                    // HACK!!!!: Reselecting the range, because of #15197                    
+                    // HACK!!!!: Reselecting the range                    
                     Trace.TraceInformation("Hacky workaround for #15197 engaged.");
                     // Moving left and then right by the same count leaves the cursor where it was
                     // but makes Word report the range again.
