@@ -47,8 +47,8 @@ namespace AddressProvider.CobraAddressProvider
                 throw new ArgumentException("Not custom Field is selected");
             }           
 
-            Translator t = new Translator();
-            columnName = t.TranslateToColumnName(columnName);
+            Translator translator = new Translator();
+            columnName = translator.TranslateToColumnName(columnName);
             var sb = new StringBuilder().AppendFormat(QuerySearchStart, MaxRows).Append(Where).Append(this.QuerySearchCustom);
             sb.Replace("{columnName}", columnName);
             sb.Replace("{searchText}", EscapeValue(searchText));
@@ -83,10 +83,10 @@ namespace AddressProvider.CobraAddressProvider
                 var ds = new DataSet();
                 ds.Load(cmdReader, LoadOption.OverwriteChanges, new string[] { "Contact" });
 
-                Translator t = new Translator();
+                Translator translator = new Translator();
                 foreach (DataColumn column in ds.Tables["Contact"].Columns)
                 {
-                    column.ColumnName = t.TranslateToUsername(column);
+                    column.ColumnName = translator.TranslateToUsername(column);
                 }
 
                 return ds;

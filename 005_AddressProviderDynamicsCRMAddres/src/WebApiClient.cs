@@ -86,10 +86,10 @@ namespace AddressProvider.DynamicsCRMAddressProvider
         /// </summary>
         private static bool? TryParseBool(string value)
         {
-            if (!bool.TryParse(value, out bool x))
+            if (!bool.TryParse(value, out bool parsed))
                 return null;
 
-            return x;
+            return parsed;
         }
 
         public async Task<JArray> GetContactsAsync(string uriWithFilter)
@@ -209,7 +209,7 @@ namespace AddressProvider.DynamicsCRMAddressProvider
 
             // ManualLogin set to true selects interactive sign-in. A missing or unparsable value
             // falls back to the stored user name and password.
-            if (bool.TryParse(configurationElement.Element("ManualLogin")?.Value, out bool ml) ? ml : false)
+            if (bool.TryParse(configurationElement.Element("ManualLogin")?.Value, out bool manualLogin) ? manualLogin : false)
             {
                 cloudAuthentication = new CloudAuthentication(authorityUri, resource, clientId, redirectUri);
             }

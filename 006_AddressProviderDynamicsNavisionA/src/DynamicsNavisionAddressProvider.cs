@@ -237,10 +237,10 @@ namespace AddressProvider.DynamicsNavisionAddressProvider
                     {
                         foreach (var propertyName in y.Fields)
                         {
-                            var p = x.GetType().GetProperty(propertyName);
-                            if (p != null)
+                            var property = x.GetType().GetProperty(propertyName);
+                            if (property != null)
                             {
-                                var sp_value = p.GetValue(x, null) as string;
+                                var sp_value = property.GetValue(x, null) as string;
                                 if (!string.IsNullOrEmpty(sp_value))
                                 {
                                     var search_value = y.Value as string;

@@ -408,9 +408,9 @@ namespace AddressProvider.GenericSqlAddressProvider
 
             try
             {
-                var text = result.GetXml();
-                Debug(Logger, "GenericSQLAddressProvider result xml (be aware that the mapping is case sensitive): {0}", text);
-                var doc = XDocument.Parse(text);
+                var resultXml = result.GetXml();
+                Debug(Logger, "GenericSQLAddressProvider result xml (be aware that the mapping is case sensitive): {0}", resultXml);
+                var doc = XDocument.Parse(resultXml);
 
                 var providerScope = new Dictionary<string, object>();
                 providerScope.Add("Provider_ID", "GENERIC_SQL");

@@ -144,9 +144,9 @@ namespace AddressProvider.LDAPAddressProvider
 					// result. Any exception is logged and reported as not available.
 					if (!addressbooksLoaded)
 					{
-						var tmp = GetAddressbooks();
+						var addressbooks = GetAddressbooks();
 						addressbooksLoaded = true;
-						viewModel.UpdateAddressbooks(tmp);
+						viewModel.UpdateAddressbooks(addressbooks);
 					}
 
 					//If everything went well
@@ -356,14 +356,14 @@ namespace AddressProvider.LDAPAddressProvider
 						if (name.Count > 0)
 						{
 							// ReSharper disable once PossibleNullReferenceException
-							var nvalue = Convert.ToString(name[0]);
+							var displayName = Convert.ToString(name[0]);
 							name = sr.Properties[AddressBookId];
 							if (name.Count > 0)
 							{
 								// ReSharper disable once PossibleNullReferenceException
-								var value = Convert.ToString(name[0]);
+								var addressBookId = Convert.ToString(name[0]);
 								// ReSharper disable once AssignNullToNotNullAttribute
-								addressbooks.Add(new Tuple<string, string>(value, nvalue));
+								addressbooks.Add(new Tuple<string, string>(addressBookId, displayName));
 							}
 						}
 					}

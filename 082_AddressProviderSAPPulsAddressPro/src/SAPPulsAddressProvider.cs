@@ -200,11 +200,11 @@ namespace AddressProvider.SAPPulsAddressProvider {
         }
 
         private SAPPulsClient GetClient() {
-            using (var value = KeyContainerEx.SymmetricKey.GetUnprotected()) {
+            using (var key = KeyContainerEx.SymmetricKey.GetUnprotected()) {
                 return new SAPPulsClient(
-                    Secure.DecryptSecretString(value, Uri),
-                    Secure.DecryptSecretString(value, UserName),
-                    Secure.DecryptSecretString(value, Password));
+                    Secure.DecryptSecretString(key, Uri),
+                    Secure.DecryptSecretString(key, UserName),
+                    Secure.DecryptSecretString(key, Password));
             }
         }
 

@@ -31,9 +31,9 @@ namespace AddressProvider.CobraAddressProvider.Tests
             var ds = new DataSet();
             ds.Load(table.CreateDataReader(), LoadOption.OverwriteChanges, "Contact");
 
-            var t = new Translator();
+            var translator = new Translator();
             foreach (DataColumn column in ds.Tables["Contact"].Columns)
-                column.ColumnName = t.TranslateToUsername(column);
+                column.ColumnName = translator.TranslateToUsername(column);
             return ds;
         }
 

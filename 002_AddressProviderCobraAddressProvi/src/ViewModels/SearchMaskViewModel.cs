@@ -384,21 +384,21 @@ namespace AddressProvider.CobraAddressProvider.ViewModels
         cobraCommand.ConnectionString = provider.ConnString;
         // Column codes are turned into readable names first, so both the resource lookup and the
         // later search receive readable names, not raw codes.
-        foreach (var list in cobraCommand.GetColumns().Select(transTable.TranslateToUsername))
+        foreach (var columnName in cobraCommand.GetColumns().Select(transTable.TranslateToUsername))
         {
           // Übernehmen vom Key...
-          var key = s_resourceLookup.GetStringOrNull(list);
+          var key = s_resourceLookup.GetStringOrNull(columnName);
 
           // wenn der Key NULL ist dann nimmt man den Wert...
           if (string.IsNullOrEmpty(key))
           {
             // Fields without a localized text are shown under their readable name, or under the
             // raw code if Translator also has no mapping.
-            key = list;
+            key = columnName;
           }
 
           // add to list...
-          listBoxItems.Add(new Tuple<string, string>(list, key));
+          listBoxItems.Add(new Tuple<string, string>(columnName, key));
         }
       }
     }

@@ -456,24 +456,24 @@ namespace AddressProvider.UserDefinedAddressProvider.ViewModels
                     ICollection<DataRow> emptyRows = new Collection<DataRow>();
                     foreach (var item in inputData.Rows)
                     {
-                        DataRow r = item as DataRow;
-                        if (r != null)
+                        DataRow row = item as DataRow;
+                        if (row != null)
                         {
                             bool empty = true;
-                            object[] fragment = r.ItemArray;
+                            object[] fragment = row.ItemArray;
                             foreach (var element in fragment)
                             {
-                                string s = element as string;
-                                if (s != null)
+                                string cellText = element as string;
+                                if (cellText != null)
                                 {
                                     // Only string cells count. A row made up only of blank strings
                                     // or non-string values such as DBNull is removed as empty.
-                                    empty &= string.IsNullOrWhiteSpace(s);
+                                    empty &= string.IsNullOrWhiteSpace(cellText);
                                 }
                             }
                             if (empty)
                             {
-                                emptyRows.Add(r);
+                                emptyRows.Add(row);
                             }
                         }
                     }

@@ -214,8 +214,8 @@ namespace AddressProvider.VertecAddressProvider.ViewModels
                 dict.Add("Provider_ID", "Vertec");
                 dict.Add("Provider_Name", nameof(VertecAddressProvider));
 
-                var list = ContactMappingConverter.Convert(xDoc, provider.Mapping, dict);
-                provider.RaiseSearchResults(list.ContactItems);
+                var contactList = ContactMappingConverter.Convert(xDoc, provider.Mapping, dict);
+                provider.RaiseSearchResults(contactList.ContactItems);
                 provider.Logger.Log("Finish vertec search request", Category.Info, Priority.None);
             }
             catch (Exception ex)
