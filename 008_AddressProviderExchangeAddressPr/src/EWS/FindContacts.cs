@@ -80,8 +80,7 @@ namespace AddressProvider.ExchangeAddressProvider.EWS
             }
 
             iv.PropertySet = new PropertySet(BasePropertySet.FirstClassProperties, extPropDef);            
-            var result = service.FindItems(conFolder.Id, searchFilter, iv).Cast<Contact>().ToList();
-            return result;
+            return service.FindItems(conFolder.Id, searchFilter, iv).Cast<Contact>().ToList();
         }
 
         private List<string> GetAllExtendedPropertyNames()
