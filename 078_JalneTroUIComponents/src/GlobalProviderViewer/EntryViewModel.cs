@@ -38,21 +38,21 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
         /// </summary>
         internal bool IsSearchMatch(GlobalProviderConfigurationViewModel.SearchQuery searchQuery)
         {
-            bool m = false;
+            bool isMatch = false;
             // The search term must not be null here, because IndexOf throws on null.
-            m = m || (Key.IndexOf(searchQuery.SearchTerm, StringComparison.OrdinalIgnoreCase) >= 0 || AllValuesLower.Any(x => x.IndexOf(searchQuery.SearchTerm, StringComparison.OrdinalIgnoreCase) >= 0));
+            isMatch = isMatch || (Key.IndexOf(searchQuery.SearchTerm, StringComparison.OrdinalIgnoreCase) >= 0 || AllValuesLower.Any(x => x.IndexOf(searchQuery.SearchTerm, StringComparison.OrdinalIgnoreCase) >= 0));
             if (searchQuery.ChangedSinceSearchDateTimeOrNull.HasValue)
             {
-                m = m || (NewestModifiedOnDate > searchQuery.ChangedSinceSearchDateTimeOrNull.Value);
+                isMatch = isMatch || (NewestModifiedOnDate > searchQuery.ChangedSinceSearchDateTimeOrNull.Value);
             }
             if (searchQuery.ChangedBySearchStringOrNull != null)
             {
                 // Contains is case-sensitive. It matches only if the search string is already
                 // lower case, since the user names are stored lower-cased.
-                m = m || (AllCreatedAndModifiedByUsersLower.Any(x => x.Contains(searchQuery.ChangedBySearchStringOrNull)));
+                isMatch = isMatch || (AllCreatedAndModifiedByUsersLower.Any(x => x.Contains(searchQuery.ChangedBySearchStringOrNull)));
             }
 
-            return m;
+            return isMatch;
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                     // for, so each row shows all languages. Placeholders have no id and IsNew is
                     // true. The save step treats them as inserts, or skips them if they stay
                     // unset.
-                    var e = langsByLcid.Keys.Except(translationGroup.Select(item => item.LCID)).Select(lcid => new GlobalTranslationLanguageEntryViewModel(null, 0, langsByLcid[lcid])
+                    var placeholders = langsByLcid.Keys.Except(translationGroup.Select(item => item.LCID)).Select(lcid => new GlobalTranslationLanguageEntryViewModel(null, 0, langsByLcid[lcid])
                     {
                         CreatedBy = null,
                         CreatedOnUtc = null,
@@ -135,7 +135,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                         IsNew = true,
                         IsActivelySetEmpty = false
                     });
-                    var union = translationGroup.Concat(e);
+                    var union = translationGroup.Concat(placeholders);
                     // Languages are sorted by DisplayText so the columns appear in the same order
                     // in every row.
                     return new GlobalTranslationViewModel(first.Key, first.LocalKey, union.OrderBy(u => u.Language.DisplayText));
@@ -243,11 +243,11 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                     // A single language has no children. If it is specific, it is replaced by a
                     // parent carrying its parent culture's LCID together with its own flags. So a
                     // lone de-DE is shown as de, and de-DE itself does not appear.
-                    var l = parentGroup.Single();
-                    var c = l.GetCultureInfo();
-                    var parentInfo = c.IsNeutralCulture
-                        ? new LanguageViewModelCreationInfoParent(l)
-                        : new LanguageViewModelCreationInfoParent(c.Parent.LCID, l.IsDocumentLanguage, l.IsUserLanguage, l.IsDefaultDocumentLanguage, l.IsDefaultUiLanguage);
+                    var language = parentGroup.Single();
+                    var culture = language.GetCultureInfo();
+                    var parentInfo = culture.IsNeutralCulture
+                        ? new LanguageViewModelCreationInfoParent(language)
+                        : new LanguageViewModelCreationInfoParent(culture.Parent.LCID, language.IsDocumentLanguage, language.IsUserLanguage, language.IsDefaultDocumentLanguage, language.IsDefaultUiLanguage);
                     tree.Add(parentInfo);
                 }
             }

@@ -117,11 +117,11 @@ namespace JalneTro.UI.Components.HealthCheck
             });
         }
 
-        private void RevealInExplorer(string obj)
+        private void RevealInExplorer(string directory)
         {
-            if (Directory.Exists(obj))
+            if (Directory.Exists(directory))
             {
-                Process.Start(obj);
+                Process.Start(directory);
             }
         }
 

@@ -242,9 +242,9 @@ namespace JalneTro.UI.Components.TemplateEditor
                     }
                 });
 
-            void moveToGlobalCommandAction(object p)
+            void moveToGlobalCommandAction(object parameter)
             {
-                var editor = (TextEditor)p;
+                var editor = (TextEditor)parameter;
                 // Checked once, before the dialog, so the encrypt checkbox can be disabled; the
                 // same value gates encryption after the dialog closes.
                 var canEncrypt = KeyContainerEx.IsAvailable(KeyContainerEx.SymmetricKey);

@@ -110,7 +110,7 @@ namespace JalneTro.UI.Components.TemplateEditor
 
             // The list order of active document functions is the persisted order: each function's
             // Sort is its index here, for both existing and newly added entries.
-            var list = viewModel.DocumentFunctionConfiguration.ActiveDocumentFunctions.ToList();
+            var activeFunctions = viewModel.DocumentFunctionConfiguration.ActiveDocumentFunctions.ToList();
 
             var markedForRemoval = new HashSet<Guid>();
 
@@ -119,7 +119,7 @@ namespace JalneTro.UI.Components.TemplateEditor
             // because removing from the list being enumerated would throw.
             foreach (var tdf in template.DocumentFunctions)
             {
-                var df = list.FirstOrDefault(x => x.Id == tdf.DocumentFunctionId);
+                var df = activeFunctions.FirstOrDefault(x => x.Id == tdf.DocumentFunctionId);
                 if (df == null)
                 {
                     markedForRemoval.Add(tdf.Id);
@@ -136,7 +136,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                     tdf.Configuration = null;
                 }
 
-                tdf.Sort = list.IndexOf(df);
+                tdf.Sort = activeFunctions.IndexOf(df);
                 tdf.IsActive = df.IsActive;
             }
 
@@ -145,14 +145,14 @@ namespace JalneTro.UI.Components.TemplateEditor
             // Runs after the removal, so only active functions with no assignment left get a new
             // entry with a fresh Id. Example: active A, B and stored B, C give C removed, B
             // updated with Sort 1, A added with Sort 0.
-            foreach (var notYetAssigned in list.Where(df => template.DocumentFunctions.Any(tdf => df.Id == tdf.DocumentFunctionId) == false))
+            foreach (var notYetAssigned in activeFunctions.Where(df => template.DocumentFunctions.Any(tdf => df.Id == tdf.DocumentFunctionId) == false))
             {
                 template.DocumentFunctions.Add(new TemplateDocumentFunction
                 {
                     Configuration = notYetAssigned.UseDefaultConfig ? null : notYetAssigned.Config,
                     DocumentFunctionId = notYetAssigned.Id,
                     Id = Guid.NewGuid(),
-                    Sort = list.IndexOf(notYetAssigned),
+                    Sort = activeFunctions.IndexOf(notYetAssigned),
                     TemplateId = template.Id,
                     IsActive = notYetAssigned.IsActive
                 });

@@ -153,8 +153,7 @@ namespace JalneTro.UI.Components.TemplateEditor
         private BitmapSource LoadPreviewImage(Guid internalTemplateId)
         {
             var imageData = _repository.GetTemplateData(internalTemplateId, BlobTypeEnum.Preview);
-            BitmapSource image = JalneTro.Controls.Helper.GdiToWpfConverter.ConvertGdiToWpf((imageData != null) ? new System.Drawing.Bitmap(new MemoryStream(imageData)) : Core.Resources.EmptyDocument);
-            return image;
+            return JalneTro.Controls.Helper.GdiToWpfConverter.ConvertGdiToWpf((imageData != null) ? new System.Drawing.Bitmap(new MemoryStream(imageData)) : Core.Resources.EmptyDocument);
         }
 
         private void SetupDocumentFunctionConfig(Core.JalneTroService.Template template, EditorWindowViewModel viewModel, EditorWindow editorWindow)

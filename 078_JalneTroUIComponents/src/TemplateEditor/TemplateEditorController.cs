@@ -935,7 +935,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                 // Owner is set on the branch dialog so that it stays in front of its editor.
                 win.Owner = window;
                 return win;
-            }, (Window)window,
+            }, window,
                r =>
                {
                    if (r == true)

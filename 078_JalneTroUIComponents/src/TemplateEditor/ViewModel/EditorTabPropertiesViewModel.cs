@@ -68,29 +68,29 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       this.AvailableTags = this.TrackCollection<ItemObservableCollection<CheckedItem<TagItem>>>(new ItemObservableCollection<CheckedItem<TagItem>>());
       // SelectedTags and HasSelectedTags are computed from the IsChecked flags, so item changes
       // inside the collection must raise both names for bindings to refresh.
-      this.AvailableTags.ItemPropertyChanged += (EventHandler<PropertyChangedEventArgs>) ((sender, args) =>
+      this.AvailableTags.ItemPropertyChanged += (sender, args) =>
       {
         this.RaisePropertyChanged("HasSelectedTags");
         this.RaisePropertyChanged("SelectedTags");
-      });
+      };
       this.DocumentLanguages = this.TrackCollection<ItemObservableCollection<CheckedItem<CultureInfoNamed>>>(new ItemObservableCollection<CheckedItem<CultureInfoNamed>>());
-      this.DocumentLanguages.ItemPropertyChanged += (EventHandler<PropertyChangedEventArgs>) ((sender, args) =>
+      this.DocumentLanguages.ItemPropertyChanged += (sender, args) =>
       {
         this.RaisePropertyChanged("HasSelectedLanguages");
         this.RaisePropertyChanged("SelectedLanguages");
         // Re-validated on every checkbox change so the error appears or clears as the user toggles
         // languages. A non-empty result is treated as an error, so unchecking every language
         // yields the string "False" and checking any one yields "" (valid).
-        this.Validate<bool>(this.HasSelectedLanguages, (Func<bool, string>) (val =>
+        this.Validate<bool>(this.HasSelectedLanguages, val =>
         {
           if (!val)
             return false.ToString();
           return "";
-        }), "HasSelectedLanguages");
-      });
+        }, "HasSelectedLanguages");
+      };
       this.LocalizedTexts = this.TrackCollection<ItemObservableCollection<EditorTabPropertiesViewModel.LocalizedText>>(new ItemObservableCollection<EditorTabPropertiesViewModel.LocalizedText>());
       // Only these three states are offered for selection.
-      this.SelectableTemplateStates = (IEnumerable<TemplateState>) new List<TemplateState>()
+      this.SelectableTemplateStates = new List<TemplateState>()
       {
         TemplateState.InProgress,
         TemplateState.ReadyForExamination,
@@ -111,13 +111,13 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       // The open-base-template command's ability to execute depends on the selection, so its
       // CanExecute is refreshed whenever SelectedBaseTemplate changes. The command may be null if
       // it is assigned later, hence the check.
-      this.React("SelectedBaseTemplate", (Action) (() =>
+      this.React("SelectedBaseTemplate", () =>
       {
         DelegateCommand<object> openBaseTemplateCommand = this.OpenBaseTemplateCommand;
         if (openBaseTemplateCommand == null)
           return;
         openBaseTemplateCommand.RaiseCanExecuteChanged();
-      }));
+      });
     }
 
     public EditorTabPropertiesViewModel.LocalizedText DefaultName
@@ -128,7 +128,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<EditorTabPropertiesViewModel.LocalizedText>(ref this.defaultName, value, "DefaultName", (Func<EditorTabPropertiesViewModel.LocalizedText, string>) null);
+        this.RaisePropertyChanged<EditorTabPropertiesViewModel.LocalizedText>(ref this.defaultName, value, "DefaultName", null);
       }
     }
 
@@ -140,7 +140,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.category, value, "Category", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.category, value, "Category", null);
       }
     }
 
@@ -152,7 +152,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<Guid>(ref this.id, value, "Id", (Func<Guid, string>) null);
+        this.RaisePropertyChanged<Guid>(ref this.id, value, "Id", null);
       }
     }
 
@@ -164,7 +164,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<Guid>(ref this.templateId, value, "TemplateId", (Func<Guid, string>) null);
+        this.RaisePropertyChanged<Guid>(ref this.templateId, value, "TemplateId", null);
       }
     }
 
@@ -193,7 +193,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.information, value, "Information", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.information, value, "Information", null);
       }
     }
 
@@ -205,7 +205,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.label, value, "Label", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.label, value, "Label", null);
         // LabelOrDefaultLabel depends on the label, so its notification must follow every label
         // change.
         this.RaisePropertyChanged("LabelOrDefaultLabel");
@@ -220,7 +220,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         // only.
         if (!string.IsNullOrWhiteSpace(this.label))
           return this.label;
-        return string.Format(Resource.VersionHistory_NoLabelDatePattern, (object) this.ChangeInfo.Created);
+        return string.Format(Resource.VersionHistory_NoLabelDatePattern, this.ChangeInfo.Created);
       }
     }
 
@@ -232,7 +232,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<bool>(ref this.isPublished, value, "IsPublished", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.isPublished, value, "IsPublished", null);
         // CanManageDocumentStaleOptions depends on IsPublished, so it is re-raised here.
         this.RaisePropertyChanged("CanManageDocumentStaleOptions");
       }
@@ -246,7 +246,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<bool>(ref this.isDraft, value, "IsDraft", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.isDraft, value, "IsDraft", null);
       }
     }
 
@@ -258,7 +258,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<TemplateState>(ref this.state, value, "State", (Func<TemplateState, string>) null);
+        this.RaisePropertyChanged<TemplateState>(ref this.state, value, "State", null);
       }
     }
 
@@ -278,7 +278,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         this._metaTemplateConfigurationViewModel = value;
         // Any inner change is re-raised as a change of the whole property so bindings on nested
         // paths update.
-        this._metaTemplateConfigurationViewModel.PropertyChanged += (PropertyChangedEventHandler) ((sender, e) => this.RaisePropertyChanged("MetaTemplateConfigurationViewModel"));
+        this._metaTemplateConfigurationViewModel.PropertyChanged += (sender, e) => this.RaisePropertyChanged("MetaTemplateConfigurationViewModel");
       }
     }
 
@@ -296,7 +296,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<ItemObservableCollection<CheckedItem<TagItem>>>(ref this.availableTags, value, "AvailableTags", (Func<ItemObservableCollection<CheckedItem<TagItem>>, string>) null);
+        this.RaisePropertyChanged<ItemObservableCollection<CheckedItem<TagItem>>>(ref this.availableTags, value, "AvailableTags", null);
       }
     }
 
@@ -307,12 +307,12 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         // Always rebuilt from the checked items of AvailableTags, so a value assigned through the
         // setter is replaced on the next read. The result is a lazy query over the live
         // collection.
-        this.selectedTags = this.availableTags.Where<CheckedItem<TagItem>>((Func<CheckedItem<TagItem>, bool>) (i => i.IsChecked)).Select<CheckedItem<TagItem>, TagItem>((Func<CheckedItem<TagItem>, TagItem>) (i => i.Item));
+        this.selectedTags = this.availableTags.Where<CheckedItem<TagItem>>(i => i.IsChecked).Select<CheckedItem<TagItem>, TagItem>(i => i.Item);
         return this.selectedTags;
       }
       set
       {
-        this.RaisePropertyChanged<IEnumerable<TagItem>>(ref this.selectedTags, value, "SelectedTags", (Func<IEnumerable<TagItem>, string>) null);
+        this.RaisePropertyChanged<IEnumerable<TagItem>>(ref this.selectedTags, value, "SelectedTags", null);
       }
     }
 
@@ -324,11 +324,11 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       {
         // Computed from the collection; the setter only raises a notification and never affects
         // what the getter returns.
-        return this.AvailableTags.Any<CheckedItem<TagItem>>((Func<CheckedItem<TagItem>, bool>) (tag => tag.IsChecked));
+        return this.AvailableTags.Any<CheckedItem<TagItem>>(tag => tag.IsChecked);
       }
       set
       {
-        this.RaisePropertyChanged<bool>(ref this.hasSelectedTags, value, "HasSelectedTags", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.hasSelectedTags, value, "HasSelectedTags", null);
       }
     }
 
@@ -342,7 +342,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<bool>(ref this.hasTags, value, "HasTags", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.hasTags, value, "HasTags", null);
       }
     }
 
@@ -352,11 +352,11 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       {
         // Entries with an empty Guid do not count, so a list holding only a placeholder reports
         // false. PossibleBaseTemplates must be non-null before this is read.
-        return this.PossibleBaseTemplates.Any<SimpleTemplateViewModel>((Func<SimpleTemplateViewModel, bool>) (x => x.Id != System.Guid.Empty));
+        return this.PossibleBaseTemplates.Any<SimpleTemplateViewModel>(x => x.Id != System.Guid.Empty);
       }
       set
       {
-        this.RaisePropertyChanged<bool>(ref this.hasPossibleBaseTemplates, value, "HasPossibleBaseTemplates", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.hasPossibleBaseTemplates, value, "HasPossibleBaseTemplates", null);
       }
     }
 
@@ -364,7 +364,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
     {
       get
       {
-        return this.DocumentLanguages.Any<CheckedItem<CultureInfoNamed>>((Func<CheckedItem<CultureInfoNamed>, bool>) (tag => tag.IsChecked));
+        return this.DocumentLanguages.Any<CheckedItem<CultureInfoNamed>>(tag => tag.IsChecked);
       }
     }
 
@@ -374,7 +374,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       {
         // Joins the extended display names of checked languages in collection order, e.g. two
         // checked items give "A, B"; none gives an empty string.
-        IEnumerable<string> names = this.DocumentLanguages.Where<CheckedItem<CultureInfoNamed>>((Func<CheckedItem<CultureInfoNamed>, bool>) (x => x.IsChecked)).Select<CheckedItem<CultureInfoNamed>, CultureInfoNamed>((Func<CheckedItem<CultureInfoNamed>, CultureInfoNamed>) (x => x.Item)).Select<CultureInfoNamed, string>((Func<CultureInfoNamed, string>) (x => x.DisplayNameExtended));
+        IEnumerable<string> names = this.DocumentLanguages.Where<CheckedItem<CultureInfoNamed>>(x => x.IsChecked).Select<CheckedItem<CultureInfoNamed>, CultureInfoNamed>(x => x.Item).Select<CultureInfoNamed, string>(x => x.DisplayNameExtended);
         return string.Join(", ", names);
       }
     }
@@ -387,7 +387,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<List<SimpleTemplateViewModel>>(ref this.possibleBaseTemplates, value, "PossibleBaseTemplates", (Func<List<SimpleTemplateViewModel>, string>) null);
+        this.RaisePropertyChanged<List<SimpleTemplateViewModel>>(ref this.possibleBaseTemplates, value, "PossibleBaseTemplates", null);
       }
     }
 
@@ -399,7 +399,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<SimpleTemplateViewModel>(ref this.selectedBaseTemplate, value, "SelectedBaseTemplate", (Func<SimpleTemplateViewModel, string>) null);
+        this.RaisePropertyChanged<SimpleTemplateViewModel>(ref this.selectedBaseTemplate, value, "SelectedBaseTemplate", null);
       }
     }
 
@@ -411,7 +411,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.type, value, "Type", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.type, value, "Type", null);
       }
     }
 
@@ -423,7 +423,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.contentType, value, "ContentType", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.contentType, value, "ContentType", null);
       }
     }
 
@@ -435,7 +435,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<bool>(ref this.isSubDocumentChooserEnabled, value, "IsSubDocumentChooserEnabled", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.isSubDocumentChooserEnabled, value, "IsSubDocumentChooserEnabled", null);
       }
     }
 
@@ -448,7 +448,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       set
       {
         // The listed properties read IsSubDocument, so each is notified after the change.
-        this.RaisePropertyChanged<bool>(ref this.isSubDocument, value, "IsSubDocument", (Func<bool, string>) null);
+        this.RaisePropertyChanged<bool>(ref this.isSubDocument, value, "IsSubDocument", null);
         this.RaisePropertyChanged("IsSubDocumentChooserEnabled");
         this.RaisePropertyChanged("CanManageRelations");
         this.RaisePropertyChanged("CanSetClientVisibility");
@@ -476,7 +476,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<WebClientVisibility>(ref this._webClientVisibility, value, "WebClientVisibility", (Func<WebClientVisibility, string>) null);
+        this.RaisePropertyChanged<WebClientVisibility>(ref this._webClientVisibility, value, "WebClientVisibility", null);
       }
     }
 
@@ -488,7 +488,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<WindowsClientVisibility>(ref this._windowsClientVisibility, value, "WindowsClientVisibility", (Func<WindowsClientVisibility, string>) null);
+        this.RaisePropertyChanged<WindowsClientVisibility>(ref this._windowsClientVisibility, value, "WindowsClientVisibility", null);
       }
     }
 
@@ -523,7 +523,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<IMetaTemplate>(ref this.metaTemplate, value, "MetaTemplate", (Func<IMetaTemplate, string>) null);
+        this.RaisePropertyChanged<IMetaTemplate>(ref this.metaTemplate, value, "MetaTemplate", null);
       }
     }
 
@@ -537,7 +537,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<System.Windows.Media.Imaging.BitmapSource>(ref this.previewImage, value, "PreviewImage", (Func<System.Windows.Media.Imaging.BitmapSource, string>) null);
+        this.RaisePropertyChanged<System.Windows.Media.Imaging.BitmapSource>(ref this.previewImage, value, "PreviewImage", null);
       }
     }
 
@@ -549,7 +549,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<DateTime?>(ref this.publishStart, value, "PublishStart", (Func<DateTime?, string>) null);
+        this.RaisePropertyChanged<DateTime?>(ref this.publishStart, value, "PublishStart", null);
       }
     }
 
@@ -569,7 +569,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<int?>(ref this.publishPriority, value, "PublishPriority", (Func<int?, string>) null);
+        this.RaisePropertyChanged<int?>(ref this.publishPriority, value, "PublishPriority", null);
       }
     }
 
@@ -581,7 +581,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<DateTime?>(ref this.publishEnd, value, "PublishEnd", (Func<DateTime?, string>) null);
+        this.RaisePropertyChanged<DateTime?>(ref this.publishEnd, value, "PublishEnd", null);
       }
     }
 
@@ -593,7 +593,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<ChangeInfo>(ref this.changeInfo, value, "ChangeInfo", (Func<ChangeInfo, string>) null);
+        this.RaisePropertyChanged<ChangeInfo>(ref this.changeInfo, value, "ChangeInfo", null);
       }
     }
 
@@ -605,7 +605,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.isPublishedChangedBy, value, "IsPublishedChangedBy", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.isPublishedChangedBy, value, "IsPublishedChangedBy", null);
       }
     }
 
@@ -617,7 +617,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<DateTime?>(ref this.isPublishedChangedOn, value, "IsPublishedChangedOn", (Func<DateTime?, string>) null);
+        this.RaisePropertyChanged<DateTime?>(ref this.isPublishedChangedOn, value, "IsPublishedChangedOn", null);
       }
     }
 
@@ -629,7 +629,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<string>(ref this.isDraftChangedBy, value, "IsDraftChangedBy", (Func<string, string>) null);
+        this.RaisePropertyChanged<string>(ref this.isDraftChangedBy, value, "IsDraftChangedBy", null);
       }
     }
 
@@ -641,7 +641,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<DateTime?>(ref this.isDraftChangedOn, value, "IsDraftChangedOn", (Func<DateTime?, string>) null);
+        this.RaisePropertyChanged<DateTime?>(ref this.isDraftChangedOn, value, "IsDraftChangedOn", null);
       }
     }
 
@@ -658,7 +658,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<System.Windows.Media.Imaging.BitmapSource>(ref this.previewImageChange, value, "PreviewImageChange", (Func<System.Windows.Media.Imaging.BitmapSource, string>) null);
+        this.RaisePropertyChanged<System.Windows.Media.Imaging.BitmapSource>(ref this.previewImageChange, value, "PreviewImageChange", null);
       }
     }
 
@@ -696,7 +696,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       }
       set
       {
-        this.RaisePropertyChanged<Tuple<string, byte[], BlobTypeEnum>>(ref this.documentDataFromChange, value, "DocumentDataFromChange", (Func<Tuple<string, byte[], BlobTypeEnum>, string>) null);
+        this.RaisePropertyChanged<Tuple<string, byte[], BlobTypeEnum>>(ref this.documentDataFromChange, value, "DocumentDataFromChange", null);
       }
     }
 
@@ -741,8 +741,8 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
       {
         get
         {
-          // The language's culture is cast to CultureInfo to read its numeric locale id.
-          return ((CultureInfo) this.Language.Culture).LCID;
+          // The numeric locale id of the language's culture.
+          return this.Language.Culture.LCID;
         }
       }
 
@@ -754,7 +754,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         }
         set
         {
-          this.RaisePropertyChanged<string>(ref this._description, value, "Description", (Func<string, string>) null);
+          this.RaisePropertyChanged<string>(ref this._description, value, "Description", null);
         }
       }
 
@@ -766,7 +766,7 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
         }
         set
         {
-          this.RaisePropertyChanged<string>(ref this._name, value, "Name", (Func<string, string>) null);
+          this.RaisePropertyChanged<string>(ref this._name, value, "Name", null);
         }
       }
     }

@@ -101,8 +101,8 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             var availablesubtemplates = new List<SimpleTemplateViewModel>();
             foreach (var item in allpublishedSubTemplates)
             {
-                var s = SimpleTemplateViewModel.MapFrom(item, MetaTemplateDirectory.Instance);
-                availablesubtemplates.Add(s);
+                var subTemplateViewModel = SimpleTemplateViewModel.MapFrom(item, MetaTemplateDirectory.Instance);
+                availablesubtemplates.Add(subTemplateViewModel);
             }
 
             availablesubtemplates = availablesubtemplates.OrderBy(x => x.FullName).ToList();
@@ -121,21 +121,21 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
 
             var tmpComositionRelations = new List<TemplateRelationViewModel>();
 
-            foreach (var temp in relationsComposition)
+            foreach (var storedRelation in relationsComposition)
             {
                 // Loads the published version of every target, one repository call per relation.
                 // If the call does not return a Template, the GetName call throws.
-                var relation = new TemplateRelationViewModel((repository.GetTemplate(TemplateIds.Published(temp.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published) as Template).GetName(), MainTemplate.Id, temp.TargetTemplateId, "Composition");
+                var relation = new TemplateRelationViewModel((repository.GetTemplate(TemplateIds.Published(storedRelation.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published) as Template).GetName(), MainTemplate.Id, storedRelation.TargetTemplateId, "Composition");
 
-                relation.IsActive = temp.IsActive;
-                relation.Condition = temp.Condition;
+                relation.IsActive = storedRelation.IsActive;
+                relation.Condition = storedRelation.Condition;
                 // A stored condition preselects the conditional insert option. An empty or
                 // whitespace condition keeps the default option.
                 if (!string.IsNullOrWhiteSpace(relation.Condition))
                     relation.InsertOption = TemplateRelationViewModelInsertOption.WithCondition;
-                relation.ConditionType = temp.ConditionType;
-                relation.Sort = temp.Sort;
-                relation.RelationType = temp.RelationType;
+                relation.ConditionType = storedRelation.ConditionType;
+                relation.Sort = storedRelation.Sort;
+                relation.RelationType = storedRelation.RelationType;
                 tmpComositionRelations.Add(relation);
             }
 
@@ -179,16 +179,16 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             // Additional content keeps its stored Sort, and new entries are added with Sort 0.
             // Nothing renumbers this list.
             var tmpStaticRelations = new List<TemplateRelationViewModel>();
-            foreach (var temp in relationsAdditionalContent)
+            foreach (var storedRelation in relationsAdditionalContent)
             {
                 var relation = new TemplateRelationViewModel();
-                relation.SubTemplateId = temp.TargetTemplateId;
+                relation.SubTemplateId = storedRelation.TargetTemplateId;
                 relation.RelationType = "AdditionalContent";
-                relation.Sort = temp.Sort;
+                relation.Sort = storedRelation.Sort;
                 relation.MainTemplateId = MainTemplate.Id;
-                relation.IsActive = temp.IsActive;
+                relation.IsActive = storedRelation.IsActive;
 
-                var subTemplate = repository.GetTemplate(TemplateIds.Published(temp.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published) as Template;
+                var subTemplate = repository.GetTemplate(TemplateIds.Published(storedRelation.TargetTemplateId), JalneTro.Shared.Document.Pipeline.CreationMode.Published) as Template;
                 relation.Name = subTemplate.GetName();
 
                 tmpStaticRelations.Add(relation);
@@ -220,13 +220,12 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             get { return selectedRelation; }
             set
             {
-                var temp = value;
                 // The two selections exclude each other. Clearing the other one passes null, so
                 // the other setter does not call back into this one.
                 RaisePropertyChanged(ref selectedRelation, value);
                 if (value != null)
                 {
-                    DisplaySubTemplateAction(temp);
+                    DisplaySubTemplateAction(value);
                     SelectedStaticRelation = null;
                 }
             }
@@ -240,11 +239,10 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             get { return selectedStaticRelation; }
             set
             {
-                var temp = value;
                 RaisePropertyChanged(ref selectedStaticRelation, value);
                 if (value != null)
                 {
-                    DisplaySubTemplateAction(temp);
+                    DisplaySubTemplateAction(value);
                     SelectedRelation = null;
                 }
             }
@@ -285,12 +283,12 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
             SubTemplateViewModel.RelationToEdit = targetRelation;
         }
 
-        private void AddRelationAction(object t)
+        private void AddRelationAction(object parameter)
         {
-            if (t == null)
+            if (parameter == null)
                 return;
 
-            var template = t as SimpleTemplateViewModel;
+            var template = parameter as SimpleTemplateViewModel;
             if (template != null)
             {
                 Relations.Add(new TemplateRelationViewModel(template.Name, MainTemplate.Id, template.TemplateId, "Composition") { IsActive = true });
@@ -325,12 +323,12 @@ namespace JalneTro.UI.Components.TemplateEditor.ViewModel
 
         #region AdditionalContent
 
-        private void AddStaticRelationAction(object t)
+        private void AddStaticRelationAction(object parameter)
         {
-            if (t == null)
+            if (parameter == null)
                 return;
 
-            var template = t as SimpleTemplateViewModel;
+            var template = parameter as SimpleTemplateViewModel;
             if (template != null)
             {               
                 if(!StaticRelations.Where(x => x.SubTemplateId == template.Id).Any())
