@@ -325,9 +325,9 @@ namespace JalneTro.DocumentParameter
             var settings = context.GetService<DocumentFunctionSettings>().GetViewFor(this);
             if (isChangeDocumentParameter && settings != null && settings.Any() && settings.ContainsKey("ShowDialog"))
             {
-                bool flag;
-                if (bool.TryParse(settings["ShowDialog"], out flag))
-                    isChangeDocumentParameter = flag;
+                bool showDialog;
+                if (bool.TryParse(settings["ShowDialog"], out showDialog))
+                    isChangeDocumentParameter = showDialog;
             }
 
             var customXmlStore = content.GetCurrentTemplateData<ICustomXmlStore>();

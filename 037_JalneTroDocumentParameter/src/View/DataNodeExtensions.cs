@@ -315,34 +315,34 @@ namespace JalneTro.DocumentParameter.View
 
         public static void AssignFromControl(this TextNode dataNode, Control control)
         {
-            if (control is ValidationTextBox value)
+            if (control is ValidationTextBox textBox)
             {
                 // The text is stored as typed, untrimmed.
-                dataNode.Text = value.Text;
+                dataNode.Text = textBox.Text;
             }
         }
 
         public static void AssignFromControl(this DateTimeNode dataNode, Control control)
         {
-            if (control is DatePicker value)
+            if (control is DatePicker datePicker)
             {
                 // Clearing the picker stores null.
-                dataNode.DateTime = value.SelectedDate;
+                dataNode.DateTime = datePicker.SelectedDate;
             }
         }
 
         public static void AssignFromControl(this CheckBoxNode dataNode, Control control)
         {
-            if (control is CheckBox value)
+            if (control is CheckBox checkBox)
             {
                 // An indeterminate (null) state is stored as unchecked.
-                dataNode.IsChecked = value.IsChecked.HasValue && value.IsChecked.Value;
+                dataNode.IsChecked = checkBox.IsChecked.HasValue && checkBox.IsChecked.Value;
             }
-            if (control is JalneTro.Controls.InputCheckBox value2)
+            if (control is JalneTro.Controls.InputCheckBox inputCheckBox)
             {
-                dataNode.IsChecked = value2.IsChecked.HasValue && value2.IsChecked.Value;
+                dataNode.IsChecked = inputCheckBox.IsChecked.HasValue && inputCheckBox.IsChecked.Value;
                 // The editable label text is copied back into the node's label.
-                dataNode.Label = value2.TextContent;
+                dataNode.Label = inputCheckBox.TextContent;
             }
         }
 
@@ -350,10 +350,10 @@ namespace JalneTro.DocumentParameter.View
         {
             if (control is ComboBox comboBox)
             {
-                ComboBoxItem i = comboBox.SelectedItem as ComboBoxItem;
+                ComboBoxItem selectedItem = comboBox.SelectedItem as ComboBoxItem;
                 // The item's Uid holds the list key, so the key is stored rather than the display
                 // text. No selection gives null.
-                dataNode.SelectedValue = i?.Uid;
+                dataNode.SelectedValue = selectedItem?.Uid;
                 if (dataNode.SelectedValue == null && dataNode.IsEditable)
                 {
                     // For editable boxes, typed text that matches no item is stored as the value.

@@ -119,13 +119,13 @@ namespace JalneTro.DocumentParameter.ViewComponents
                             {
                                 innerCalcContent = innerCalcContent.Replace("$('" + innerMatchContent + "')", "0");
                             }
-                            else if (double.TryParse(val.Value, NumberStyles.Any, (currentDocCulture == null)? CultureInfo.CurrentCulture: currentDocCulture, out var d))
+                            else if (double.TryParse(val.Value, NumberStyles.Any, (currentDocCulture == null)? CultureInfo.CurrentCulture: currentDocCulture, out var number))
                             {
-                                innerCalcContent = innerCalcContent.Replace("$('" + innerMatchContent + "')", d.ToString((currentDocCulture ?? CultureInfo.CurrentCulture)));
+                                innerCalcContent = innerCalcContent.Replace("$('" + innerMatchContent + "')", number.ToString((currentDocCulture ?? CultureInfo.CurrentCulture)));
                             }
-                            else if (bool.TryParse(val.Value, out var b))
+                            else if (bool.TryParse(val.Value, out var boolean))
                             {
-                                innerCalcContent = innerCalcContent.Replace("$('" + innerMatchContent + "')", Convert.ToInt32(b).ToString());
+                                innerCalcContent = innerCalcContent.Replace("$('" + innerMatchContent + "')", Convert.ToInt32(boolean).ToString());
                             }
                             else
                             {

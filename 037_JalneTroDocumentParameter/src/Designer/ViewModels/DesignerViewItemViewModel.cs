@@ -310,9 +310,9 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
 
 			foreach (UIElement child in designerGrid.Children) 
 			{
-				var r = Grid.GetRow(child);
-				if (r >= row)
-					Grid.SetRow(child, r + 1);
+				var childRow = Grid.GetRow(child);
+				if (childRow >= row)
+					Grid.SetRow(child, childRow + 1);
 			}
 		}
 
@@ -324,9 +324,9 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
 			
 			foreach (UIElement child in designerGrid.Children) 
 			{
-				var r = Grid.GetRow(child);
-				if (r >= row)
-					Grid.SetRow(child, r - 1);
+				var childRow = Grid.GetRow(child);
+				if (childRow >= row)
+					Grid.SetRow(child, childRow - 1);
 			}
 		}
 	}

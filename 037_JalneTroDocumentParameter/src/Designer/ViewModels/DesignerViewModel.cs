@@ -554,10 +554,10 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
             // A direct cast: an element that is not a DesignerCustomDataNode throws, and null
             // stays null. Only the config list is touched; removing a node that is not in it does
             // nothing.
-            var c = (DesignerCustomDataNode)element;
-            if (c != null)
+            var customDataNode = (DesignerCustomDataNode)element;
+            if (customDataNode != null)
             {
-                ConfigCustomDataNodes.Remove(c);
+                ConfigCustomDataNodes.Remove(customDataNode);
             }
         }
 
