@@ -107,7 +107,7 @@ namespace JalneTro.DocumentParameter.View
             {
                 var rowDef = new RowDefinition()
                 {
-                    Height = new GridLength(35)
+                    Height = new GridLength(DataNodeExtensions.RowHeight)
                 };
                 this.dynamicGrid.RowDefinitions.Add(rowDef);
                 var rowNum = i;
@@ -125,10 +125,10 @@ namespace JalneTro.DocumentParameter.View
                             var tn = ctrl.Tag as TextNode;
                             // Rows grow for multiline text: with MultilineRows 3 and margins 3+3,
                             // the row is 35*3+6 = 111 and totalMargin grows by 35*2+6 = 76.
-                            if (ctrl.Height > 35 && tn != null)
+                            if (ctrl.Height > DataNodeExtensions.RowHeight && tn != null)
                             {
-                                rowDef.Height = new GridLength(35 * tn.MultilineRows + controlMargin.Top + controlMargin.Bottom);
-                                totalMargin += 35 * (tn.MultilineRows - 1) + controlMargin.Top + controlMargin.Bottom;
+                                rowDef.Height = new GridLength(DataNodeExtensions.RowHeight * tn.MultilineRows + controlMargin.Top + controlMargin.Bottom);
+                                totalMargin += DataNodeExtensions.RowHeight * (tn.MultilineRows - 1) + controlMargin.Top + controlMargin.Bottom;
                             }
 
                             if (tn != null)
@@ -156,13 +156,13 @@ namespace JalneTro.DocumentParameter.View
                         //Hack: Workaround to support multiline.
                         if (controls is Control ctrl)
                         {
-                            if (ctrl.Height > 35)
+                            if (ctrl.Height > DataNodeExtensions.RowHeight)
                             {
                                 var tn = ctrl.Tag as TextNode;
                                 if (tn != null)
                                 {
-                                    rowDef.Height = new GridLength(35 * tn.MultilineRows + controlMargin.Top + controlMargin.Bottom);
-                                    totalMargin += 35 * (tn.MultilineRows - 1) + controlMargin.Top + controlMargin.Bottom;
+                                    rowDef.Height = new GridLength(DataNodeExtensions.RowHeight * tn.MultilineRows + controlMargin.Top + controlMargin.Bottom);
+                                    totalMargin += DataNodeExtensions.RowHeight * (tn.MultilineRows - 1) + controlMargin.Top + controlMargin.Bottom;
                                 }
                             }
 
@@ -180,7 +180,7 @@ namespace JalneTro.DocumentParameter.View
             // + 102 = 213.
             this.Height = CustomContentSection.WindowHeight != 0
                               ? CustomContentSection.WindowHeight
-                              : (maxRow + 1) * 35 + totalMargin + controlMargin.Top + controlMargin.Bottom + WindowHeight;
+                              : (maxRow + 1) * DataNodeExtensions.RowHeight + totalMargin + controlMargin.Top + controlMargin.Bottom + WindowHeight;
             this.MinWidth = CustomContentSection.MinWindowWidth;
             // A configured value of 0 means no limit here, while a 0 minimum is passed through
             // unchanged.
