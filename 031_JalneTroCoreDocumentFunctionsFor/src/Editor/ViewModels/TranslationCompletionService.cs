@@ -153,13 +153,12 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 				.Select(g => (lcidToLanguageName.GetOrAdd(g.LCID, lcid => new CultureInfo(lcid).Name), g.Value))
 				.ToArray();
 
-			var data = new TranslationCompletionData(translationKey, translations);
-			return data;
+			return new TranslationCompletionData(translationKey, translations);
 		}
 
 		private void Execute(AutoCompletionQueryArgs query)
 		{
-			var i = 0;
+			var hitCount = 0;
 			using (_dictionaryLock.AcquireReadLock())
 			{
 				// Stops at cancellation and after 100 hits to keep suggestions short; matches on
@@ -182,9 +181,9 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 						Content = value,
 						Description = value
 					});
-					i++;
+					hitCount++;
 
-					if (i >= 100)
+					if (hitCount >= 100)
 						return;
 				}
 			}
