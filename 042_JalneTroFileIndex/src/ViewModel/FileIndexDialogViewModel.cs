@@ -176,15 +176,15 @@ namespace JalneTro.FileIndex.ViewModel
 
             for (int i = 1; i <= 25; i++)
             {
-                bool value = (i%3 == 0);
-                bool value2 = (i % 4 == 0);
-                bool value3 = (i % 5 == 0);
-                bool value4 = (i % 2 == 0);
+                bool inWhiteFolder = (i%3 == 0);
+                bool inRedFolder = (i % 4 == 0);
+                bool inYellowFolder = (i % 5 == 0);
+                bool inGreenFolder = (i % 2 == 0);
                 FileViewModel vm = new FileViewModel(folders);
-                vm.SelectedFolders[0].Value = value;
-                vm.SelectedFolders[1].Value = value2;
-                vm.SelectedFolders[2].Value = value3;
-                vm.SelectedFolders[3].Value = value4;
+                vm.SelectedFolders[0].Value = inWhiteFolder;
+                vm.SelectedFolders[1].Value = inRedFolder;
+                vm.SelectedFolders[2].Value = inYellowFolder;
+                vm.SelectedFolders[3].Value = inGreenFolder;
                 vm.IsNew = false;
                 vm.Name = "Akte " + i;
                 files.Add(vm);
