@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using JalneTro.Core.JalneTroService;
 using JalneTro.Shared;
