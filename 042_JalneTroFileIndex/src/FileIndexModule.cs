@@ -147,12 +147,12 @@ namespace JalneTro.FileIndex
                         {
                             // The node may come back as a TextNode or a RawTextNode, depending on
                             // how the part was parsed, so both shapes are read.
-                            var spaceOnOffixxXmlPart = XmlHelper.DeserializeNotStrict<FileIndexCxmlPart>(
+                            var fileIndexPart = XmlHelper.DeserializeNotStrict<FileIndexCxmlPart>(
                                 customDataNode is TextNode
                                     ? ((TextNode) customDataNode).Text
                                     : ((RawTextNode) customDataNode).Value);
 
-                            viewModel = new FileIndexDialogViewModel(spaceOnOffixxXmlPart);
+                            viewModel = new FileIndexDialogViewModel(fileIndexPart);
                         }
                     }
                 }
