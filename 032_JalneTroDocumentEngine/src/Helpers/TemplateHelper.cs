@@ -44,7 +44,7 @@ namespace JalneTro.DocumentEngine.Helpers
             if (document.Body == null)
                 return;
             List<WordTemplateSection> sectionList = WordTemplateSection.ReadSectionItemsAndSectionPropertiesFrom(document);
-            WordTemplateSection templateSection = (WordTemplateSection)null;
+            WordTemplateSection templateSection = null;
             for (int index = 0; index < sectionList.Count; ++index)
             {
                 WordTemplateSection section = sectionList[index];
@@ -60,7 +60,7 @@ namespace JalneTro.DocumentEngine.Helpers
                     // over.
                     if (section == sectionList.Last() && index > 0)
                         templateSection = sectionList[index - 1];
-                    foreach (DocumentFormat.OpenXml.OpenXmlElement openXmlElement in (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)section.Items)
+                    foreach (DocumentFormat.OpenXml.OpenXmlElement openXmlElement in section.Items)
                         openXmlElement.Remove();
                 }
             }
@@ -72,7 +72,7 @@ namespace JalneTro.DocumentEngine.Helpers
             // The definition is cloned before it is removed, because Remove detaches it from the
             // paragraph that held it. The clone then goes after every other element so that it
             // becomes the body-level section definition.
-            DocumentFormat.OpenXml.OpenXmlElement cloneNode = (DocumentFormat.OpenXml.OpenXmlElement)templateSection.SectionDefinition.CloneNode(true);
+            DocumentFormat.OpenXml.OpenXmlElement cloneNode = templateSection.SectionDefinition.CloneNode(true);
             templateSection.SectionDefinition.Remove();
             document.Body.InsertAt<DocumentFormat.OpenXml.OpenXmlElement>(cloneNode, document.Body.Elements().Count<DocumentFormat.OpenXml.OpenXmlElement>());
         }
@@ -130,7 +130,7 @@ namespace JalneTro.DocumentEngine.Helpers
                 // package is closed.
                 tempDocumentstream.Write(templateData, 0, templateData.Length);
                 tempDocumentstream.Position = 0L;
-                using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open((Stream)tempDocumentstream, true))
+                using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(tempDocumentstream, true))
                 {
                     currentResult = currentResult + TemplateHelper.UpdateImagesWithDocument(removeDocumentPartImages, document);
                     // The package has to be closed before ToArray so that every part is flushed
@@ -192,9 +192,9 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     tempDocumentstream.Write(templateData, 0, templateData.Length);
                     tempDocumentstream.Position = 0L;
-                    using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open((Stream)tempDocumentstream, true))
+                    using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(tempDocumentstream, true))
                     {
-                        string[] strArray = new string[3]
+                        string[] deletedNamespaces = new string[3]
                         {
               "http://schema.jalnetro.com/JalneTroContactsPart/1",
               "http://schema.jalnetro.com/JalneTroFormattingPart/1",
@@ -216,14 +216,14 @@ namespace JalneTro.DocumentEngine.Helpers
                                     JalneTroExtendedBindingPart part = XmlHelper.DeserializeNotStrict<JalneTroExtendedBindingPart>(xmlPart.ToString());
                                     if (part.StyleSheet != null)
                                         part.StyleSheet.RemoveAll();
-                                    part.ExtendedBindings.RemoveAll((Predicate<ExtendedBindingNode>)(t => !t.BuiltIn));
+                                    part.ExtendedBindings.RemoveAll(t => !t.BuiltIn);
                                     using (MemoryStream memoryStream = new MemoryStream())
                                     {
-                                        using (XmlTextWriter xtw = new XmlTextWriter((Stream)memoryStream, Encoding.UTF8))
+                                        using (XmlTextWriter xtw = new XmlTextWriter(memoryStream, Encoding.UTF8))
                                         {
-                                            XmlHelper.Serialize<JalneTroExtendedBindingPart>((XmlWriter)xtw, part);
+                                            XmlHelper.Serialize<JalneTroExtendedBindingPart>(xtw, part);
                                             memoryStream.Seek(0L, SeekOrigin.Begin);
-                                            customXmlPart.FeedData((Stream)memoryStream);
+                                            customXmlPart.FeedData(memoryStream);
                                         }
                                         // The continue skips the later namespace checks once the
                                         // binding part has been rewritten.
@@ -237,17 +237,17 @@ namespace JalneTro.DocumentEngine.Helpers
                                     // part for deletion; so does an empty list, since All is true
                                     // then. Otherwise the part is rewritten only when cleaning
                                     // actually changed something.
-                                    if (definitionPart.ImageDefinitions.All<ImageSizeDefinition>((Func<ImageSizeDefinition, bool>)(x => string.IsNullOrEmpty(x.XPath))))
+                                    if (definitionPart.ImageDefinitions.All<ImageSizeDefinition>(x => string.IsNullOrEmpty(x.XPath)))
                                         customXmlPartList.Add(customXmlPart);
                                     else if (ImageHelper.CleanImageDefinitionPart(document, definitionPart))
                                     {
                                         using (MemoryStream memoryStream = new MemoryStream())
                                         {
-                                            using (XmlTextWriter xtw = new XmlTextWriter((Stream)memoryStream, Encoding.UTF8))
+                                            using (XmlTextWriter xtw = new XmlTextWriter(memoryStream, Encoding.UTF8))
                                             {
-                                                XmlHelper.Serialize<JalneTroImageDefinitionPart>((XmlWriter)xtw, definitionPart);
+                                                XmlHelper.Serialize<JalneTroImageDefinitionPart>(xtw, definitionPart);
                                                 memoryStream.Seek(0L, SeekOrigin.Begin);
-                                                customXmlPart.FeedData((Stream)memoryStream);
+                                                customXmlPart.FeedData(memoryStream);
                                             }
                                         }
                                     }
@@ -259,11 +259,11 @@ namespace JalneTro.DocumentEngine.Helpers
                                     {
                                         using (MemoryStream memoryStream = new MemoryStream())
                                         {
-                                            using (XmlTextWriter xtw = new XmlTextWriter((Stream)memoryStream, Encoding.UTF8))
+                                            using (XmlTextWriter xtw = new XmlTextWriter(memoryStream, Encoding.UTF8))
                                             {
-                                                XmlHelper.Serialize<JalneTroSnippetsPart>((XmlWriter)xtw, snippetsPart);
+                                                XmlHelper.Serialize<JalneTroSnippetsPart>(xtw, snippetsPart);
                                                 memoryStream.Seek(0L, SeekOrigin.Begin);
-                                                customXmlPart.FeedData((Stream)memoryStream);
+                                                customXmlPart.FeedData(memoryStream);
                                             }
                                         }
                                     }
@@ -296,22 +296,22 @@ namespace JalneTro.DocumentEngine.Helpers
                                         documentPart.CreateContent();
                                         using (MemoryStream memoryStream = new MemoryStream())
                                         {
-                                            using (XmlTextWriter xtw = new XmlTextWriter((Stream)memoryStream, Encoding.UTF8))
+                                            using (XmlTextWriter xtw = new XmlTextWriter(memoryStream, Encoding.UTF8))
                                             {
-                                                XmlHelper.Serialize<JalneTroDocumentPart>((XmlWriter)xtw, documentPart);
+                                                XmlHelper.Serialize<JalneTroDocumentPart>(xtw, documentPart);
                                                 memoryStream.Seek(0L, SeekOrigin.Begin);
-                                                customXmlPart.FeedData((Stream)memoryStream);
+                                                customXmlPart.FeedData(memoryStream);
                                             }
                                         }
                                     }
                                 }
-                                else if (((IEnumerable<string>)strArray).Any<string>((Func<string, bool>)(ns => xmlPart.Root.Name.Namespace == (XNamespace)ns)))
+                                else if (deletedNamespaces.Any<string>(ns => xmlPart.Root.Name.Namespace == (XNamespace)ns))
                                     customXmlPartList.Add(customXmlPart);
                             }
                         }
                         // The package is saved before the pictures are reset, so that the part
                         // deletions are committed first.
-                        document.MainDocumentPart.DeleteParts<DocumentFormat.OpenXml.Packaging.CustomXmlPart>((IEnumerable<DocumentFormat.OpenXml.Packaging.CustomXmlPart>)customXmlPartList);
+                        document.MainDocumentPart.DeleteParts<DocumentFormat.OpenXml.Packaging.CustomXmlPart>(customXmlPartList);
                         document.MainDocumentPart.Document.Save();
                         document.Package.Flush();
                         IEnumerable<DocumentFormat.OpenXml.Packaging.HeaderPart> headerParts = document.MainDocumentPart.HeaderParts;
@@ -319,29 +319,29 @@ namespace JalneTro.DocumentEngine.Helpers
                         // Only content controls that have both a picture setting and a data
                         // binding qualify, so that pictures filled from bound data are blanked.
                         // Pictures that are not bound stay intact.
-                        foreach (DocumentFormat.OpenXml.Wordprocessing.SdtElement part in document.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Where<DocumentFormat.OpenXml.Wordprocessing.SdtElement>((Func<DocumentFormat.OpenXml.Wordprocessing.SdtElement, bool>)(t =>
+                        foreach (DocumentFormat.OpenXml.Wordprocessing.SdtElement sdtElement in document.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Where<DocumentFormat.OpenXml.Wordprocessing.SdtElement>(t =>
                         {
                             DocumentFormat.OpenXml.Wordprocessing.SdtProperties sdtProperties = t.Elements<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>();
                             return sdtProperties != null && sdtProperties.Elements<DocumentFormat.OpenXml.Wordprocessing.SdtContentPicture>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.SdtContentPicture>() != null && sdtProperties.Elements<DocumentFormat.OpenXml.Wordprocessing.DataBinding>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.DataBinding>() != null;
-                        })))
-                            TemplateHelper.ReplaceImage((DocumentFormat.OpenXml.Packaging.OpenXmlPart)document.MainDocumentPart, part);
-                        foreach (DocumentFormat.OpenXml.Packaging.HeaderPart openXmlPart in headerParts)
+                        }))
+                            TemplateHelper.ReplaceImage(document.MainDocumentPart, sdtElement);
+                        foreach (DocumentFormat.OpenXml.Packaging.HeaderPart headerPart in headerParts)
                         {
-                            foreach (DocumentFormat.OpenXml.Wordprocessing.SdtElement part in openXmlPart.Header.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Where<DocumentFormat.OpenXml.Wordprocessing.SdtElement>((Func<DocumentFormat.OpenXml.Wordprocessing.SdtElement, bool>)(t =>
+                            foreach (DocumentFormat.OpenXml.Wordprocessing.SdtElement sdtElement in headerPart.Header.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Where<DocumentFormat.OpenXml.Wordprocessing.SdtElement>(t =>
                             {
                                 DocumentFormat.OpenXml.Wordprocessing.SdtProperties sdtProperties = t.Elements<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>();
                                 return sdtProperties != null && sdtProperties.Elements<DocumentFormat.OpenXml.Wordprocessing.SdtContentPicture>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.SdtContentPicture>() != null && sdtProperties.Elements<DocumentFormat.OpenXml.Wordprocessing.DataBinding>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.DataBinding>() != null;
-                            })))
-                                TemplateHelper.ReplaceImage((DocumentFormat.OpenXml.Packaging.OpenXmlPart)openXmlPart, part);
+                            }))
+                                TemplateHelper.ReplaceImage(headerPart, sdtElement);
                         }
-                        foreach (DocumentFormat.OpenXml.Packaging.FooterPart openXmlPart in footerParts)
+                        foreach (DocumentFormat.OpenXml.Packaging.FooterPart footerPart in footerParts)
                         {
-                            foreach (DocumentFormat.OpenXml.Wordprocessing.SdtElement part in openXmlPart.Footer.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Where<DocumentFormat.OpenXml.Wordprocessing.SdtElement>((Func<DocumentFormat.OpenXml.Wordprocessing.SdtElement, bool>)(t =>
+                            foreach (DocumentFormat.OpenXml.Wordprocessing.SdtElement sdtElement in footerPart.Footer.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Where<DocumentFormat.OpenXml.Wordprocessing.SdtElement>(t =>
                             {
                                 DocumentFormat.OpenXml.Wordprocessing.SdtProperties sdtProperties = t.Elements<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>();
                                 return sdtProperties != null && sdtProperties.Elements<DocumentFormat.OpenXml.Wordprocessing.SdtContentPicture>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.SdtContentPicture>() != null && sdtProperties.Elements<DocumentFormat.OpenXml.Wordprocessing.DataBinding>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.DataBinding>() != null;
-                            })))
-                                TemplateHelper.ReplaceImage((DocumentFormat.OpenXml.Packaging.OpenXmlPart)openXmlPart, part);
+                            }))
+                                TemplateHelper.ReplaceImage(footerPart, sdtElement);
                         }
                         document.MainDocumentPart.Document.Save();
                         document.Package.Flush();
@@ -370,7 +370,7 @@ namespace JalneTro.DocumentEngine.Helpers
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.TraceError("Adjust styles failed with message: {0}", (object)ex);
+                System.Diagnostics.Trace.TraceError("Adjust styles failed with message: {0}", ex);
             }
         }
 
@@ -380,7 +380,7 @@ namespace JalneTro.DocumentEngine.Helpers
             {
                 tempDocumentstream.Write(templateData, 0, templateData.Length);
                 tempDocumentstream.Position = 0L;
-                using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument wordDoc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open((Stream)tempDocumentstream, true))
+                using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument wordDoc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(tempDocumentstream, true))
                 {
                     MemoryStream changedDocument;
                     // When no style needs renaming, templateData is left as it was rather than
@@ -427,14 +427,14 @@ namespace JalneTro.DocumentEngine.Helpers
             XDocument doc = OpcHelper.OpcToFlatOpc(wordDoc.Package);
             XmlNamespaceManager namespaceManager = XmlHelper.CreateNamespaceManager();
             string uriName = namespaceManager.LookupNamespace("w");
-            XName name1 = XName.Get("val", uriName);
-            XName name2 = XName.Get("styleId", uriName);
+            XName valName = XName.Get("val", uriName);
+            XName styleIdName = XName.Get("styleId", uriName);
             foreach (KeyValuePair<string, string> keyValuePair in mapping)
             {
                 // The ids are substituted into XPath without escaping, so an id containing an
                 // apostrophe would break the expression.
-                foreach (XElement xelement in doc.XPathSelectElements(string.Format("//w:style[@w:styleId='{0}']", (object)keyValuePair.Key), (IXmlNamespaceResolver)namespaceManager))
-                    xelement.SetAttributeValue(name2, (object)keyValuePair.Value);
+                foreach (XElement xelement in doc.XPathSelectElements(string.Format("//w:style[@w:styleId='{0}']", keyValuePair.Key), namespaceManager))
+                    xelement.SetAttributeValue(styleIdName, keyValuePair.Value);
             }
             // Links between styles (linked, next, based-on) must follow the rename, or styles
             // would point at ids that no longer exist.
@@ -444,12 +444,12 @@ namespace JalneTro.DocumentEngine.Helpers
         "//w:style/w:next[@w:val='{0}']",
         "//w:style/w:basedOn[@w:val='{0}']"
             };
-            foreach (string str in styleXPaths)
+            foreach (string xpathFormat in styleXPaths)
             {
                 foreach (KeyValuePair<string, string> keyValuePair in mapping)
                 {
-                    foreach (XElement xelement in doc.XPathSelectElements(string.Format(str, (object)keyValuePair.Key), (IXmlNamespaceResolver)namespaceManager))
-                        xelement.SetAttributeValue(name1, (object)keyValuePair.Value);
+                    foreach (XElement xelement in doc.XPathSelectElements(string.Format(xpathFormat, keyValuePair.Key), namespaceManager))
+                        xelement.SetAttributeValue(valName, keyValuePair.Value);
                 }
             }
             // References from paragraphs, runs, tables and numbering are renamed too, so that
@@ -462,12 +462,12 @@ namespace JalneTro.DocumentEngine.Helpers
         "//w:numStyleLink[@w:val='{0}']",
         "//w:styleLink[@w:val='{0}']"
             };
-            foreach (string str in referenceXPaths)
+            foreach (string xpathFormat in referenceXPaths)
             {
                 foreach (KeyValuePair<string, string> keyValuePair in mapping)
                 {
-                    foreach (XElement xelement in doc.XPathSelectElements(string.Format(str, (object)keyValuePair.Key), (IXmlNamespaceResolver)namespaceManager))
-                        xelement.SetAttributeValue(name1, (object)keyValuePair.Value);
+                    foreach (XElement xelement in doc.XPathSelectElements(string.Format(xpathFormat, keyValuePair.Key), namespaceManager))
+                        xelement.SetAttributeValue(valName, keyValuePair.Value);
                 }
             }
             changedDocument = OpcHelper.FlatToOpc(doc);
@@ -505,9 +505,9 @@ namespace JalneTro.DocumentEngine.Helpers
           ICustomXmlStore targetStore,
           ICustomXmlStore sourceStore)
         {
-            TemplateHelper.MergeCustomXmlPart<JalneTroExtendedBindingPart>(targetStore, sourceStore, new Func<JalneTroExtendedBindingPart, JalneTroExtendedBindingPart, JalneTroExtendedBindingPart>(TemplateHelper.MergeExtendedBindingPart));
-            TemplateHelper.MergeCustomXmlPart<JalneTroImageDefinitionPart>(targetStore, sourceStore, new Func<JalneTroImageDefinitionPart, JalneTroImageDefinitionPart, JalneTroImageDefinitionPart>(TemplateHelper.MergeImageDefintionPart));
-            TemplateHelper.MergeCustomXmlPart<JalneTroSnippetsPart>(targetStore, sourceStore, new Func<JalneTroSnippetsPart, JalneTroSnippetsPart, JalneTroSnippetsPart>(TemplateHelper.MergeSnippetsPart));
+            TemplateHelper.MergeCustomXmlPart<JalneTroExtendedBindingPart>(targetStore, sourceStore, TemplateHelper.MergeExtendedBindingPart);
+            TemplateHelper.MergeCustomXmlPart<JalneTroImageDefinitionPart>(targetStore, sourceStore, TemplateHelper.MergeImageDefintionPart);
+            TemplateHelper.MergeCustomXmlPart<JalneTroSnippetsPart>(targetStore, sourceStore, TemplateHelper.MergeSnippetsPart);
         }
 
         /// <summary>
@@ -542,8 +542,8 @@ namespace JalneTro.DocumentEngine.Helpers
         {
             // Target entries win on key collisions: a source snippet is added only when its
             // (string, Guid, string) key is new.
-            ISet<(string, Guid, string)> lookup = (ISet<(string, Guid, string)>)targetPart.Snippets.Select<Snippet, (string, Guid, string)>((Func<Snippet, (string, Guid, string)>)(i => i.Key)).ToSet<(string, Guid, string)>();
-            targetPart.Snippets.AddRange(sourcePart.Snippets.Where<Snippet>((Func<Snippet, bool>)(i => !lookup.Contains(i.Key))));
+            ISet<(string, Guid, string)> lookup = targetPart.Snippets.Select<Snippet, (string, Guid, string)>(i => i.Key).ToSet<(string, Guid, string)>();
+            targetPart.Snippets.AddRange(sourcePart.Snippets.Where<Snippet>(i => !lookup.Contains(i.Key)));
             return targetPart;
         }
 
@@ -553,8 +553,8 @@ namespace JalneTro.DocumentEngine.Helpers
         {
             // Image definitions are deduplicated by Id, and the target's definition is kept when
             // the same Id appears in both.
-            HashSet<int> lookup = new HashSet<int>(targetPart.ImageDefinitions.Select<ImageSizeDefinition, int>((Func<ImageSizeDefinition, int>)(i => i.Id)));
-            targetPart.ImageDefinitions.AddRange(sourcePart.ImageDefinitions.Where<ImageSizeDefinition>((Func<ImageSizeDefinition, bool>)(i => !lookup.Contains(i.Id))));
+            HashSet<int> lookup = new HashSet<int>(targetPart.ImageDefinitions.Select<ImageSizeDefinition, int>(i => i.Id));
+            targetPart.ImageDefinitions.AddRange(sourcePart.ImageDefinitions.Where<ImageSizeDefinition>(i => !lookup.Contains(i.Id)));
             return targetPart;
         }
 
@@ -562,14 +562,14 @@ namespace JalneTro.DocumentEngine.Helpers
           JalneTroExtendedBindingPart targetPart,
           JalneTroExtendedBindingPart sourcePart)
         {
-            HashSet<string> lookup = new HashSet<string>(targetPart.ExtendedBindings.Select<ExtendedBindingNode, string>((Func<ExtendedBindingNode, string>)(e => e.Tag)));
+            HashSet<string> lookup = new HashSet<string>(targetPart.ExtendedBindings.Select<ExtendedBindingNode, string>(e => e.Tag));
             // Bindings taken over from the source are marked as not built in, so a later cleanup
             // of a stored template removes them.
-            targetPart.ExtendedBindings.AddRange(sourcePart.ExtendedBindings.Where<ExtendedBindingNode>((Func<ExtendedBindingNode, bool>)(ebn => !lookup.Contains(ebn.Tag))).Select<ExtendedBindingNode, ExtendedBindingNode>((Func<ExtendedBindingNode, ExtendedBindingNode>)(ebn =>
+            targetPart.ExtendedBindings.AddRange(sourcePart.ExtendedBindings.Where<ExtendedBindingNode>(ebn => !lookup.Contains(ebn.Tag)).Select<ExtendedBindingNode, ExtendedBindingNode>(ebn =>
             {
                 ebn.BuiltIn = false;
                 return ebn;
-            })));
+            }));
             return targetPart;
         }
 
@@ -587,7 +587,7 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     tempDocumentstream.Write(templateData, 0, templateData.Length);
                     tempDocumentstream.Position = 0L;
-                    using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open((Stream)tempDocumentstream, true))
+                    using (DocumentFormat.OpenXml.Packaging.WordprocessingDocument document = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(tempDocumentstream, true))
                     {
                         TemplateHelper.InitDocumentSettingsWithDocument(document);
                         document.Close();
@@ -598,14 +598,14 @@ namespace JalneTro.DocumentEngine.Helpers
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Trace.TraceError("Exception updating document settings: {0}", (object)ex);
+                System.Diagnostics.Trace.TraceError("Exception updating document settings: {0}", ex);
             }
         }
 
         private static void InitDocumentSettingsWithDocument(
           DocumentFormat.OpenXml.Packaging.WordprocessingDocument document)
         {
-            DocumentFormat.OpenXml.Packaging.DocumentSettingsPart documentSettingsPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).GetPartsOfType<DocumentFormat.OpenXml.Packaging.DocumentSettingsPart>().FirstOrDefault<DocumentFormat.OpenXml.Packaging.DocumentSettingsPart>();
+            DocumentFormat.OpenXml.Packaging.DocumentSettingsPart documentSettingsPart = document.MainDocumentPart.GetPartsOfType<DocumentFormat.OpenXml.Packaging.DocumentSettingsPart>().FirstOrDefault<DocumentFormat.OpenXml.Packaging.DocumentSettingsPart>();
             if (documentSettingsPart == null)
                 return;
             // Removing these two settings stops Word from stripping author and timestamp data on
@@ -666,8 +666,8 @@ namespace JalneTro.DocumentEngine.Helpers
                 // old relationship id to the new one.
                 DocumentFormat.OpenXml.Packaging.ImagePart part = document.MainDocumentPart.AddImagePart(DocumentFormat.OpenXml.Packaging.ImagePartType.Png);
                 using (MemoryStream memoryStream = new MemoryStream(sec.Images[key].Item2))
-                    ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).FeedData((Stream)memoryStream);
-                string idOfPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).GetIdOfPart((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part);
+                    part.FeedData(memoryStream);
+                string idOfPart = document.MainDocumentPart.GetIdOfPart(part);
                 imageDictionary.Add(sec.Images[key].Item1, idOfPart);
             }
             Dictionary<string, string> chunkDictionary = new Dictionary<string, string>();
@@ -675,17 +675,17 @@ namespace JalneTro.DocumentEngine.Helpers
             {
                 DocumentFormat.OpenXml.Packaging.AlternativeFormatImportPart part = document.MainDocumentPart.AddAlternativeFormatImportPart(sec.AltChunkRelations[chunkRelation].Item1);
                 using (MemoryStream memoryStream = new MemoryStream(sec.AltChunkRelations[chunkRelation].Item2))
-                    ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).FeedData((Stream)memoryStream);
-                string idOfPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).GetIdOfPart((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part);
+                    part.FeedData(memoryStream);
+                string idOfPart = document.MainDocumentPart.GetIdOfPart(part);
                 chunkDictionary.Add(chunkRelation, idOfPart);
             }
             Dictionary<string, string> headerDictionary = new Dictionary<string, string>();
             foreach (string headerKey in sec.Headers.Keys)
             {
-                DocumentFormat.OpenXml.Packaging.HeaderPart part = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).AddNewPart<DocumentFormat.OpenXml.Packaging.HeaderPart>();
+                DocumentFormat.OpenXml.Packaging.HeaderPart part = document.MainDocumentPart.AddNewPart<DocumentFormat.OpenXml.Packaging.HeaderPart>();
                 using (MemoryStream memoryStream = new MemoryStream(sec.Headers[headerKey].Item2))
-                    ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).FeedData((Stream)memoryStream);
-                string idOfPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).GetIdOfPart((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part);
+                    part.FeedData(memoryStream);
+                string idOfPart = document.MainDocumentPart.GetIdOfPart(part);
                 string headerId = sec.Headers[headerKey].Item1;
                 headerDictionary.Add(headerId, idOfPart);
                 Dictionary<string, string> headerImageDictionary = new Dictionary<string, string>();
@@ -697,27 +697,27 @@ namespace JalneTro.DocumentEngine.Helpers
                     {
                         DocumentFormat.OpenXml.Packaging.ImagePart imagePart = part.AddImagePart(DocumentFormat.OpenXml.Packaging.ImagePartType.Png);
                         using (MemoryStream memoryStream = new MemoryStream(sec.HeaderImages[headerImage].Item2))
-                            ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)imagePart).FeedData((Stream)memoryStream);
-                        string imageIdOfPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)part).GetIdOfPart((DocumentFormat.OpenXml.Packaging.OpenXmlPart)imagePart);
+                            imagePart.FeedData(memoryStream);
+                        string imageIdOfPart = part.GetIdOfPart(imagePart);
                         headerImageDictionary.Add(sec.HeaderImages[headerImage].Item1, imageIdOfPart);
                     }
                 }
-                List<DocumentFormat.OpenXml.OpenXmlElement> imageBlipElements = ((DocumentFormat.OpenXml.OpenXmlElement)((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).RootElement).Descendants().Where<DocumentFormat.OpenXml.OpenXmlElement>((Func<DocumentFormat.OpenXml.OpenXmlElement, bool>)(t => t.LocalName == "blip")).ToList<DocumentFormat.OpenXml.OpenXmlElement>();
+                List<DocumentFormat.OpenXml.OpenXmlElement> imageBlipElements = part.RootElement.Descendants().Where<DocumentFormat.OpenXml.OpenXmlElement>(t => t.LocalName == "blip").ToList<DocumentFormat.OpenXml.OpenXmlElement>();
                 // Blips inside the header are remapped against header-local ids, because the
                 // images were added to the header part, not to the main part.
                 if (imageBlipElements.Any<DocumentFormat.OpenXml.OpenXmlElement>())
-                    TemplateHelper.ReplaceImageReferenceIds(ref document, "embed", headerImageDictionary, (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)imageBlipElements);
-                List<DocumentFormat.OpenXml.Wordprocessing.Hyperlink> list_hyperlinks = ((DocumentFormat.OpenXml.OpenXmlElement)((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).RootElement).Descendants<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>().ToList<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>();
+                    TemplateHelper.ReplaceImageReferenceIds(ref document, "embed", headerImageDictionary, imageBlipElements);
+                List<DocumentFormat.OpenXml.Wordprocessing.Hyperlink> list_hyperlinks = part.RootElement.Descendants<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>().ToList<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>();
                 if (list_hyperlinks.Any<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>())
                 {
                     foreach (DocumentFormat.OpenXml.Wordprocessing.Hyperlink hyperlink in list_hyperlinks)
                     {
                         // Hyperlink relationships are recreated on the new part. A link without a
                         // stored relation keeps its old id.
-                        DocumentFormat.OpenXml.Packaging.HyperlinkRelationship relation = sec.HeaderLinkRelations.FirstOrDefault<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship>((Func<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship, bool>)(t => t.Id == (string)hyperlink.Id));
+                        DocumentFormat.OpenXml.Packaging.HyperlinkRelationship relation = sec.HeaderLinkRelations.FirstOrDefault<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship>(t => t.Id == (string)hyperlink.Id);
                         if (relation != null)
                         {
-                            DocumentFormat.OpenXml.Packaging.HyperlinkRelationship Hr = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)part).AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
+                            DocumentFormat.OpenXml.Packaging.HyperlinkRelationship Hr = part.AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
                             hyperlink.Id = (DocumentFormat.OpenXml.StringValue)Hr.Id;
                         }
                     }
@@ -727,10 +727,10 @@ namespace JalneTro.DocumentEngine.Helpers
             Dictionary<string, string> footerDictionary = new Dictionary<string, string>();
             foreach (string footerKey in sec.Footers.Keys)
             {
-                DocumentFormat.OpenXml.Packaging.FooterPart part = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).AddNewPart<DocumentFormat.OpenXml.Packaging.FooterPart>();
+                DocumentFormat.OpenXml.Packaging.FooterPart part = document.MainDocumentPart.AddNewPart<DocumentFormat.OpenXml.Packaging.FooterPart>();
                 using (MemoryStream memoryStream = new MemoryStream(sec.Footers[footerKey].Item2))
-                    ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).FeedData((Stream)memoryStream);
-                string idOfPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).GetIdOfPart((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part);
+                    part.FeedData(memoryStream);
+                string idOfPart = document.MainDocumentPart.GetIdOfPart(part);
                 string footerId = sec.Footers[footerKey].Item1;
                 footerDictionary.Add(footerId, idOfPart);
                 Dictionary<string, string> footerImageDictionary = new Dictionary<string, string>();
@@ -740,23 +740,23 @@ namespace JalneTro.DocumentEngine.Helpers
                     {
                         DocumentFormat.OpenXml.Packaging.ImagePart imagePart = part.AddImagePart(DocumentFormat.OpenXml.Packaging.ImagePartType.Png);
                         using (MemoryStream memoryStream = new MemoryStream(sec.FooterImages[footerImage].Item2))
-                            ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)imagePart).FeedData((Stream)memoryStream);
-                        string imageIdOfPart = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)part).GetIdOfPart((DocumentFormat.OpenXml.Packaging.OpenXmlPart)imagePart);
+                            imagePart.FeedData(memoryStream);
+                        string imageIdOfPart = part.GetIdOfPart(imagePart);
                         footerImageDictionary.Add(sec.FooterImages[footerImage].Item1, imageIdOfPart);
                     }
                 }
-                List<DocumentFormat.OpenXml.OpenXmlElement> imageBlipElements = ((DocumentFormat.OpenXml.OpenXmlElement)((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).RootElement).Descendants().Where<DocumentFormat.OpenXml.OpenXmlElement>((Func<DocumentFormat.OpenXml.OpenXmlElement, bool>)(t => t.LocalName == "blip")).ToList<DocumentFormat.OpenXml.OpenXmlElement>();
+                List<DocumentFormat.OpenXml.OpenXmlElement> imageBlipElements = part.RootElement.Descendants().Where<DocumentFormat.OpenXml.OpenXmlElement>(t => t.LocalName == "blip").ToList<DocumentFormat.OpenXml.OpenXmlElement>();
                 if (imageBlipElements.Any<DocumentFormat.OpenXml.OpenXmlElement>())
-                    TemplateHelper.ReplaceImageReferenceIds(ref document, "embed", footerImageDictionary, (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)imageBlipElements);
-                List<DocumentFormat.OpenXml.Wordprocessing.Hyperlink> list_hyperlinks = ((DocumentFormat.OpenXml.OpenXmlElement)((DocumentFormat.OpenXml.Packaging.OpenXmlPart)part).RootElement).Descendants<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>().ToList<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>();
+                    TemplateHelper.ReplaceImageReferenceIds(ref document, "embed", footerImageDictionary, imageBlipElements);
+                List<DocumentFormat.OpenXml.Wordprocessing.Hyperlink> list_hyperlinks = part.RootElement.Descendants<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>().ToList<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>();
                 if (list_hyperlinks.Any<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>())
                 {
                     foreach (DocumentFormat.OpenXml.Wordprocessing.Hyperlink hyperlink in list_hyperlinks)
                     {
-                        DocumentFormat.OpenXml.Packaging.HyperlinkRelationship relation = sec.FooterLinkRelations.FirstOrDefault<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship>((Func<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship, bool>)(t => t.Id == (string)hyperlink.Id));
+                        DocumentFormat.OpenXml.Packaging.HyperlinkRelationship relation = sec.FooterLinkRelations.FirstOrDefault<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship>(t => t.Id == (string)hyperlink.Id);
                         if (relation != null)
                         {
-                            DocumentFormat.OpenXml.Packaging.HyperlinkRelationship Hr = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)part).AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
+                            DocumentFormat.OpenXml.Packaging.HyperlinkRelationship Hr = part.AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
                             hyperlink.Id = (DocumentFormat.OpenXml.StringValue)Hr.Id;
                         }
                     }
@@ -765,8 +765,8 @@ namespace JalneTro.DocumentEngine.Helpers
             }
             for (int index = 0; index < sec.Items.Count; ++index)
             {
-                DocumentFormat.OpenXml.OpenXmlElement cloneNode = (DocumentFormat.OpenXml.OpenXmlElement)sec.Items[index].CloneNode(true);
-                DocumentFormat.OpenXml.Wordprocessing.Paragraph sectionParagraph = (DocumentFormat.OpenXml.Wordprocessing.Paragraph)null;
+                DocumentFormat.OpenXml.OpenXmlElement cloneNode = sec.Items[index].CloneNode(true);
+                DocumentFormat.OpenXml.Wordprocessing.Paragraph sectionParagraph = null;
                 // The last item carries the section break when more sections follow, or when this
                 // section is placed before the main document.
                 if (index == sec.Items.Count - 1 && (isSectionBeforeMainDocument || !isLastSection))
@@ -811,9 +811,9 @@ namespace JalneTro.DocumentEngine.Helpers
                         sectionParagraph = paragraph;
                     }
                 }
-                List<DocumentFormat.OpenXml.OpenXmlElement> imageBlipElements = cloneNode.Descendants().Where<DocumentFormat.OpenXml.OpenXmlElement>((Func<DocumentFormat.OpenXml.OpenXmlElement, bool>)(t => t.LocalName == "blip")).ToList<DocumentFormat.OpenXml.OpenXmlElement>();
+                List<DocumentFormat.OpenXml.OpenXmlElement> imageBlipElements = cloneNode.Descendants().Where<DocumentFormat.OpenXml.OpenXmlElement>(t => t.LocalName == "blip").ToList<DocumentFormat.OpenXml.OpenXmlElement>();
                 if (imageBlipElements.Any<DocumentFormat.OpenXml.OpenXmlElement>())
-                    TemplateHelper.ReplaceImageReferenceIds(ref document, "embed", imageDictionary, (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)imageBlipElements);
+                    TemplateHelper.ReplaceImageReferenceIds(ref document, "embed", imageDictionary, imageBlipElements);
                 if (cloneNode is DocumentFormat.OpenXml.Wordprocessing.AltChunk altChunk)
                     altChunk.Id = (DocumentFormat.OpenXml.StringValue)chunkDictionary[(string)altChunk.Id];
                 List<DocumentFormat.OpenXml.Wordprocessing.Hyperlink> list_hyperlinks = cloneNode.Descendants<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>().ToList<DocumentFormat.OpenXml.Wordprocessing.Hyperlink>();
@@ -821,10 +821,10 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     foreach (DocumentFormat.OpenXml.Wordprocessing.Hyperlink hyperlink in list_hyperlinks)
                     {
-                        DocumentFormat.OpenXml.Packaging.HyperlinkRelationship relation = sec.LinkRelations.FirstOrDefault<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship>((Func<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship, bool>)(t => t.Id == (string)hyperlink.Id));
+                        DocumentFormat.OpenXml.Packaging.HyperlinkRelationship relation = sec.LinkRelations.FirstOrDefault<DocumentFormat.OpenXml.Packaging.HyperlinkRelationship>(t => t.Id == (string)hyperlink.Id);
                         if (relation != null)
                         {
-                            DocumentFormat.OpenXml.Packaging.HyperlinkRelationship Hr = ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
+                            DocumentFormat.OpenXml.Packaging.HyperlinkRelationship Hr = document.MainDocumentPart.AddHyperlinkRelationship(relation.Uri, relation.IsExternal);
                             hyperlink.Id = (DocumentFormat.OpenXml.StringValue)Hr.Id;
                         }
                     }
@@ -897,30 +897,30 @@ namespace JalneTro.DocumentEngine.Helpers
             // holding them in a paragraph.
             if (isLastSection && !isSectionBeforeMainDocument)
             {
-                DocumentFormat.OpenXml.OpenXmlElement xborder = TemplateHelper.GetSectionXmlElement(sec, headerDictionary, footerDictionary);
+                DocumentFormat.OpenXml.OpenXmlElement bodySectionElement = TemplateHelper.GetSectionXmlElement(sec, headerDictionary, footerDictionary);
                 document.Body.Append(new DocumentFormat.OpenXml.OpenXmlElement[1]
                 {
-          xborder
+          bodySectionElement
                 });
             }
             // Notes are merged only when the body references them. An empty target part gets the
             // section's notes wholesale as a clone.
             if (document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>().Any<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>())
             {
-                DocumentFormat.OpenXml.Packaging.FootnotesPart footnotesPart = document.MainDocumentPart.FootnotesPart ?? ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).AddNewPart<DocumentFormat.OpenXml.Packaging.FootnotesPart>();
+                DocumentFormat.OpenXml.Packaging.FootnotesPart footnotesPart = document.MainDocumentPart.FootnotesPart ?? document.MainDocumentPart.AddNewPart<DocumentFormat.OpenXml.Packaging.FootnotesPart>();
                 if (footnotesPart.Footnotes != null && footnotesPart.Footnotes.HasChildren)
                 {
-                    foreach (DocumentFormat.OpenXml.OpenXmlElement fn in (DocumentFormat.OpenXml.OpenXmlElement)sec.Footnotes)
+                    foreach (DocumentFormat.OpenXml.OpenXmlElement fn in sec.Footnotes)
                     {
                         DocumentFormat.OpenXml.OpenXmlElement cloneNode = fn.CloneNode(true);
                         DocumentFormat.OpenXml.OpenXmlAttribute idAttr = cloneNode.GetAttribute("id", TemplateHelper.WordNamespace);
-                        if (footnotesPart.Footnotes.Any<DocumentFormat.OpenXml.OpenXmlElement>((Func<DocumentFormat.OpenXml.OpenXmlElement, bool>)(t => t.GetAttribute("id", TemplateHelper.WordNamespace).Value == idAttr.Value)))
+                        if (footnotesPart.Footnotes.Any<DocumentFormat.OpenXml.OpenXmlElement>(t => t.GetAttribute("id", TemplateHelper.WordNamespace).Value == idAttr.Value))
                         {
                             // A colliding note is renumbered to the current count of notes. For a
                             // section placed before the main document the first matching reference
                             // is changed, otherwise the last one, because that is where the new
                             // copy sits. For example, with 5 notes the copy becomes id 5.
-                            DocumentFormat.OpenXml.Wordprocessing.FootnoteReference footnoteReference = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>((Func<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference, bool>)(t => Convert.ToString((long)t.Id.Value) == idAttr.Value)) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>((Func<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference, bool>)(t => Convert.ToString((long)t.Id.Value) == idAttr.Value));
+                            DocumentFormat.OpenXml.Wordprocessing.FootnoteReference footnoteReference = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>(t => Convert.ToString((long)t.Id.Value) == idAttr.Value) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.FootnoteReference>(t => Convert.ToString((long)t.Id.Value) == idAttr.Value);
                             // A colliding note that has no matching reference is dropped, not
                             // appended.
                             if (footnoteReference != null)
@@ -942,16 +942,16 @@ namespace JalneTro.DocumentEngine.Helpers
             }
             if (document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>().Any<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>())
             {
-                DocumentFormat.OpenXml.Packaging.EndnotesPart endnotesPart = document.MainDocumentPart.EndnotesPart ?? ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).AddNewPart<DocumentFormat.OpenXml.Packaging.EndnotesPart>();
+                DocumentFormat.OpenXml.Packaging.EndnotesPart endnotesPart = document.MainDocumentPart.EndnotesPart ?? document.MainDocumentPart.AddNewPart<DocumentFormat.OpenXml.Packaging.EndnotesPart>();
                 if (endnotesPart.Endnotes != null && endnotesPart.Endnotes.HasChildren)
                 {
-                    foreach (DocumentFormat.OpenXml.OpenXmlElement en in (DocumentFormat.OpenXml.OpenXmlElement)sec.Endnotes)
+                    foreach (DocumentFormat.OpenXml.OpenXmlElement en in sec.Endnotes)
                     {
                         DocumentFormat.OpenXml.OpenXmlElement cloneNode = en.CloneNode(true);
                         DocumentFormat.OpenXml.OpenXmlAttribute idAttr = cloneNode.GetAttribute("id", TemplateHelper.WordNamespace);
-                        if (endnotesPart.Endnotes.Any<DocumentFormat.OpenXml.OpenXmlElement>((Func<DocumentFormat.OpenXml.OpenXmlElement, bool>)(t => t.GetAttribute("id", TemplateHelper.WordNamespace).Value == idAttr.Value)))
+                        if (endnotesPart.Endnotes.Any<DocumentFormat.OpenXml.OpenXmlElement>(t => t.GetAttribute("id", TemplateHelper.WordNamespace).Value == idAttr.Value))
                         {
-                            DocumentFormat.OpenXml.Wordprocessing.EndnoteReference endnoteReference = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>((Func<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference, bool>)(t => Convert.ToString((long)t.Id.Value) == idAttr.Value)) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>((Func<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference, bool>)(t => Convert.ToString((long)t.Id.Value) == idAttr.Value));
+                            DocumentFormat.OpenXml.Wordprocessing.EndnoteReference endnoteReference = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>(t => Convert.ToString((long)t.Id.Value) == idAttr.Value) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.EndnoteReference>(t => Convert.ToString((long)t.Id.Value) == idAttr.Value);
                             if (endnoteReference != null)
                             {
                                 endnoteReference.Id.Value = (long)endnotesPart.Endnotes.Count<DocumentFormat.OpenXml.OpenXmlElement>();
@@ -971,21 +971,21 @@ namespace JalneTro.DocumentEngine.Helpers
             }
             if (document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentReference>().Any<DocumentFormat.OpenXml.Wordprocessing.CommentReference>())
             {
-                DocumentFormat.OpenXml.Packaging.WordprocessingCommentsPart commentsPart = document.MainDocumentPart.WordprocessingCommentsPart ?? ((DocumentFormat.OpenXml.Packaging.OpenXmlPartContainer)document.MainDocumentPart).AddNewPart<DocumentFormat.OpenXml.Packaging.WordprocessingCommentsPart>();
+                DocumentFormat.OpenXml.Packaging.WordprocessingCommentsPart commentsPart = document.MainDocumentPart.WordprocessingCommentsPart ?? document.MainDocumentPart.AddNewPart<DocumentFormat.OpenXml.Packaging.WordprocessingCommentsPart>();
                 if (commentsPart.Comments != null && commentsPart.Comments.HasChildren)
                 {
-                    foreach (DocumentFormat.OpenXml.OpenXmlElement cm in (DocumentFormat.OpenXml.OpenXmlElement)sec.Comments)
+                    foreach (DocumentFormat.OpenXml.OpenXmlElement cm in sec.Comments)
                     {
                         DocumentFormat.OpenXml.OpenXmlElement cloneNode = cm.CloneNode(true);
                         DocumentFormat.OpenXml.OpenXmlAttribute idAttr = cloneNode.GetAttribute("id", TemplateHelper.WordNamespace);
-                        if (commentsPart.Comments.Any<DocumentFormat.OpenXml.OpenXmlElement>((Func<DocumentFormat.OpenXml.OpenXmlElement, bool>)(t => t.GetAttribute("id", TemplateHelper.WordNamespace).Value == idAttr.Value)))
+                        if (commentsPart.Comments.Any<DocumentFormat.OpenXml.OpenXmlElement>(t => t.GetAttribute("id", TemplateHelper.WordNamespace).Value == idAttr.Value))
                         {
-                            DocumentFormat.OpenXml.Wordprocessing.CommentReference commentReference = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentReference>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentReference>((Func<DocumentFormat.OpenXml.Wordprocessing.CommentReference, bool>)(t => t.Id.Value == idAttr.Value)) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentReference>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentReference>((Func<DocumentFormat.OpenXml.Wordprocessing.CommentReference, bool>)(t => t.Id.Value == idAttr.Value));
-                            DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart commentRangeStart = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>((Func<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart, bool>)(t => t.Id.Value == idAttr.Value)) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>((Func<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart, bool>)(t => t.Id.Value == idAttr.Value));
-                            DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd commentRangeEnd = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>((Func<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd, bool>)(t => t.Id.Value == idAttr.Value)) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>((Func<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd, bool>)(t => t.Id.Value == idAttr.Value));
+                            DocumentFormat.OpenXml.Wordprocessing.CommentReference commentReference = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentReference>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentReference>(t => t.Id.Value == idAttr.Value) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentReference>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentReference>(t => t.Id.Value == idAttr.Value);
+                            DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart commentRangeStart = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>(t => t.Id.Value == idAttr.Value) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeStart>(t => t.Id.Value == idAttr.Value);
+                            DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd commentRangeEnd = isSectionBeforeMainDocument ? document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>(t => t.Id.Value == idAttr.Value) : document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>().LastOrDefault<DocumentFormat.OpenXml.Wordprocessing.CommentRangeEnd>(t => t.Id.Value == idAttr.Value);
                             // Comment ids are renumbered the same way, and the reference and both
                             // range markers are updated too so that they stay paired.
-                            string id = commentsPart.Comments.Count<DocumentFormat.OpenXml.OpenXmlElement>().ToString((IFormatProvider)CultureInfo.InvariantCulture);
+                            string id = commentsPart.Comments.Count<DocumentFormat.OpenXml.OpenXmlElement>().ToString(CultureInfo.InvariantCulture);
                             idAttr.Value = id;
                             cloneNode.SetAttribute(idAttr);
                             if (commentReference != null)
@@ -1010,8 +1010,8 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     // A style is copied only when no existing style has its id. A style without an
                     // id on either side blocks the copy.
-                    if (document.MainDocumentPart.StyleDefinitionsPart.Styles.Descendants<DocumentFormat.OpenXml.Wordprocessing.Style>().All<DocumentFormat.OpenXml.Wordprocessing.Style>((Func<DocumentFormat.OpenXml.Wordprocessing.Style, bool>)(t => t.StyleId.HasValue && style.StyleId.HasValue && t.StyleId.Value != style.StyleId.Value)))
-                        document.MainDocumentPart.StyleDefinitionsPart.Styles.AppendChild<DocumentFormat.OpenXml.OpenXmlElement>((DocumentFormat.OpenXml.OpenXmlElement)style.CloneNode(true));
+                    if (document.MainDocumentPart.StyleDefinitionsPart.Styles.Descendants<DocumentFormat.OpenXml.Wordprocessing.Style>().All<DocumentFormat.OpenXml.Wordprocessing.Style>(t => t.StyleId.HasValue && style.StyleId.HasValue && t.StyleId.Value != style.StyleId.Value))
+                        document.MainDocumentPart.StyleDefinitionsPart.Styles.AppendChild<DocumentFormat.OpenXml.OpenXmlElement>(style.CloneNode(true));
                 }
                 document.MainDocumentPart.StyleDefinitionsPart.Styles.Save();
             }
@@ -1019,8 +1019,8 @@ namespace JalneTro.DocumentEngine.Helpers
                 return;
             foreach (DocumentFormat.OpenXml.Wordprocessing.Style style in sec.StylesWithEffects.Descendants<DocumentFormat.OpenXml.Wordprocessing.Style>())
             {
-                if (document.MainDocumentPart.StylesWithEffectsPart.Styles.Descendants<DocumentFormat.OpenXml.Wordprocessing.Style>().All<DocumentFormat.OpenXml.Wordprocessing.Style>((Func<DocumentFormat.OpenXml.Wordprocessing.Style, bool>)(t => t.StyleId.HasValue && style.StyleId.HasValue && t.StyleId.Value != style.StyleId.Value)))
-                    document.MainDocumentPart.StylesWithEffectsPart.Styles.AppendChild<DocumentFormat.OpenXml.OpenXmlElement>((DocumentFormat.OpenXml.OpenXmlElement)style.CloneNode(true));
+                if (document.MainDocumentPart.StylesWithEffectsPart.Styles.Descendants<DocumentFormat.OpenXml.Wordprocessing.Style>().All<DocumentFormat.OpenXml.Wordprocessing.Style>(t => t.StyleId.HasValue && style.StyleId.HasValue && t.StyleId.Value != style.StyleId.Value))
+                    document.MainDocumentPart.StylesWithEffectsPart.Styles.AppendChild<DocumentFormat.OpenXml.OpenXmlElement>(style.CloneNode(true));
             }
             document.MainDocumentPart.StylesWithEffectsPart.Styles.Save();
         }
@@ -1034,11 +1034,11 @@ namespace JalneTro.DocumentEngine.Helpers
           Dictionary<string, string> headerDictionary,
           Dictionary<string, string> footerDictionary)
         {
-            DocumentFormat.OpenXml.OpenXmlElement cloneNode = (DocumentFormat.OpenXml.OpenXmlElement)sec.SectionDefinition.CloneNode(true);
+            DocumentFormat.OpenXml.OpenXmlElement cloneNode = sec.SectionDefinition.CloneNode(true);
             IEnumerable<DocumentFormat.OpenXml.Wordprocessing.HeaderReference> headerReferences = cloneNode.Elements<DocumentFormat.OpenXml.Wordprocessing.HeaderReference>();
-            TemplateHelper.ReplaceReferenceIds("id", headerDictionary, (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)headerReferences);
+            TemplateHelper.ReplaceReferenceIds("id", headerDictionary, headerReferences);
             IEnumerable<DocumentFormat.OpenXml.Wordprocessing.FooterReference> footerReferences = cloneNode.Elements<DocumentFormat.OpenXml.Wordprocessing.FooterReference>();
-            TemplateHelper.ReplaceReferenceIds("id", footerDictionary, (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)footerReferences);
+            TemplateHelper.ReplaceReferenceIds("id", footerDictionary, footerReferences);
             return cloneNode;
         }
 
@@ -1055,7 +1055,7 @@ namespace JalneTro.DocumentEngine.Helpers
                 if (idDictionary.ContainsKey(attribute.Value))
                     attribute.Value = idDictionary[attribute.Value];
                 else
-                    System.Diagnostics.Trace.TraceError("Reference id '{0}' not found", (object)attribute.Value);
+                    System.Diagnostics.Trace.TraceError("Reference id '{0}' not found", attribute.Value);
                 reference.SetAttribute(attribute);
             }
         }
@@ -1071,12 +1071,12 @@ namespace JalneTro.DocumentEngine.Helpers
           Dictionary<string, string> idDictionary,
           IEnumerable<DocumentFormat.OpenXml.OpenXmlElement> references)
         {
-            DocumentFormat.OpenXml.Packaging.CustomXmlPart customXmlPart = document.MainDocumentPart.CustomXmlParts.FirstOrDefault<DocumentFormat.OpenXml.Packaging.CustomXmlPart>((Func<DocumentFormat.OpenXml.Packaging.CustomXmlPart, bool>)(t =>
+            DocumentFormat.OpenXml.Packaging.CustomXmlPart customXmlPart = document.MainDocumentPart.CustomXmlParts.FirstOrDefault<DocumentFormat.OpenXml.Packaging.CustomXmlPart>(t =>
             {
                 XElement root = XDocument.Load(t.GetStream()).Root;
                 return root != null && root.Name.NamespaceName == "http://schema.jalnetro.com/JalneTroExtendedBindingPart/1";
-            }));
-            IList<DocumentFormat.OpenXml.OpenXmlElement> elements = references as IList<DocumentFormat.OpenXml.OpenXmlElement> ?? (IList<DocumentFormat.OpenXml.OpenXmlElement>)references.ToList<DocumentFormat.OpenXml.OpenXmlElement>();
+            });
+            IList<DocumentFormat.OpenXml.OpenXmlElement> elements = references as IList<DocumentFormat.OpenXml.OpenXmlElement> ?? references.ToList<DocumentFormat.OpenXml.OpenXmlElement>();
             if (customXmlPart != null)
             {
                 JalneTroExtendedBindingPart xmlDocument = new XmlSerializer(typeof(JalneTroExtendedBindingPart)).Deserialize(customXmlPart.GetStream()) as JalneTroExtendedBindingPart;
@@ -1089,16 +1089,16 @@ namespace JalneTro.DocumentEngine.Helpers
                         // Because the XPath starts with //, it searches the binding body's whole
                         // document rather than only the element, and every blip found gets the id
                         // of each matching element in turn.
-                        foreach (XElement xelement in binding.Body.XPathSelectElements("//a:blip", (IXmlNamespaceResolver)manager))
+                        foreach (XElement xelement in binding.Body.XPathSelectElements("//a:blip", manager))
                         {
-                            foreach (DocumentFormat.OpenXml.OpenXmlElement openXmlElement in (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)elements)
+                            foreach (DocumentFormat.OpenXml.OpenXmlElement openXmlElement in elements)
                             {
-                                if (openXmlElement.Ancestors<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Any<DocumentFormat.OpenXml.Wordprocessing.SdtElement>((Func<DocumentFormat.OpenXml.Wordprocessing.SdtElement, bool>)(t => t.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>().Any<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>((Func<DocumentFormat.OpenXml.Wordprocessing.SdtProperties, bool>)(u => u.Descendants<DocumentFormat.OpenXml.Wordprocessing.Tag>().Any<DocumentFormat.OpenXml.Wordprocessing.Tag>((Func<DocumentFormat.OpenXml.Wordprocessing.Tag, bool>)(v => (string)v.Val == binding.Tag)))))))
+                                if (openXmlElement.Ancestors<DocumentFormat.OpenXml.Wordprocessing.SdtElement>().Any<DocumentFormat.OpenXml.Wordprocessing.SdtElement>(t => t.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>().Any<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>(u => u.Descendants<DocumentFormat.OpenXml.Wordprocessing.Tag>().Any<DocumentFormat.OpenXml.Wordprocessing.Tag>(v => (string)v.Val == binding.Tag))))
                                 {
                                     DocumentFormat.OpenXml.OpenXmlAttribute attribute = openXmlElement.GetAttribute("embed", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
                                     // An embed id missing from the dictionary makes the indexer
                                     // throw here, unlike the guarded loop below.
-                                    xelement.SetAttributeValue(name, (object)idDictionary[attribute.Value]);
+                                    xelement.SetAttributeValue(name, idDictionary[attribute.Value]);
                                 }
                             }
                         }
@@ -1108,19 +1108,19 @@ namespace JalneTro.DocumentEngine.Helpers
                 {
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
-                        XmlHelper.Serialize<JalneTroExtendedBindingPart>((Stream)memoryStream, xmlDocument);
+                        XmlHelper.Serialize<JalneTroExtendedBindingPart>(memoryStream, xmlDocument);
                         memoryStream.Position = 0L;
-                        customXmlPart.FeedData((Stream)memoryStream);
+                        customXmlPart.FeedData(memoryStream);
                     }
                 }
             }
-            foreach (DocumentFormat.OpenXml.OpenXmlElement reference in (IEnumerable<DocumentFormat.OpenXml.OpenXmlElement>)elements)
+            foreach (DocumentFormat.OpenXml.OpenXmlElement reference in elements)
             {
                 DocumentFormat.OpenXml.OpenXmlAttribute attribute = reference.GetAttribute(idAttribute, "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
                 if (idDictionary.ContainsKey(attribute.Value))
                     attribute.Value = idDictionary[attribute.Value];
                 else
-                    System.Diagnostics.Trace.TraceError("Reference id '{0}' not found", (object)attribute.Value);
+                    System.Diagnostics.Trace.TraceError("Reference id '{0}' not found", attribute.Value);
                 reference.SetAttribute(attribute);
             }
         }
@@ -1132,12 +1132,12 @@ namespace JalneTro.DocumentEngine.Helpers
         /// </summary>
         private static void ReplaceImage(
           DocumentFormat.OpenXml.Packaging.OpenXmlPart openXmlPart,
-          DocumentFormat.OpenXml.Wordprocessing.SdtElement part)
+          DocumentFormat.OpenXml.Wordprocessing.SdtElement sdtElement)
         {
-            string itemId = (string)null;
-            if (part != null)
+            string itemId = null;
+            if (sdtElement != null)
             {
-                DocumentFormat.OpenXml.Wordprocessing.Drawing drawing = part.Descendants<DocumentFormat.OpenXml.Wordprocessing.Drawing>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.Drawing>();
+                DocumentFormat.OpenXml.Wordprocessing.Drawing drawing = sdtElement.Descendants<DocumentFormat.OpenXml.Wordprocessing.Drawing>().FirstOrDefault<DocumentFormat.OpenXml.Wordprocessing.Drawing>();
                 if (drawing != null)
                 {
                     DocumentFormat.OpenXml.Drawing.Blip blip = drawing.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().FirstOrDefault<DocumentFormat.OpenXml.Drawing.Blip>();
@@ -1147,7 +1147,7 @@ namespace JalneTro.DocumentEngine.Helpers
             }
             if (itemId == null)
                 return;
-            DocumentFormat.OpenXml.Packaging.IdPartPair idPartPair = openXmlPart.Parts.FirstOrDefault<DocumentFormat.OpenXml.Packaging.IdPartPair>((Func<DocumentFormat.OpenXml.Packaging.IdPartPair, bool>)(pa => pa.RelationshipId == itemId));
+            DocumentFormat.OpenXml.Packaging.IdPartPair idPartPair = openXmlPart.Parts.FirstOrDefault<DocumentFormat.OpenXml.Packaging.IdPartPair>(pa => pa.RelationshipId == itemId);
             if (idPartPair == null)
                 return;
             DocumentFormat.OpenXml.Packaging.ImagePart imagePart = idPartPair.OpenXmlPart as DocumentFormat.OpenXml.Packaging.ImagePart;
@@ -1156,10 +1156,10 @@ namespace JalneTro.DocumentEngine.Helpers
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppPArgb);
-                    bitmap.SetPixel(0, 0, Color.FromArgb((int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue, (int)byte.MaxValue));
-                    bitmap.Save((Stream)memoryStream, ImageFormat.Png);
+                    bitmap.SetPixel(0, 0, Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue));
+                    bitmap.Save(memoryStream, ImageFormat.Png);
                     memoryStream.Position = 0L;
-                    ((DocumentFormat.OpenXml.Packaging.OpenXmlPart)imagePart).FeedData((Stream)memoryStream);
+                    imagePart.FeedData(memoryStream);
                 }
             }
             if (openXmlPart is DocumentFormat.OpenXml.Packaging.MainDocumentPart mainPart)
