@@ -190,7 +190,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
             var fieldsById = formsConfiguration.GetAllBaseElements().OfType<BaseField>().ToDictionary(b => b.Id);
             // Unknown ids report (false, null), which the API object turns into JavaScript
             // undefined rather than null.
-            var apiObject = new FormsApiObject((Func<string, (bool, object)>)(id => fieldsById.TryGetValue(id, out var field) ? (true, field.GetRawValue()) : (false, (object)null)), (Action<string, bool>)((id, isValid) =>
+            var apiObject = new FormsApiObject(id => fieldsById.TryGetValue(id, out var field) ? (true, field.GetRawValue()) : (false, (object)null), (id, isValid) =>
            {
                // Only failures are recorded, and only for known fields; a valid result or an
                // unknown id adds nothing.
@@ -198,7 +198,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms
                {
                    deserializationResult.AddError("Forms.Validation.Field", $"The field '{id}' has an invalid value '{field.ValueAsString}': {field.ValidationMessage}");
                }
-           }));
+           });
             // oo_validateAll is the function emitted last by the generator; it returns the AND of
             // all per-field results, and true when no field has conditions.
             if (!JavascriptEnvironment.CallMethod<bool>("oo_validateAll", apiObject, validationCode))
