@@ -295,9 +295,9 @@ namespace JalneTro.Server.MetaData
             // The transformation output must be well-formed XML. Only its Meta descendants are
             // used, and they go through the same validation as configured entries.
             var newConfiguration = XDocument.Parse(outputWriter.ToString());
-            IEnumerable<XElement> configuration1 = newConfiguration
+            IEnumerable<XElement> metaElements = newConfiguration
                     .Descendants("Meta");
-            MetaDataModule.ValidateAndConvertMetaData(metaData, configuration1, false, jalneTroDocumentPart, executionResult);
+            MetaDataModule.ValidateAndConvertMetaData(metaData, metaElements, false, jalneTroDocumentPart, executionResult);
             Trace.TraceInformation("End Transformation JalneTroDataToMetadata");
         }
 

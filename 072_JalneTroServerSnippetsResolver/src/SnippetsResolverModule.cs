@@ -321,15 +321,15 @@ namespace JalneTro.Server.Snippets.Resolver
             // with the base shortened so the suffix still fits. For example, a 32-character name
             // that clashes becomes its first 30 characters plus " 2".
             name = name.Substring(0, Math.Min(name.Length, maxLength));
-            var num = 1;
+            var suffixNumber = 1;
             var uniqueName = name;
             // HashSet.Add returns false on a duplicate, so the loop repeats until a free name is
             // recorded in the set.
             while (!nameList.Add(uniqueName))
             {
-                num += 1;
-                var numString = num.ToString();
-                uniqueName = name.Substring(0, Math.Min(name.Length, maxLength - numString.Length - 1)) + " " + numString;
+                suffixNumber += 1;
+                var suffixString = suffixNumber.ToString();
+                uniqueName = name.Substring(0, Math.Min(name.Length, maxLength - suffixString.Length - 1)) + " " + suffixString;
             }
             return uniqueName;
         }

@@ -555,11 +555,11 @@ namespace JalneTro.DocumentEngine.Helpers
                             }
 
                             listNodesToProcess = HtmlNode.CreateNode("<p/>");
-                            var divWrapper2 = HtmlNode.CreateNode("<div>");
-                            divWrapper2.AppendChild(listChildNode);
+                            var nestedListWrapper = HtmlNode.CreateNode("<div>");
+                            nestedListWrapper.AppendChild(listChildNode);
                             // The nested list is parsed with this item's properties, so
                             // HandleLists takes the next level for it.
-                            ParseBlockLevelElements(divWrapper2.ChildNodes, parent, numberProps, "", customStyle);
+                            ParseBlockLevelElements(nestedListWrapper.ChildNodes, parent, numberProps, "", customStyle);
                         }
                     }
 
@@ -1138,7 +1138,7 @@ namespace JalneTro.DocumentEngine.Helpers
                             int targetImageHeight = 0;
                             int targetImageWidth = 0;
 
-                            // step 1: precalc known values
+                            // precalc known values
 
                             if (imageHeight != 0 && imageWidth != 0)
                             {

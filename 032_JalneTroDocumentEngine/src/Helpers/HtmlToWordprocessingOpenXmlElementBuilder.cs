@@ -205,18 +205,18 @@ namespace JalneTro.DocumentEngine.Helpers
 
         public static AbstractNum BuildNumberingAbstract(int newAbstractNumber, bool isUnorderedList)
         {
-            AbstractNum abstractNumber1 = new AbstractNum() { AbstractNumberId = newAbstractNumber };
-            abstractNumber1.MultiLevelType = new MultiLevelType() { Val = new EnumValue<MultiLevelValues>(MultiLevelValues.HybridMultilevel) };
+            AbstractNum abstractNum = new AbstractNum() { AbstractNumberId = newAbstractNumber };
+            abstractNum.MultiLevelType = new MultiLevelType() { Val = new EnumValue<MultiLevelValues>(MultiLevelValues.HybridMultilevel) };
 
             // Nine levels, indices 0 to 8, are defined so that any nesting depth up to nine has a
             // definition.
             for (int i = 0; i <= 8; ++i)
             {
                 Level oNumberingLevel = BuildNumberingLevel(i, isUnorderedList);
-                abstractNumber1.AppendChild(oNumberingLevel);
+                abstractNum.AppendChild(oNumberingLevel);
             }
 
-            return abstractNumber1;
+            return abstractNum;
         }
 
         public static string CalculateFromDxaOrLenghtUnit(string dxaOrLengthUnit)

@@ -653,9 +653,9 @@ namespace JalneTro.DocumentEngine.Helpers
 
       System.Diagnostics.Trace.TraceInformation("ImageHelper new image size for {0}: {1}/{2}", element.XPath, extent.Cx, extent.Cy);
 
-      using (MemoryStream ms2 = new MemoryStream(imageBytes, 0, imageBytes.Length))
+      using (MemoryStream imageStream = new MemoryStream(imageBytes, 0, imageBytes.Length))
       {
-        imagePart.FeedData(ms2);
+        imagePart.FeedData(imageStream);
       }
 
       // Definitions for bound images are keyed by XPath. A new one is created with a random id

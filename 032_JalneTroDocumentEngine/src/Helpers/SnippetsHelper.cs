@@ -701,8 +701,8 @@ namespace JalneTro.DocumentEngine.Helpers
 
                             if (getEncoding)
                             {
-                                var chunkId2 = $"AltChunkId{Guid.NewGuid().ToString().Replace("-", "")}";
-                                var chunk2 = CreateChunk(mainElement, chunkId2, AlternativeFormatImportPartType.Xml);
+                                var xmlChunkId = $"AltChunkId{Guid.NewGuid().ToString().Replace("-", "")}";
+                                var xmlChunk = CreateChunk(mainElement, xmlChunkId, AlternativeFormatImportPartType.Xml);
                                 var xml = Encoding.GetEncoding(encoding).GetString(data);
 
                                 // Header and footer parts are stripped from the embedded package
@@ -727,14 +727,14 @@ namespace JalneTro.DocumentEngine.Helpers
 
                                 using (var s = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
                                 {
-                                    chunk2.FeedData(s);
+                                    xmlChunk.FeedData(s);
                                 }
 
                                 // MatchSource false lets the imported content take on the target
                                 // document's formatting.
-                                var altChunk2 = new AltChunk
+                                var xmlAltChunk = new AltChunk
                                 {
-                                    Id = chunkId2,
+                                    Id = xmlChunkId,
                                     AltChunkProperties = new AltChunkProperties
                                     {
                                         MatchSource = new MatchSource
@@ -744,7 +744,7 @@ namespace JalneTro.DocumentEngine.Helpers
                                     }
                                 };
 
-                                InsertChunk(bookmarkStart, bookmarkEnd, paragraphsToDelete, bookmarksToMove, altChunk2);
+                                InsertChunk(bookmarkStart, bookmarkEnd, paragraphsToDelete, bookmarksToMove, xmlAltChunk);
                                 replaced = true;
                             }
                             else

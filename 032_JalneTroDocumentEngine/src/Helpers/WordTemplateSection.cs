@@ -255,12 +255,12 @@ namespace JalneTro.DocumentEngine.Helpers
             foreach (HeaderPart headerPart in docContent.MainDocumentPart.GetPartsOfType<HeaderPart>())
             {
                 #region LinkRelation Parts of the header
-                List<HyperlinkRelationship> linkRelations1 = headerPart.HyperlinkRelationships.ToList();
-                if (linkRelations1.Count > 0)
+                List<HyperlinkRelationship> headerLinkRelations = headerPart.HyperlinkRelationships.ToList();
+                if (headerLinkRelations.Count > 0)
                 {
                     // The list is replaced rather than merged, so it holds the links of the last
                     // header part that has any.
-                    result.HeaderLinkRelations = linkRelations1;
+                    result.HeaderLinkRelations = headerLinkRelations;
                 }
                 #endregion
 
@@ -295,12 +295,12 @@ namespace JalneTro.DocumentEngine.Helpers
             foreach (FooterPart footerPart in docContent.MainDocumentPart.GetPartsOfType<FooterPart>())
             {
                 #region LinkRelation Parts of the Footer
-                List<HyperlinkRelationship> linkRelations1 = footerPart.HyperlinkRelationships.ToList();
-                if (linkRelations1.Count > 0)
+                List<HyperlinkRelationship> footerLinkRelations = footerPart.HyperlinkRelationships.ToList();
+                if (footerLinkRelations.Count > 0)
                 {
                     // Replaced rather than merged, as for headers: the last footer part with links
                     // wins.
-                    result.FooterLinkRelations = linkRelations1;
+                    result.FooterLinkRelations = footerLinkRelations;
                 }
                 #endregion
 

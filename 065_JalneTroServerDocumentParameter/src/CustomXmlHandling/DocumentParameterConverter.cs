@@ -51,14 +51,14 @@ namespace JalneTro.Server.DocumentParameter.CustomXmlHandling
 				headerCommandParams.ToList().ForEach(x => xslArg.AddParam(x.Key, string.Empty, x.Value));
 			}
 
-			var xml2 = XDocument.Parse(xml);
+			var xmlDocument = XDocument.Parse(xml);
 			// The data nodes are read from the untransformed input, so the transform's own output
 			// only supplies the section shell they are appended to.
-			var viewDataNodes = xml2.XPathSelectElement("./CustomContentSection/DataNodes");
+			var viewDataNodes = xmlDocument.XPathSelectElement("./CustomContentSection/DataNodes");
 
 			var writer = new StringWriter();
 
-			Transformer.Transform(xml2.CreateReader(), xslArg, writer);
+			Transformer.Transform(xmlDocument.CreateReader(), xslArg, writer);
 
 			var input = writer.ToString().DeserializeNotStrict<CustomContentSection>();
 
@@ -80,9 +80,8 @@ namespace JalneTro.Server.DocumentParameter.CustomXmlHandling
 					// sample placeholder picture instead.
 					if (cmd?.ToString().ToLowerInvariant() == "GetDesignData".ToLowerInvariant())
 					{
-						if (viewContentNode is ImageNode node1)
+						if (viewContentNode is ImageNode imageNode)
 						{
-							var imageNode = node1;
 							// An empty image, or this specific stored default image, is replaced
 							// by the larger sample image below.
 							if (string.IsNullOrWhiteSpace(imageNode.ImageBase64) || imageNode.ImageBase64 == "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAAXNSR0IArs4c6QAAAARnQU1BAACxjwv8YQUAAAAJcEhZcwAADsMAAA7DAcdvqGQAAAAadEVYdFNvZnR3YXJlAFBhaW50Lk5FVCB2My41LjEwMPRyoQAAAA1JREFUGFdj+P//PwMACPwC/ohfBuAAAAAASUVORK5CYII=")
@@ -95,7 +94,7 @@ namespace JalneTro.Server.DocumentParameter.CustomXmlHandling
 					{
 						// The node id is concatenated into the XPath unescaped, so an id holding a
 						// quote breaks the expression.
-						var resultNode = xml2.XPathSelectElement("./CustomContentSection/Arguments/Value[@key='" + viewContentNode.Id + "']");
+						var resultNode = xmlDocument.XPathSelectElement("./CustomContentSection/Arguments/Value[@key='" + viewContentNode.Id + "']");
 
 						if (resultNode != null) viewContentNode.SetValue(resultNode.Value);
 

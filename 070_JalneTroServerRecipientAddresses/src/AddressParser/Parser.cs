@@ -96,10 +96,10 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser
                 .Concat(tokenLookup[TokenCategory.CountryAndZip]);
 
             var countryAndZip = CombineTokens(combinedCountryAndZipTokens);
-            if (CountryPrefix.HasPrefix(countryAndZip, out var countryInfo1, out var zip))
+            if (CountryPrefix.HasPrefix(countryAndZip, out var zipPrefixCountry, out var zip))
             {
                 address.Zip = zip;
-                address.Country = countryInfo1;
+                address.Country = zipPrefixCountry;
             }
             else
             {
