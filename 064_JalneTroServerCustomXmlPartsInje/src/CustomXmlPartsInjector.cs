@@ -238,8 +238,7 @@ namespace JalneTro.Server.CustomXmlPartsInjector
 			// Only the content of the Part element is returned, not the Part tag itself. For
 			// example, <Part><a/></Part> yields "<a/>". An empty Part yields an empty string, and
 			// several children yield several sibling roots in one string.
-			string xmlInside = reader.ReadInnerXml();
-			return xmlInside;
+			return reader.ReadInnerXml();
 		}
 
 		/// <summary>

@@ -367,8 +367,7 @@ namespace JalneTro.DocumentEngine.Documents.Outlook
 
             // Move the cXml into the specified part folder
             string cXmlPartFileName = fileName.Substring(fileName.IndexOf("/") + 1, (fileName.Length - fileName.IndexOf("/") - 1));
-            string newCxmlFileName = signatureName + "-" + OutlookSignatureWellKnownKeys.PartDirectoryName + "/" + cXmlPartFileName;
-            return newCxmlFileName;
+            return signatureName + "-" + OutlookSignatureWellKnownKeys.PartDirectoryName + "/" + cXmlPartFileName;
         }
 
         internal static string GetSignatureName(string fileName)

@@ -36,8 +36,7 @@ namespace JalneTro.DocumentEngine.Documents.PowerPoint
 				if (customXmlPart == null) return new T();
 				
 
-				var existingCxmlPart = XmlHelper.DeserializeNotStrict<T>(customXmlPart.GetStream());
-				return existingCxmlPart;
+				return XmlHelper.DeserializeNotStrict<T>(customXmlPart.GetStream());
 			}
 		}
 

@@ -38,8 +38,7 @@ namespace JalneTro.DocumentEngine.Pipeline.Transformation.Transforms
                                 document.WriteTo(writer);
                             }
 
-                            var transformed = strBuilder.ToString();
-                            return transformed;
+                            return strBuilder.ToString();
                         }
 
                         // Apply reported failure; callers cannot tell this null apart from the

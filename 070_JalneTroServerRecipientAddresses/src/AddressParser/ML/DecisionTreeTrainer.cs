@@ -66,8 +66,7 @@ namespace JalneTro.Server.RecipientAddresses.AddressParser.ML
             // Estimate the training error
             var training_loss = new ZeroOneLoss(labels).Loss(tree.Decide(inputs));
 
-            var trainedAddressParser = new TrainedAddressParser(tree, featureExtractor);
-            return trainedAddressParser;
+            return new TrainedAddressParser(tree, featureExtractor);
         }
 
         public static TrainedAddressParser TrainFromResourceFile()
