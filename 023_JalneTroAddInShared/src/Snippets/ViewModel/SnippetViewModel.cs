@@ -204,7 +204,7 @@ namespace JalneTro.AddIn.Shared.Snippets.ViewModel
 			// removals and resets.
 			int? count = e.NewItems?.Count;
 			int? localizationCount = e.NewItems?.OfType<SnippetLocalizationViewModel>().Count();
-			if (!(count.GetValueOrDefault() == localizationCount.GetValueOrDefault() & count.HasValue == localizationCount.HasValue))
+			if (count != localizationCount)
 			{
 				throw new NotSupportedException();
 			}
