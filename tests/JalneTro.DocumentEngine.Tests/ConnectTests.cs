@@ -7,8 +7,10 @@ using System.Threading.Tasks;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using JalneTro.DocumentEngine.Connect;
+using JalneTro.DocumentEngine.Connect.Wizard;
 using JalneTro.DocumentEngine.PipelineComponents;
 using JalneTro.Shared.Connect;
+using JalneTro.Shared.Connect.Wizard;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.Document.Pipeline;
 using JalneTro.Shared.DocumentFunction;
@@ -16,6 +18,8 @@ using JalneTro.Shared.NetStandard.Infrastructure;
 using Xunit;
 using CreationContext = JalneTro.DocumentEngine.Pipeline.TemplatePipeline.CreationContext;
 using ContentContainer = JalneTro.DocumentEngine.Pipeline.TemplatePipeline.ContentContainer;
+using PipelineVersion = JalneTro.DocumentEngine.Pipeline.TemplatePipeline.PipelineVersion;
+using Profile = JalneTro.Shared.DocumentFunction.Profile;
 
 namespace JalneTro.DocumentEngine.Tests
 {
@@ -43,6 +47,27 @@ namespace JalneTro.DocumentEngine.Tests
             protected override ExecutionResult<Guid?> ValidateProfileId(Guid specifiedProfile) => ExecutionResult<Guid?>.OK(specifiedProfile);
             protected override ExecutionResult<Guid?> ResolveProfile(string profileId) => ExecutionResult<Guid?>.OK(null);
             protected override Task<(bool didWork, TemplateIds? templateIds)> ResolveTagFilterAsync(List<string> templateTagFilter, int? lcid) => Task.FromResult((false, (TemplateIds?)null));
+        }
+
+        /// <summary>A function that reports a problem with its wizard page, or fails building it.</summary>
+        private class WizardFunction : AppendText
+        {
+            public static readonly Guid ReportsId = new Guid("6a1d0c1e-0000-4000-8000-000000000002");
+            public static readonly Guid ThrowsId = new Guid("6a1d0c1e-0000-4000-8000-000000000003");
+            private readonly bool throws;
+
+            public WizardFunction(bool throws) => this.throws = throws;
+
+            public override Guid Id => this.throws ? ThrowsId : ReportsId;
+
+            public override bool TryGetWizardUI(string configuration, Profile profile, int lcid, ConnectWizardTargetPlatform platform, JalneTro.Security.Cryptography.KeyContainer keyContainer, IList<ConnectWizardError> errors, out IEnumerable<ConnectWizardPage> pages)
+            {
+                if (this.throws)
+                    throw new InvalidOperationException("broken");
+                errors.Add(ConnectWizardError.Warning(null, "Reported", "reported"));
+                pages = new[] { new ConnectWizardPage() };
+                return true;
+            }
         }
 
         private static JalneTroConnectAnalyser.ConnectAnalysis Entry(Guid templateId, int index) => new JalneTroConnectAnalyser.ConnectAnalysis
@@ -84,6 +109,19 @@ namespace JalneTro.DocumentEngine.Tests
             var result = await new TestExecuter(new TestPipeline()).HandleConnectAsync(analysis);
 
             Assert.Equal(ExecutionResultType.Error, result.DocumentCreationResult.GetResultType(false));
+        }
+
+        [Fact]
+        public void WizardCarriesTheErrorsOfItsFunctions()
+        {
+            var pipeline = new TestPipeline(new WizardFunction(false), new WizardFunction(true));
+            var template = pipeline.Add("Body", default, (WizardFunction.ReportsId, "<Text>A</Text>"), (WizardFunction.ThrowsId, "<Text>B</Text>"));
+
+            var wizard = pipeline.CreateWizard(TemplateIds.Published(template), CreationMode.Published, new Profile(Guid.Empty), 1031, 1031, null, ConnectWizardTargetPlatform.Wpf, PipelineVersion.V2);
+
+            Assert.Single(wizard.Pages);
+            Assert.Equal(new[] { "Reported", "TryGetWizardUI_Exception" }, wizard.Errors.Select(e => e.ErrorId));
+            Assert.Equal(new[] { WizardFunction.ReportsId.ToString(), WizardFunction.ThrowsId.ToString() }, wizard.Errors.Select(e => e.DocumentFunction));
         }
 
         [Fact]

@@ -135,7 +135,7 @@ namespace JalneTro.DocumentEngine.Tests
     {
         public readonly Dictionary<Guid, FakeTemplate> Templates = new Dictionary<Guid, FakeTemplate>();
 
-        public TestPipeline() : base(new IFunctionModule[] { new AppendText() })
+        public TestPipeline(params IFunctionModule[] more) : base(new IFunctionModule[] { new AppendText() }.Concat(more))
         {
         }
 

@@ -60,6 +60,7 @@ namespace JalneTro.DocumentEngine.Connect.Wizard
 					//Error in custom code - still causes the wizard to not work.
 					errorCollector.Add(ConnectWizardError.Error(dfId, "TryGetWizardUI_Exception", "The document function with id " + dfId + " caused an exception: " + ex.Message, ConnectWizardError.GetExceptionInfo(ex)));
 				}
+				result.Errors.AddRange(errorCollector);
 
 			}
 			return result;
