@@ -8,6 +8,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Ionic.Zip;
+using JalneTro.DocumentEngine.Documents.Excel;
 using JalneTro.DocumentEngine.Documents.Outlook;
 using JalneTro.DocumentEngine.Documents.Word;
 using JalneTro.DocumentEngine.Helpers;
@@ -16,6 +17,7 @@ using JalneTro.DocumentEngine.Pipeline.TemplatePipeline.Content.OpenXml;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using Xunit;
+using X = DocumentFormat.OpenXml.Spreadsheet;
 
 namespace JalneTro.DocumentEngine.Tests
 {
@@ -140,6 +142,31 @@ namespace JalneTro.DocumentEngine.Tests
 
             Assert.Equal(ExecutionResultType.OK, result.GetResultType(false));
             Assert.Equal("Anna", Docs.Text(result.Value));
+        }
+
+        [Fact]
+        public void BindsAValueWithQuotesIntoACellFormulaAsOneStringLiteral()
+        {
+            byte[] xlsx;
+            using (var ms = new MemoryStream())
+            {
+                using (var doc = SpreadsheetDocument.Create(ms, SpreadsheetDocumentType.Workbook))
+                {
+                    var workbook = doc.AddWorkbookPart();
+                    var sheet = workbook.AddNewPart<WorksheetPart>();
+                    sheet.Worksheet = new X.Worksheet(new X.SheetData(new X.Row(new X.Cell(new X.CellFormula("JalneTroData(\"Name\")"), new X.CellValue("")) { CellReference = "A1" }) { RowIndex = 1 }));
+                    workbook.Workbook = new X.Workbook(new X.Sheets(new X.Sheet { Id = workbook.GetIdOfPart(sheet), SheetId = 1, Name = "S" }));
+                    using (var data = new MemoryStream(Encoding.UTF8.GetBytes("<Content><Text id=\"Name\">Say \"hi\"</Text></Content>")))
+                        workbook.AddCustomXmlPart(CustomXmlPartType.CustomXml).FeedData(data);
+                }
+
+                xlsx = ms.ToArray();
+            }
+
+            var result = new ExcelBinder().BindToBindingMarkup(xlsx);
+
+            using (var doc = SpreadsheetDocument.Open(new MemoryStream(result.Value), false))
+                Assert.Equal("\"Say \"\"hi\"\"\"", doc.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<X.CellFormula>().Single().Text);
         }
 
         [Fact]

@@ -647,7 +647,7 @@ namespace JalneTro.DocumentEngine.Documents.Excel
                 givenFunction = givenFunction.Replace("_xll.JalneTro.Excel.Addin.", string.Empty);
             }
 
-            return givenFunction.Replace(bindingToken, "\"" + withValue + "\"");
+            return givenFunction.Replace(bindingToken, "\"" + withValue.Replace("\"", "\"\"") + "\"");
         }
 
         public static System.Text.RegularExpressions.Match TryGetPositionAndDimensions(string fromHeaderFooterExcelStyle, string forBindingElement)
