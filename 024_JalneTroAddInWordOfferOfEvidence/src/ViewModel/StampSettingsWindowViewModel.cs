@@ -603,10 +603,10 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.ViewModel
             // ShowDialog returns a nullable bool, and it is read through Value.
             if (res.Value)
             {
-                ImageFileName = dlg.FileName;
-                // The type is set after the file name, so ImageFileName still runs its file check
-                // and load path while the type is not Profile.
+                // The type is set before the file name, so ImageFileName runs its file check and
+                // load path instead of storing the path as a profile field definition ID.
                 StampImageType = StampImageType.Embedded;
+                ImageFileName = dlg.FileName;
             }
         }
 
