@@ -219,11 +219,11 @@ namespace JalneTro.AddIn.Word.OfferOfEvidence.View
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            // The close prompt is skipped here because Save below already commits; if the save
-            // fails, the flag stays false until the next Closing.
-            checkChangesOnClose = false;
+            // The close prompt is skipped only after Save below has committed; if the save
+            // fails, the flag stays true so closing still asks about the changes.
             if (Save())
             {
+                checkChangesOnClose = false;
                 DialogResult = true;
             }
         }
