@@ -123,6 +123,7 @@ namespace JalneTro.AddIn.Word
                 if (cancel)
                 {
                     // Inform the wait dialog that the document generation process was canceled and let it finish
+                    isGeneratingDocument = false;
                     WaitDialogController.Stop(true, true);
                     return;
                 }
@@ -172,6 +173,7 @@ namespace JalneTro.AddIn.Word
                 }
                 else
                 {
+                    isGeneratingDocument = false;
                     WaitDialogController.Stop(true, true);
                     RestoreProtectionAndResumeTracking();
                 }
@@ -182,6 +184,7 @@ namespace JalneTro.AddIn.Word
 #if TRACE
                 Trace.TraceError(@"ADDIN::OnGenerateDocument Exception: {0}", ex.ToMessageStack());
 #endif
+                isGeneratingDocument = false;
                 WaitDialogController.Stop(true, true);
                 ScreenUpdating = true;
                 RestoreProtectionAndResumeTracking();

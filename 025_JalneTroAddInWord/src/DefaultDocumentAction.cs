@@ -179,9 +179,10 @@ namespace JalneTro.AddIn.Word
             WaitDialogController.Start(AddIn.Shared.Resource.PleaseWaitCobra, GetActiveOfficeWindow());
 
             // Generation is only requested when the document can be unprotected; otherwise nothing
-            // is sent to the client and the flag stays set.
+            // is sent to the client and the flag is cleared again.
             if (!Unprotect())
             {
+                isGeneratingDocument = false;
                 WaitDialogController.Stop(true, true);
                 RestoreProtectionAndResumeTracking();
             }
