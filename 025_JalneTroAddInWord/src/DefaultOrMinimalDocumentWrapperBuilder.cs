@@ -46,10 +46,11 @@ namespace JalneTro.AddIn.Word
                         {
                             // The timer is stopped before swapping wrappers so that the upgrade
                             // happens only once. The minimal wrapper is disposed so its panes are
-                            // released before a full wrapper is built for the same document.
+                            // released before a full wrapper is built for the same document,
+                            // which then takes the minimal one's place in the view provider.
                             dispatcherTimer.Stop();
                             wrapper.Dispose();
-                            Get(doc, view, isJalneTroDocumentCheck);
+                            JalneTroWordAddIn.WordViewProvider.ReplaceWrapper(doc, Get(doc, view, isJalneTroDocumentCheck));
                         }
 
                         // After the last try the timer stops and the minimal wrapper stays.

@@ -103,6 +103,18 @@ namespace JalneTro.AddIn.Shared.Word
             return hadDisabled;
         }
 
+        /// <summary>
+        /// Puts the wrapper that took over a document in the place of the one it replaces.
+        /// </summary>
+        public void ReplaceWrapper(Document document, IDocumentWrapper wrapper)
+        {
+            var index = wrappers.FindIndex(w => ComObjectHelper.AreEqual(w.Key, document));
+            if (index >= 0)
+            {
+                wrappers[index] = new KeyValuePair<Document, IDocumentWrapper>(document, wrapper);
+            }
+        }
+
         public void Dispose()
         {
             wordApplication.DocumentOpenEvent -= OnDocumentOpenOrNew;
