@@ -144,7 +144,7 @@ namespace JalneTro
             try
             {
                 var defaultUiLcid = repositoryProxy.GetDefaultUiLanguage().LCID;
-                var templates = repositoryProxy.GetCurrentCampaignTemplates(SenderType.Word, docLcid, profileId).Take(countTemplatesToShow);
+                var templates = repositoryProxy.GetCurrentCampaignTemplates(type, docLcid, profileId).Take(countTemplatesToShow);
                 return templates.ToDictionary(t => t.TemplateId, t => t.GetName(defaultUiLcid));
             }
             catch (Exception ex)
