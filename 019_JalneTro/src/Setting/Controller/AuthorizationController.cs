@@ -214,7 +214,7 @@ namespace JalneTro.Setting.Controller
             }
 
             // The wait dialog stays up until both the service calls and the triggered sync have
-            // finished, or until the finally block stops it.
+            // finished, or until the catch or finally block stops it.
             WaitDialogController.Start(Resources.WaitDialogMessageSynchronizeData, WindowHandleHelper.GetActiveWpfWindow(), false);
 
             try
@@ -267,6 +267,8 @@ namespace JalneTro.Setting.Controller
             catch (Exception x)
             {
                 Trace.TraceError("Error saving accounts: {0}", x.ToString());
+                WaitDialogController.Stop(true, true);
+                this.messageService.Error(Resources.ServerErrorTitle, Resources.ServerErrorText);
             }
             finally
             {
