@@ -149,8 +149,8 @@ namespace JalneTro.AddIn.Shared.Helper
                         {
                             presentation.IsSaving = true;
                             presentation.PowerPointPresentation.Saved = NetOffice.OfficeApi.Enums.MsoTriState.msoFalse;
-                            // InitialFileName holds the path chosen in the dialog.
-                            presentation.PowerPointPresentation.SaveAs(dialog.InitialFileName);
+                            // Execute saves under the path chosen in the dialog.
+                            dialog.Execute();
 
                             if (presentation.IsClosing)
                             {
