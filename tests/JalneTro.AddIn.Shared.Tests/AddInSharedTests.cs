@@ -12,6 +12,7 @@ using JalneTro.AddIn.Shared.Snippets;
 using JalneTro.AddIn.Shared.Word;
 using JalneTro.Core;
 using JalneTro.Shared.Document;
+using JalneTro.Shared.DocumentFunction;
 using Microsoft.Win32;
 using NetOffice;
 using NetOffice.OfficeApi;
@@ -284,6 +285,23 @@ namespace JalneTro.AddIn.Shared.Tests
             using (second.AcquireLock())
                 Assert.Equal((2, 3, true), (second.AddInCount, second.CloseState, second.ClosePending));
             Assert.Equal((1, 0), (other.AddInCount, other.CloseState));
+        }
+
+        [Fact]
+        public void SaveStylesheetComputesItsAttributeValueTemplates()
+        {
+            var part = new DocumentFunctionSavePart
+            {
+                Filename = @"C:\Briefe\",
+                StyleSheet = System.Xml.Linq.XElement.Parse(@"<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>
+                    <xsl:param name='path'/>
+                    <xsl:template match='/'><Save><FolderBrowser defaultPath='{$path}' showNewFolderButton='{1 = 1}'/></Save></xsl:template>
+                  </xsl:stylesheet>")
+            };
+
+            var folderBrowser = System.Xml.Linq.XElement.Parse(SaveFileHelper.TransformBody("<Document/>", part)).Element("FolderBrowser");
+
+            Assert.Equal((@"C:\Briefe\", "true"), ((string)folderBrowser.Attribute("defaultPath"), (string)folderBrowser.Attribute("showNewFolderButton")));
         }
 
         [Theory]

@@ -476,8 +476,9 @@ namespace JalneTro.AddIn.Shared.Helper
                             // stylesheet.
                             xsl = new StringBuilder(dataPart.StyleSheet.ToString().Replace("&amp;#x0A;", "&#x0A;"));
 
-                            // Braces are doubled before the stylesheet is loaded.
-                            XmlReader reader3 = XmlReader.Create(new StringReader(xsl.Replace("{", "{{").Replace("}", "}}").ToString()));
+                            // The stylesheet is loaded as stored, so its attribute value templates
+                            // are computed.
+                            XmlReader reader3 = XmlReader.Create(new StringReader(xsl.ToString()));
                             XsltArgumentList list = new XsltArgumentList();
                             if (!string.IsNullOrEmpty(dataPart.Filename))
                             {
