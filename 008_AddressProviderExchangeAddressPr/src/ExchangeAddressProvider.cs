@@ -110,16 +110,14 @@ namespace AddressProvider.ExchangeAddressProvider
             // embedded Outlook bitmap.
             this.Icon = this.Icon ?? GdiToWpfConverter.ConvertGdiToWpf(Resource.Outlook_small);
             this.Uri = GetConfigurationValue(configuration, "Uri", string.Empty);
+            // Missing setting defaults to false.
+            this.IgnoreSSLErrors = GetConfigurationValue(configuration, "IgnoreSSLErrors", false);
 
             if (!string.IsNullOrEmpty(this.Uri))
             {
-                // Runs before IgnoreSSLErrors is read below, so this first fetch of address books
-                // uses the value the property held before this configuration was applied.
                 this.viewModel.FillAddressbook();
             }
 
-            // Missing setting defaults to false.
-            this.IgnoreSSLErrors = GetConfigurationValue(configuration, "IgnoreSSLErrors", false);
             // Empty strings rather than null; the search treats both as no filter for that field.
             this.viewModel.Company = "";
             this.viewModel.FirstName = "";
