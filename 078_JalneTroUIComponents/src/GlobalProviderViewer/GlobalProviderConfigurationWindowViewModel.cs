@@ -66,7 +66,7 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
                 viewModel.IsLoaded = true;
             }
 
-            viewModel.SetUiDispatcher(null);
+            viewModel.SetUiDispatcher(_ownerWindow.Dispatcher);
 
             Configurations = Track(viewModel);
             Configurations.PropertyChanged += Configurations_PropertyChanged;
