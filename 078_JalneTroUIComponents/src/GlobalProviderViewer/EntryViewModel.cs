@@ -47,9 +47,9 @@ namespace JalneTro.UI.Components.GlobalProviderViewer
             }
             if (searchQuery.ChangedBySearchStringOrNull != null)
             {
-                // Contains is case-sensitive. It matches only if the search string is already
-                // lower case, since the user names are stored lower-cased.
-                isMatch = isMatch || (AllCreatedAndModifiedByUsersLower.Any(x => x.Contains(searchQuery.ChangedBySearchStringOrNull)));
+                // Contains is case-sensitive, so the search string is lower-cased like the stored
+                // user names.
+                isMatch = isMatch || (AllCreatedAndModifiedByUsersLower.Any(x => x.Contains(searchQuery.ChangedBySearchStringOrNull.ToLowerInvariant())));
             }
 
             return isMatch;
