@@ -289,6 +289,9 @@ namespace JalneTro.UI.Components.TemplateEditor
              }
                 ,d => viewModel.Changed && viewModel.IsEditOrChangePermitted && viewModel.IsValid);
 
+            // An edit after a save clears the saved mark, so Window_Closing asks about it again.
+            viewModel.React(nameof(viewModel.Changed), () => { if (viewModel.Changed) window.Tag = null; });
+
             viewModel.CancelCommand = new DelegateCommand<object>(d =>
                                                                     {
                                                                         window.Close();
