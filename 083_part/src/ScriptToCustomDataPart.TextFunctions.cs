@@ -203,8 +203,9 @@ public static partial class ScriptToCustomDataPart {
     
     /// <summary>
     /// Drops leading newline_intern values, "\n" and "\r" one per recursive call, then writes the
-    /// rest unchanged. Each test runs on whitespace-normalized text, so leading spaces do not stop
-    /// the trim, but the cut itself uses the raw text. The newline_intern value must not be empty,
+    /// rest unchanged. The newline_intern test runs on whitespace-normalized text, so leading spaces
+    /// do not stop that trim, and the cut uses the raw text; the break tests run on the raw text,
+    /// which normalizing would strip of its breaks. The newline_intern value must not be empty,
     /// or the first test always matches and the call never ends.
     /// </summary>
     private static void aq(global::System.Xml.Xsl.Runtime.XmlQueryRuntime @as, global::System.Collections.Generic.IList<global::System.Xml.XPath.XPathItem> @string) {
@@ -217,14 +218,14 @@ public static partial class ScriptToCustomDataPart {
             return;
         }
         global::System.Xml.Xsl.Runtime.XmlQueryItemSequence cd = default(global::System.Xml.Xsl.Runtime.XmlQueryItemSequence);
-        if (global::System.Xml.Xsl.Runtime.XsltFunctions.StartsWith(global::System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(global::System.Xml.Xsl.Runtime.XsltConvert.ToString(@string)), "\n")) {
+        if (global::System.Xml.Xsl.Runtime.XsltFunctions.StartsWith(global::System.Xml.Xsl.Runtime.XsltConvert.ToString(@string), "\n")) {
             global::System.Xml.Xsl.Runtime.XmlQueryRuntime cg = @as;
             cd = global::System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(cd, ((global::System.Xml.XPath.XPathItem)(global::System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue(global::System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(global::System.Xml.Xsl.Runtime.XsltConvert.ToString(@string), "\n"), 1, @as))));
             aq(cg, cd);
             return;
         }
         global::System.Xml.Xsl.Runtime.XmlQueryItemSequence ce = default(global::System.Xml.Xsl.Runtime.XmlQueryItemSequence);
-        if (global::System.Xml.Xsl.Runtime.XsltFunctions.StartsWith(global::System.Xml.Xsl.Runtime.XsltFunctions.NormalizeSpace(global::System.Xml.Xsl.Runtime.XsltConvert.ToString(@string)), "\r")) {
+        if (global::System.Xml.Xsl.Runtime.XsltFunctions.StartsWith(global::System.Xml.Xsl.Runtime.XsltConvert.ToString(@string), "\r")) {
             global::System.Xml.Xsl.Runtime.XmlQueryRuntime ch = @as;
             ce = global::System.Xml.Xsl.Runtime.XmlQueryItemSequence.CreateOrReuse(ce, ((global::System.Xml.XPath.XPathItem)(global::System.Xml.Xsl.Runtime.XmlILStorageConverter.StringToAtomicValue(global::System.Xml.Xsl.Runtime.XsltFunctions.SubstringAfter(global::System.Xml.Xsl.Runtime.XsltConvert.ToString(@string), "\r"), 1, @as))));
             aq(ch, ce);

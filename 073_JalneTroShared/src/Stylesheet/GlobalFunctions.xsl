@@ -142,12 +142,12 @@
           <xsl:with-param name="string" select="substring-after($string, $newline_intern)"/>
         </xsl:call-template>
       </xsl:when>
-      <xsl:when test="starts-with(normalize-space($string), '&#10;')">
+      <xsl:when test="starts-with($string, '&#10;')">
         <xsl:call-template name="trimStartLineBreaks">
           <xsl:with-param name="string" select="substring-after($string, '&#10;')"/>
         </xsl:call-template>
       </xsl:when>
-      <xsl:when test="starts-with(normalize-space($string), '&#13;')">
+      <xsl:when test="starts-with($string, '&#13;')">
         <xsl:call-template name="trimStartLineBreaks">
           <xsl:with-param name="string" select="substring-after($string, '&#13;')"/>
         </xsl:call-template>
