@@ -235,9 +235,9 @@ public static partial class ScriptToCustomDataPart {
     }
     
     /// <summary>
-    /// Removes leading characters one at a time while removing them leaves the normalized text
-    /// unchanged, so leading whitespace goes and the rest is written raw; for example "  ab "
-    /// writes "ab ". Empty or all-whitespace input is written as is.
+    /// Removes the last character one at a time while removing it leaves the normalized text
+    /// unchanged, so trailing whitespace goes and the rest is written raw; for example "  ab "
+    /// writes "  ab". Empty or all-whitespace input is written as is.
     /// </summary>
     private static void ar(global::System.Xml.Xsl.Runtime.XmlQueryRuntime @as, string @string) {
         global::System.Xml.Xsl.Runtime.XmlQueryOutput by = @as.Output;
