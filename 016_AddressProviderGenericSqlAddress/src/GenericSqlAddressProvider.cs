@@ -74,7 +74,7 @@ namespace AddressProvider.GenericSqlAddressProvider
         /// <summary> DB provider string </summary>
         internal string ConnectionProvider { get; private set; }
 
-        /// <summary> Indicates, that the sql query uses param or string replacement </summary>
+        /// <summary> Indicates, that the sql query uses params, else a quoted text holding placeholders goes in as one param </summary>
         internal bool SafeQuery { get; private set; }
 
         /// <summary> Database to contact column mapping </summary>
@@ -311,18 +311,24 @@ namespace AddressProvider.GenericSqlAddressProvider
                 {
                     System.Diagnostics.Trace.TraceWarning("GenericSqlAddressProvider: Use SafeQuery true and make sure the placeholders supports the safer sql parameter style.");
                 }
-                var statement = new StringBuilder().Append(QueryString);
+                var texts = new List<SearchParameter>();
+                // without SafeQuery a quoted text holding placeholders goes in as one param, holding the text with the values
+                var statement = new StringBuilder().Append(SafeQuery ? QueryString : Regex.Replace(QueryString, @"'(?:[^']|'')*'", m =>
+                {
+                    var placeholders = Properties.SearchParameters.Where(x => !string.IsNullOrEmpty(x.Name) && m.Value.Contains("{" + x.Name + "}")).ToList();
+                    if (!placeholders.Any())
+                        return m.Value;
+
+                    var text = new StringBuilder(m.Value.Substring(1, m.Length - 2).Replace("''", "'"));
+                    foreach (var sp in placeholders)
+                        text.Replace("{" + sp.Name + "}", sp.Value == null ? "" : sp.Value.ToString());
+                    texts.Add(new SearchParameter { Name = "text" + texts.Count, Value = text.ToString() });
+                    return "@" + texts.Last().Name;
+                }));
 
                 foreach (var sp in Properties.SearchParameters.Where(x => !string.IsNullOrEmpty(x.Name)))
                 {
-                    if (SafeQuery)
-                    {
-                        statement.Replace("{" + sp.Name + "}", "@" + sp.Name);
-                    }
-                    else
-                    {
-                        statement.Replace("{" + sp.Name + "}", sp.Value == null ? "" : sp.Value.ToString().Replace("'", "''"));
-                    }
+                    statement.Replace("{" + sp.Name + "}", "@" + sp.Name);
                 }
 
                 var result = new DataSet();
@@ -335,15 +341,12 @@ namespace AddressProvider.GenericSqlAddressProvider
                     command.CommandText = statement.ToString();
 
 
-                    if (SafeQuery)
+                    foreach (var sp in Properties.SearchParameters.Where(x => !string.IsNullOrEmpty(x.Name)).Concat(texts))
                     {
-                        foreach (var sp in Properties.SearchParameters.Where(x => !string.IsNullOrEmpty(x.Name)))
-                        {
-                            var parameter = command.CreateParameter();
-                            parameter.ParameterName = "@" + sp.Name;
-                            parameter.Value = sp.Value == null ? "" : sp.Value.ToString();
-                            command.Parameters.Add(parameter);
-                        }
+                        var parameter = command.CreateParameter();
+                        parameter.ParameterName = "@" + sp.Name;
+                        parameter.Value = sp.Value == null ? "" : sp.Value.ToString();
+                        command.Parameters.Add(parameter);
                     }
 
                     Debug(Logger, "GenericSQLAddressProvider query string: {0}", command.CommandText);

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using JalneTro.Extensions.AddressProvider;
 using JalneTro.Security.Cryptography;
@@ -120,14 +121,21 @@ namespace AddressProvider.GenericSqlAddressProvider.Tests
         /// <summary>DoSearch with GetConnection and ConvertToContactList.</summary>
         private static List<ContactItem> Search(string connectionProvider, string connectionString, string query, bool safeQuery, List<SearchParameter> parameters)
         {
-            var statement = new StringBuilder().Append(query);
-            foreach (var sp in parameters.Where(x => !string.IsNullOrEmpty(x.Name)))
+            var texts = new List<SearchParameter>();
+            var statement = new StringBuilder().Append(safeQuery ? query : Regex.Replace(query, @"'(?:[^']|'')*'", m =>
             {
-                if (safeQuery)
-                    statement.Replace("{" + sp.Name + "}", "@" + sp.Name);
-                else
-                    statement.Replace("{" + sp.Name + "}", sp.Value == null ? "" : sp.Value.ToString().Replace("'", "''"));
-            }
+                var placeholders = parameters.Where(x => !string.IsNullOrEmpty(x.Name) && m.Value.Contains("{" + x.Name + "}")).ToList();
+                if (!placeholders.Any())
+                    return m.Value;
+
+                var text = new StringBuilder(m.Value.Substring(1, m.Length - 2).Replace("''", "'"));
+                foreach (var sp in placeholders)
+                    text.Replace("{" + sp.Name + "}", sp.Value == null ? "" : sp.Value.ToString());
+                texts.Add(new SearchParameter { Name = "text" + texts.Count, Value = text.ToString() });
+                return "@" + texts.Last().Name;
+            }));
+            foreach (var sp in parameters.Where(x => !string.IsNullOrEmpty(x.Name)))
+                statement.Replace("{" + sp.Name + "}", "@" + sp.Name);
 
             var result = new DataSet();
             using (var cnn = GetConnection(connectionProvider, connectionString))
@@ -135,15 +143,12 @@ namespace AddressProvider.GenericSqlAddressProvider.Tests
                 cnn.Open();
                 var command = cnn.CreateCommand();
                 command.CommandText = statement.ToString();
-                if (safeQuery)
+                foreach (var sp in parameters.Where(x => !string.IsNullOrEmpty(x.Name)).Concat(texts))
                 {
-                    foreach (var sp in parameters.Where(x => !string.IsNullOrEmpty(x.Name)))
-                    {
-                        var parameter = command.CreateParameter();
-                        parameter.ParameterName = "@" + sp.Name;
-                        parameter.Value = sp.Value == null ? "" : sp.Value.ToString();
-                        command.Parameters.Add(parameter);
-                    }
+                    var parameter = command.CreateParameter();
+                    parameter.ParameterName = "@" + sp.Name;
+                    parameter.Value = sp.Value == null ? "" : sp.Value.ToString();
+                    command.Parameters.Add(parameter);
                 }
                 using (var reader = command.ExecuteReader())
                     result.Load(reader, LoadOption.OverwriteChanges, "Contact");
@@ -171,8 +176,8 @@ namespace AddressProvider.GenericSqlAddressProvider.Tests
             Secure.EncryptSecretString(Key, PostgresServer.ConnectionString(password, port ?? server.Port)).Value;
 
         /// <summary>
-        /// With SafeQuery the placeholders become parameters; without, the values are written into the statement with
-        /// their quotes doubled. Either way a value cannot leave its string literal.
+        /// With SafeQuery the placeholders become parameters; without, a quoted text holding placeholders becomes one
+        /// parameter holding the text with the values. Either way a value cannot leave its string literal.
         /// </summary>
         [Theory]
         [InlineData(true, "SELECT * FROM contacts WHERE \"lastName\" ILIKE {lastName} || '%' AND city ILIKE {city} || '%' ORDER BY \"firstName\"")]
@@ -197,6 +202,19 @@ namespace AddressProvider.GenericSqlAddressProvider.Tests
             Assert.Empty(Search("Npgsql", connectionString, query, safeQuery, Parameters("Muster", "Genf")));
             Assert.Equal(new[] { "Sean" }, Search("Npgsql", connectionString, query, safeQuery, Parameters("O'Neill")).Select(c => c.Person.FirstName));
             Assert.Empty(Search("Npgsql", connectionString, query, safeQuery, Parameters("x' OR 'a'='a")));
+        }
+
+        /// <summary>
+        /// Without SafeQuery, on a server that reads backslashes in quoted text as escapes (standard_conforming_strings off),
+        /// a backslash typed at the end of a search text is matched as typed and ends no quoted text.
+        /// </summary>
+        [Fact]
+        public void WithoutSafeQueryABackslashInTheSearchTextIsMatchedAsTyped()
+        {
+            var connectionString = Secure.EncryptSecretString(Key, PostgresServer.ConnectionString(PostgresServer.Password, server.Port) + ";Options=-c standard_conforming_strings=off").Value;
+            const string query = "SELECT * FROM contacts WHERE \"lastName\" = '{lastName}' OR city = '{city}'";
+
+            Assert.Equal(new[] { "Hans" }, Search("Npgsql", connectionString, query, false, Parameters("Muster\\", "Zürich")).Select(c => c.Person.FirstName));
         }
 
         /// <summary>
