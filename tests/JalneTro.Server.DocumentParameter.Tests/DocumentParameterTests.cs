@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -38,8 +39,12 @@ namespace JalneTro.Server.DocumentParameter.Tests
             }
         }
 
-        [Fact]
-        public void InitialDataWritesTheParametersFromConnectArgumentsAndSqlDataSource()
+        /// <remarks>Without SafeQuery the values go in as parameters too (a quoted text holding a placeholder as one), so the apostrophe of the value is kept.</remarks>
+        [Theory]
+        [InlineData(true, "SELECT 'Dear ' || {Customer} AS Salutation")]
+        [InlineData(false, "SELECT 'Dear {Customer}' AS Salutation")]
+        [InlineData(false, "SELECT 'Dear ' || {Customer} AS Salutation")]
+        public void InitialDataWritesTheParametersFromConnectArgumentsAndSqlDataSource(bool safeQuery, string query)
         {
             // The SQL data source runs against SQLite in memory (Mono's provider); its connection
             // string is stored encrypted with the symmetric key.
@@ -49,8 +54,8 @@ namespace JalneTro.Server.DocumentParameter.Tests
                 connectionString = Secure.EncryptSecretString(key, "Data Source=:memory:").Value;
             var configuration =
                 "<Configuration><CustomContentSection><DataNodes><Text Id='Customer' Label='Customer' /><Text Id='Greeting' Label='Greeting' /></DataNodes></CustomContentSection>" +
-                "<DataSources><SqlDataSource Id='Db'><ConnectionString>" + connectionString + "</ConnectionString><ConnectionProvider>Mono.Data.Sqlite</ConnectionProvider>" +
-                "<Selector LoadBehavior='OnlyOnce'><Query>SELECT 'Dear ' || {Customer} AS Salutation</Query>" +
+                "<DataSources><SqlDataSource Id='Db'><ConnectionString>" + connectionString + "</ConnectionString><ConnectionProvider>Mono.Data.Sqlite</ConnectionProvider><SafeQuery>" + (safeQuery ? "true" : "false") + "</SafeQuery>" +
+                "<Selector LoadBehavior='OnlyOnce'><Query>" + query + "</Query>" +
                 "<Result><SingleMap><Map Source='Salutation' Target='Greeting' /></SingleMap></Result></Selector></SqlDataSource></DataSources></Configuration>";
 
             var module = new DocumentParameterModule();
@@ -126,6 +131,9 @@ namespace JalneTro.Server.DocumentParameter.Tests
             Assert.Equal("SELECT Name FROM Person WHERE City = @AddressCity AND Remark = 'Dear ' + @Customer + '!'",
                 source.ReplaceQueryPlaceHolder(query, new CustomContentSection()));
             Assert.Equal(new[] { "@AddressCity", "@Customer" }, source.AssembleParameter(query).Select(p => p.Item2));
+            // A placeholder between two quoted texts stays outside them.
+            Assert.Equal("SELECT Name FROM Person WHERE Type = 'A' AND City = @AddressCity AND State = 'open'",
+                source.ReplaceQueryPlaceHolder("SELECT Name FROM Person WHERE Type = 'A' AND City = {Address.City} AND State = 'open'", new CustomContentSection()));
         }
 
         [Fact]
@@ -140,7 +148,7 @@ namespace JalneTro.Server.DocumentParameter.Tests
             var input = new CustomContentSection();
             input.DataNodes.Add(new TextNode { Id = "Customer", Text = "Muster" });
 
-            var ex = Assert.Throws<ConfigurationException>(() => new SqlDataSource().ReplaceQueryPlaceHolder("SELECT {Customer}, {City}", input, false));
+            var ex = Assert.Throws<ConfigurationException>(() => new SqlDataSource().ReplaceQueryPlaceHolder("SELECT {Customer}, {City}", input, false, new SqlCommand()));
 
             Assert.Contains("'City'", ex.Message);
         }

@@ -120,7 +120,7 @@ namespace JalneTro.Server.DocumentParameter.DataSourceComponents.DataSources
                         command.Parameters.Add(sqlParameter);
                     }
                 }
-                command.CommandText = ReplaceQueryPlaceHolder(selector.Query, input, _safeQuery);
+                command.CommandText = ReplaceQueryPlaceHolder(selector.Query, input, _safeQuery, command);
                 connection.Open();
                 using (var reader = command.ExecuteReader())
                 {
@@ -152,17 +152,23 @@ namespace JalneTro.Server.DocumentParameter.DataSourceComponents.DataSources
 
         /// <summary>
         /// Search for all placeholders in the query and replace them with values from the sessiondata
-        /// if safeQueryParam is true they are replaced with @Placeholder
-        /// 'input-NodeId' --> 'input-Node.Value'
+        /// if safeQueryParam is true they are replaced with @Placeholder,
+        /// else the values are added to the command as parameters:
+        /// 'input-NodeId' --> @p0 holding 'input-Node.Value', NodeId --> @p1 holding Node.Value
         /// </summary>
         /// <param name="query">query</param>
         /// <param name="input">input</param>        
         /// <param name="safeQueryParam">set sql parameter like @input-NodeId</param>
-        public string ReplaceQueryPlaceHolder(string query, CustomContentSection input, bool safeQueryParam = true)
+        /// <param name="command">command that takes the values when safeQueryParam is false</param>
+        public string ReplaceQueryPlaceHolder(string query, CustomContentSection input, bool safeQueryParam = true, DbCommand command = null)
         {
-            foreach (Match mQuotations in Regex.Matches(query, @"'{1}[^']*?\{.*?\}.*?'{1}"))
+            foreach (Match mQuotations in Regex.Matches(query, @"'(?:[^']|'')*'"))
             {
                 var placeholder = Regex.Match(mQuotations.Value, @"\{.*?\}").Value;
+                if (placeholder.Length == 0)
+                {
+                    continue;
+                }
               
                 if (safeQueryParam)
                 {
@@ -173,15 +179,20 @@ namespace JalneTro.Server.DocumentParameter.DataSourceComponents.DataSources
                 }
                 else
                 {
-                    CustomDataNode node = input.DataNodes.FirstOrDefault(x => x.Id == placeholder.Substring(1, placeholder.Length - 2));
-                    if (node == null)
+                    // the quoted text with the values of its placeholders goes in as one parameter
+                    string text = Regex.Replace(mQuotations.Value.Substring(1, mQuotations.Length - 2).Replace("''", "'"), @"\{.*?\}", quoted =>
                     {
-                        throw new ConfigurationException(
-                            string.Format(
-                                Resources.Resources.QueryPlaceHolderNotFoundInDataNodes,
-                                placeholder.Substring(1, placeholder.Length - 2)));
-                    }
-                    query = query.Replace(placeholder, node.GetValue());
+                        CustomDataNode node = input.DataNodes.FirstOrDefault(x => x.Id == quoted.Value.Substring(1, quoted.Length - 2));
+                        if (node == null)
+                        {
+                            throw new ConfigurationException(
+                                string.Format(
+                                    Resources.Resources.QueryPlaceHolderNotFoundInDataNodes,
+                                    quoted.Value.Substring(1, quoted.Length - 2)));
+                        }
+                        return node.GetValue();
+                    });
+                    query = query.Replace(mQuotations.Value, AddParameter(command, text));
                 }
             }
 
@@ -205,10 +216,22 @@ namespace JalneTro.Server.DocumentParameter.DataSourceComponents.DataSources
                                 placeHolder.Value.Substring(1, placeHolder.Value.Length - 2))
                         );
                     }
-                    query = query.Replace(placeHolder.Value, node.GetValue());
+                    query = query.Replace(placeHolder.Value, AddParameter(command, node.GetValue()));
                 }
             }
             return query;
+        }
+
+        /// <summary>
+        /// Adds the value to the command as a parameter and returns the parameter name
+        /// </summary>
+        private static string AddParameter(DbCommand command, string value)
+        {
+            var sqlParameter = command.CreateParameter();
+            sqlParameter.ParameterName = "@p" + command.Parameters.Count;
+            sqlParameter.Value = value;
+            command.Parameters.Add(sqlParameter);
+            return sqlParameter.ParameterName;
         }
     }
 }
