@@ -72,10 +72,10 @@ namespace JalneTro.DocumentParameter
             }
             s_designerOpen = true;
 
-            configuration = PreprocessDesignerConfiguration(configuration);
             Configuration config;
             try
             {
+                configuration = PreprocessDesignerConfiguration(configuration);
                 config = ConfigurationProvider.GenerateConfiguration(GetCurrentConfiguration(configuration));
             }
             catch (Designer.Helpers.DocumentParameterDesignerException ex)
@@ -93,6 +93,11 @@ namespace JalneTro.DocumentParameter
                 s_designerOpen = false;
 
                 return;
+            }
+            catch
+            {
+                s_designerOpen = false;
+                throw;
             }
 
             s_designerWindow = null;
