@@ -199,6 +199,26 @@ namespace JalneTro.DocumentParameter.Tests
         }
 
         [Fact]
+        public void DesignerNodesOfTheConfigPartLoadedFromXmlCanBeEditedAndDeleted()
+        {
+            var designer = new DesignerViewModel();
+            designer.GenerateViewFromXml(@"<Configuration xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"">
+  <CustomContentSection Name=""Offer""><DataNodes><CustomDataNode xsi:type=""TextNode"" Id=""Internal"" /></DataNodes></CustomContentSection>
+  <Views><View Id=""main"" Label=""Offer""><Row><TextBox Id=""Customer"" /></Row></View></Views>
+</Configuration>");
+            var changed = new List<string>();
+            designer.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+
+            var node = designer.ConfigCustomDataNodes.Single();
+            node.Properties.Single(p => p.Name == "Label").Value = "Remark";
+            Assert.Contains(nameof(DesignerViewModel.ConfigCustomDataNodes), changed);
+
+            designer.SelectedControl = node;
+            designer.DeleteSelectedElement();
+            Assert.Empty(designer.ConfigCustomDataNodes);
+        }
+
+        [Fact]
         public void AnEditAfterUndoReplacesTheUndoneStates()
         {
             Designer.Models.Configuration Layout(string label) => ConfigurationProvider.GenerateConfiguration(

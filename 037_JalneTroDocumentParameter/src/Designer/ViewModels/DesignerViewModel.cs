@@ -477,6 +477,8 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
                             continue;
                         }
 
+                        node.ParameterPropertyChanged += ConfigCustomDataNodeOnParameterPropertyChanged;
+                        node.RemoveElement += CustomDataNodeOnRemoveElement;
                         ConfigCustomDataNodes.Add(node);
                     }
                 }
