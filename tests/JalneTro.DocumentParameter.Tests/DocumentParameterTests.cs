@@ -219,6 +219,24 @@ namespace JalneTro.DocumentParameter.Tests
         }
 
         [Fact]
+        public void DesignerReportsAConfigurationItCannotBuildAndKeepsTheHistory()
+        {
+            ConfigurationProvider.InitHistory();
+            var designer = new DesignerViewModel();
+            var errors = new List<string>();
+            designer.ShowErrorMessage += message => errors.Add(message);
+            designer.GenerateViewFromXml("<Configuration><CustomContentSection Name='Offer' /><Views><View Id='main' Label='Offer'><Row><TextBox Id='Customer' /></Row></View></Views></Configuration>");
+            var loaded = ConfigurationProvider.CurrentConfiguration;
+            Assert.NotNull(loaded);
+
+            // A configuration without its custom content section cannot be shown.
+            designer.GenerateViewFromXml("<Configuration><Views><View Id='main' Label='Order'><Row><TextBox Id='Customer' /></Row></View></Views></Configuration>");
+
+            Assert.Single(errors);
+            Assert.Same(loaded, ConfigurationProvider.CurrentConfiguration);
+        }
+
+        [Fact]
         public void AnEditAfterUndoReplacesTheUndoneStates()
         {
             Designer.Models.Configuration Layout(string label) => ConfigurationProvider.GenerateConfiguration(

@@ -406,8 +406,8 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
         /// <param name="configuration"></param>
         internal void GenerateViewFromConfiguration(Configuration configuration)
         {
-            // Any failure while rebuilding is swallowed, and the history call after this block
-            // still runs, even for a partly rebuilt view.
+            // A failure while rebuilding is reported through ShowErrorMessage, and the history is
+            // then left as it is, so a partly rebuilt view is not recorded.
             try
             {
                 //Clear all Tabitems aka Views
@@ -495,8 +495,10 @@ namespace JalneTro.DocumentParameter.Designer.ViewModels
                 //Do not add any history entries
                 ItemChanged?.Invoke(null, false);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                ShowErrorMessage?.Invoke(e.Message);
+                return;
             }
 
             //Populate the history

@@ -95,7 +95,8 @@ namespace JalneTro.DocumentParameter.Designer.Views
 				? ServerResources.Designer_Error_Text
 				: string.Format(ServerResources.Designer_Error_Message, message);
 
-			GenericMessageBox.ShowDialog<bool>(this, ServerResources.Designer_Error_Title, message)
+			// Before the window is shown (a configuration it is built from), it can't own the message.
+			GenericMessageBox.ShowDialog<bool>(IsLoaded ? this : null, ServerResources.Designer_Error_Title, message)
 				.WithButton(ServerResources.ButtonOK, true)
 				.Show();
 		}
