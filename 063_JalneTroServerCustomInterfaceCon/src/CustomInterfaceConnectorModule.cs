@@ -398,7 +398,7 @@ namespace JalneTro.Server.CustomInterfaceConnector
             if (check.StartsWith("http://") || check.StartsWith("https://"))
             {
                 var imagerequest = (HttpWebRequest)WebRequest.Create(content);
-                imagerequest.UseDefaultCredentials = true;
+                imagerequest.UseDefaultCredentials = false;
                 imagerequest.PreAuthenticate = true;
                 try
                 {
