@@ -113,9 +113,8 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms.Validation
                     var conditionName = $"oo_validation_{fieldContext.FieldId.ToJSIdentifier()}_{counter}";
                     conditionNames.Add(conditionName);
                     resultingScript.AppendLine($"function {conditionName}() {{");
-                    // A condition that declares main is emitted unchanged and main is called, but
-                    // its return value is not passed back, so such a function yields undefined,
-                    // which the && chain treats as false.
+                    // A condition that declares main is emitted unchanged and main's return value
+                    // is passed back, as JavascriptEnvironment does for a script with main.
                     if (condition.Parsed.ContainsMain)
                     {
 
@@ -123,7 +122,7 @@ namespace JalneTro.Server.CoreDocumentFunctions.Forms.Validation
                         resultingScript.Append(condition.RawJs);
                         resultingScript.AppendLine();
 
-                        resultingScript.AppendLine("main();");
+                        resultingScript.AppendLine("return main();");
 
                     }
                     else
