@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using JalneTro.Core;
@@ -9,7 +10,9 @@ using JalneTro.Core.JalneTroService;
 using JalneTro.Core.Repository;
 using JalneTro.Document.ViewModels;
 using JalneTro.DocumentEngine.Documents;
+using JalneTro.DocumentEngine.Documents.Outlook;
 using JalneTro.DocumentEngine.Documents.Word;
+using JalneTro.Shared.Document;
 using JalneTro.Shared.Enum;
 using Microsoft.Practices.Prism.Events;
 using Xunit;
@@ -18,7 +21,8 @@ namespace JalneTro.Tests
 {
     /// <summary>
     /// A template group browsed as the template list fills it: the repository's filter, asked as TemplateFilter asks it
-    /// with nothing restricted, and a row for each template found.
+    /// with nothing restricted, and a row for each template found; and the campaign templates the client service offers
+    /// an add-in from the same repository.
     /// </summary>
     public class TemplateBrowsingTests : IDisposable
     {
@@ -93,6 +97,26 @@ namespace JalneTro.Tests
             Assert.Equal(Resources.TemplateInvisibleOutsideOfAdminMode + nl + Resources.TemplateInvisibleOutsideOfAdminModeReasons
                 + nl + "– " + Resources.TemplateInvisibleOutsideOfAdminModeReason_NotAvailableInDocumentLanguage + nl + "– " + Resources.TemplateInvisibleOutsideOfAdminModeReason_StateIsNotReleased,
                 rows[2].InvisibleOutsideOfAdminModeReasonsString);
+        }
+
+        [Theory]
+        [InlineData(SenderType.Word, "Word-Kampagne")]
+        [InlineData(SenderType.Outlook, "Outlook-Kampagne")]
+        public void TheCampaignsOfTheAskingSenderAreOffered(SenderType sender, string expected)
+        {
+            var proxy = new Repository(_cache);
+            proxy.Real.TemplateAdminMode = true;
+            proxy.Real.Save(new UserContainer { User = new User { Id = Guid.NewGuid(), IsPrimary = true, SID = "S-1-5-21-7" }, Fields = new List<FieldContainer>() });
+            foreach (var (metaTemplateId, name) in new[] { (WordCampaignTemplate.ID, "Word-Kampagne"), (OutlookCampaignTemplate.ID, "Outlook-Kampagne") })
+                proxy.Real.Save(new Template
+                {
+                    Id = Guid.NewGuid(), TemplateId = Guid.NewGuid(), MetaTemplateId = metaTemplateId, IsPublished = true, SupportedLanguages = { SwissGerman },
+                    LocalizedText = { new TemplateLocalize { Lcid = SwissGerman, Name = name } }
+                });
+            var service = new JalneTroClientService();
+            typeof(JalneTroClientService).GetField("repositoryProxy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, proxy.GetTransparentProxy());
+
+            Assert.Equal(new[] { expected }, service.GetCurrentCampaignTemplates(sender, SwissGerman, Guid.Empty).Values.ToArray());
         }
     }
 }
