@@ -316,7 +316,7 @@ namespace JalneTro.UI.Components.TemplateEditor
                                                   window.ShowMessageAsync(LocalResources.TemplateEditorWindow_Authorization_OpenDocument_TemplateNotFoundCaption, LocalResources.TemplateEditorWindow_Authorization_OpenDocument_TemplateNotFound,
                                                                         FontAwesomeIcon.QuestionCircle);
                                               }
-                                          }, d => !viewModel.IsEditOrChangePermitted || d != null);
+                                          }, d => d != null);
 
 
             viewModel.TestCommand = new DelegateCommand<EditorTabDependenciesViewModel.Dependency>(d =>
