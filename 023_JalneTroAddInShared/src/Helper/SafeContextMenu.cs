@@ -32,9 +32,9 @@ namespace JalneTro.AddIn.Shared.Helper
         protected override void OnOpened(RoutedEventArgs e)
         {
             // PushFrame blocks in a nested message loop until OnClosed sets Continue to false.
-            // base.OnOpened therefore runs only after the frame ends.
-            StartDispatcherFrame();
+            // base.OnOpened therefore runs first, so Opened is raised while the menu is open.
             base.OnOpened(e);
+            StartDispatcherFrame();
         }
 
         private void StartDispatcherFrame()
