@@ -280,10 +280,9 @@ namespace JalneTro.AddIn.Word
 					var templatePart = Document.GetJalneTroDocumentPart();
 
 					var availableModes = client.Service.GetAvailableColorModes(TemplateIds.Create(templatePart.TemplateId, templatePart.InternalTemplateId), selectedProfileId, templatePart.TemplateTree?.CreationMode ?? 0);
-					// The button is offered only when the service returns a single defined mode
-					// other than Normal. A combination of several flags is not a defined enum
-					// value and disables the button.
-					return (Enum.IsDefined(typeof(DocumentColorMode), availableModes) && (availableModes != DocumentColorMode.Color));
+					// The button is offered unless the service returns Normal alone. A combination
+					// of several flags enables it, since the toggle cycles through each of them.
+					return (availableModes != DocumentColorMode.Color);
 				}
 			}
 
