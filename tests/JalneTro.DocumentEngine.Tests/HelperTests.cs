@@ -144,8 +144,7 @@ namespace JalneTro.DocumentEngine.Tests
             Assert.Equal("Anna", Docs.Text(result.Value));
         }
 
-        [Fact]
-        public void BindsAValueWithQuotesIntoACellFormulaAsOneStringLiteral()
+        private static string BindIntoFormulaCell(X.Cell cell, string customXml)
         {
             byte[] xlsx;
             using (var ms = new MemoryStream())
@@ -154,9 +153,9 @@ namespace JalneTro.DocumentEngine.Tests
                 {
                     var workbook = doc.AddWorkbookPart();
                     var sheet = workbook.AddNewPart<WorksheetPart>();
-                    sheet.Worksheet = new X.Worksheet(new X.SheetData(new X.Row(new X.Cell(new X.CellFormula("JalneTroData(\"Name\")"), new X.CellValue("")) { CellReference = "A1" }) { RowIndex = 1 }));
+                    sheet.Worksheet = new X.Worksheet(new X.SheetData(new X.Row(cell) { RowIndex = 1 }));
                     workbook.Workbook = new X.Workbook(new X.Sheets(new X.Sheet { Id = workbook.GetIdOfPart(sheet), SheetId = 1, Name = "S" }));
-                    using (var data = new MemoryStream(Encoding.UTF8.GetBytes("<Content><Text id=\"Name\">Say \"hi\"</Text></Content>")))
+                    using (var data = new MemoryStream(Encoding.UTF8.GetBytes(customXml)))
                         workbook.AddCustomXmlPart(CustomXmlPartType.CustomXml).FeedData(data);
                 }
 
@@ -166,7 +165,27 @@ namespace JalneTro.DocumentEngine.Tests
             var result = new ExcelBinder().BindToBindingMarkup(xlsx);
 
             using (var doc = SpreadsheetDocument.Open(new MemoryStream(result.Value), false))
-                Assert.Equal("\"Say \"\"hi\"\"\"", doc.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<X.CellFormula>().Single().Text);
+                return doc.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<X.CellFormula>().Single().Text;
+        }
+
+        [Fact]
+        public void BindsAValueWithQuotesIntoACellFormulaAsOneStringLiteral()
+        {
+            var formula = BindIntoFormulaCell(
+                new X.Cell(new X.CellFormula("JalneTroData(\"Name\")"), new X.CellValue("")) { CellReference = "A1" },
+                "<Content><Text id=\"Name\">Say \"hi\"</Text></Content>");
+
+            Assert.Equal("\"Say \"\"hi\"\"\"", formula);
+        }
+
+        [Fact]
+        public void BindsAFormulaCellThatHasNoCachedValue()
+        {
+            var formula = BindIntoFormulaCell(
+                new X.Cell(new X.CellFormula("JalneTroData(\"Name\")")) { CellReference = "A1" },
+                "<Content><Text id=\"Name\">Anna</Text></Content>");
+
+            Assert.Equal("\"Anna\"", formula);
         }
 
         [Fact]

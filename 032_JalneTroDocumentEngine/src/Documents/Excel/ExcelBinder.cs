@@ -141,7 +141,7 @@ namespace JalneTro.DocumentEngine.Documents.Excel
                     elementInFormulaIsACellFormula.SetValue(replacedFormula);
                     // The cached value is cleared so a stale result is never shown before
                     // recalculation.
-                    elementInValueIsTheFormulaInDefaultLanguage.SetValue(string.Empty);
+                    elementInValueIsTheFormulaInDefaultLanguage?.SetValue(string.Empty);
                 }
             }
         }
