@@ -189,6 +189,16 @@ namespace JalneTro.DocumentEngine.Tests
         }
 
         [Fact]
+        public void BindsTheDisplayTextOfAComboBoxValueWithAnApostrophe()
+        {
+            var formula = BindIntoFormulaCell(
+                new X.Cell(new X.CellFormula("JalneTroData(\"Choice\")"), new X.CellValue("")) { CellReference = "A1" },
+                "<Content><ComboBox id=\"Choice\" selectedValue=\"O'Brien\"><listItem displayText=\"Mr O'Brien\" value=\"O'Brien\" /></ComboBox></Content>");
+
+            Assert.Equal("\"Mr O'Brien\"", formula);
+        }
+
+        [Fact]
         public void TestsOneFunctionInIsolation()
         {
             var content = DocumentFunctionTestHelper.Create("InitialData", Docs.Word("Start"), "Word Template")

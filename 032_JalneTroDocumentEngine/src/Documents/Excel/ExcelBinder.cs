@@ -686,7 +686,7 @@ namespace JalneTro.DocumentEngine.Documents.Excel
                 return string.Empty;
             }
 
-            var correctXElement = element.XPathSelectElement(".//listItem[@value = '" + elementAtt.Value + "']");
+            var correctXElement = element.Descendants("listItem").FirstOrDefault(x => (string)x.Attribute("value") == elementAtt.Value);
             if (correctXElement == null)
             {
                 return elementAtt.Value;
