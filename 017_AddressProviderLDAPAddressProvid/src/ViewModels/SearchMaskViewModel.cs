@@ -359,7 +359,10 @@ namespace AddressProvider.LDAPAddressProvider.ViewModels
 										var binaryEncodedString = propValues[0] as byte[];
 										if (binaryEncodedString != null)
 										{
-											value = Encoding.UTF8.GetString(binaryEncodedString);
+											// objectGUID holds the 16 bytes of a GUID, not text.
+											value = string.Equals(pName, "objectGUID", StringComparison.OrdinalIgnoreCase)
+												? new Guid(binaryEncodedString).ToString()
+												: Encoding.UTF8.GetString(binaryEncodedString);
 										}
 										DateTime tmpTime;
 										// Any value DateTime.TryParse accepts under the current
@@ -408,7 +411,9 @@ namespace AddressProvider.LDAPAddressProvider.ViewModels
 											var binaryEncodedString = propValues[0] as byte[];
 											if (binaryEncodedString != null)
 											{
-												value = Encoding.UTF8.GetString(binaryEncodedString);
+												value = string.Equals(pName, "objectGUID", StringComparison.OrdinalIgnoreCase)
+													? new Guid(binaryEncodedString).ToString()
+													: Encoding.UTF8.GetString(binaryEncodedString);
 											}
 											DateTime tmpTime;
 											if (DateTime.TryParse(value, out tmpTime))
