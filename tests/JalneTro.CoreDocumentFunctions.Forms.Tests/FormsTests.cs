@@ -1,6 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using JalneTro.Core.JalneTroService;
+using JalneTro.Core.Repository;
+using JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels;
 using JalneTro.CoreDocumentFunctions.Forms.View;
 using JalneTro.DocumentEngine.Documents;
 using JalneTro.DocumentEngine.Pipeline.TemplatePipeline;
@@ -12,6 +20,8 @@ using JalneTro.Shared.DocumentFunction;
 using JalneTro.Shared.Helper;
 using JalneTro.Shared.NetStandard.Infrastructure;
 using JalneTro.UI.Components.Infrastructure;
+using Microsoft.Practices.Prism.Events;
+using MorseCode.ITask;
 using Xunit;
 
 namespace JalneTro.CoreDocumentFunctions.Forms.Tests
@@ -56,6 +66,27 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Tests
             var part = ClientPipeline.Store(context).GetCustomXmlPart<JalneTroDocumentPart>();
             part.CreateSections();
             return part.Sections.SingleOrDefault(s => s.Name == "Forms");
+        }
+
+        /// <summary>The editor's repository: no shared translations, one language (English).</summary>
+        private class Repository : RealProxy
+        {
+            public Repository() : base(typeof(IRepositoryProxy)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result;
+                if (call.MethodName == nameof(IRepositoryProxy.GetAllGlobalTranslationsAsync))
+                    result = Task.FromResult((IEnumerable<GlobalTranslation>)new GlobalTranslation[0]).AsITask();
+                else if (call.MethodName == "get_" + nameof(IRepositoryProxy.Languages))
+                    result = new List<Language>();
+                else if (call.MethodName.StartsWith("Get") && call.MethodName.EndsWith("Language"))
+                    result = new Language { LCID = 1033 };
+                else
+                    throw new NotSupportedException(call.MethodName);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
         }
 
         private static FormsViewModel Dialog(FormsConfiguration configuration) => FormsViewModel.CreateFromConfig(FormsWizardPageFactory.FromConfig(configuration));
@@ -108,6 +139,19 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Tests
             Assert.True(window.DialogResult);
             Assert.True(dialog.IsValid);
             Assert.Equal(string.Empty, dialog.Error);
+        }
+
+        [Fact]
+        public void EditingATextFieldsValueInTheEditorMarksTheFormChanged()
+        {
+            var editor = new EditorMainViewModel(XmlHelper.Deserialize<FormsConfiguration>(Form).Value, (IRepositoryProxy)new Repository().GetTransparentProxy(), new EventAggregator(), null);
+            var name = editor.Elements.OfType<BaseFieldViewModel>().Single(f => f.Id == "Customer.Name");
+            editor.ResetChanged();
+
+            ((TranslatableText)name.GetType().GetProperty("Value").GetValue(name)).Text = "Anna";
+
+            Assert.True(name.Changed);
+            Assert.True(editor.Changed);
         }
 
         [Theory]

@@ -34,6 +34,7 @@ namespace JalneTro
         private static readonly Dictionary<string, string> Enums = new Dictionary<string, string>
         {
             ["PresentationFramework"] = "System.Windows.WindowState",
+            ["PresentationCore"] = "System.Windows.DragDropEffects",
         };
 
         private static readonly Dictionary<string, Assembly> Assemblies = new Dictionary<string, Assembly>();

@@ -20,14 +20,14 @@ namespace JalneTro.CoreDocumentFunctions.Forms.Editor.ViewModels
 		{
 			Required = text.Required;
 			MultiLine = text.MultiLine;
-			Value = new TranslatableText(mainViewModel.TranslationCompletionService,
-				TranslationLanguage.UserInterface, text.Value, TranslatableText.ValidationMode.None);
+			Value = Track(new TranslatableText(mainViewModel.TranslationCompletionService,
+				TranslationLanguage.UserInterface, text.Value, TranslatableText.ValidationMode.None));
 		}
 
 		public TextViewModel(EditorMainViewModel mainViewModel) : base(mainViewModel)
 		{
-			Value = new TranslatableText(mainViewModel.TranslationCompletionService,
-				TranslationLanguage.UserInterface, validation: TranslatableText.ValidationMode.None);
+			Value = Track(new TranslatableText(mainViewModel.TranslationCompletionService,
+				TranslationLanguage.UserInterface, validation: TranslatableText.ValidationMode.None));
 		}
 
 		public bool Required
