@@ -491,9 +491,7 @@ namespace JalneTro.Server.Snippets.Resolver
 
             var newAbstractNums = (AbstractNum)sippetAbstractNums.CloneNode(true);
             newAbstractNums.AbstractNumberId = newAbstractNumberId;
-            // Each picture-bullet reference is remapped through the translation table. A
-            // style-driven call passes null here, so an abstract numbering with picture bullets
-            // would throw on that path.
+            // Each picture-bullet reference is remapped through the translation table.
             newAbstractNums.Descendants<LevelPictureBulletId>().ForEach(l => l.Val = pictureBulletTranslation[l.Val]);
 
             var newNumberInstance = (NumberingInstance)snippetNumberingInstance.CloneNode(true);
@@ -562,6 +560,8 @@ namespace JalneTro.Server.Snippets.Resolver
                 var newStyles = new Styles();
                 var mainDocumentNumInstanceList = new Dictionary<int, NumberingInstance>();
                 var mainDocumentAbstractNumList = new Dictionary<int, AbstractNum>();
+                Dictionary<int, int> pictureBulletTranslation = null;
+                var numberingIdTranslation = new Dictionary<int, int>();
                 if (wordDocument.MainDocumentPart.NumberingDefinitionsPart?.Numbering != null)
                 {
                     var mainNumbering = wordDocument.MainDocumentPart.NumberingDefinitionsPart.Numbering;
@@ -584,11 +584,42 @@ namespace JalneTro.Server.Snippets.Resolver
                         if (paragrahNumberingId != null && !paragrahNumberingId.NumberingIdMeansInterruptingInheritance())
                         {
                             EnsureNumberingPartInGlossaryExists(wordDocument);
-                            // The indexer throws if a style refers to a numbering id that is
-                            // missing from the main document's numbering.
-                            var numInstance = mainDocumentNumInstanceList[paragrahNumberingId.Val.Value];
-                            var numAbstract = mainDocumentAbstractNumList[numInstance.AbstractNumId.Val.Value];
-                            AddNumberingToGlossary(glossaryPart.NumberingDefinitionsPart.Numbering, newStyleType.StyleParagraphProperties.NumberingProperties, numInstance, numAbstract, null);
+                            var mainNumberId = paragrahNumberingId.Val.Value;
+                            // Styles sharing one numbering (e.g. the headings of one multilevel
+                            // list) share its single copy in the glossary.
+                            if (numberingIdTranslation.TryGetValue(mainNumberId, out var glossaryNumberId))
+                            {
+                                paragrahNumberingId.Val = glossaryNumberId;
+                            }
+                            else
+                            {
+                                // The indexer throws if a style refers to a numbering id that is
+                                // missing from the main document's numbering.
+                                var numInstance = mainDocumentNumInstanceList[mainNumberId];
+                                var numAbstract = mainDocumentAbstractNumList[numInstance.AbstractNumId.Val.Value];
+                                // The main document's picture bullets and their images are copied
+                                // once, so the copied levels can be remapped to them.
+                                if (pictureBulletTranslation == null)
+                                {
+                                    var mainNumberingPart = wordDocument.MainDocumentPart.NumberingDefinitionsPart;
+                                    var glossaryNumberingPart = glossaryPart.NumberingDefinitionsPart;
+                                    pictureBulletTranslation = CopyBulletPictures(glossaryNumberingPart.Numbering, mainNumberingPart.Numbering);
+                                    foreach (var imageData in glossaryNumberingPart.Numbering.Elements<NumberingPictureBullet>().Where(b => pictureBulletTranslation.ContainsValue(b.NumberingPictureBulletId.Value)).SelectMany(b => b.Descendants<ImageData>()))
+                                    {
+                                        var imagePart = mainNumberingPart.GetPartById(imageData.RelationshipId);
+                                        var newImagePart = glossaryNumberingPart.AddImagePart(imagePart.ContentType);
+
+                                        using (var stream = imagePart.GetStream())
+                                        {
+                                            newImagePart.FeedData(stream);
+                                        }
+
+                                        imageData.RelationshipId = glossaryNumberingPart.GetIdOfPart(newImagePart);
+                                    }
+                                }
+                                AddNumberingToGlossary(glossaryPart.NumberingDefinitionsPart.Numbering, newStyleType.StyleParagraphProperties.NumberingProperties, numInstance, numAbstract, pictureBulletTranslation);
+                                numberingIdTranslation.Add(mainNumberId, paragrahNumberingId.Val.Value);
+                            }
                         }
                     }
 

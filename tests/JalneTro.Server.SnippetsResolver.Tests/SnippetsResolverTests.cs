@@ -189,5 +189,56 @@ namespace JalneTro.Server.SnippetsResolver.Tests
                 Assert.All(body.Descendants<Hyperlink>(), h => Assert.Equal(link.Id, h.Id.Value));
             }
         }
+
+        /// <summary>A letter whose paragraph styles are numbered through its own numbering.</summary>
+        private static WordprocessingDocument NumberedStyles(Func<NumberingDefinitionsPart, Numbering> numbering, params Style[] styles)
+        {
+            var document = WordprocessingDocument.Open(Docx("Letter"), true);
+            var numberingPart = document.MainDocumentPart.AddNewPart<NumberingDefinitionsPart>();
+            numberingPart.Numbering = numbering(numberingPart);
+            document.MainDocumentPart.AddNewPart<StyleDefinitionsPart>().Styles = new Styles(styles);
+            new SnippetsResolverModule().InsertGlossary(document, new[] { ((ISnippetGroup)new Group(), (ISnippet)new AutoText { AutoTextName = "Greeting" }, (ISnippetData)new Data()) });
+            return document;
+        }
+
+        private static Style NumberedStyle(string id, int level, int numberId) =>
+            new Style(new StyleName { Val = id }, new StyleParagraphProperties(new NumberingProperties(new NumberingLevelReference { Val = level }, new NumberingId { Val = numberId }))) { Type = StyleValues.Paragraph, StyleId = id };
+
+        [Fact]
+        public void AStyleListWithAPictureBulletIsCopiedToTheGlossaryWithItsPicture()
+        {
+            var picture = new byte[] { 137, 80, 78, 71 };
+            using (var document = NumberedStyles(part =>
+            {
+                var image = part.AddImagePart(ImagePartType.Png);
+                image.FeedData(new MemoryStream(picture));
+                return new Numbering(
+                    new NumberingPictureBullet(new PictureBulletBase(new DocumentFormat.OpenXml.Vml.Shape(new DocumentFormat.OpenXml.Vml.ImageData { RelationshipId = part.GetIdOfPart(image) }))) { NumberingPictureBulletId = 0 },
+                    new AbstractNum(new Level(new NumberingFormat { Val = NumberFormatValues.Bullet }, new LevelText { Val = "" }, new LevelPictureBulletId { Val = 0 }) { LevelIndex = 0 }) { AbstractNumberId = 0 },
+                    new NumberingInstance(new AbstractNumId { Val = 0 }) { NumberID = 1 });
+            }, NumberedStyle("ListBullet", 0, 1)))
+            {
+                var glossaryNumbering = document.MainDocumentPart.GlossaryDocumentPart.NumberingDefinitionsPart;
+                var bulletId = glossaryNumbering.Numbering.Descendants<LevelPictureBulletId>().Single().Val.Value;
+                var bullet = glossaryNumbering.Numbering.Elements<NumberingPictureBullet>().Single(b => b.NumberingPictureBulletId.Value == bulletId);
+                var copy = new MemoryStream();
+                glossaryNumbering.GetPartById(bullet.Descendants<DocumentFormat.OpenXml.Vml.ImageData>().Single().RelationshipId).GetStream().CopyTo(copy);
+                Assert.Equal(picture, copy.ToArray());
+            }
+        }
+
+        [Fact]
+        public void HeadingStylesOfOneMultilevelListKeepOneListInTheGlossary()
+        {
+            using (var document = NumberedStyles(part => new Numbering(
+                    new AbstractNum(new Level(new LevelText { Val = "%1." }) { LevelIndex = 0 }, new Level(new LevelText { Val = "%1.%2." }) { LevelIndex = 1 }) { AbstractNumberId = 0 },
+                    new NumberingInstance(new AbstractNumId { Val = 0 }) { NumberID = 1 }),
+                NumberedStyle("Heading1", 0, 1), NumberedStyle("Heading2", 1, 1)))
+            {
+                var glossary = document.MainDocumentPart.GlossaryDocumentPart;
+                var instance = glossary.NumberingDefinitionsPart.Numbering.Elements<NumberingInstance>().Single();
+                Assert.Equal(new[] { instance.NumberID.Value, instance.NumberID.Value }, glossary.StyleDefinitionsPart.Styles.Descendants<NumberingId>().Select(n => n.Val.Value));
+            }
+        }
     }
 }
