@@ -133,9 +133,9 @@ namespace JalneTro.DocumentParameter
         {
             // Finds global-configuration placeholders of the form {[Key]} that are not directly
             // enclosed in quotes, capturing one neighbouring character on each side so that
-            // character can be written back unchanged. The Key group is greedy, so two
-            // placeholders on one line merge into a single match.
-            var regexPattern = new Regex(@"(?'Begin'[^(\"")])(?'Element'{\[(?'Key'.*)\]})(?'End'[^(\"")])");
+            // character can be written back unchanged. The Key group is lazy, so it ends at the
+            // first "]}" and two placeholders on one line give two matches.
+            var regexPattern = new Regex(@"(?'Begin'[^(\"")])(?'Element'{\[(?'Key'.*?)\]})(?'End'[^(\"")])");
             if (regexPattern.IsMatch(configuration))
             {
                 // First() throws when no global configuration module is registered, but only once
@@ -157,12 +157,13 @@ namespace JalneTro.DocumentParameter
                         // Every element start tag in the resolved keyword value is tagged with the
                         // key and a shared ReferenceGroup, so that
                         // PostprocessDesignerConfiguration can collapse the whole group back into
-                        // one placeholder after the designer saves.
-                        return referencePattern.Replace(keywordValue, (elementMatch) =>
+                        // one placeholder after the designer saves. The neighbouring characters are
+                        // written back around it.
+                        return string.Format("{0}{1}{2}", globalMatch.Groups["Begin"], referencePattern.Replace(keywordValue, (elementMatch) =>
                         {
                             return string.Format("{0} ReferenceKey=\"{1}\" ReferenceGroup=\"{2}\" {3}",
                                         elementMatch.Groups["Begin"], key, refGroup, elementMatch.Groups["End"]);
-                        });
+                        }), globalMatch.Groups["End"]);
                     }
 
                     // When no keyword value exists for the key, the placeholder is kept as a CDATA

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using JalneTro.DocumentEngine.Documents;
@@ -14,6 +17,7 @@ using JalneTro.DocumentParameter.Designer.Providers;
 using JalneTro.DocumentParameter.Designer.ViewModels;
 using JalneTro.DocumentParameter.ViewComponents;
 using JalneTro.DocumentParameter.ViewComponents.Controls;
+using JalneTro.Server.GlobalConfigurationProvider;
 using JalneTro.Shared.Document;
 using JalneTro.Shared.DocumentFunction;
 using Jint;
@@ -66,6 +70,33 @@ namespace JalneTro.DocumentParameter.Tests
             return new ContentContainer(context.ResultData.Data.GetCurrentTemplateData<byte[]>(), "Word Template");
         }
 
+        /// <summary>The global configuration with the given keywords and their values.</summary>
+        private class GlobalKeywords : GlobalConfigurationProviderModule
+        {
+            public GlobalKeywords(IDictionary<string, string> keywords)
+            {
+                KeywordMap = keywords;
+            }
+        }
+
+        /// <summary>The register of the loaded function modules, holding the given global modules.</summary>
+        private class ModuleRegister : RealProxy
+        {
+            private readonly IFunctionModule[] _globalModules;
+
+            public ModuleRegister(params IFunctionModule[] globalModules) : base(typeof(IDocumentFunctionModuleRegister))
+            {
+                _globalModules = globalModules;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var result = call.MethodName == nameof(IDocumentFunctionModuleRegister.GetGlobalFunctionModules) ? _globalModules : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
         private static JalneTroDocumentPart Part(ContentContainer content)
         {
             var part = content.GetCurrentTemplateData<ICustomXmlStore>().GetCustomXmlPart<JalneTroDocumentPart>();
@@ -97,6 +128,24 @@ namespace JalneTro.DocumentParameter.Tests
             content.SetCurrentTemplateData(store);
             Run(content, "DocumentContext", settings);
             Assert.Equal("Reference=R-17", settings["DocumentContext"]);
+        }
+
+        [Theory]
+        [InlineData("<DataNodes>{[Customer]}</DataNodes>", new[] { "Customer" })]
+        [InlineData("<DataNodes><Text Id='Subject' />{[Customer]}<Text Id='Remark' />{[Date]}</DataNodes>", new[] { "Customer", "Date" })]
+        public void TheDesignerResolvesEachGlobalPlaceholderOfALine(string dataNodes, string[] keys)
+        {
+            var module = new DocumentParameterModule();
+            var register = new ModuleRegister(new GlobalKeywords(new Dictionary<string, string> { ["Customer"] = "<Text Id='Customer' />", ["Date"] = "<DateTime Id='Date' />" }));
+            typeof(DocumentParameterModule).GetField("_moduleRegister", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(module, register.GetTransparentProxy());
+
+            // As the designer prepares a configuration before it opens.
+            var prepared = (string)typeof(DocumentParameterModule).GetMethod("PreprocessDesignerConfiguration", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(module, new object[] { "<Configuration><CustomContentSection>" + dataNodes + "</CustomContentSection></Configuration>" });
+
+            var nodes = XElement.Parse(prepared).Descendants().Where(n => n.Attribute("ReferenceKey") != null);
+            Assert.Equal(keys, nodes.Select(n => (string)n.Attribute("Id")));
+            Assert.Equal(keys, nodes.Select(n => (string)n.Attribute("ReferenceKey")));
         }
 
         [Theory]
