@@ -18,6 +18,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -623,17 +624,17 @@ namespace JalneTro.DocumentParameter
                 {
                     if (dataNode is CheckBoxNode)
                     {
-                        // Values are concatenated without XML escaping, so an id or value
-                        // containing '<', '&' or '"' gives malformed output.
-                        sb.Append("<Value key=\"" + dataNode.Id + "\">" + (((CheckBoxNode)dataNode).IsChecked ? "true" : "false") + "</Value>");
+                        // Ids and values are XML-escaped, so '<', '&' or '"' in them keep the output
+                        // well-formed.
+                        sb.Append("<Value key=\"" + SecurityElement.Escape(dataNode.Id) + "\">" + (((CheckBoxNode)dataNode).IsChecked ? "true" : "false") + "</Value>");
                     }
                     else if (dataNode is DateTimeNode)
                     {
                         // Dates are written in round-trip "o" format. A null date gives an empty
                         // value element.
-                        sb.Append("<Value key=\"" + dataNode.Id + "\">" + ((DateTimeNode)dataNode).DateTime?.ToString("o") + "</Value>");
+                        sb.Append("<Value key=\"" + SecurityElement.Escape(dataNode.Id) + "\">" + ((DateTimeNode)dataNode).DateTime?.ToString("o") + "</Value>");
                     }
-                    else { sb.Append("<Value key=\"" + dataNode.Id + "\">" + dataNode.GetValue() + "</Value>"); }
+                    else { sb.Append("<Value key=\"" + SecurityElement.Escape(dataNode.Id) + "\">" + SecurityElement.Escape(dataNode.GetValue()) + "</Value>"); }
 
                 }
                 sb.Append("</Arguments>");
