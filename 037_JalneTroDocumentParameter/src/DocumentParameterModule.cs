@@ -417,6 +417,7 @@ namespace JalneTro.DocumentParameter
                     customSection.Add(connectArgs);
                 }
 
+                var oldSection = customContentSection;
                 if (customContentSection != null)
                 {
                     documentPart.Sections.Remove(customContentSection);
@@ -430,8 +431,12 @@ namespace JalneTro.DocumentParameter
                 }
                 else
                 {
-                    // When no initial data is produced, the old section has already been removed,
-                    // and the step still reports success.
+                    // When no initial data is produced, the old section is put back, and the step
+                    // still reports success.
+                    if (oldSection != null)
+                    {
+                        documentPart.Sections.Add(oldSection);
+                    }
                     return false;
                 }
             }
